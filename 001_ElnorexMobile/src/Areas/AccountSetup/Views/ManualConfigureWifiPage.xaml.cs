@@ -1,0 +1,48 @@
+using System;
+using System.Threading.Tasks;
+using System.Web;
+using Elnorex.Mobile.Areas.AccountSetup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Elnorex.Mobile.Areas.AccountSetup.Views
+{
+    public partial class ManualConfigureWifiPage : ContentPage
+    {
+        private readonly ConfigureControllerWifiServiceWrapper _configureControllerWifiService;
+        private bool _isDetectingControlelrConnection;
+
+        public ManualConfigureWifiPage()
+        {
+            Title = "Setup Device";
+            Style = Styles.ContentPageStyle;
+            NavigationPage.SetBackButtonTitle(this, "Back");
+            InitializeComponent();
+
+            _configureControllerWifiService = new ConfigureControllerWifiServiceWrapper(null, App.BlufiService);
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            _isDetectingControlelrConnection = true;
+            while (_isDetectingControlelrConnection)
+            {
+                if (await _configureControllerWifiService.IsConnected())
+                {
+                    await Navigation.PushAsync(new ControllerConnectedPage());
+                    return;
+                }
+
+                await Task.Delay(2000);
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _isDetectingControlelrConnection = false;
+        }
+    }
+}

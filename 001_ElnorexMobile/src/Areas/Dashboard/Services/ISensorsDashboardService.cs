@@ -1,0 +1,16 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Elnorex.Mobile.Areas.Dashboard.Models;
+using Elnorex.Models.Api;
+using Elnorex.Models.Operational;
+using Elnorex.Services.CloudApi.Models;
+
+namespace Elnorex.Mobile.Areas.Dashboard.Services
+{
+    public interface ISensorsDashboardService
+    {
+        Task<SensorReading[]> GetSensorReadings(Container container, bool bypassDatabase = false, CancellationToken cancellationToken = default);
+
+        SensorReading GetSensorReading(SensorResponse sensor, ParticleDataPoints sensorReadings, ProductType productType);
+    }
+}

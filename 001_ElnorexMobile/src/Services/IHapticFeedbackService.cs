@@ -1,0 +1,7 @@
+namespace Elnorex.Mobile.Services
+{
+    public interface IHapticFeedbackService
+    {
+        void Vibrate(int milliseconds);
+    }
+}

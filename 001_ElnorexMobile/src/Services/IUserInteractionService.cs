@@ -1,0 +1,9 @@
+using System;
+
+namespace Elnorex.Mobile.Services
+{
+    public interface IUserInteractionService
+    {
+        event EventHandler UserInteracted;
+    }
+}

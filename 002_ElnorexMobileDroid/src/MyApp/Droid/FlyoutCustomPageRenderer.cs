@@ -1,0 +1,42 @@
+using Android.Content;
+using AndroidX.DrawerLayout.Widget;
+using Elnorex.Mobile;
+using MyApp.Droid;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.FlyoutPage), typeof(FlyoutCustomPageRenderer))]
+namespace MyApp.Droid
+{
+    public class FlyoutCustomPageRenderer : FlyoutPageRenderer
+    {
+        public FlyoutCustomPageRenderer(Context context) : base(context)
+        {
+
+        }
+
+        public override bool OnTouchEvent(Android.Views.MotionEvent e)
+        {
+            if (ApplicationSettings.SupportWebTabs)
+            {
+                if (IsDrawerOpen((int)Android.Views.GravityFlags.Start))
+                {
+                    return base.OnTouchEvent(e);
+                }
+                else
+                {
+                    if (e.Action == Android.Views.MotionEventActions.Up || e.Action == Android.Views.MotionEventActions.Down)
+                    {
+                        return base.OnTouchEvent(e);
+                    }
+                    else
+                    {
+                        CloseDrawers();
+                    }
+                    return true;
+                }
+            }
+            return base.OnTouchEvent(e);
+        }
+
+    }
+}

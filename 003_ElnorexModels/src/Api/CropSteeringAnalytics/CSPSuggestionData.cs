@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Elnorex.Models.Api.CropSteeringAnalytics
+{
+    public class CSPSuggestionData
+    {
+        public CSPSuggestionType SuggestionType { get; set; }
+
+        public List<CSPSuggestion> Suggestions { get; set; }
+    }
+}

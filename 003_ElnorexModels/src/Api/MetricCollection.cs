@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Elnorex.Models.Api
+{
+    public class MetricCollection
+    {
+        public IEnumerable<MetricRequest> Records { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Elnorex.Models.Api
+{
+    public class PasswordResetRequest
+    {
+        [Required]
+        public String Username { get; set; }
+    }
+}

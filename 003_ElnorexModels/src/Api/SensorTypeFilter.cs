@@ -1,0 +1,9 @@
+namespace Elnorex.Models.Api
+{
+    public enum SensorTypeFilter
+    {
+        All,
+        Environmental,
+        Nutrients
+    }
+}

@@ -1,0 +1,8 @@
+namespace Elnorex.Models.Api
+{
+    public enum TimeFormat
+    {
+        TwentyFourHour,
+        TwelveHour
+    }
+}

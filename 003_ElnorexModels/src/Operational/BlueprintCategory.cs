@@ -1,0 +1,18 @@
+/*
+ * Byte codes for kinds of automation plan. None (0) is the default, and 4 to 49 and 51 to 59 have
+ * no member.
+ */
+using System;
+
+namespace Elnorex.Models.Operational
+{
+    public enum BlueprintCategory : byte
+    {
+        None = 0,
+        Lighting = 1,
+        Environment = 2,
+        Irrigation = 3,
+        Alerts = 50, // Leaving space for future categories
+        Tasks = 60,
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Contract exposing a read-only Name on implementing types.
+ */
+namespace Elnorex.Models.Operational
+{
+    public interface INamedEntity
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,17 @@
+/*
+ * Control widget kind where Default = 0, not None = 1, is what an unset field holds.
+ */
+namespace Elnorex.Models.Operational
+{
+    public enum InterfaceType
+    {
+        Default = 0,
+        None = 1,
+        OnOff = 2,
+        PercentageSlider = 3,
+        FourToTwentyMilliampSlider = 4,
+        ZeroToTenVoltSlider = 5,
+        DropDown = 6,
+        TextBox = 7
+    }
+}

@@ -1,0 +1,28 @@
+/*
+ * Input kinds for a universal input, each given an explicit value from 0 to 5.
+ */
+namespace Elnorex.Models.Operational
+{
+    /// <summary>
+    /// E type of input used to collect data on an 8-input Hydropod module.
+    /// </summary>
+    public enum UniversalInputType
+    {
+        /// <summary>
+        /// An undefined analog signal.
+        /// </summary>
+        Undefined = 0,
+        /// <summary>
+        /// AnalogVoltage through Resistance take 1 to 4; NotInUse = 5 is kept apart from Undefined
+        /// = 0.
+        /// </summary>
+        AnalogVoltage = 1,
+        CurrentLoop = 2,
+        Digital = 3,
+        Resistance = 4,
+        /// <summary>
+        /// Not in user; this analog input is not connected to anything.
+        /// </summary>
+        NotInUse = 5
+    }
+}

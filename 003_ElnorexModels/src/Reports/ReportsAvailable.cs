@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Elnorex.Models.Reports
+{
+    public class ReportsAvailable
+    {
+        public ICollection<SensorReportsAvailable> SensorReports;
+        public ICollection<TotalizationReportsAvailable> TotalizationReports;
+    }
+}

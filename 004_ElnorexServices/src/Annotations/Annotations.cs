@@ -1,0 +1,84 @@
+using System;
+
+// ReSharper disable InconsistentNaming
+
+namespace Elnorex.Services.Annotations
+{
+    /// <summary>
+    /// Specifies the kind of condition being asserted.
+    /// </summary>
+    public enum AssertionConditionType
+    {
+      /// <summary>Marked parameter should be evaluated to true.</summary>
+      IS_TRUE = 0,
+
+      /// <summary>Marked parameter should be evaluated to false.</summary>
+      IS_FALSE = 1,
+
+      /// <summary>Marked parameter should be evaluated to null value.</summary>
+      IS_NULL = 2,
+
+      /// <summary>Marked parameter should be evaluated to not null value.</summary>
+      IS_NOT_NULL = 3
+    }
+
+    /// <summary>
+    /// Specifies how a collection is accessed.
+    /// </summary>
+    [Flags]
+    public enum CollectionAccessType
+    {
+      /// <summary>Method does not use or modify content of the collection.</summary>
+      None = 0,
+
+      /// <summary>Method only reads content of the collection but does not modify it.</summary>
+      Read = 1,
+
+      /// <summary>Method can change content of the collection but does not add new elements.</summary>
+      ModifyExistingContent = 2,
+
+      /// <summary>Method can add new elements to the collection.</summary>
+      UpdatedContent = ModifyExistingContent | 4
+    }
+
+    /// <summary>
+    /// Specify what is considered to be used implicitly.
+    /// </summary>
+    [Flags]
+    public enum ImplicitUseKindFlags
+    {
+      /// <summary>Default <see cref="ImplicitUseKindFlags.Access"/> | <see cref="ImplicitUseKindFlags.Assign"/> | <see cref="ImplicitUseKindFlags.InstantiatedWithFixedConstructorSignature"/></summary>
+      Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
+
+      /// <summary>Only entity marked with attribute considered used</summary>
+      Access = 1,
+
+      /// <summary>Indicates implicit assignment to a member.</summary>
+      Assign = 2,
+
+      /// <summary>Indicates implicit instantiation of a type with fixed constructor signature. That means any unused constructor parameters won't be reported as such.</summary>
+      InstantiatedWithFixedConstructorSignature = 4,
+
+      /// <summary>Indicates implicit instantiation of a type.</summary>
+      InstantiatedNoFixedConstructorSignature = 8
+    }
+
+    /// <summary>
+    /// Specify what is considered to be used implicitly when marking an attribute.
+    /// </summary>
+    [Flags]
+    public enum ImplicitUseTargetFlags
+    {
+      /// <summary>Default <see cref="ImplicitUseTargetFlags.Itself"/></summary>
+      Default = Itself,
+
+      /// <summary>Members of entity marked with attribute are considered used.</summary>
+      Members = 2,
+
+      /// <summary>Entity marked with attribute and all its members considered used.</summary>
+      WithMembers = Itself | Members,
+
+      /// <summary>Entity marked with attribute considered used.</summary>
+      Itself = 1
+    }
+}

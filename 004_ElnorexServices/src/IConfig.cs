@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Elnorex.Services
+{
+    public interface IConfig : IDictionary<string, string>
+    {
+        int GetInt32(string key);
+    }
+}
