@@ -12,7 +12,7 @@ namespace Elnorex.Models.FlatBuffers.Module
 
 using global::System;
 using global::System.Reflection;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbModule : IFlatbufferObject
 {
@@ -29,7 +29,7 @@ public struct fbModule : IFlatbufferObject
   /// length before this call.
   /// </summary>
   public static fbModule GetRootAsfbModule(ByteBuffer _bb, fbModule obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbModule __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   /// <summary>
@@ -83,7 +83,7 @@ public struct fbModule : IFlatbufferObject
       Offset<fbMotorControlDevice> openMotorControlDeviceOffset = default(Offset<fbMotorControlDevice>),
       Offset<fbMotorControlDevice> closeMotorControlDeviceOffset = default(Offset<fbMotorControlDevice>),
       VectorOffset childAggregateModulesOffset = default(VectorOffset)) {
-    builder.StartObject(8);
+    builder.StartTable(8);
     // The offset fields are added before the one-byte fields so the 4-byte values sit together and
     // the builder needs less padding.
     fbModule.AddChildAggregateModules(builder, childAggregateModulesOffset);
@@ -102,7 +102,7 @@ public struct fbModule : IFlatbufferObject
   /// EndfbModule. The 8 is the number of field slots, matching slots 0 to 7 used by the Add
   /// methods.
   /// </summary>
-  public static void StartfbModule(FlatBufferBuilder builder) { builder.StartObject(8); }
+  public static void StartfbModule(FlatBufferBuilder builder) { builder.StartTable(8); }
   /// <summary>
   /// Slot n is read back at vtable offset 4 + 2n, so slot 0 is offset 4 for ProductType and slot 4
   /// is offset 12 for ExpansionIndex. A value equal to the default 0 is not written unless the
@@ -135,7 +135,7 @@ public struct fbModule : IFlatbufferObject
   /// within this builder.
   /// </summary>
   public static Offset<fbModule> EndfbModule(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbModule>(o);
   }
   /// <summary>

@@ -10,7 +10,7 @@ namespace Elnorex.Models.FlatBuffers.Module
 {
 
 using global::System;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbSchedule : IFlatbufferObject
 {
@@ -18,7 +18,7 @@ public struct fbSchedule : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb) { return GetRootAsfbSchedule(_bb, new fbSchedule()); }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb, fbSchedule obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbSchedule __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   /// <summary>
@@ -67,7 +67,7 @@ public struct fbSchedule : IFlatbufferObject
     // The three vector offsets are added first, then the 4-byte scalars, then the one-byte day, so
     // the wider fields sit together. Any argument left at its default, such as throttle 0, is not
     // written and reads back as 0.
-    builder.StartObject(10);
+    builder.StartTable(10);
     fbSchedule.AddAdditionalInlineDosingRates(builder, additionalInlineDosingRatesOffset);
     fbSchedule.AddAdditionalThrottles(builder, additionalThrottlesOffset);
     fbSchedule.AddAdditionalDevices(builder, additionalDevicesOffset);
@@ -81,7 +81,7 @@ public struct fbSchedule : IFlatbufferObject
     return fbSchedule.EndfbSchedule(builder);
   }
 
-  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartObject(10); }
+  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartTable(10); }
   public static void AddDayOfWeek(FlatBufferBuilder builder, fbDayOfWeek dayOfWeek) { builder.AddByte(0, (byte)dayOfWeek, 0); }
   public static void AddStartTime(FlatBufferBuilder builder, int startTime) { builder.AddInt(1, startTime, 0); }
   public static void AddEndTime(FlatBufferBuilder builder, int endTime) { builder.AddInt(2, endTime, 0); }
@@ -115,7 +115,7 @@ public struct fbSchedule : IFlatbufferObject
   /// within this builder.
   /// </summary>
   public static Offset<fbSchedule> EndfbSchedule(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbSchedule>(o);
   }
 };

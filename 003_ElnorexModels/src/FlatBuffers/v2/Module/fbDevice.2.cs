@@ -1,11 +1,11 @@
 using System;
-using FlatBuffers;
+using Google.FlatBuffers;
 
 namespace Elnorex.Models.FlatBuffers.v2.Module
 {
 
 using global::System;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbMotorControlDevice : IFlatbufferObject
 {
@@ -13,7 +13,7 @@ public struct fbMotorControlDevice : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbMotorControlDevice GetRootAsfbMotorControlDevice(ByteBuffer _bb) { return GetRootAsfbMotorControlDevice(_bb, new fbMotorControlDevice()); }
   public static fbMotorControlDevice GetRootAsfbMotorControlDevice(ByteBuffer _bb, fbMotorControlDevice obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbMotorControlDevice __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public string ModuleSerialNumber { get { int o = __p.__offset(4); return o != 0 ? __p.__string(o + __p.bb_pos) : null; } }
@@ -29,19 +29,19 @@ public struct fbMotorControlDevice : IFlatbufferObject
       StringOffset moduleSerialNumberOffset = default(StringOffset),
       fbParticleDevice particleDevice = fbParticleDevice.None,
       uint duration = 0) {
-    builder.StartObject(3);
+    builder.StartTable(3);
     fbMotorControlDevice.AddDuration(builder, duration);
     fbMotorControlDevice.AddModuleSerialNumber(builder, moduleSerialNumberOffset);
     fbMotorControlDevice.AddParticleDevice(builder, particleDevice);
     return fbMotorControlDevice.EndfbMotorControlDevice(builder);
   }
 
-  public static void StartfbMotorControlDevice(FlatBufferBuilder builder) { builder.StartObject(3); }
+  public static void StartfbMotorControlDevice(FlatBufferBuilder builder) { builder.StartTable(3); }
   public static void AddModuleSerialNumber(FlatBufferBuilder builder, StringOffset moduleSerialNumberOffset) { builder.AddOffset(0, moduleSerialNumberOffset.Value, 0); }
   public static void AddParticleDevice(FlatBufferBuilder builder, fbParticleDevice particleDevice) { builder.AddByte(1, (byte)particleDevice, 0); }
   public static void AddDuration(FlatBufferBuilder builder, uint duration) { builder.AddUint(2, duration, 0); }
   public static Offset<fbMotorControlDevice> EndfbMotorControlDevice(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbMotorControlDevice>(o);
   }
 }
@@ -52,7 +52,7 @@ public struct fbRuleDevice : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbRuleDevice GetRootAsfbRuleDevice(ByteBuffer _bb) { return GetRootAsfbRuleDevice(_bb, new fbRuleDevice()); }
   public static fbRuleDevice GetRootAsfbRuleDevice(ByteBuffer _bb, fbRuleDevice obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbRuleDevice __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public fbParticleDevice ParticleDevice { get { int o = __p.__offset(4); return o != 0 ? (fbParticleDevice)__p.bb.Get(o + __p.bb_pos) : fbParticleDevice.None; } }
@@ -68,19 +68,19 @@ public struct fbRuleDevice : IFlatbufferObject
       fbParticleDevice particleDevice = fbParticleDevice.None,
       byte throttle = 0,
       StringOffset bacnetValueOffset = default(StringOffset)) {
-    builder.StartObject(3);
+    builder.StartTable(3);
     fbRuleDevice.AddBacnetValue(builder, bacnetValueOffset);
     fbRuleDevice.AddThrottle(builder, throttle);
     fbRuleDevice.AddParticleDevice(builder, particleDevice);
     return fbRuleDevice.EndfbRuleDevice(builder);
   }
 
-  public static void StartfbRuleDevice(FlatBufferBuilder builder) { builder.StartObject(3); }
+  public static void StartfbRuleDevice(FlatBufferBuilder builder) { builder.StartTable(3); }
   public static void AddParticleDevice(FlatBufferBuilder builder, fbParticleDevice particleDevice) { builder.AddByte(0, (byte)particleDevice, 0); }
   public static void AddThrottle(FlatBufferBuilder builder, byte throttle) { builder.AddByte(1, throttle, 0); }
   public static void AddBacnetValue(FlatBufferBuilder builder, StringOffset bacnetValueOffset) { builder.AddOffset(2, bacnetValueOffset.Value, 0); }
   public static Offset<fbRuleDevice> EndfbRuleDevice(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbRuleDevice>(o);
   }
 }
@@ -91,7 +91,7 @@ public struct fbSchedule : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb) { return GetRootAsfbSchedule(_bb, new fbSchedule()); }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb, fbSchedule obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbSchedule __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public fbRuleDevice? RuleDevices(int j) { int o = __p.__offset(4); return o != 0 ? (fbRuleDevice?)(new fbRuleDevice()).__assign(__p.__indirect(__p.__vector(o) + j * 4), __p.bb) : null; }
@@ -113,7 +113,7 @@ public struct fbSchedule : IFlatbufferObject
       int throttleFadeIn = 0,
       int throttleFadeOut = 0,
       int ruleDosingRecipeId = 0) {
-    builder.StartObject(8);
+    builder.StartTable(8);
     fbSchedule.AddRuleDosingRecipeId(builder, ruleDosingRecipeId);
     fbSchedule.AddThrottleFadeOut(builder, throttleFadeOut);
     fbSchedule.AddThrottleFadeIn(builder, throttleFadeIn);
@@ -125,7 +125,7 @@ public struct fbSchedule : IFlatbufferObject
     return fbSchedule.EndfbSchedule(builder);
   }
 
-  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartObject(8); }
+  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartTable(8); }
   public static void AddRuleDevices(FlatBufferBuilder builder, VectorOffset ruleDevicesOffset) { builder.AddOffset(0, ruleDevicesOffset.Value, 0); }
   public static VectorOffset CreateRuleDevicesVector(FlatBufferBuilder builder, Offset<fbRuleDevice>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
   public static void StartRuleDevicesVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
@@ -137,7 +137,7 @@ public struct fbSchedule : IFlatbufferObject
   public static void AddThrottleFadeOut(FlatBufferBuilder builder, int throttleFadeOut) { builder.AddInt(6, throttleFadeOut, 0); }
   public static void AddRuleDosingRecipeId(FlatBufferBuilder builder, int ruleDosingRecipeId) { builder.AddInt(7, ruleDosingRecipeId, 0); }
   public static Offset<fbSchedule> EndfbSchedule(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbSchedule>(o);
   }
 }
@@ -148,7 +148,7 @@ public struct fbSensor : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbSensor GetRootAsfbSensor(ByteBuffer _bb) { return GetRootAsfbSensor(_bb, new fbSensor()); }
   public static fbSensor GetRootAsfbSensor(ByteBuffer _bb, fbSensor obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbSensor __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public fbParticleSensor ParticleSensor { get { int o = __p.__offset(4); return o != 0 ? (fbParticleSensor)__p.bb.Get(o + __p.bb_pos) : fbParticleSensor.None; } }
@@ -192,7 +192,7 @@ public struct fbSensor : IFlatbufferObject
       fbUniversalInputType universalInputType = fbUniversalInputType.Undefined,
       fbGrowMedium growMedium = fbGrowMedium.Undefined,
       fbSoilEcType soilEcType = fbSoilEcType.Undefined) {
-    builder.StartObject(14);
+    builder.StartTable(14);
     fbSensor.AddAggregateFromSensors(builder, aggregateFromSensorsOffset);
     fbSensor.AddSerialNumber(builder, serialNumberOffset);
     fbSensor.AddCalibrationTemperature(builder, calibrationTemperature);
@@ -210,7 +210,7 @@ public struct fbSensor : IFlatbufferObject
     return fbSensor.EndfbSensor(builder);
   }
 
-  public static void StartfbSensor(FlatBufferBuilder builder) { builder.StartObject(14); }
+  public static void StartfbSensor(FlatBufferBuilder builder) { builder.StartTable(14); }
   public static void AddParticleSensor(FlatBufferBuilder builder, fbParticleSensor particleSensor) { builder.AddByte(0, (byte)particleSensor, 0); }
   public static void AddCalibrationSlope2(FlatBufferBuilder builder, float calibrationSlope2) { builder.AddFloat(1, calibrationSlope2, 0.0); }
   public static void AddCalibrationSlope(FlatBufferBuilder builder, float calibrationSlope) { builder.AddFloat(2, calibrationSlope, 0.0); }
@@ -228,7 +228,7 @@ public struct fbSensor : IFlatbufferObject
   public static void AddGrowMedium(FlatBufferBuilder builder, fbGrowMedium growMedium) { builder.AddByte(12, (byte)growMedium, 0); }
   public static void AddSoilEcType(FlatBufferBuilder builder, fbSoilEcType soilEcType) { builder.AddByte(13, (byte)soilEcType, 0); }
   public static Offset<fbSensor> EndfbSensor(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbSensor>(o);
   }
 }

@@ -6,7 +6,7 @@
 namespace Elnorex.Models.FlatBuffers.v2.Module
 {
   using global::System;
-  using global::FlatBuffers;
+  using global::Google.FlatBuffers;
   using global::System.Collections.Generic;	using Newtonsoft.Json;
   using Newtonsoft.Json.Converters;
 
@@ -16,7 +16,7 @@ namespace Elnorex.Models.FlatBuffers.v2.Module
     public ByteBuffer ByteBuffer { get { return __p.bb; } }
     public static fbDevice GetRootAsfbDevice(ByteBuffer _bb) { return GetRootAsfbDevice(_bb, new fbDevice()); }
     public static fbDevice GetRootAsfbDevice(ByteBuffer _bb, fbDevice obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-    public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+    public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
     public fbDevice __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
 [JsonProperty("particleDevice")]    [JsonConverter(typeof(StringEnumConverter))]
@@ -58,7 +58,7 @@ namespace Elnorex.Models.FlatBuffers.v2.Module
       int bacnetSourceUpdateFrequency = 0,
       fbInterfaceType interfaceType = fbInterfaceType.Default,
       fbSolutionType solutionType = fbSolutionType.None) {
-      builder.StartObject(9);
+      builder.StartTable(9);
       fbDevice.AddBacnetSourceUpdateFrequency(builder, bacnetSourceUpdateFrequency);
       fbDevice.AddBacnetSourceSerialNumber(builder, bacnetSourceSerialNumberOffset);
       fbDevice.AddBacnetName(builder, bacnetNameOffset);
@@ -71,7 +71,7 @@ namespace Elnorex.Models.FlatBuffers.v2.Module
       return fbDevice.EndfbDevice(builder);
     }
 
-    public static void StartfbDevice(FlatBufferBuilder builder) { builder.StartObject(9); }
+    public static void StartfbDevice(FlatBufferBuilder builder) { builder.StartTable(9); }
     public static void AddParticleDevice(FlatBufferBuilder builder, fbParticleDevice particleDevice) { builder.AddByte(0, (byte)particleDevice, 0); }
     public static void AddDeviceType(FlatBufferBuilder builder, fbDeviceType deviceType) { builder.AddByte(1, (byte)deviceType, 0); }
     public static void AddDosingRatio(FlatBufferBuilder builder, float dosingRatio) { builder.AddFloat(2, dosingRatio, 0.0); }
@@ -82,7 +82,7 @@ namespace Elnorex.Models.FlatBuffers.v2.Module
     public static void AddInterfaceType(FlatBufferBuilder builder, fbInterfaceType interfaceType) { builder.AddByte(7, (byte)interfaceType, 0); }
     public static void AddSolutionType(FlatBufferBuilder builder, fbSolutionType solutionType) { builder.AddByte(8, (byte)solutionType, 0); }
     public static Offset<fbDevice> EndfbDevice(FlatBufferBuilder builder) {
-      int o = builder.EndObject();
+      int o = builder.EndTable();
       return new Offset<fbDevice>(o);
     }
   }

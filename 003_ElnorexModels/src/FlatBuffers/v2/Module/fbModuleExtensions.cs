@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Elnorex.Models;
 
 namespace Elnorex.Models.FlatBuffers.v2.Module

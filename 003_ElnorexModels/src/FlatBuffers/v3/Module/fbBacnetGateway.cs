@@ -6,7 +6,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
 {
 
 using global::System;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbBacnetGateway : IFlatbufferObject
 {
@@ -14,7 +14,7 @@ public struct fbBacnetGateway : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbBacnetGateway GetRootAsfbBacnetGateway(ByteBuffer _bb) { return GetRootAsfbBacnetGateway(_bb, new fbBacnetGateway()); }
   public static fbBacnetGateway GetRootAsfbBacnetGateway(ByteBuffer _bb, fbBacnetGateway obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbBacnetGateway __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public string IpAddress { get { int o = __p.__offset(4); return o != 0 ? __p.__string(o + __p.bb_pos) : null; } }
@@ -55,7 +55,7 @@ public struct fbBacnetGateway : IFlatbufferObject
       StringOffset usernameOffset = default(StringOffset),
       StringOffset passwordOffset = default(StringOffset),
       VectorOffset deviceIdsOffset = default(VectorOffset)) {
-    builder.StartObject(5);
+    builder.StartTable(5);
     fbBacnetGateway.AddDeviceIds(builder, deviceIdsOffset);
     fbBacnetGateway.AddPassword(builder, passwordOffset);
     fbBacnetGateway.AddUsername(builder, usernameOffset);
@@ -64,7 +64,7 @@ public struct fbBacnetGateway : IFlatbufferObject
     return fbBacnetGateway.EndfbBacnetGateway(builder);
   }
 
-  public static void StartfbBacnetGateway(FlatBufferBuilder builder) { builder.StartObject(5); }
+  public static void StartfbBacnetGateway(FlatBufferBuilder builder) { builder.StartTable(5); }
   public static void AddIpAddress(FlatBufferBuilder builder, StringOffset ipAddressOffset) { builder.AddOffset(0, ipAddressOffset.Value, 0); }
   public static void AddName(FlatBufferBuilder builder, StringOffset nameOffset) { builder.AddOffset(1, nameOffset.Value, 0); }
   public static void AddUsername(FlatBufferBuilder builder, StringOffset usernameOffset) { builder.AddOffset(2, usernameOffset.Value, 0); }
@@ -73,7 +73,7 @@ public struct fbBacnetGateway : IFlatbufferObject
   public static VectorOffset CreateDeviceIdsVector(FlatBufferBuilder builder, int[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddInt(data[i]); return builder.EndVector(); }
   public static void StartDeviceIdsVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
   public static Offset<fbBacnetGateway> EndfbBacnetGateway(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbBacnetGateway>(o);
   }
 }

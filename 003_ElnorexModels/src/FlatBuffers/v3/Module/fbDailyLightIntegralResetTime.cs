@@ -6,7 +6,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
 {
 
 using global::System;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbDailyLightIntegralResetTime : IFlatbufferObject
 {
@@ -14,7 +14,7 @@ public struct fbDailyLightIntegralResetTime : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbDailyLightIntegralResetTime GetRootAsfbDailyLightIntegralResetTime(ByteBuffer _bb) { return GetRootAsfbDailyLightIntegralResetTime(_bb, new fbDailyLightIntegralResetTime()); }
   public static fbDailyLightIntegralResetTime GetRootAsfbDailyLightIntegralResetTime(ByteBuffer _bb, fbDailyLightIntegralResetTime obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbDailyLightIntegralResetTime __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public uint StartTimestamp { get { int o = __p.__offset(4); return o != 0 ? __p.bb.GetUint(o + __p.bb_pos) : (uint)0; } }
@@ -23,17 +23,17 @@ public struct fbDailyLightIntegralResetTime : IFlatbufferObject
   public static Offset<fbDailyLightIntegralResetTime> CreatefbDailyLightIntegralResetTime(FlatBufferBuilder builder,
       uint startTimestamp = 0,
       uint resetTime = 0) {
-    builder.StartObject(2);
+    builder.StartTable(2);
     fbDailyLightIntegralResetTime.AddResetTime(builder, resetTime);
     fbDailyLightIntegralResetTime.AddStartTimestamp(builder, startTimestamp);
     return fbDailyLightIntegralResetTime.EndfbDailyLightIntegralResetTime(builder);
   }
 
-  public static void StartfbDailyLightIntegralResetTime(FlatBufferBuilder builder) { builder.StartObject(2); }
+  public static void StartfbDailyLightIntegralResetTime(FlatBufferBuilder builder) { builder.StartTable(2); }
   public static void AddStartTimestamp(FlatBufferBuilder builder, uint startTimestamp) { builder.AddUint(0, startTimestamp, 0); }
   public static void AddResetTime(FlatBufferBuilder builder, uint resetTime) { builder.AddUint(1, resetTime, 0); }
   public static Offset<fbDailyLightIntegralResetTime> EndfbDailyLightIntegralResetTime(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbDailyLightIntegralResetTime>(o);
   }
 }

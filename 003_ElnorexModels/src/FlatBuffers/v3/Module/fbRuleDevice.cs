@@ -7,7 +7,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
 
 using global::System;
 using global::System.Collections.Generic;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbRuleDevice : IFlatbufferObject
 {
@@ -15,7 +15,7 @@ public struct fbRuleDevice : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbRuleDevice GetRootAsfbRuleDevice(ByteBuffer _bb) { return GetRootAsfbRuleDevice(_bb, new fbRuleDevice()); }
   public static fbRuleDevice GetRootAsfbRuleDevice(ByteBuffer _bb, fbRuleDevice obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbRuleDevice __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public fbParticleDevice ParticleDevice { get { int o = __p.__offset(4); return o != 0 ? (fbParticleDevice)__p.bb.Get(o + __p.bb_pos) : fbParticleDevice.None; } }
@@ -33,7 +33,7 @@ public struct fbRuleDevice : IFlatbufferObject
       byte throttle = 0,
       StringOffset bacnetValueOffset = default(StringOffset),
       bool isDeviceOverride = false) {
-    builder.StartObject(4);
+    builder.StartTable(4);
     fbRuleDevice.AddBacnetValue(builder, bacnetValueOffset);
     fbRuleDevice.AddIsDeviceOverride(builder, isDeviceOverride);
     fbRuleDevice.AddThrottle(builder, throttle);
@@ -41,13 +41,13 @@ public struct fbRuleDevice : IFlatbufferObject
     return fbRuleDevice.EndfbRuleDevice(builder);
   }
 
-  public static void StartfbRuleDevice(FlatBufferBuilder builder) { builder.StartObject(4); }
+  public static void StartfbRuleDevice(FlatBufferBuilder builder) { builder.StartTable(4); }
   public static void AddParticleDevice(FlatBufferBuilder builder, fbParticleDevice particleDevice) { builder.AddByte(0, (byte)particleDevice, 0); }
   public static void AddThrottle(FlatBufferBuilder builder, byte throttle) { builder.AddByte(1, throttle, 0); }
   public static void AddBacnetValue(FlatBufferBuilder builder, StringOffset bacnetValueOffset) { builder.AddOffset(2, bacnetValueOffset.Value, 0); }
   public static void AddIsDeviceOverride(FlatBufferBuilder builder, bool isDeviceOverride) { builder.AddBool(3, isDeviceOverride, false); }
   public static Offset<fbRuleDevice> EndfbRuleDevice(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbRuleDevice>(o);
   }
 }

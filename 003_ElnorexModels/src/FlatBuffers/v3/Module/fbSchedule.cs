@@ -7,7 +7,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
 
 using global::System;
 using global::System.Collections.Generic;
-using global::FlatBuffers;
+using global::Google.FlatBuffers;
 
 public struct fbSchedule : IFlatbufferObject
 {
@@ -15,7 +15,7 @@ public struct fbSchedule : IFlatbufferObject
   public ByteBuffer ByteBuffer { get { return __p.bb; } }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb) { return GetRootAsfbSchedule(_bb, new fbSchedule()); }
   public static fbSchedule GetRootAsfbSchedule(ByteBuffer _bb, fbSchedule obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-  public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+  public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
   public fbSchedule __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
   public fbRuleDevice? RuleDevices(int j) { int o = __p.__offset(4); return o != 0 ? (fbRuleDevice?)(new fbRuleDevice()).__assign(__p.__indirect(__p.__vector(o) + j * 4), __p.bb) : null; }
@@ -42,7 +42,7 @@ public struct fbSchedule : IFlatbufferObject
       int ruleDosingRecipeId = 0,
       int id = 0,
       VectorOffset setpointsOffset = default(VectorOffset)) {
-    builder.StartObject(10);
+    builder.StartTable(10);
     fbSchedule.AddSetpoints(builder, setpointsOffset);
     fbSchedule.AddId(builder, id);
     fbSchedule.AddRuleDosingRecipeId(builder, ruleDosingRecipeId);
@@ -56,7 +56,7 @@ public struct fbSchedule : IFlatbufferObject
     return fbSchedule.EndfbSchedule(builder);
   }
 
-  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartObject(10); }
+  public static void StartfbSchedule(FlatBufferBuilder builder) { builder.StartTable(10); }
   public static void AddRuleDevices(FlatBufferBuilder builder, VectorOffset ruleDevicesOffset) { builder.AddOffset(0, ruleDevicesOffset.Value, 0); }
   public static VectorOffset CreateRuleDevicesVector(FlatBufferBuilder builder, Offset<fbRuleDevice>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
   public static void StartRuleDevicesVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
@@ -72,7 +72,7 @@ public struct fbSchedule : IFlatbufferObject
   public static VectorOffset CreateSetpointsVector(FlatBufferBuilder builder, Offset<fbScheduleSetpoint>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
   public static void StartSetpointsVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
   public static Offset<fbSchedule> EndfbSchedule(FlatBufferBuilder builder) {
-    int o = builder.EndObject();
+    int o = builder.EndTable();
     return new Offset<fbSchedule>(o);
   }
 }

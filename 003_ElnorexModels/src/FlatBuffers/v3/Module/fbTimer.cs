@@ -5,7 +5,7 @@
  */
 namespace Elnorex.Models.FlatBuffers.v3.Module
 {
-  using global::FlatBuffers;
+  using global::Google.FlatBuffers;
   using global::System.Collections.Generic;	using System.ComponentModel.DataAnnotations;
   using Newtonsoft.Json;
   using Newtonsoft.Json.Converters;
@@ -16,7 +16,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public ByteBuffer ByteBuffer { get { return __p.bb; } }
     public static fbTimer GetRootAsfbTimer(ByteBuffer _bb) { return GetRootAsfbTimer(_bb, new fbTimer()); }
     public static fbTimer GetRootAsfbTimer(ByteBuffer _bb, fbTimer obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-    public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+    public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
     public fbTimer __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
 [JsonProperty("ruleDevices")]
@@ -60,7 +60,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
       int ruleDosingRecipeId = 0,
       int id = 0,
       VectorOffset setpointsOffset = default(VectorOffset)) {
-      builder.StartObject(12);
+      builder.StartTable(12);
       fbTimer.AddSetpoints(builder, setpointsOffset);
       fbTimer.AddId(builder, id);
       fbTimer.AddRuleDosingRecipeId(builder, ruleDosingRecipeId);
@@ -76,7 +76,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
       return fbTimer.EndfbTimer(builder);
     }
 
-    public static void StartfbTimer(FlatBufferBuilder builder) { builder.StartObject(12); }
+    public static void StartfbTimer(FlatBufferBuilder builder) { builder.StartTable(12); }
     public static void AddRuleDevices(FlatBufferBuilder builder, VectorOffset ruleDevicesOffset) { builder.AddOffset(0, ruleDevicesOffset.Value, 0); }
     public static VectorOffset CreateRuleDevicesVector(FlatBufferBuilder builder, Offset<fbRuleDevice>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
     public static void StartRuleDevicesVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
@@ -94,7 +94,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public static VectorOffset CreateSetpointsVector(FlatBufferBuilder builder, Offset<fbTimerSetpoint>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
     public static void StartSetpointsVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
     public static Offset<fbTimer> EndfbTimer(FlatBufferBuilder builder) {
-      int o = builder.EndObject();
+      int o = builder.EndTable();
       return new Offset<fbTimer>(o);
     }
   }

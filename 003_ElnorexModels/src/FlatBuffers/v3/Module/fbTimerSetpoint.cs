@@ -5,7 +5,7 @@
  */
 namespace Elnorex.Models.FlatBuffers.v3.Module
 {
-  using global::FlatBuffers;
+  using global::Google.FlatBuffers;
   using global::System.Collections.Generic;	using System.ComponentModel.DataAnnotations;
   using Newtonsoft.Json;
   using Newtonsoft.Json.Converters;
@@ -16,7 +16,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public ByteBuffer ByteBuffer { get { return __p.bb; } }
     public static fbTimerSetpoint GetRootAsfbTimerSetpoint(ByteBuffer _bb) { return GetRootAsfbTimerSetpoint(_bb, new fbTimerSetpoint()); }
     public static fbTimerSetpoint GetRootAsfbTimerSetpoint(ByteBuffer _bb, fbTimerSetpoint obj) { return (obj.__assign(_bb.GetInt(_bb.Position) + _bb.Position, _bb)); }
-    public void __init(int _i, ByteBuffer _bb) { __p.bb_pos = _i; __p.bb = _bb; }
+    public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
     public fbTimerSetpoint __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
 [JsonProperty("setpointStartTimestamp")]
@@ -55,7 +55,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
       int duration = 0,
       int syncTime = 0,
       VectorOffset ruleDevicesOffset = default(VectorOffset)) {
-      builder.StartObject(11);
+      builder.StartTable(11);
       fbTimerSetpoint.AddRuleDevices(builder, ruleDevicesOffset);
       fbTimerSetpoint.AddSyncTime(builder, syncTime);
       fbTimerSetpoint.AddDuration(builder, duration);
@@ -70,7 +70,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
       return fbTimerSetpoint.EndfbTimerSetpoint(builder);
     }
 
-    public static void StartfbTimerSetpoint(FlatBufferBuilder builder) { builder.StartObject(11); }
+    public static void StartfbTimerSetpoint(FlatBufferBuilder builder) { builder.StartTable(11); }
     public static void AddSetpointStartTimestamp(FlatBufferBuilder builder, uint setpointStartTimestamp) { builder.AddUint(0, setpointStartTimestamp, 0); }
     public static void AddSetpointEndTimestamp(FlatBufferBuilder builder, uint setpointEndTimestamp) { builder.AddUint(1, setpointEndTimestamp, 0); }
     public static void AddTransitionType(FlatBufferBuilder builder, fbSetpointTransitionType transitionType) { builder.AddByte(2, (byte)transitionType, 0); }
@@ -85,7 +85,7 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public static VectorOffset CreateRuleDevicesVector(FlatBufferBuilder builder, Offset<fbRuleDevice>[] data) { builder.StartVector(4, data.Length, 4); for (int i = data.Length - 1; i >= 0; i--) builder.AddOffset(data[i].Value); return builder.EndVector(); }
     public static void StartRuleDevicesVector(FlatBufferBuilder builder, int numElems) { builder.StartVector(4, numElems, 4); }
     public static Offset<fbTimerSetpoint> EndfbTimerSetpoint(FlatBufferBuilder builder) {
-      int o = builder.EndObject();
+      int o = builder.EndTable();
       return new Offset<fbTimerSetpoint>(o);
     }
   }
