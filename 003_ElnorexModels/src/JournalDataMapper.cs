@@ -7,6 +7,7 @@ using Elnorex.Models.Operational;
 using ApiSensorStatistics = Elnorex.Models.Api.SensorStatistics;
 using SensorStatistics = Elnorex.Models.DataWarehouse.SensorStatistics;
 using DeviceStateChange = Elnorex.Models.Operational.DeviceStateChange;
+using Container = Elnorex.Models.Operational.Container;
 
 namespace Elnorex.Models
 {

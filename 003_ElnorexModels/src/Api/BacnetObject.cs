@@ -1,5 +1,6 @@
 using System;
 using Elnorex.Models.Operational;
+using System.IO.BACnet;
 namespace Elnorex.Models.Api
 {
     public class BacnetObject

@@ -2,7 +2,7 @@ using Elnorex.Models.Operational;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Elnorex.Models.Api.CropSteeringAnalytics;
+using Elnorex.Models.Api.CropSteeringAnalytics;
 
 namespace Elnorex.Models.Api
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Elnorex.Models.Operational.Attributes;
 
 namespace Elnorex.Models.Operational
 {

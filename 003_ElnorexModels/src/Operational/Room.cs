@@ -1,5 +1,3 @@
-using Elnorex.Constants;
-using Elnorex.Helpers;
 using Elnorex.Models.Operational.Setpoint;
 using Elnorex.Models.Operational.SetpointPrograms;
 using System;

@@ -1,4 +1,3 @@
-using Elnorex.Constants;
 
 namespace Elnorex.Models.Operational
 {

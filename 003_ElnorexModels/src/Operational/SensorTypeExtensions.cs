@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Elnorex.Models.Api;
-using Elnorex.Models.Operational.Pod;
 using Elnorex.Models.Operational.Setpoint;
 using Elnorex.Models.Operational.SetpointPrograms;
 
