@@ -1,9 +1,15 @@
 namespace Elnorex.Models.Operational
 {
+    /// <summary>
+    /// Numbering makes AbsoluteVWC (0) the default value. PercentVWC is another name of
+    /// AbsoluteVWC: a VWC in percent, which CropSteeringProgramTargets converts to and from
+    /// RelativeVWC (percent of field capacity).
+    /// </summary>
     public enum CropSteeringUnitOfMeasure : byte
     {
         AbsoluteVWC = 0,
-        RelativeVWC = 1
+        RelativeVWC = 1,
+        PercentVWC = AbsoluteVWC
     }
 
     public static class CropSteeringUnitOfMeasureExtensions

@@ -1,10 +1,19 @@
 namespace Elnorex.Models.Operational
 {
-    public enum DataResolution : int
+    /// <summary>
+    /// OneHour, TenMinute and AllAvailable are other names of Long, Short and Instantaneous (0 to 2).
+    /// ThreeMinute is 3, after AllAvailable (2), so numeric order does not match fineness. Compare
+    /// members by name, not with &lt; or &gt;; IsHighFrequency counts everything from Short up.
+    /// </summary>
+    public enum DataResolution : byte
     {
         Long = 0,
         Short = 1,
-        Instantaneous = 2
+        Instantaneous = 2,
+        OneHour = 0,
+        TenMinute = 1,
+        AllAvailable = 2,
+        ThreeMinute = 3
     }
 
     public static class DataResolutionExtensions

@@ -1,14 +1,31 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Elnorex.Models.Operational
 {
+    /// <summary>
+    /// The same numbers as fbDayNightOption; the Mobile pickers cast their index to this enum.
+    /// The other names are other spellings of the four options: Both, None and Anytime are all
+    /// day; Custom is a custom time, and so are Override, Always and NotApplicable, which the
+    /// Services set when they replace Day or Night with the explicit start and end times.
+    /// </summary>
     public enum DayNightOption : byte
     {
         TwentyFourHours = 0,
         DayOnly = 1,
         NightOnly = 2,
-        CustomTime = 3
+        CustomTime = 3,
+
+        Both = TwentyFourHours,
+        None = TwentyFourHours,
+        Anytime = TwentyFourHours,
+        Day = DayOnly,
+        Night = NightOnly,
+        Custom = CustomTime,
+        Override = CustomTime,
+        Always = CustomTime,
+        NotApplicable = CustomTime
     }
 
     public static class DayNightOptionExtensions
@@ -32,7 +49,7 @@ namespace Elnorex.Models.Operational
 
         public static IList<string> GetDescriptions(bool includeCustomTime)
         {
-            var values = Enum.GetValues(typeof(DayNightOption));
+            var values = Enum.GetValues(typeof(DayNightOption)).Cast<DayNightOption>().Distinct();
             var descriptions = new List<string>();
             foreach (var value in values)
                 if (includeCustomTime || (DayNightOption)value != DayNightOption.CustomTime) descriptions.Add(ToDescription((DayNightOption)value));

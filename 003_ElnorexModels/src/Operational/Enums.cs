@@ -1,23 +1,12 @@
 /*
- * Operational choices for stored data resolution and retention, day/night windows, device roles
- * and lockable settings.
+ * Operational choices for stored data retention and device roles. Data resolution, day/night
+ * windows and lockable settings have their own files (DataResolution.cs, DayNightOption.cs,
+ * CSPCopilotLocks.cs).
  */
 using System;
 
 namespace Elnorex.Models.Operational
 {
-	/// <summary>
-	/// ThreeMinute is 3, after AllAvailable (2), so numeric order does not match fineness. Compare
-	/// members by name, not with &lt; or &gt;.
-	/// </summary>
-	public enum DataResolution : byte
-	{
-		OneHour = 0,        
-        TenMinute = 1,        
-        AllAvailable = 2,       
-        ThreeMinute = 3
-	}
-
 	/// <summary>
 	/// Numbering is implicit, 0 to 3, so the default is Undefined.
 	/// </summary>
@@ -27,14 +16,6 @@ namespace Elnorex.Models.Operational
 		SixtyDays,
 		OneYear,
 		Unlimited
-	}
-
-	public enum DayNightOption : int
-	{
-		TwentyFourHours,
-		DayOnly,
-		NightOnly,
-		CustomTime
 	}
 
 	/// <summary>
@@ -85,19 +66,5 @@ namespace Elnorex.Models.Operational
 		LightGreenIntensity,
 		LightCoolIntensity,
 		LightWarmIntensity
-	}
-
-	/// <summary>
-	/// These are bit flags, combined with |; for example, P1Interval | EcSteering is 5. None (0)
-	/// means no bit is set. A new member needs the next power of two, 16.
-	/// </summary>
-	[Flags]
-	public enum CSPCopilotLocks : int
-	{
-		None = 0,
-		P1Interval =  1,
-        P1Quantity = 2,
-		EcSteering = 4,
-		FieldCapacity = 8,
 	}
 }
