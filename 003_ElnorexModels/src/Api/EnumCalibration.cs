@@ -8,6 +8,13 @@ namespace Elnorex.Models.Api
         Offset = 1,
         Span = 2,
         Analog = 3,
+
+        /// <summary>
+        /// The numbered steps of a multi-step calibration, after Analog.
+        /// </summary>
+        Step1 = 4,
+        Step2 = 5,
+        Step3 = 6
     }
 
     public enum CalibrationType
@@ -24,5 +31,21 @@ namespace Elnorex.Models.Api
         TrolmasterPh = 9,
         TrolmasterTds = 10,
         TrolmasterVwc = 11,
+
+        /// <summary>
+        /// Calibrations with no Norrorex member above, numbered from 12.
+        /// </summary>
+        AnalogScale = 12,
+        EC = 13,
+        Scale = 14,
+
+        /// <summary>
+        /// Other names of the Norrorex calibrations above.
+        /// </summary>
+        LightLevel = NorrorexLight,
+        ORP = NorrorexOrp,
+        Ph = NorrorexPh,
+        Tds = NorrorexTds,
+        Temperature = NorrorexTemperature
     }
 }

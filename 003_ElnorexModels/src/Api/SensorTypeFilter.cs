@@ -4,6 +4,13 @@ namespace Elnorex.Models.Api
     {
         All,
         Environmental,
-        Nutrients
+        Nutrients,
+
+        /// <summary>
+        /// Other names of the filters above.
+        /// </summary>
+        ShowAll = All,
+        ShowEnvironment = Environmental,
+        ShowNutrients = Nutrients
     }
 }

@@ -18,6 +18,14 @@ namespace Elnorex.Models.AzureIotEdge
         Core = 1,
         CoreMstp = 2,
         RevPi = 3,
-        RoomController = 4
+        RoomController = 4,
+
+        /// <summary>
+        /// Other names of the products above, by their deployment rings: Assistant is the standard
+        /// Core, BacnetMstp the MS/TP Core, Returns the room controller.
+        /// </summary>
+        Assistant = Core,
+        BacnetMstp = CoreMstp,
+        Returns = RoomController
     }
 }

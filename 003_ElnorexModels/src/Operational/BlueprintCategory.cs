@@ -14,5 +14,12 @@ namespace Elnorex.Models.Operational
         Irrigation = 3,
         Alerts = 50, // Leaving space for future categories
         Tasks = 60,
+
+        /// <summary>
+        /// Other names of the categories above.
+        /// </summary>
+        Alert = Alerts,
+        Light = Lighting,
+        UserTask = Tasks
     }
 }

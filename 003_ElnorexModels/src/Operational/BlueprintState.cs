@@ -11,6 +11,14 @@ namespace Elnorex.Models.Operational
         Active = 2,
         PendingClose = 3,
         Closed = 4,
-        Archived = 5
+        Archived = 5,
+
+        /// <summary>
+        /// The passing states, after Archived: numbered from 6.
+        /// </summary>
+        Activating = 6,
+        Archiving = 7,
+        Deactivating = 8,
+        Paused = 9
     }
 }

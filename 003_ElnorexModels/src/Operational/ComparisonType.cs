@@ -7,5 +7,14 @@ namespace Elnorex.Models.Operational
 	{
 		IsGreaterThan,
 		IsLessThan,
+
+		/// <summary>
+		/// Other names of the two comparisons, which keep the numbers of fbComparisonType.
+		/// </summary>
+		Above = IsGreaterThan,
+		ActualIsAbove = IsGreaterThan,
+		Below = IsLessThan,
+		GreaterThan = IsGreaterThan,
+		IsGreaterThanOrEqualTo = IsGreaterThan
 	}
 }

@@ -43,7 +43,61 @@ namespace Elnorex.Models.Operational
         SwitchState = 904,
         BatteryLevel = 905,
         Voltage = 906,
-        ElectricalResistance = 907
+        ElectricalResistance = 907,
+
+        /// <summary>
+        /// Metrics of the Services and Mobile code with no counterpart above take the next free
+        /// numbers, 908 upwards. NotSet is 255, the byte.MaxValue the FlatBuffers factories write for
+        /// "no calibration metric".
+        /// </summary>
+        AnalogInput1 = 908,
+        AnalogInput2 = 909,
+        AnalogInput3 = 910,
+        AnalogInput4 = 911,
+        BinaryStatus = 912,
+        Conductivity = 913,
+        ConductivityRaw = 914,
+        DeliveredPower = 915,
+        Dewpoint = 916,
+        DifferentialPressure = 917,
+        Enthalpy = 918,
+        EstimatedWaterHeight = 919,
+        Flow = 920,
+        LightFixture = 921,
+        Lumens = 922,
+        PressureSensor = 923,
+        RawTemperature = 924,
+        RelativeHumidityLevel = 925,
+        SignalStrength = 926,
+        StaticPressure = 927,
+        WaterReservoir = 928,
+        NotSet = 255,
+
+        /// <summary>
+        /// Other names of the metrics above, the same pairs as the sensor types of GetSensorType
+        /// (AmbientTemperature, SoilEc, OutsideVaporPressure, ...).
+        /// </summary>
+        AmbientHumidity = Humidity,
+        AmbientTemperature = Temperature,
+        Co2 = CarbonDioxideLevel,
+        Current = ElectricCurrent,
+        DigitalState = SwitchState,
+        Float = FloatLevel,
+        FluidFlow = FlowRate,
+        Light = LightLevel,
+        LiquidPH = Acidity,
+        none = None,
+        OutsideAtmosphericPressure = AtmosphericPressure,
+        OutsideVaporPressure = VaporPressure,
+        Ph = Acidity,
+        PPFD = Par,
+        Ppfd = Par,
+        SoilEc = ElectricalConductivity,
+        SoilMoisture = WaterContent,
+        SolutionFloat = FloatLevel,
+        Tds = TotalDissolvedSolids,
+        TDS = TotalDissolvedSolids,
+        VaporPressureDifficit = VaporPressureDeficit
     }
 
     public static class DataPointMetricExtensions

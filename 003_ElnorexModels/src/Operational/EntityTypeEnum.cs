@@ -134,5 +134,10 @@ namespace Elnorex.Models.Operational
 		EntityTask = 111,
 		Blue = 112,
 		Room = 113,
+
+		/// <summary>
+		/// A controller is a Container entity.
+		/// </summary>
+		Controller = Container
 	}
 }

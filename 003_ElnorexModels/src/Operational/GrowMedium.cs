@@ -1,5 +1,5 @@
 /*
- * Grow media numbered 0 to 11; None = 0 is the default, and Other = 3 sits mid-list.
+ * Grow media numbered 0 to 12; None = 0 is the default, and Other = 3 sits mid-list.
  */
 namespace Elnorex.Models.Operational
 {
@@ -17,5 +17,16 @@ namespace Elnorex.Models.Operational
         Coco50Perlite50 = 9,
         Tupur = 10,
         UniversalTeros12 = 11,
+
+        /// <summary>
+        /// A medium with no counterpart above, numbered from 12.
+        /// </summary>
+        CoconutCoirAndCoco50A = 12,
+
+        /// <summary>
+        /// Other names of the media above.
+        /// </summary>
+        RockWool = Rockwool,
+        Teros12 = UniversalTeros12
     }
 }

@@ -1,5 +1,5 @@
 /*
- * Pump head models with explicit values 0 to 7, where None = 0 means no head is defined and is the
+ * Pump head models with explicit values 0 to 14, where None = 0 means no head is defined and is the
  * default.
  */
 namespace Elnorex.Models.Operational
@@ -47,5 +47,16 @@ namespace Elnorex.Models.Operational
         H4 = 6,
 
         H8 = 7,
+
+        /// <summary>
+        /// The 5100 to 5700 pump heads, numbered from 8.
+        /// </summary>
+        Head5100 = 8,
+        Head5200 = 9,
+        Head5300 = 10,
+        Head5400 = 11,
+        Head5500 = 12,
+        Head5600 = 13,
+        Head5700 = 14
     }
 }

@@ -12,6 +12,19 @@ namespace Elnorex.Models.Operational
         FourToTwentyMilliampSlider = 4,
         ZeroToTenVoltSlider = 5,
         DropDown = 6,
-        TextBox = 7
+        TextBox = 7,
+
+        /// <summary>
+        /// Interfaces with no counterpart above, numbered from 8.
+        /// </summary>
+        Analog = 8,
+        Ethernet = 9,
+        IrrigationController = 10,
+        Motor = 11,
+
+        /// <summary>
+        /// Unknown is the Default (0) interface, the one a device has until it is set.
+        /// </summary>
+        Unknown = Default
     }
 }

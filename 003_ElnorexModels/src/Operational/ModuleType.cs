@@ -1,5 +1,5 @@
 /*
- * Byte module kinds with explicit values 0 to 24, listed by family rather than in numeric order.
+ * Byte module kinds with explicit values 0 to 25, listed by family rather than in numeric order.
  */
 namespace Elnorex.Models.Operational
 {
@@ -34,6 +34,11 @@ namespace Elnorex.Models.Operational
         RfStats = 6,
         RfQaTest = 7,
         CanopyModule = 17,
-        SensorCalibration = 18
+        SensorCalibration = 18,
+
+        /// <summary>
+        /// The type of a module whose type is not known yet, the next free number.
+        /// </summary>
+        Unknown = 25
     }
 }

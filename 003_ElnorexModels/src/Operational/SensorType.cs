@@ -59,6 +59,25 @@ namespace Elnorex.Models.Operational
         TankLevel,
         TankVolume,
         AirVelocity,
-        AuxiliaryFlowRate
+        AuxiliaryFlowRate,
+
+        /// <summary>
+        /// Sensor types of the Services and Mobile code, numbered from 43. They are no other names of
+        /// the members above: GetDictionary keys its entries by number.
+        /// </summary>
+        AnalogScale = 43,
+        Co2 = 44,
+        Ec = 45,
+        InsideRelativeHumidity = 46,
+        InsideTemperature = 47,
+        NpkConfiguration = 48,
+        NpkReading = 49,
+        Orp = 50,
+        Ph = 51,
+        Scale = 52,
+        Tds = 53,
+        TemperatureSetpoint = 54,
+        WaterLevel = 55,
+        WaterTemperature = 56
     }
 }

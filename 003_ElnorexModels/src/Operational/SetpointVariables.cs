@@ -44,6 +44,33 @@ namespace Elnorex.Models.Operational
         /// </summary>
         CropSteeringMethod,
 
-        TargetPreference
+        TargetPreference,
+
+        /// <summary>
+        /// Setpoint names of the Services code, numbered from 24.
+        /// </summary>
+        AirHumidity = 24,
+        AirTemperature = 25,
+        CO2 = 26,
+        DamperPositionRange = 27,
+        DayNightToggle = 28,
+        Dewpoint = 29,
+        EndTime = 30,
+        Intensity = 31,
+        MaxSoilECByDay = 32,
+        MinSoilECByDay = 33,
+        NorrorexThrottle = 34,
+        SetpointValue = 35,
+        StartTime = 36,
+        Tds = 37,
+        Throttle = 38,
+        ThrottleRange = 39,
+        Vpd = 40,
+        WaterTemperature = 41,
+
+        /// <summary>
+        /// Another name of LightingIntensity.
+        /// </summary>
+        LightIntensity = LightingIntensity
     }
 }

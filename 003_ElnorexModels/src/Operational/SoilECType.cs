@@ -1,5 +1,5 @@
 /*
- * Byte soil EC scaling choices with explicit values 0 to 5, and None = 0 as the default.
+ * Byte soil EC scaling choices with explicit values 0 to 7, and None = 0 as the default.
  */
 namespace Elnorex.Models.Operational
 {
@@ -13,6 +13,13 @@ namespace Elnorex.Models.Operational
         Bulk = 2,
         BulkCorrected = 3,
         Pore = 4,
-        Dortadex = 5
+        Dortadex = 5,
+
+        /// <summary>
+        /// Numbered from 6. They are no other names of the members above: GetDictionary keys its
+        /// entries by number.
+        /// </summary>
+        No = 6,
+        Teros12 = 7
     }
 }

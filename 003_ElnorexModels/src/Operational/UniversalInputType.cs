@@ -1,5 +1,5 @@
 /*
- * Input kinds for a universal input, each given an explicit value from 0 to 5.
+ * Input kinds for a universal input, each given an explicit value from 0 to 7.
  */
 namespace Elnorex.Models.Operational
 {
@@ -23,6 +23,20 @@ namespace Elnorex.Models.Operational
         /// <summary>
         /// Not in user; this analog input is not connected to anything.
         /// </summary>
-        NotInUse = 5
+        NotInUse = 5,
+
+        /// <summary>
+        /// Inputs with no counterpart above, numbered from 6.
+        /// </summary>
+        DoorSwitch = 6,
+        FlowmeterType = 7,
+
+        /// <summary>
+        /// Other names of the inputs above.
+        /// </summary>
+        AnalogCurrent = CurrentLoop,
+        AnalogResistance = Resistance,
+        Disabled = NotInUse,
+        StandardDigital = Digital
     }
 }

@@ -10,6 +10,12 @@ namespace Elnorex.Models.Particle
         AutoOff = -1,
         NoChange = 0,
         AutoOn = 1,
-        ForcedOn = 2
+        ForcedOn = 2,
+
+        /// <summary>
+        /// Other names: Off is 0, so every state above it is on; Auto is AutoOn.
+        /// </summary>
+        Auto = AutoOn,
+        Off = NoChange
     }
 }
