@@ -858,277 +858,277 @@ namespace Elnorex.Models.Api
         /// </summary>
         /// <param name="particleSensor">The particle sensor.</param>
         /// <param name="currentAdc">The current ADC value for this sensor, if applicable.</param>
-        public decimal? GetReading(ParticleSensor particleSensor, out int? currentAdc)
+        public decimal? GetReading(Operational.ParticleSensor particleSensor, out int? currentAdc)
         {
             currentAdc = null;
 
             switch (particleSensor)
             {
-                case ParticleSensor.AmbientTemperature:
+                case Operational.ParticleSensor.AmbientTemperature:
                     return this.at;
 
-                case ParticleSensor.AmbientTemperature2:
+                case Operational.ParticleSensor.AmbientTemperature2:
                     return this.at2;
 
-                case ParticleSensor.AmbientHumidity:
+                case Operational.ParticleSensor.AmbientHumidity:
                     return this.ah;
 
-                case ParticleSensor.VaporPressureDeficit:
+                case Operational.ParticleSensor.VaporPressureDeficit:
                     return this.vpd;
 
-                case ParticleSensor.AmbientCo2:
+                case Operational.ParticleSensor.AmbientCo2:
                     return this.c;
 
-                case ParticleSensor.SolutionTemperature:
+                case Operational.ParticleSensor.SolutionTemperature:
                     return this.st;
 
-                case ParticleSensor.SolutionPh:
+                case Operational.ParticleSensor.SolutionPh:
                     currentAdc = this.pa;
                     return this.p;
 
-                case ParticleSensor.SolutionPh2:
+                case Operational.ParticleSensor.SolutionPh2:
                     currentAdc = this.p2a;
                     return this.p2;
 
-                case ParticleSensor.SolutionTds:
+                case Operational.ParticleSensor.SolutionTds:
                     currentAdc = this.ta;
                     return this.t;
 
-                case ParticleSensor.DissolvedOxygen:
+                case Operational.ParticleSensor.DissolvedOxygen:
                     return this.@do;
 
-                case ParticleSensor.FlowRate:
+                case Operational.ParticleSensor.FlowRate:
                     return this.fr;
 
-                case ParticleSensor.SolutionFloat:
+                case Operational.ParticleSensor.SolutionFloat:
                     return this.f;
 
-                case ParticleSensor.LightLevel:
+                case Operational.ParticleSensor.LightLevel:
                     return this.ll;
 
-                case ParticleSensor.BatteryLevel:
+                case Operational.ParticleSensor.BatteryLevel:
                     return this.bl;
 
-                case ParticleSensor.OutsideTemperature:
+                case Operational.ParticleSensor.OutsideTemperature:
                     return this.ot;
 
-                case ParticleSensor.OutsideHumidity:
+                case Operational.ParticleSensor.OutsideHumidity:
                     return this.oh;
 
-                case ParticleSensor.OutsideVaporPressure:
+                case Operational.ParticleSensor.OutsideVaporPressure:
                     return this.ov;
 
-                case ParticleSensor.OutsideAtmosphericPressure:
+                case Operational.ParticleSensor.OutsideAtmosphericPressure:
                     return this.oa;
 
-                case ParticleSensor.WindDirection:
+                case Operational.ParticleSensor.WindDirection:
                     return this.wd;
 
-                case ParticleSensor.WindSpeed:
+                case Operational.ParticleSensor.WindSpeed:
                     return this.ws;
 
-                case ParticleSensor.Precipitation:
+                case Operational.ParticleSensor.Precipitation:
                     return this.pc;
 
-                case ParticleSensor.Par:
+                case Operational.ParticleSensor.Par:
                     return this.pr == null ? default(decimal?) : this.pr.Value;
 
-                case ParticleSensor.Switch1:
+                case Operational.ParticleSensor.Switch1:
                     return this.sw1;
 
-                case ParticleSensor.Switch2:
+                case Operational.ParticleSensor.Switch2:
                     return this.sw2;
 
-                case ParticleSensor.Switch3:
+                case Operational.ParticleSensor.Switch3:
                     return this.sw3;
 
-                case ParticleSensor.SoilMoisture1:
+                case Operational.ParticleSensor.SoilMoisture1:
                     return this.sm1;
 
-                case ParticleSensor.SoilMoisture2:
+                case Operational.ParticleSensor.SoilMoisture2:
                     return this.sm2;
 
-                case ParticleSensor.SoilMoisture3:
+                case Operational.ParticleSensor.SoilMoisture3:
                     return this.sm3;
 
-                case ParticleSensor.SoilMoisture4:
+                case Operational.ParticleSensor.SoilMoisture4:
                     return this.sm4;
 
-                case ParticleSensor.SoilMoisture5:
+                case Operational.ParticleSensor.SoilMoisture5:
                     return this.sm5;
 
-                case ParticleSensor.SoilMoistureSerial:
+                case Operational.ParticleSensor.SoilMoistureSerial:
                     return this.sms;
 
-                case ParticleSensor.SoilTemperature1:
+                case Operational.ParticleSensor.SoilTemperature1:
                     return this.st1;
 
-                case ParticleSensor.SoilTemperature2:
+                case Operational.ParticleSensor.SoilTemperature2:
                     return this.st2;
 
-                case ParticleSensor.SoilTemperature3:
+                case Operational.ParticleSensor.SoilTemperature3:
                     return this.st3;
 
-                case ParticleSensor.SoilTemperature4:
+                case Operational.ParticleSensor.SoilTemperature4:
                     return this.st4;
 
-                case ParticleSensor.SoilTemperatureSerial:
+                case Operational.ParticleSensor.SoilTemperatureSerial:
                     return this.sts;
 
-                case ParticleSensor.SoilEc1:
+                case Operational.ParticleSensor.SoilEc1:
                     return this.se1;
 
-                case ParticleSensor.SoilEc2:
+                case Operational.ParticleSensor.SoilEc2:
                     return this.se2;
 
-                case ParticleSensor.SoilEc3:
+                case Operational.ParticleSensor.SoilEc3:
                     return this.se3;
 
-                case ParticleSensor.SoilEc4:
+                case Operational.ParticleSensor.SoilEc4:
                     return this.se4;
 
-                case ParticleSensor.SoilEcSerial:
+                case Operational.ParticleSensor.SoilEcSerial:
                     return this.ses;
 
-                case ParticleSensor.Voltage:
+                case Operational.ParticleSensor.Voltage:
                     return this.v;
 
-                case ParticleSensor.Amperage:
+                case Operational.ParticleSensor.Amperage:
                     return this.a;
 
-                case ParticleSensor.ExpansionInput1:
+                case Operational.ParticleSensor.ExpansionInput1:
                     return this.gp1;
 
-                case ParticleSensor.ExpansionInput2:
+                case Operational.ParticleSensor.ExpansionInput2:
                     return this.gp2;
 
-                case ParticleSensor.ExpansionInput3:
+                case Operational.ParticleSensor.ExpansionInput3:
                     return this.gp3;
 
-                case ParticleSensor.ExpansionInput4:
+                case Operational.ParticleSensor.ExpansionInput4:
                     return this.gp4;
 
-                case ParticleSensor.ExpansionInput5:
+                case Operational.ParticleSensor.ExpansionInput5:
                     return this.gp5;
 
-                case ParticleSensor.ExpansionInput6:
+                case Operational.ParticleSensor.ExpansionInput6:
                     return this.gp6;
 
-                case ParticleSensor.ExpansionInput7:
+                case Operational.ParticleSensor.ExpansionInput7:
                     return this.gp7;
 
-                case ParticleSensor.ExpansionInput8:
+                case Operational.ParticleSensor.ExpansionInput8:
                     return this.gp8;
 
-                case ParticleSensor.AnalogInput1:
+                case Operational.ParticleSensor.AnalogInput1:
                     return this.a1;
 
-                case ParticleSensor.AnalogInput2:
+                case Operational.ParticleSensor.AnalogInput2:
                     return this.a2;
 
-                case ParticleSensor.AnalogInput3:
+                case Operational.ParticleSensor.AnalogInput3:
                     return this.a3;
 
-                case ParticleSensor.AnalogInput4:
+                case Operational.ParticleSensor.AnalogInput4:
                     return this.a4;
 
-                case ParticleSensor.AnalogInput5:
+                case Operational.ParticleSensor.AnalogInput5:
                     return this.a5;
 
-                case ParticleSensor.AnalogInput6:
+                case Operational.ParticleSensor.AnalogInput6:
                     return this.a6;
 
-                case ParticleSensor.AnalogInput7:
+                case Operational.ParticleSensor.AnalogInput7:
                     return this.a7;
 
-                case ParticleSensor.AnalogInput8:
+                case Operational.ParticleSensor.AnalogInput8:
                     return this.a8;
 
-                case ParticleSensor.AnalogInput9:
+                case Operational.ParticleSensor.AnalogInput9:
                     return this.a9;
 
-                case ParticleSensor.AnalogInput10:
+                case Operational.ParticleSensor.AnalogInput10:
                     return this.a10;
 
-                case ParticleSensor.AnalogInput11:
+                case Operational.ParticleSensor.AnalogInput11:
                     return this.a11;
 
-                case ParticleSensor.AnalogInput12:
+                case Operational.ParticleSensor.AnalogInput12:
                     return this.a12;
 
-                case ParticleSensor.AnalogInput13:
+                case Operational.ParticleSensor.AnalogInput13:
                     return this.a13;
 
-                case ParticleSensor.AnalogInput14:
+                case Operational.ParticleSensor.AnalogInput14:
                     return this.a14;
 
-                case ParticleSensor.AnalogInput15:
+                case Operational.ParticleSensor.AnalogInput15:
                     return this.a15;
 
-                case ParticleSensor.AnalogInput16:
+                case Operational.ParticleSensor.AnalogInput16:
                     return this.a16;
 
-                case ParticleSensor.AnalogInput17:
+                case Operational.ParticleSensor.AnalogInput17:
                     return this.a17;
 
-                case ParticleSensor.AnalogInput18:
+                case Operational.ParticleSensor.AnalogInput18:
                     return this.a18;
 
-                case ParticleSensor.AnalogInput19:
+                case Operational.ParticleSensor.AnalogInput19:
                     return this.a19;
 
-                case ParticleSensor.AnalogInput20:
+                case Operational.ParticleSensor.AnalogInput20:
                     return this.a20;
 
-                case ParticleSensor.AnalogInput21:
+                case Operational.ParticleSensor.AnalogInput21:
                     return this.a21;
 
-                case ParticleSensor.AnalogInput22:
+                case Operational.ParticleSensor.AnalogInput22:
                     return this.a22;
 
-                case ParticleSensor.AnalogInput23:
+                case Operational.ParticleSensor.AnalogInput23:
                     return this.a23;
 
-                case ParticleSensor.AnalogInput24:
+                case Operational.ParticleSensor.AnalogInput24:
                     return this.a24;
 
-                case ParticleSensor.CurrentLoopInput1:
+                case Operational.ParticleSensor.CurrentLoopInput1:
                     return this.cl1;
 
-                case ParticleSensor.CurrentLoopInput2:
+                case Operational.ParticleSensor.CurrentLoopInput2:
                     return this.cl2;
 
-                case ParticleSensor.CurrentLoopInput3:
+                case Operational.ParticleSensor.CurrentLoopInput3:
                     return this.cl3;
 
-                case ParticleSensor.CurrentLoopInput4:
+                case Operational.ParticleSensor.CurrentLoopInput4:
                     return this.cl4;
 
-                case ParticleSensor.CurrentLoopInput5:
+                case Operational.ParticleSensor.CurrentLoopInput5:
                     return this.cl5;
 
-                case ParticleSensor.BacnetInput1:
+                case Operational.ParticleSensor.BacnetInput1:
                     return this.b1;
 
-                case ParticleSensor.BacnetInput2:
+                case Operational.ParticleSensor.BacnetInput2:
                     return this.b2;
 
-                case ParticleSensor.BacnetInput3:
+                case Operational.ParticleSensor.BacnetInput3:
                     return this.b3;
 
-                case ParticleSensor.BacnetInput4:
+                case Operational.ParticleSensor.BacnetInput4:
                     return this.b4;
 
-                case ParticleSensor.BacnetInput5:
+                case Operational.ParticleSensor.BacnetInput5:
                     return this.b5;
 
-                case ParticleSensor.BacnetInput6:
+                case Operational.ParticleSensor.BacnetInput6:
                     return this.b6;
 
-                case ParticleSensor.BacnetInput7:
+                case Operational.ParticleSensor.BacnetInput7:
                     return this.b7;
 
-                case ParticleSensor.BacnetInput8:
+                case Operational.ParticleSensor.BacnetInput8:
                     return this.b8;
 
                 default:

@@ -241,7 +241,7 @@ namespace Elnorex.Models.Operational
     {
       var utcTimestamp = new DateTime(year, month, 1, 0, 0, 0, DateTimeKind.Utc);
 
-      while (utcTimestamp.DayOfWeek != DayOfWeek.Sunday)
+      while (utcTimestamp.DayOfWeek != System.DayOfWeek.Sunday)
       {
         utcTimestamp = utcTimestamp.AddDays(1);
       }
@@ -253,7 +253,7 @@ namespace Elnorex.Models.Operational
     {
       var utcTimestamp = new DateTime(year, month, 1, 0, 0, 0, DateTimeKind.Utc).AddMonths(1).AddDays(-1);
 
-      while (utcTimestamp.DayOfWeek != DayOfWeek.Sunday)
+      while (utcTimestamp.DayOfWeek != System.DayOfWeek.Sunday)
       {
         utcTimestamp = utcTimestamp.AddDays(-1);
       }
@@ -265,7 +265,7 @@ namespace Elnorex.Models.Operational
     {
       var utcTimestamp = getFirstSundayOfMonth(month, year).AddDays(1);
 
-      while (utcTimestamp.DayOfWeek != DayOfWeek.Sunday)
+      while (utcTimestamp.DayOfWeek != System.DayOfWeek.Sunday)
       {
         utcTimestamp = utcTimestamp.AddDays(1);
       }
