@@ -17,15 +17,24 @@ namespace Elnorex.Models.Api
         Step3 = 6
     }
 
+    /// <summary>
+    /// Temperature, LightLevel, Ph, Tds and ORP are other names of the Norrorex calibrations; EC,
+    /// AnalogScale and Scale are numbered from 12.
+    /// </summary>
     public enum CalibrationType
     {
         NorrorexTemperature = 0,
+        Temperature = NorrorexTemperature,
         NorrorexHumidity = 1,
         NorrorexLight = 2,
+        LightLevel = NorrorexLight,
         NorrorexCO2 = 3,
         NorrorexPh = 4,
+        Ph = NorrorexPh,
         NorrorexTds = 5,
+        Tds = NorrorexTds,
         NorrorexOrp = 6,
+        ORP = NorrorexOrp,
         NorrorexDo = 7,
         TrolmasterTemperature = 8,
         TrolmasterPh = 9,
@@ -38,14 +47,5 @@ namespace Elnorex.Models.Api
         AnalogScale = 12,
         EC = 13,
         Scale = 14,
-
-        /// <summary>
-        /// Other names of the Norrorex calibrations above.
-        /// </summary>
-        LightLevel = NorrorexLight,
-        ORP = NorrorexOrp,
-        Ph = NorrorexPh,
-        Tds = NorrorexTds,
-        Temperature = NorrorexTemperature
     }
 }

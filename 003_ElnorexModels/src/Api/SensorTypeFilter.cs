@@ -1,16 +1,16 @@
 namespace Elnorex.Models.Api
 {
+    /// <summary>
+    /// ShowAll, ShowEnvironment and ShowNutrients are other names of All, Environmental and
+    /// Nutrients.
+    /// </summary>
     public enum SensorTypeFilter
     {
         All,
-        Environmental,
-        Nutrients,
-
-        /// <summary>
-        /// Other names of the filters above.
-        /// </summary>
         ShowAll = All,
+        Environmental,
         ShowEnvironment = Environmental,
+        Nutrients,
         ShowNutrients = Nutrients
     }
 }

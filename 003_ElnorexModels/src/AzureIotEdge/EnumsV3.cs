@@ -11,21 +11,20 @@ namespace Elnorex.Models.AzureIotEdge
         Public = 5
     }
 
+    /// <summary>
+    /// Assistant (the standard Core), BacnetMstp and Returns (the room controller) are other names
+    /// of Core, CoreMstp and RoomController, by their deployment rings.
+    /// </summary>
     [System.Serializable]
     public enum AzureIotEdgeProduct
     {
         None = 0,
         Core = 1,
+        Assistant = Core,
         CoreMstp = 2,
+        BacnetMstp = CoreMstp,
         RevPi = 3,
         RoomController = 4,
-
-        /// <summary>
-        /// Other names of the products above, by their deployment rings: Assistant is the standard
-        /// Core, BacnetMstp the MS/TP Core, Returns the room controller.
-        /// </summary>
-        Assistant = Core,
-        BacnetMstp = CoreMstp,
         Returns = RoomController
     }
 }

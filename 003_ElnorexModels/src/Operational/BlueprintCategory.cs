@@ -1,6 +1,8 @@
 /*
  * Byte codes for kinds of automation plan. None (0) is the default, and 4 to 49 and 51 to 59 have
  * no member.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 using System;
 
@@ -10,16 +12,12 @@ namespace Elnorex.Models.Operational
     {
         None = 0,
         Lighting = 1,
+        Light = Lighting,
         Environment = 2,
         Irrigation = 3,
         Alerts = 50, // Leaving space for future categories
-        Tasks = 60,
-
-        /// <summary>
-        /// Other names of the categories above.
-        /// </summary>
         Alert = Alerts,
-        Light = Lighting,
+        Tasks = 60,
         UserTask = Tasks
     }
 }

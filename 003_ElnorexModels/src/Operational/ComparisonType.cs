@@ -1,20 +1,18 @@
 /*
  * Threshold direction, numbered 0 and 1 to match fbComparisonType.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
 	public enum ComparisonType : int
 	{
 		IsGreaterThan,
-		IsLessThan,
-
-		/// <summary>
-		/// Other names of the two comparisons, which keep the numbers of fbComparisonType.
-		/// </summary>
 		Above = IsGreaterThan,
 		ActualIsAbove = IsGreaterThan,
-		Below = IsLessThan,
 		GreaterThan = IsGreaterThan,
-		IsGreaterThanOrEqualTo = IsGreaterThan
+		IsGreaterThanOrEqualTo = IsGreaterThan,
+		IsLessThan,
+		Below = IsLessThan,
 	}
 }

@@ -8,8 +8,8 @@ namespace Elnorex.Models.Operational
     public enum CropSteeringUnitOfMeasure : byte
     {
         AbsoluteVWC = 0,
+        PercentVWC = AbsoluteVWC,
         RelativeVWC = 1,
-        PercentVWC = AbsoluteVWC
     }
 
     public static class CropSteeringUnitOfMeasureExtensions

@@ -1,45 +1,77 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Elnorex.Models.Operational
 {
+    /// <summary>
+    /// Other names of a metric stand beside it, the same pairs as the sensor types of GetSensorType
+    /// (AmbientTemperature = Temperature, SoilEc = ElectricalConductivity), ordered so that
+    /// ToString gives the metric's own name.
+    /// </summary>
     public enum DataPointMetric : int
     {
+        none = None,
         None = 0,
+        AmbientTemperature = Temperature,
         Temperature = 1,
+        AmbientHumidity = Humidity,
         Humidity = 2,
         VaporPressureDeficit = 3,
+        VaporPressureDifficit = VaporPressureDeficit,
         CarbonDioxideLevel = 4,
+        Co2 = CarbonDioxideLevel,
         LightLevel = 5,
+        Light = LightLevel,
+        PPFD = Par,
         Par = 6,
+        Ppfd = Par,
         DailyLightIntegral = 7,
         ReactiveOxygenSpecies = 8,
         ColorTemperature = 9,
         LightFlicker = 10,
+        OutsideVaporPressure = VaporPressure,
 
         VaporPressure = 51,
         AtmosphericPressure = 52,
+        OutsideAtmosphericPressure = AtmosphericPressure,
         WindDirection = 53,
         WindSpeed = 54,
         Precipitation = 55,
+        LiquidPH = Acidity,
+        Ph = Acidity,
 
         Acidity = 101,
+        Tds = TotalDissolvedSolids,
         TotalDissolvedSolids = 102,
+        TDS = TotalDissolvedSolids,
         OxidationReductionPotential = 103,
         FloatLevel = 104,
+        Float = FloatLevel,
+        SolutionFloat = FloatLevel,
         TankLevel = 105,
         TankVolume = 106,
         WaterPressure = 107,
+        SoilMoisture = WaterContent,
 
         WaterContent = 201,  // Not to be confused with Humidity, this is soil data
+        SoilEc = ElectricalConductivity,
         ElectricalConductivity = 202, // Not to be confused with Total Dissolved Solids, this is soil data
         AirVelocity = 203, // Not to be confused with Wind data
 
+        /// <summary>
+        /// The byte.MaxValue that the FlatBuffers factories write for "no calibration metric".
+        /// </summary>
+        NotSet = 255,
+
         DissolvedOxygen = 401,
+        FluidFlow = FlowRate,
         FlowRate = 402,
         AuxiliaryFlowRate = 403,
 
         ElectricCurrent = 903,
+        Current = ElectricCurrent,
+        DigitalState = SwitchState,
         SwitchState = 904,
         BatteryLevel = 905,
         Voltage = 906,
@@ -47,8 +79,7 @@ namespace Elnorex.Models.Operational
 
         /// <summary>
         /// Metrics of the Services and Mobile code with no counterpart above take the next free
-        /// numbers, 908 upwards. NotSet is 255, the byte.MaxValue the FlatBuffers factories write for
-        /// "no calibration metric".
+        /// numbers, 908 upwards.
         /// </summary>
         AnalogInput1 = 908,
         AnalogInput2 = 909,
@@ -71,33 +102,6 @@ namespace Elnorex.Models.Operational
         SignalStrength = 926,
         StaticPressure = 927,
         WaterReservoir = 928,
-        NotSet = 255,
-
-        /// <summary>
-        /// Other names of the metrics above, the same pairs as the sensor types of GetSensorType
-        /// (AmbientTemperature, SoilEc, OutsideVaporPressure, ...).
-        /// </summary>
-        AmbientHumidity = Humidity,
-        AmbientTemperature = Temperature,
-        Co2 = CarbonDioxideLevel,
-        Current = ElectricCurrent,
-        DigitalState = SwitchState,
-        Float = FloatLevel,
-        FluidFlow = FlowRate,
-        Light = LightLevel,
-        LiquidPH = Acidity,
-        none = None,
-        OutsideAtmosphericPressure = AtmosphericPressure,
-        OutsideVaporPressure = VaporPressure,
-        Ph = Acidity,
-        PPFD = Par,
-        Ppfd = Par,
-        SoilEc = ElectricalConductivity,
-        SoilMoisture = WaterContent,
-        SolutionFloat = FloatLevel,
-        Tds = TotalDissolvedSolids,
-        TDS = TotalDissolvedSolids,
-        VaporPressureDifficit = VaporPressureDeficit
     }
 
     public static class DataPointMetricExtensions
@@ -257,7 +261,7 @@ namespace Elnorex.Models.Operational
 
         public static IEnumerable<string> GetDescriptions()
         {
-            var values = Enum.GetValues(typeof(DataPointMetric));
+            var values = Enum.GetValues(typeof(DataPointMetric)).Cast<DataPointMetric>().Distinct();
             var descriptions = new List<string>();
             foreach (var value in values)
                 descriptions.Add(ToDescription((DataPointMetric)value));

@@ -8,10 +8,10 @@ namespace Elnorex.Models.Operational
     public enum DataResolution : byte
     {
         Long = 0,
-        Short = 1,
-        Instantaneous = 2,
         OneHour = 0,
+        Short = 1,
         TenMinute = 1,
+        Instantaneous = 2,
         AllAvailable = 2,
         ThreeMinute = 3
     }

@@ -9,19 +9,19 @@ namespace Elnorex.Models.Operational
     /// The other names are other spellings of the four options: Both, None and Anytime are all
     /// day; Custom is a custom time, and so are Override, Always and NotApplicable, which the
     /// Services set when they replace Day or Night with the explicit start and end times.
+    /// GetDescriptions lists each value once.
     /// </summary>
     public enum DayNightOption : byte
     {
         TwentyFourHours = 0,
-        DayOnly = 1,
-        NightOnly = 2,
-        CustomTime = 3,
-
         Both = TwentyFourHours,
         None = TwentyFourHours,
         Anytime = TwentyFourHours,
+        DayOnly = 1,
         Day = DayOnly,
+        NightOnly = 2,
         Night = NightOnly,
+        CustomTime = 3,
         Custom = CustomTime,
         Override = CustomTime,
         Always = CustomTime,

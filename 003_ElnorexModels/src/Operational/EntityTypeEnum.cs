@@ -1,5 +1,7 @@
 /*
  * Int codes that name the kinds of entities in the operational model.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
@@ -21,6 +23,7 @@ namespace Elnorex.Models.Operational
 		BacnetGateway = 8,
 		BacnetSensor = 9,
 		ComparisonType = 10,
+		Controller = Container,
 		Container = 11,
 		ControllerCustomerDetails = 12,
 		ControllerEvent = 13,
@@ -134,10 +137,5 @@ namespace Elnorex.Models.Operational
 		EntityTask = 111,
 		Blue = 112,
 		Room = 113,
-
-		/// <summary>
-		/// A controller is a Container entity.
-		/// </summary>
-		Controller = Container
 	}
 }

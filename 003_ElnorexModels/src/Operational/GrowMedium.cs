@@ -1,5 +1,7 @@
 /*
  * Grow media numbered 0 to 12; None = 0 is the default, and Other = 3 sits mid-list.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
@@ -8,6 +10,7 @@ namespace Elnorex.Models.Operational
         None = 0,
         Soil = 1,
         Rockwool = 2,
+        RockWool = Rockwool,
         Other = 3,
         MineralSoil = 4,
         ClayPebbles = 5,
@@ -17,16 +20,11 @@ namespace Elnorex.Models.Operational
         Coco50Perlite50 = 9,
         Tupur = 10,
         UniversalTeros12 = 11,
+        Teros12 = UniversalTeros12,
 
         /// <summary>
         /// A medium with no counterpart above, numbered from 12.
         /// </summary>
         CoconutCoirAndCoco50A = 12,
-
-        /// <summary>
-        /// Other names of the media above.
-        /// </summary>
-        RockWool = Rockwool,
-        Teros12 = UniversalTeros12
     }
 }

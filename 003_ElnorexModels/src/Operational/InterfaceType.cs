@@ -1,11 +1,14 @@
 /*
  * Control widget kind where Default = 0, not None = 1, is what an unset field holds.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
     public enum InterfaceType
     {
         Default = 0,
+        Unknown = Default,
         None = 1,
         OnOff = 2,
         PercentageSlider = 3,
@@ -21,10 +24,5 @@ namespace Elnorex.Models.Operational
         Ethernet = 9,
         IrrigationController = 10,
         Motor = 11,
-
-        /// <summary>
-        /// Unknown is the Default (0) interface, the one a device has until it is set.
-        /// </summary>
-        Unknown = Default
     }
 }

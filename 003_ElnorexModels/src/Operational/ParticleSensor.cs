@@ -3,6 +3,8 @@
  * families are split across ranges, so a member's value can't be worked out from its index alone.
  * The sensor names of the Services and Mobile code follow from 92 on; a few are other names of
  * members above (Temperature = AmbientTemperature).
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 using System;
 
@@ -12,14 +14,22 @@ namespace Elnorex.Models.Operational
     {
         None = 0,
         AmbientTemperature = 1,
+        Temperature = AmbientTemperature,
         AmbientHumidity = 2,
+        Humidity = AmbientHumidity,
         AmbientCo2 = 3,
+        Co2 = AmbientCo2,
         SolutionTemperature = 4,
+        WaterTemperature = SolutionTemperature,
         SolutionPh = 5,
+        PH = SolutionPh,
         SolutionTds = 6,
+        TDS = SolutionTds,
+        TotalDissolvedSolid = SolutionTds,
         SolutionFloat = 7,
         LightLevel = 8,
         BatteryLevel = 9,
+        Battery = BatteryLevel,
         SoilMoisture = 10,
         SoilSalinity = 11,
         SoilTemperature = 12,
@@ -32,6 +42,7 @@ namespace Elnorex.Models.Operational
         Switch2 = 14,
         Switch3 = 15,
         VaporPressureDeficit = 16,
+        VaporPressureDifficit = VaporPressureDeficit,
         SoilMoisture1 = 17,
         SoilMoisture2 = 18,
         SoilMoisture3 = 19,
@@ -57,6 +68,7 @@ namespace Elnorex.Models.Operational
         ExpansionInput8 = 39,
         DissolvedOxygen = 40,
         FlowRate = 41,
+        Flowrate = FlowRate,
         OutsideTemperature = 42,
         OutsideHumidity = 43,
         OutsideVaporPressure = 44,
@@ -299,20 +311,5 @@ namespace Elnorex.Models.Operational
         WaterTankSwitch4 = 265,
         WaterTds = 266,
         Wireless = 267,
-
-        /// <summary>
-        /// Other names of sensors above, by which the reading conversions and the calibration
-        /// pages compare them.
-        /// </summary>
-        Battery = BatteryLevel,
-        Co2 = AmbientCo2,
-        Flowrate = FlowRate,
-        Humidity = AmbientHumidity,
-        PH = SolutionPh,
-        TDS = SolutionTds,
-        Temperature = AmbientTemperature,
-        TotalDissolvedSolid = SolutionTds,
-        VaporPressureDifficit = VaporPressureDeficit,
-        WaterTemperature = SolutionTemperature
     }
 }

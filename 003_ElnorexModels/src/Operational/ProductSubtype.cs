@@ -7,12 +7,35 @@ namespace Elnorex.Models.Operational
     public enum ProductSubtype : byte
     {
         Unspecified = 0,
+        /// <summary>
+        /// None is another name of Unspecified; each product name (Esm3WithCo2 to
+        /// NutrientDeliveryKit) stands beside the subtype with the same stored code, 1 to 6.
+        /// </summary>
+        None = 0,
         Esm3 = 1,
+        /// <summary>
+        /// Esm3WithCo2 = 1 and Esm3WithoutCo2 = 2 have the same values as the ESM003 entries of
+        /// Sdi12DeviceType.
+        /// </summary>
+        Esm3WithCo2 = 1,
         Esm3B = 2,
+        Esm3WithoutCo2 = 2,
         GrowlinkCore = 3,
+        /// <summary>
+        /// SW-G2R-C-US
+        /// </summary>
+        ConnectController = 3,
         GrowlinkExpansion = 4,
+        /// <summary>
+        /// SW-G2R-C-LT-US
+        /// </summary>
+        CoreLiteController = 4,
         GrowlinkCore2 = 5,
+        // SW-A4RN-C-LT-NA
+        RevPiController = 5,
         GrowlinkExpansion2 = 6,
+        // SW-G2N-K-US
+        NutrientDeliveryKit = 6,
 
         /// <summary>
         /// a 3-ch PowerLink
@@ -33,35 +56,6 @@ namespace Elnorex.Models.Operational
         /// EDA application for up to 8 AC/DC operated valves
         /// </summary>
         ValveLink = 10,
-
-        /// <summary>
-        /// The names below number the same subtypes by their product names: None is Unspecified,
-        /// and 1 to 6 are the same stored codes as Esm3 to GrowlinkExpansion2.
-        /// </summary>
-        None = 0,
-        /// <summary>
-        /// Esm3WithCo2 = 1 and Esm3WithoutCo2 = 2 have the same values as the ESM003 entries of
-        /// Sdi12DeviceType.
-        /// </summary>
-        Esm3WithCo2 = 1,
-
-        Esm3WithoutCo2 = 2,
-
-        /// <summary>
-        /// SW-G2R-C-US
-        /// </summary>
-        ConnectController = 3,
-
-        /// <summary>
-        /// SW-G2R-C-LT-US
-        /// </summary>
-        CoreLiteController = 4,
-
-        // SW-A4RN-C-LT-NA
-        RevPiController = 5,
-
-        // SW-G2N-K-US
-        NutrientDeliveryKit = 6,
     }
 
     public static class ProductSubtypeExtensions

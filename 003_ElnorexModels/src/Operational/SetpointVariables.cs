@@ -1,5 +1,7 @@
 /*
  * Byte setpoint variable codes; most take implicit values counting on from the previous member.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
@@ -22,6 +24,7 @@ namespace Elnorex.Models.Operational
         DaySchedule = 10,
         NightSchedule,
         LightingIntensity,
+        LightIntensity = LightingIntensity,
         SpectrumLighting,
 
         AdditionalDryBackTarget,
@@ -67,10 +70,5 @@ namespace Elnorex.Models.Operational
         ThrottleRange = 39,
         Vpd = 40,
         WaterTemperature = 41,
-
-        /// <summary>
-        /// Another name of LightingIntensity.
-        /// </summary>
-        LightIntensity = LightingIntensity
     }
 }

@@ -1,5 +1,7 @@
 /*
  * Input kinds for a universal input, each given an explicit value from 0 to 7.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
@@ -18,25 +20,21 @@ namespace Elnorex.Models.Operational
         /// </summary>
         AnalogVoltage = 1,
         CurrentLoop = 2,
+        AnalogCurrent = CurrentLoop,
         Digital = 3,
+        StandardDigital = Digital,
         Resistance = 4,
+        AnalogResistance = Resistance,
         /// <summary>
         /// Not in user; this analog input is not connected to anything.
         /// </summary>
         NotInUse = 5,
+        Disabled = NotInUse,
 
         /// <summary>
         /// Inputs with no counterpart above, numbered from 6.
         /// </summary>
         DoorSwitch = 6,
         FlowmeterType = 7,
-
-        /// <summary>
-        /// Other names of the inputs above.
-        /// </summary>
-        AnalogCurrent = CurrentLoop,
-        AnalogResistance = Resistance,
-        Disabled = NotInUse,
-        StandardDigital = Digital
     }
 }

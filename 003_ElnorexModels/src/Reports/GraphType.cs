@@ -1,12 +1,16 @@
 /*
  * Chart kinds numbered 0 to 6 (the lowercase ones 0 to 4), with linechart as the default.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Reports
 {
     public enum GraphType
     {
         linechart = 0,
+        TimeSeries = linechart,
         barchart = 1,
+        Bar = barchart,
         summary = 2,
         stackedbarchart = 3,
         piechart = 4,
@@ -16,11 +20,5 @@ namespace Elnorex.Models.Reports
         /// </summary>
         Box = 5,
         Gauge = 6,
-
-        /// <summary>
-        /// Other names of the charts above.
-        /// </summary>
-        Bar = barchart,
-        TimeSeries = linechart
     }
 }
