@@ -1,0 +1,19 @@
+// Stands in for Xamarin.Essentials.FeatureNotSupportedException and PermissionException (caught by 001).
+using System;
+
+namespace Xamarin.Essentials
+{
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+        public FeatureNotSupportedException(string message) : base(message)
+        {
+        }
+    }
+
+    public class PermissionException : UnauthorizedAccessException
+    {
+        public PermissionException(string message) : base(message)
+        {
+        }
+    }
+}
