@@ -47,7 +47,6 @@ namespace Elnorex.Models.FlatBuffers.v2.Module
 #else
     public ArraySegment<byte>? GetPasswordBytes() { return __p.__vector_as_arraysegment(10); }
 #endif
-[JsonProperty("deviceIds")]
     public int DeviceIds(int j) { int o = __p.__offset(12); return o != 0 ? __p.bb.GetInt(__p.__vector(o) + j * 4) : (int)0; }
 [JsonProperty("deviceIdsLength")]
     public int DeviceIdsLength { get { int o = __p.__offset(12); return o != 0 ? __p.__vector_len(o) : 0; } }

@@ -19,7 +19,6 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public void __init(int _i, ByteBuffer _bb) { __p = new Table(_i, _bb); }
     public fbTimer __assign(int _i, ByteBuffer _bb) { __init(_i, _bb); return this; }
 
-[JsonProperty("ruleDevices")]
     public fbRuleDevice? RuleDevices(int j) { int o = __p.__offset(4); return o != 0 ? (fbRuleDevice?)(new fbRuleDevice()).__assign(__p.__indirect(__p.__vector(o) + j * 4), __p.bb) : null; }
 [JsonProperty("ruleDevicesLength")]
     public int RuleDevicesLength { get { int o = __p.__offset(4); return o != 0 ? __p.__vector_len(o) : 0; } }
@@ -43,7 +42,6 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public int RuleDosingRecipeId { get { int o = __p.__offset(22); return o != 0 ? __p.bb.GetInt(o + __p.bb_pos) : (int)0; } }
 [JsonProperty("id")]
     public int Id { get { int o = __p.__offset(24); return o != 0 ? __p.bb.GetInt(o + __p.bb_pos) : (int)0; } }
-[JsonProperty("setpoints")]
     public fbTimerSetpoint? Setpoints(int j) { int o = __p.__offset(26); return o != 0 ? (fbTimerSetpoint?)(new fbTimerSetpoint()).__assign(__p.__indirect(__p.__vector(o) + j * 4), __p.bb) : null; }
 [JsonProperty("setpointsLength")]
     public int SetpointsLength { get { int o = __p.__offset(26); return o != 0 ? __p.__vector_len(o) : 0; } }

@@ -39,7 +39,6 @@ namespace Elnorex.Models.FlatBuffers.v3.Module
     public int Duration { get { int o = __p.__offset(20); return o != 0 ? __p.bb.GetInt(o + __p.bb_pos) : (int)0; } }
 [JsonProperty("syncTime")]
     public int SyncTime { get { int o = __p.__offset(22); return o != 0 ? __p.bb.GetInt(o + __p.bb_pos) : (int)0; } }
-[JsonProperty("ruleDevices")]
     public fbRuleDevice? RuleDevices(int j) { int o = __p.__offset(24); return o != 0 ? (fbRuleDevice?)(new fbRuleDevice()).__assign(__p.__indirect(__p.__vector(o) + j * 4), __p.bb) : null; }
 [JsonProperty("ruleDevicesLength")]
     public int RuleDevicesLength { get { int o = __p.__offset(24); return o != 0 ? __p.__vector_len(o) : 0; } }
