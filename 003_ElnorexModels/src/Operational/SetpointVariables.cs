@@ -1,5 +1,7 @@
 /*
  * Byte setpoint variable codes; most take implicit values counting on from the previous member.
+ * Other names of a member (Kpa = kPa) stand beside it, ordered so that ToString gives the member's
+ * own name.
  */
 namespace Elnorex.Models.Operational
 {
@@ -22,6 +24,7 @@ namespace Elnorex.Models.Operational
         DaySchedule = 10,
         NightSchedule,
         LightingIntensity,
+        LightIntensity = LightingIntensity,
         SpectrumLighting,
 
         AdditionalDryBackTarget,
@@ -44,6 +47,28 @@ namespace Elnorex.Models.Operational
         /// </summary>
         CropSteeringMethod,
 
-        TargetPreference
+        TargetPreference,
+
+        /// <summary>
+        /// Setpoint names of the Services code, numbered from 24.
+        /// </summary>
+        AirHumidity = 24,
+        AirTemperature = 25,
+        CO2 = 26,
+        DamperPositionRange = 27,
+        DayNightToggle = 28,
+        Dewpoint = 29,
+        EndTime = 30,
+        Intensity = 31,
+        MaxSoilECByDay = 32,
+        MinSoilECByDay = 33,
+        NorrorexThrottle = 34,
+        SetpointValue = 35,
+        StartTime = 36,
+        Tds = 37,
+        Throttle = 38,
+        ThrottleRange = 39,
+        Vpd = 40,
+        WaterTemperature = 41,
     }
 }
