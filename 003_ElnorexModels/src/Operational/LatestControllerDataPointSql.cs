@@ -1,0 +1,9 @@
+namespace Elnorex.Models.Operational
+{
+    /// <summary>
+    /// One row of the latest readings of a controller.
+    /// </summary>
+    public class LatestControllerDataPointSql
+    {
+    }
+}
