@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Elnorex.Models.FlatBuffers.Module;
 using Elnorex.Models.Operational;
 

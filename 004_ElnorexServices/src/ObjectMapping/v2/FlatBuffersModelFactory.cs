@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Elnorex.Models.Operational;
 using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
-using FBSchedule = FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbSchedule>;
-using FBSensorTrigger = FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbSensorTrigger>;
-using FBTimer = FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbTimer>;
+using FBSchedule = Google.FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbSchedule>;
+using FBSensorTrigger = Google.FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbSensorTrigger>;
+using FBTimer = Google.FlatBuffers.Offset<Elnorex.Models.FlatBuffers.v2.Module.fbTimer>;
 
 namespace Elnorex.Services.ObjectMapping.v2
 {
@@ -20,7 +20,7 @@ namespace Elnorex.Services.ObjectMapping.v2
             _flatBuffersBuilder = flatBuffersBuilder;
             _setpointService = setpointService;
         }
-        public FlatBuffers.FlatBufferBuilder Builder
+        public Google.FlatBuffers.FlatBufferBuilder Builder
         {
             get { return _flatBuffersBuilder; }
         }

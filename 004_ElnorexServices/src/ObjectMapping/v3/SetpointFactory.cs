@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Elnorex.Models.FlatBuffers.v3.Module;
 using Elnorex.Models.Operational;
 using Elnorex.Models.Operational.Setpoint;
