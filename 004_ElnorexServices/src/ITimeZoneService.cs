@@ -1,6 +1,7 @@
 using Elnorex.Models.Api;
 using System;
 using System.Threading.Tasks;
+using TimeZoneInfo = System.TimeZoneInfo;
 
 namespace Elnorex.Services
 {
