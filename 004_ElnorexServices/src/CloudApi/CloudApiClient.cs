@@ -13,6 +13,19 @@ using Elnorex.Models.Particle;
 using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.WebServices;
 using Newtonsoft.Json;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
+using Device = Elnorex.Services.CloudApi.Models.Device;
+using PasswordReset = Elnorex.Services.CloudApi.Models.PasswordReset;
+using PasswordResetRequest = Elnorex.Services.CloudApi.Models.PasswordResetRequest;
+using CustomerRegistration = Elnorex.Services.CloudApi.Models.CustomerRegistration;
+using ShotConfiguration = Elnorex.Services.CloudApi.Models.ShotConfiguration;
+using DeviceSchedule = Elnorex.Models.Api.DeviceSchedule;
+using DeviceSensorTrigger = Elnorex.Models.Api.DeviceSensorTrigger;
+using DeviceTimer = Elnorex.Models.Api.DeviceTimer;
+using ProductInventory = Elnorex.Models.Api.ProductInventory;
+using RuleGroup = Elnorex.Models.Api.RuleGroup;
+using SensorAlert = Elnorex.Models.Api.SensorAlert;
 
 namespace Elnorex.Services.CloudApi
 {

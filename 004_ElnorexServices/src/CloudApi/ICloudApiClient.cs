@@ -15,6 +15,12 @@ using UnitOfMeasure = Elnorex.Models.Operational.UnitOfMeasure;
 using DayNightOption = Elnorex.Models.Operational.DayNightOption;
 using LatestControllerDataPointSql = Elnorex.Models.Operational.LatestControllerDataPointSql;
 using ModuleStatus = Elnorex.Models.Operational.ModuleStatus;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
+using Device = Elnorex.Services.CloudApi.Models.Device;
+using PasswordReset = Elnorex.Services.CloudApi.Models.PasswordReset;
+using PasswordResetRequest = Elnorex.Services.CloudApi.Models.PasswordResetRequest;
+using CustomerRegistration = Elnorex.Services.CloudApi.Models.CustomerRegistration;
+using ShotConfiguration = Elnorex.Services.CloudApi.Models.ShotConfiguration;
 
 namespace Elnorex.Services.CloudApi
 {

@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using DeviceTwin = Elnorex.Services.IotHubApi.Models.DeviceTwin;
 using Container = Elnorex.Models.Operational.Container;
+using Customer = Elnorex.Models.Operational.Customer;
 
 namespace Elnorex.Services.IotHubApi
 {
@@ -29,7 +30,7 @@ namespace Elnorex.Services.IotHubApi
         Task<bool> RestartEdgeModule(string azureEdgeDeviceId, EdgeModuleType moduleType);
         Task<bool> RestartEdgeModule(string azureEdgeDeviceId, string moduleName);
         Task<string> GetEdgeModuleImageName(string azureEdgeDeviceId, string moduleName);
-        Task<(string, DateTime?)> GetEdgeHubStatus(string azureEdgeDeviceId);
+        Task<(string status, DateTime? lastStartTimeUtc)> GetEdgeHubStatus(string azureEdgeDeviceId);
         Task<uint> GetBacnetDeviceId(string azureEdgeDeviceId, EdgeModuleType moduleType);
         Task<Tuple<DeviceTwin, AzureIotDeploymentRing>> GetEspDeviceDetails(string deviceId, string edgeDeviceId);
         Task<string> GetRevPiPortBIp(string azureEdgeDeviceId);
@@ -38,7 +39,7 @@ namespace Elnorex.Services.IotHubApi
         Task<Web.CustomerPortal.Models.BacnetDeviceObjectModel> GetBacnetDeviceObjectList(string azureEdgeDeviceId, EdgeModuleType moduleType, uint deviceId);
         Task<BacnetObjectPropertyModel> GetBacnetObjectPropertyList(string azureEdgeDeviceId, EdgeModuleType moduleType, uint deviceId, BacnetObjectTypes objectType, uint instance);
         Task<bool> SignalWhoIs(string azureEdgeDeviceId, EdgeModuleType moduleType, int deviceId = -1);
-        Task<(bool, string)> WritePresentValue(string azureEdgeDeviceId, EdgeModuleType moduleType, uint deviceId, BacnetObjectTypes objectType, uint instance, string value);
+        Task<(bool success, string message)> WritePresentValue(string azureEdgeDeviceId, EdgeModuleType moduleType, uint deviceId, BacnetObjectTypes objectType, uint instance, string value);
         Task CopyDeviceTagsJson(string oldEdgeDeviceId, string newEdgeDeviceId);
         Task<ModuleTwin> GetModuleTwin(string azureEdgeDeviceId, EdgeModuleType moduleType);
         Task<bool> SetModuleTwin(string azureEdgeDeviceId, EdgeModuleType moduleType, ModuleTwin moduleTwin);

@@ -16,6 +16,8 @@ using Elnorex.Services.WebServices;
 using Elnorex.Web.CustomerPortal.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Customer = Elnorex.Models.Operational.Customer;
+using Container = Elnorex.Models.Operational.Container;
 
 namespace Elnorex.Services.IotHubApi
 {
@@ -708,7 +710,7 @@ namespace Elnorex.Services.IotHubApi
             var client = getNewClient("application/json", azureEdgeDeviceId);
             string uri = $"{_baseUri}/twins/{azureEdgeDeviceId}?api-version=2020-05-31-preview";
 
-            await client.PatchAsync(uri, content);
+            await client.PatchAsync(uri, content, CancellationToken.None);
         }
         
         /// <summary>

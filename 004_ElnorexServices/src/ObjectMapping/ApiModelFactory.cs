@@ -11,6 +11,17 @@ using Api = Elnorex.Models.Api;
 using Operational = Elnorex.Models.Operational;
 using Container = Elnorex.Models.Api.Container;
 using Comparator = Elnorex.Services.ObjectMapping.GroupNameComparator;
+using Customer = Elnorex.Models.Operational.Customer;
+using DashboardItem = Elnorex.Models.Operational.DashboardItem;
+using Device = Elnorex.Models.Operational.Device;
+using DeviceSchedule = Elnorex.Models.Operational.DeviceSchedule;
+using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
+using DeviceTimer = Elnorex.Models.Operational.DeviceTimer;
+using ParticleDevice = Elnorex.Models.Operational.ParticleDevice;
+using ProductInventory = Elnorex.Models.Operational.ProductInventory;
+using RuleGroup = Elnorex.Models.Operational.RuleGroup;
+using Sensor = Elnorex.Models.Operational.Sensor;
+using SensorAlert = Elnorex.Models.Operational.SensorAlert;
 
 namespace Elnorex.Services.ObjectMapping
 {

@@ -19,6 +19,10 @@ using MotorControl = Elnorex.Models.Operational.MotorControl;
 using ProductInventory = Elnorex.Models.Operational.ProductInventory;
 using RuleGroup = Elnorex.Models.Operational.RuleGroup;
 using SensorAlert = Elnorex.Models.Operational.SensorAlert;
+using Customer = Elnorex.Models.Operational.Customer;
+using Dashboard = Elnorex.Models.Operational.Dashboard;
+using Device = Elnorex.Models.Operational.Device;
+using Sensor = Elnorex.Models.Operational.Sensor;
 
 namespace Elnorex.Services.ObjectMapping
 {

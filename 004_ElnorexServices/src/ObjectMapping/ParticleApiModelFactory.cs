@@ -2,6 +2,11 @@ using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using System.Collections.Generic;
 using System.Linq;
+using Device = Elnorex.Models.Operational.Device;
+using DeviceSchedule = Elnorex.Models.Operational.DeviceSchedule;
+using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
+using DeviceTimer = Elnorex.Models.Operational.DeviceTimer;
+using ParticleDevice = Elnorex.Models.Api.ParticleDevice;
 
 namespace Elnorex.Services.ObjectMapping
 {

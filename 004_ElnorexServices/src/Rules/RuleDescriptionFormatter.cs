@@ -5,6 +5,7 @@ using Elnorex.Models.Operational;
 using Elnorex.Mobile.Areas.Rules.Services;
 using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.Resources;
+using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
 
 namespace Elnorex.Services.Rules
 {

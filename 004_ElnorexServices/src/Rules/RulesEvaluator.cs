@@ -6,6 +6,11 @@ using System.Linq;
 using Elnorex.Services.Resources;
 using Elnorex.Models.Api;
 using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Services.Rules
 {

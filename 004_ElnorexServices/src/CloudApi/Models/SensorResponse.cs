@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Services.CloudApi.Models
 {

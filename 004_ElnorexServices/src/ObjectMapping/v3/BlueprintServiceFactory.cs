@@ -4,6 +4,10 @@ using System.Linq;
 using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Models.Operational.Setpoint;
+using DeviceSchedule = Elnorex.Models.Operational.DeviceSchedule;
+using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
+using DeviceTimer = Elnorex.Models.Operational.DeviceTimer;
+using Sensor = Elnorex.Models.Operational.Sensor;
 
 namespace Elnorex.Services.ObjectMapping.v3;
 

@@ -7,6 +7,12 @@ using Elnorex.Models.Operational;
 using Elnorex.Models.Operational.Setpoint;
 using Elnorex.Services.ObjectMapping.Native;
 using Elnorex.Models.FlatBuffers.v3.Module;
+using Device = Elnorex.Models.Operational.Device;
+using DeviceSchedule = Elnorex.Models.Operational.DeviceSchedule;
+using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
+using DeviceTimer = Elnorex.Models.Operational.DeviceTimer;
+using RuleGroup = Elnorex.Models.Operational.RuleGroup;
+using Sensor = Elnorex.Models.Operational.Sensor;
 
 namespace Elnorex.Services.ObjectMapping.v3
 {
