@@ -1,0 +1,44 @@
+using System.Globalization;
+using Elnorex.Models.Operational;
+using Elnorex.Services;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    public class ServicesReadingsTests
+    {
+        [Theory]
+        [InlineData(UnitOfMeasure.Fahrenheit, UnitOfMeasure.Celsius, DataPointMetric.Temperature, 77, 25)]
+        [InlineData(UnitOfMeasure.Celsius, UnitOfMeasure.Fahrenheit, DataPointMetric.Temperature, 25, 77)]
+        [InlineData(UnitOfMeasure.Kpa, UnitOfMeasure.Millibars, DataPointMetric.VaporPressureDifficit, 1.2, 12)]
+        [InlineData(UnitOfMeasure.ElectricalConductivity, UnitOfMeasure.ParticlesPerMillion, DataPointMetric.TotalDissolvedSolids, 1.5, 750)]
+        [InlineData(UnitOfMeasure.ParticlesPerMillion, UnitOfMeasure.ElectricalConductivity, DataPointMetric.TotalDissolvedSolids, 750, 1.5)]
+        [InlineData(UnitOfMeasure.Lux, UnitOfMeasure.LyonLED450W, DataPointMetric.LightLevel, 20000, 330)]
+        public void ReadingsConvertBetweenTheDashboardUnits(UnitOfMeasure from, UnitOfMeasure to, DataPointMetric metric, double value, double expected)
+        {
+            Assert.Equal((decimal)expected, new SensorReadingConverter().GetConvertedValue((decimal)value, from, to, metric));
+        }
+
+        [Theory]
+        [InlineData(UnitOfMeasure.Celsius, 77, "25.0 °C")]
+        [InlineData(UnitOfMeasure.Fahrenheit, 77, "77.0 °F")]
+        public void TemperatureSensorShowsInTheUsersUnit(UnitOfMeasure userUnit, double reading, string shown)
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            var formatter = new SensorReadingFormatter(new SensorReadingConverter(userUnit));
+
+            Assert.Equal(shown, formatter.ConvertAndFormat((decimal)reading, ParticleSensor.Temperature));
+        }
+
+        [Theory]
+        [InlineData(UnitOfMeasure.kPa, 1.234, "1.23 kPa")]
+        [InlineData(UnitOfMeasure.Binary, 1, "FULL")]
+        [InlineData(UnitOfMeasure.OnOff, 0, "OFF")]
+        public void ReadingIsRoundedToItsUnitOrNamedWhenOnOff(UnitOfMeasure unit, double reading, string shown)
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
+            Assert.Equal(shown, new SensorReadingFormatter(new SensorReadingConverter()).Format((decimal)reading, unit));
+        }
+    }
+}
