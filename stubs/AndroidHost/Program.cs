@@ -1,0 +1,58 @@
+// Stands in for Android's launcher and screen: starts the app's MainActivity (create, start, resume), runs the main
+// thread, prints each page the app shows and each dialog; each line typed answers the next dialog. Ends on Ctrl+C or
+// at the end of input.
+using System;
+using System.Threading;
+using Android.Host;
+using Android.OS;
+using Elnorex.Mobile.Droid.Blufi;
+
+namespace AndroidHost
+{
+    static class Program
+    {
+        const string MainActivity = "Elnorex.Mobile.Droid.MainActivity, Elnorex.Mobile.Droid";
+
+        static int Main()
+        {
+            var activityType = Type.GetType(MainActivity);
+            if (activityType == null)
+            {
+                Console.Error.WriteLine($"{MainActivity} is not built.");
+                return 1;
+            }
+
+            using (var stop = new CancellationTokenSource())
+            {
+                Console.CancelKeyPress += (sender, e) =>
+                {
+                    e.Cancel = true;
+                    stop.Cancel();
+                };
+                BlufiController.PlaceFromEnvironment();
+                try
+                {
+                    AndroidHostRuntime.Start(activityType);
+                    var mainThread = new Handler(Looper.MainLooper);
+                    new Thread(() =>
+                    {
+                        string line;
+                        while ((line = Console.ReadLine()) != null)
+                        {
+                            AndroidHostRuntime.Answers.Enqueue(line);
+                            mainThread.PostDelayed(() => AndroidHostRuntime.CurrentActivity?.OnUserInteraction(), 0);
+                        }
+                        stop.Cancel();
+                    }) { IsBackground = true }.Start();
+                    AndroidHostRuntime.Run(stop.Token);
+                }
+                catch (Exception e)
+                {
+                    AndroidHostRuntime.Print("[crash] " + e);
+                    return 1;
+                }
+            }
+            return 0;
+        }
+    }
+}
