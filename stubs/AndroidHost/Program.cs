@@ -1,6 +1,6 @@
-// Stands in for Android's launcher and screen: starts the app's MainActivity (create, start, resume), runs the main
-// thread, prints each page the app shows and each dialog; each line typed answers the next dialog. Ends on Ctrl+C or
-// at the end of input.
+// Stands in for Android's launcher and screen: starts the app's MainActivity (create, start, resume; an argument is the
+// link it is opened with), runs the main thread, prints each page the app shows and each dialog; each line typed
+// answers the next dialog. Ends on Ctrl+C or at the end of input.
 using System;
 using System.Threading;
 using Android.Host;
@@ -13,7 +13,7 @@ namespace AndroidHost
     {
         const string MainActivity = "Elnorex.Mobile.Droid.MainActivity, Elnorex.Mobile.Droid";
 
-        static int Main()
+        static int Main(string[] args)
         {
             var activityType = Type.GetType(MainActivity);
             if (activityType == null)
@@ -32,7 +32,7 @@ namespace AndroidHost
                 BlufiController.PlaceFromEnvironment();
                 try
                 {
-                    AndroidHostRuntime.Start(activityType);
+                    AndroidHostRuntime.Start(activityType, args.Length > 0 ? args[0] : null);
                     var mainThread = new Handler(Looper.MainLooper);
                     new Thread(() =>
                     {

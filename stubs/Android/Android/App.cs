@@ -25,7 +25,7 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
-        public bool IsFinishing { get; private set; }
+        internal bool IsFinishing { get; private set; }
 
         internal int ContentView { get; private set; }
 

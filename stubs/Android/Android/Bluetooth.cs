@@ -108,7 +108,7 @@ namespace Android.Bluetooth
             this.callback = callback;
         }
 
-        public BluetoothDevice Device { get; }
+        internal BluetoothDevice Device { get; }
 
         public IList<BluetoothGattService> Services => discovered ? Device.Services : new List<BluetoothGattService>();
 

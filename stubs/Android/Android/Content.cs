@@ -73,7 +73,7 @@ namespace Android.Content
         }
 
         /// <summary>Delivers the intent, on the main thread, to every receiver registered for its action.</summary>
-        public void SendBroadcast(Intent intent)
+        internal void SendBroadcast(Intent intent)
         {
             List<BroadcastReceiver> targets;
             lock (receivers)
@@ -94,7 +94,7 @@ namespace Android.Content
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 
-        public Intent(string action)
+        internal Intent(string action)
         {
             Action = action;
         }
@@ -104,7 +104,7 @@ namespace Android.Content
             ActivityType = type ?? throw new ArgumentNullException(nameof(type));
         }
 
-        public string Action { get; }
+        internal string Action { get; }
 
         internal Type ActivityType { get; }
 

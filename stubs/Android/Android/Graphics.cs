@@ -14,7 +14,7 @@ namespace Android.Graphics
             AssetPath = assetPath;
         }
 
-        public string AssetPath { get; }
+        internal string AssetPath { get; }
 
         public static Typeface CreateFromAsset(AssetManager mgr, string path)
         {

@@ -13,12 +13,10 @@ namespace Android.Net
     {
         readonly string text;
 
-        Uri(string text)
+        internal Uri(string text)
         {
-            this.text = text;
+            this.text = text ?? throw new ArgumentNullException(nameof(text));
         }
-
-        public static Uri Parse(string uriString) => new Uri(uriString ?? throw new ArgumentNullException(nameof(uriString)));
 
         public override string ToString() => text;
     }
@@ -147,8 +145,7 @@ namespace Android.Net
             return true;
         }
 
-        /// <summary>The network the process is bound to, if any.</summary>
-        public Network BoundNetwork => processNetwork;
+        public Network BoundNetworkForProcess => processNetwork;
 
         /// <summary>
         /// Asks for a network. For a Wi-Fi network in range the user's approval is taken as given and the phone joins it;
@@ -164,7 +161,7 @@ namespace Android.Net
                     var network = new Network(ConnectivityType.Wifi, "\"" + ssid + "\"");
                     lock (requests)
                         requests[networkCallback] = network;
-                    Android.Host.AndroidHostRuntime.Print($"[wifi] joined {ssid} for the app");
+                    Android.Host.AndroidHostRuntime.Print($"[wifi] joined \"{ssid}\" for the app");
                     networkCallback.OnAvailable(network);
                 }
                 else
@@ -274,6 +271,7 @@ namespace Android.Net.Wifi
     {
         public const string ScanResultsAvailableAction = "android.net.wifi.SCAN_RESULTS";
 
+        readonly List<WifiConfiguration> saved = new List<WifiConfiguration>();
         int nextNetworkId;
         WifiConfiguration connected;
 
@@ -292,7 +290,8 @@ namespace Android.Net.Wifi
 
         public IList<ScanResult> ScanResults { get; private set; } = new List<ScanResult>();
 
-        public IList<WifiConfiguration> ConfiguredNetworks { get; } = new List<WifiConfiguration>();
+        /// <summary>A copy of the saved networks' list, as a device hands out.</summary>
+        public IList<WifiConfiguration> ConfiguredNetworks => saved.ToList();
 
         public WifiInfo ConnectionInfo => new WifiInfo(connected?.NetworkId ?? -1);
 
@@ -313,7 +312,7 @@ namespace Android.Net.Wifi
             if (string.IsNullOrEmpty(config?.Ssid))
                 return -1;
             config.NetworkId = nextNetworkId++;
-            ConfiguredNetworks.Add(config);
+            saved.Add(config);
             return config.NetworkId;
         }
 
@@ -328,7 +327,7 @@ namespace Android.Net.Wifi
                 return false;
             if (attemptConnect)
             {
-                foreach (var other in ConfiguredNetworks.Where(c => c != config))
+                foreach (var other in saved.Where(c => c != config))
                     other.StatusField = WifiStatus.Disabled;
                 Join(config);
             }
@@ -344,7 +343,7 @@ namespace Android.Net.Wifi
                 return false;
             if (config == connected)
                 Disconnect();
-            return ConfiguredNetworks.Remove(config);
+            return saved.Remove(config);
         }
 
         public bool Disconnect()
@@ -365,14 +364,14 @@ namespace Android.Net.Wifi
         {
             if (connected == null)
             {
-                var config = ConfiguredNetworks.FirstOrDefault(c => c.StatusField == WifiStatus.Enabled && InRange(c));
+                var config = saved.FirstOrDefault(c => c.StatusField == WifiStatus.Enabled && InRange(c));
                 if (config != null)
                     Join(config);
             }
             return true;
         }
 
-        WifiConfiguration Find(int netId) => ConfiguredNetworks.FirstOrDefault(c => c.NetworkId == netId);
+        WifiConfiguration Find(int netId) => saved.FirstOrDefault(c => c.NetworkId == netId);
 
         bool InRange(WifiConfiguration config) => NetworksInRange.Contains(config.Ssid.Trim('"'));
 

@@ -72,13 +72,7 @@ namespace Android.OS
             SynchronizationContext.SetSynchronizationContext(main.context);
         }
 
-        public static Looper MyLooper()
-        {
-            var looper = MainLooper;
-            return looper.Thread == Thread.CurrentThread ? looper : null;
-        }
-
-        public Thread Thread { get; }
+        internal Thread Thread { get; }
 
         internal void Post(Action action, long delayMillis)
         {
@@ -187,7 +181,7 @@ namespace Android.OS
             Uuid = uuid;
         }
 
-        public Guid Uuid { get; }
+        internal Guid Uuid { get; }
 
         /// <summary>Parses a UUID string; a malformed one throws, as on a device.</summary>
         public static ParcelUuid FromString(string uuid)
@@ -200,15 +194,12 @@ namespace Android.OS
     {
         public const int DefaultAmplitude = -1;
 
-        VibrationEffect(long milliseconds, int amplitude)
+        VibrationEffect(long milliseconds)
         {
             Milliseconds = milliseconds;
-            Amplitude = amplitude;
         }
 
-        public long Milliseconds { get; }
-
-        public int Amplitude { get; }
+        internal long Milliseconds { get; }
 
         public static VibrationEffect CreateOneShot(long milliseconds, int amplitude)
         {
@@ -216,7 +207,7 @@ namespace Android.OS
                 throw new ArgumentException("Timing must be positive.", nameof(milliseconds));
             if (amplitude != DefaultAmplitude && (amplitude < 1 || amplitude > 255))
                 throw new ArgumentException("Amplitude must be between 1 and 255, or DefaultAmplitude.", nameof(amplitude));
-            return new VibrationEffect(milliseconds, amplitude);
+            return new VibrationEffect(milliseconds);
         }
     }
 
@@ -233,7 +224,7 @@ namespace Android.OS
 
     public class VibratorManager : Java.Lang.Object
     {
-        public VibratorManager(Vibrator defaultVibrator)
+        internal VibratorManager(Vibrator defaultVibrator)
         {
             DefaultVibrator = defaultVibrator;
         }

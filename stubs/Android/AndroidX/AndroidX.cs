@@ -32,10 +32,7 @@ namespace AndroidX.DrawerLayout.Widget
 
         public DrawerLayout(Context context)
         {
-            Context = context;
         }
-
-        public Context Context { get; }
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {

@@ -31,23 +31,26 @@ namespace Android.Host
         /// <summary>The activity in front.</summary>
         public static Activity CurrentActivity => activities.LastOrDefault();
 
-        /// <summary>False once the app has quit or closed its last activity.</summary>
-        public static bool IsRunning => !quit;
-
         public static void Print(string line)
         {
             lock (printing)
                 Out.WriteLine(line);
         }
 
-        /// <summary>Starts the app's process on the calling thread, which becomes its main thread, and launches the activity.</summary>
-        public static Activity Start(Type activityType)
+        /// <summary>
+        /// Starts the app's process on the calling thread, which becomes its main thread, and launches the activity
+        /// (with the link it was opened with, if any).
+        /// </summary>
+        public static Activity Start(Type activityType, string data = null)
         {
             Looper.PrepareMainLooper();
             activities.Clear();
             CurrentPage = null;
             quit = false;
-            return Launch(new Intent(Android.App.Application.Context, activityType));
+            var intent = new Intent(Android.App.Application.Context, activityType);
+            if (data != null)
+                intent.Data = new Android.Net.Uri(data);
+            return Launch(intent);
         }
 
         /// <summary>Runs the next main-thread message once due, waiting up to <paramref name="wait"/>; false if none ran.</summary>

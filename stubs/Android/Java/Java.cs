@@ -6,17 +6,12 @@ using System.Text;
 
 namespace Java.Lang
 {
-    /// <summary>Base of every Java peer: a .NET object here, with the IDisposable the peers carry.</summary>
+    /// <summary>Base of every Java peer: a .NET object here; disposing it lets go of the (absent) Java side.</summary>
     public class Object : global::Android.Runtime.IJavaObject, IDisposable
     {
-        public bool IsDisposed { get; private set; }
+        internal bool IsDisposed { get; private set; }
 
         public void Dispose()
-        {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing)
         {
             IsDisposed = true;
         }
@@ -49,19 +44,14 @@ namespace Java.Util
     /// <summary>java.util.Locale over the .NET culture of the same name.</summary>
     public sealed class Locale : Java.Lang.Object
     {
-        public Locale(CultureInfo culture)
+        Locale(CultureInfo culture)
         {
             Culture = culture;
         }
 
         public static Locale Default => new Locale(CultureInfo.CurrentCulture);
 
-        public CultureInfo Culture { get; }
-
-        public override string ToString()
-        {
-            return Culture.Name.Replace('-', '_');
-        }
+        internal CultureInfo Culture { get; }
     }
 
     /// <summary>java.util.Calendar: a lenient Gregorian date and time (month 0-based; out-of-range fields roll over).</summary>
@@ -69,7 +59,7 @@ namespace Java.Util
     {
         public static Calendar Instance => new Calendar { Time = DateTime.Now };
 
-        public DateTime Time { get; private set; }
+        internal DateTime Time { get; private set; }
 
         public void Set(int year, int month, int date, int hourOfDay, int minute, int second)
         {
@@ -90,11 +80,6 @@ namespace Java.Util
             if (bitIndex >= bits.Length)
                 bits.Length = bitIndex + 1;
             bits[bitIndex] = true;
-        }
-
-        public bool Get(int bitIndex)
-        {
-            return bitIndex < bits.Length && bits[bitIndex];
         }
     }
 }
