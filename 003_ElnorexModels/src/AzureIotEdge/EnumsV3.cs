@@ -11,13 +11,20 @@ namespace Elnorex.Models.AzureIotEdge
         Public = 5
     }
 
+    /// <summary>
+    /// Assistant (the standard Core), BacnetMstp and Returns (the room controller) are other names
+    /// of Core, CoreMstp and RoomController, by their deployment rings.
+    /// </summary>
     [System.Serializable]
     public enum AzureIotEdgeProduct
     {
         None = 0,
         Core = 1,
+        Assistant = Core,
         CoreMstp = 2,
+        BacnetMstp = CoreMstp,
         RevPi = 3,
-        RoomController = 4
+        RoomController = 4,
+        Returns = RoomController
     }
 }

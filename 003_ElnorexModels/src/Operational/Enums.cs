@@ -1,23 +1,12 @@
 /*
- * Operational choices for stored data resolution and retention, day/night windows, device roles
- * and lockable settings.
+ * Operational choices for stored data retention and device roles. Data resolution, day/night
+ * windows and lockable settings have their own files (DataResolution.cs, DayNightOption.cs,
+ * CSPCopilotLocks.cs).
  */
 using System;
 
 namespace Elnorex.Models.Operational
 {
-	/// <summary>
-	/// ThreeMinute is 3, after AllAvailable (2), so numeric order does not match fineness. Compare
-	/// members by name, not with &lt; or &gt;.
-	/// </summary>
-	public enum DataResolution : byte
-	{
-		OneHour = 0,        
-        TenMinute = 1,        
-        AllAvailable = 2,       
-        ThreeMinute = 3
-	}
-
 	/// <summary>
 	/// Numbering is implicit, 0 to 3, so the default is Undefined.
 	/// </summary>
@@ -27,14 +16,6 @@ namespace Elnorex.Models.Operational
 		SixtyDays,
 		OneYear,
 		Unlimited
-	}
-
-	public enum DayNightOption : int
-	{
-		TwentyFourHours,
-		DayOnly,
-		NightOnly,
-		CustomTime
 	}
 
 	/// <summary>
@@ -84,20 +65,54 @@ namespace Elnorex.Models.Operational
 		LightBlueIntensity, 
 		LightGreenIntensity,
 		LightCoolIntensity,
-		LightWarmIntensity
-	}
+		LightWarmIntensity,
 
-	/// <summary>
-	/// These are bit flags, combined with |; for example, P1Interval | EcSteering is 5. None (0)
-	/// means no bit is set. A new member needs the next power of two, 16.
-	/// </summary>
-	[Flags]
-	public enum CSPCopilotLocks : int
-	{
-		None = 0,
-		P1Interval =  1,
-        P1Quantity = 2,
-		EcSteering = 4,
-		FieldCapacity = 8,
+		/// <summary>
+		/// Device roles of the Services and Mobile code, numbered from 42; fbDeviceType has none of
+		/// them.
+		/// </summary>
+		AeroChem = 42,
+		Aeroponics1 = 43,
+		Aeroponics2 = 44,
+		AirPump = 45,
+		AutomaticDrainValve = 46,
+		Battery = 47,
+		BloomLight30W = 48,
+		BloomLight80W = 49,
+		Chiller = 50,
+		Cooler = 51,
+		Doser = 52,
+		DosingPumpInlineModule = 53,
+		Drain = 54,
+		DrainValve = 55,
+		Ethylene = 56,
+		Exhaust = 57,
+		Fill = 58,
+		FillValve = 59,
+		GrowLight = 60,
+		GrowLight30W = 61,
+		GrowLight40W = 62,
+		GrowLight80W = 63,
+		GrowLight90W = 64,
+		GrowLight110W = 65,
+		GrowLight120W = 66,
+		GrowLight150W = 67,
+		GrowLight160W = 68,
+		GrowLight440W = 69,
+		GrowLight480W = 70,
+		GrowLight680W = 71,
+		GrowLight780W = 72,
+		InlineDosing = 73,
+		InterLighting = 74,
+		Io3 = 75,
+		Motor = 76,
+		MotorControl = 77,
+		Pump = 78,
+		SideLighting = 79,
+		SmartValve = 80,
+		Standard = 81,
+		SupplementalLight = 82,
+		Thermometer = 83,
+		TopLighting = 84
 	}
 }
