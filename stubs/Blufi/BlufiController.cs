@@ -57,13 +57,18 @@ namespace Elnorex.Mobile.Droid.Blufi
         static IEnumerable<string> Split(string variable) => (Environment.GetEnvironmentVariable(variable) ?? "")
             .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim());
 
+        /// <summary>Puts the controller within reach, in place of any device at its address.</summary>
         public BlufiController PlaceInRange()
         {
             lock (inRange)
                 inRange[Device.Address] = this;
             var devices = BluetoothAdapter.DefaultAdapter.DevicesInRange;
             lock (devices)
+            {
+                foreach (var other in devices.Where(d => d.Address == Device.Address).ToList())
+                    devices.Remove(other);
                 devices.Add(Device);
+            }
             return this;
         }
 
