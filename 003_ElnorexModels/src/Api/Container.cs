@@ -66,7 +66,7 @@ namespace Elnorex.Models.Api
         
         public bool SupportsMotorControlPositioning { get; set; } = false;
 
-        public ControllerFirmwareOptions FirmwareOptions { get; set; } = null;
+        public ControllerFirmwareOptions FirmwareOptions { get; set; }
 
         // IotEdgeFirmwareOptions
         public IotEdgeFirmwareOptions IotEdgeFirmwareOptions { get; set; } = null;

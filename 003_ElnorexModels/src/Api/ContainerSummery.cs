@@ -67,7 +67,7 @@ namespace Elnorex.Models.Api
             };
         }
 
-        public static ContainerSummery Generate(Container view)
+        public static ContainerSummery Generate(Operational.Container view)
         {
             var summary = new ContainerSummery
             {
@@ -164,7 +164,7 @@ namespace Elnorex.Models.Api
                 };
             }
 
-            public static ModuleSummary Generate(Module input)
+            public static ModuleSummary Generate(Operational.Module input)
             {
                 var summary = new ModuleSummary
                 {
@@ -192,7 +192,7 @@ namespace Elnorex.Models.Api
         {
             public Guid DeviceGuid { get; set; }
             public String DeviceName { get; set; }
-            public ParticleDevice ParticleDevice { get; set; }
+            public Operational.ParticleDevice ParticleDevice { get; set; }
             public DeviceType DeviceType { get; set; }
 
             public bool IsShared { get; set; }
@@ -209,7 +209,7 @@ namespace Elnorex.Models.Api
                 };
             }
 
-            public static DeviceSummary Generate(Device view)
+            public static DeviceSummary Generate(Operational.Device view)
             {
                 return new DeviceSummary
                 {
@@ -226,7 +226,7 @@ namespace Elnorex.Models.Api
         {
             public Guid SensorGuid { get; set; }
             public String SensorName { get; set; }
-            public ParticleSensor ParticleSensor { get; set; }
+            public Operational.ParticleSensor ParticleSensor { get; set; }
 
             public static SensorSummary Generate(ControllerModuleSensor_View view)
             {
@@ -238,7 +238,7 @@ namespace Elnorex.Models.Api
                 };
             }
 
-            public static SensorSummary Generate(Sensor view)
+            public static SensorSummary Generate(Operational.Sensor view)
             {
                 return new SensorSummary
                 {

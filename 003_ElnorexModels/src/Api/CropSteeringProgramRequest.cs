@@ -58,7 +58,7 @@ namespace Elnorex.Models.Api
         public string EmailAddresses { get; set; }
         public bool SendAlerts { get; set; }
 
-        public static CropSteeringProgram ToCropSteeringProgram(CropSteeringProgramRequest cropSteeringProgramRequest, RuleGroup ruleGroup, Sensor sensor, ICollection<RuleDevice> ruleDevices, DosingRecipe dosingRecipe)
+        public static CropSteeringProgram ToCropSteeringProgram(CropSteeringProgramRequest cropSteeringProgramRequest, Operational.RuleGroup ruleGroup, Operational.Sensor sensor, ICollection<RuleDevice> ruleDevices, Operational.DosingRecipe dosingRecipe)
         {
             var cropProgram = new CropSteeringProgram
             {

@@ -31,10 +31,10 @@ namespace Elnorex.Models.Api
             Description = particleSensor.ToDescription();
             SortId = particleSensor.GetSortId();
             AllowCalibrateToValue = particleSensor.AllowCalibrateToValue(firmwareVersion, calibrationTimestamp);
-            AllowManualAdjustment = particleSensor.AllowManualAdjustment(firmwareVersion, calibrationTimestamp);
+            AllowManualAdjustment = particleSensor.AllowManualAdjustment(firmwareVersion, calibrationTimestamp, null, false);
             AllowProportionalControl = particleSensor.AllowProportionalControl();
-            ManualAdjustmentRange = particleSensor.GetManualAdjustmentRange();
-            ManualAdjustmentStepValue = particleSensor.GetManualAdjustmentStepValue();
+            ManualAdjustmentRange = particleSensor.GetManualAdjustmentRange(null);
+            ManualAdjustmentStepValue = particleSensor.GetManualAdjustmentStepValue(null);
             IsBinary = particleSensor.IsBinary();
             IsEligibleForRules = particleSensor.IsEligibleForRules();
             IsTemperatureSensor = particleSensor.IsTemperatureSensor();

@@ -39,7 +39,7 @@ namespace Elnorex.Models.Api
             AllowsAggregation = productType.AllowsAggregation();
             HasMotorControlDevices = productType.HasMotorControlDevices();
             HasSensors = productType.HasSensors();
-            IsFixedDevice = productType.IsFixedDevice(inlineDosingEnabled);
+            IsFixedDevice = productType.IsFixedDevice(inlineDosingEnabled, Operational.ParticleDevice.None);
             IsLightingController = productType.IsLightingController();
             IsIrrigationControllerWithEc5 = productType.IsIrrigationControllerWithEc5();
             IsMultiDevice = productType.IsMultiDevice();

@@ -44,6 +44,6 @@ namespace Elnorex.Models.Api
         public String Name { get; set; }
         public Guid Guid { get; set; }
         public List<Operational.Sensor> Sensors { get; set; }
-        public List<Device> Devices { get; set; }
+        public List<Operational.Device> Devices { get; set; }
     }
 }

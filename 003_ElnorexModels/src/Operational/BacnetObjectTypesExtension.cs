@@ -37,7 +37,7 @@ namespace Elnorex.Models.Operational
             }
         }
 
-        public static BacnetObjectId? ToBacnetObject(string bacnetName)
+        public static BacnetObjectId? ToBacnetObject(this string bacnetName)
         {
             if (bacnetName == null)
             {

@@ -5,6 +5,8 @@ using Newtonsoft.Json;
 
 namespace Elnorex.Models.Api.v2.Rules
 {
+    using Container = Elnorex.Models.Operational.Container;
+
     public class RoomPageRulesResponse : RoomPageResponse
     {
         public IEnumerable<ManualTaskResponse> ManualTaskResponse { get; set; } = new List<ManualTaskResponse>();
