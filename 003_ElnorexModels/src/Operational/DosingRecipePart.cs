@@ -5,6 +5,8 @@ namespace Elnorex.Models.Operational
     /// </summary>
     public class DosingRecipePart : Entity
     {
+        public int DeviceId { get; set; }
+
         public decimal MillilitersPerGallon { get; set; }
 
         public bool ExcludeFromScale { get; set; }
