@@ -26,6 +26,14 @@ using DeviceTimer = Elnorex.Models.Api.DeviceTimer;
 using ProductInventory = Elnorex.Models.Api.ProductInventory;
 using RuleGroup = Elnorex.Models.Api.RuleGroup;
 using SensorAlert = Elnorex.Models.Api.SensorAlert;
+using DosingRecipe = Elnorex.Models.Api.DosingRecipe;
+using ManualTask = Elnorex.Models.Api.ManualTask;
+using Module = Elnorex.Models.Api.Module;
+using ModuleGroup = Elnorex.Models.Api.ModuleGroup;
+using MotorControl = Elnorex.Models.Api.MotorControl;
+using NestCameraSchedule = Elnorex.Models.Api.NestCameraSchedule;
+using JournalNote = Elnorex.Services.CloudApi.Models.JournalNote;
+using JournalImage = Elnorex.Services.CloudApi.Models.JournalImage;
 
 namespace Elnorex.Services.CloudApi
 {

@@ -11,6 +11,7 @@ using Elnorex.Models;
 using Elnorex.Models.Api;
 using Elnorex.Models.AzureIotEdge;
 using Elnorex.Models.Operational;
+using System.IO.BACnet;
 using Elnorex.Services.IotHubApi.Models;
 using Elnorex.Services.WebServices;
 using Elnorex.Web.CustomerPortal.Models;

@@ -22,6 +22,15 @@ using ProductInventory = Elnorex.Models.Operational.ProductInventory;
 using RuleGroup = Elnorex.Models.Operational.RuleGroup;
 using Sensor = Elnorex.Models.Operational.Sensor;
 using SensorAlert = Elnorex.Models.Operational.SensorAlert;
+using DosingRecipe = Elnorex.Models.Operational.DosingRecipe;
+using DosingRecipePart = Elnorex.Models.Operational.DosingRecipePart;
+using JournalImage = Elnorex.Models.Operational.JournalImage;
+using JournalNote = Elnorex.Models.Operational.JournalNote;
+using ManualTask = Elnorex.Models.Operational.ManualTask;
+using Module = Elnorex.Models.Operational.Module;
+using MotorControl = Elnorex.Models.Operational.MotorControl;
+using NestCameraSchedule = Elnorex.Models.Operational.NestCameraSchedule;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Services.ObjectMapping
 {
@@ -53,7 +62,7 @@ namespace Elnorex.Services.ObjectMapping
                                            IEnumerable<ManualTaskSql> manualTasks,
                                            IEnumerable<RuleScriptSql> ruleScripts,
                                            ControllerFirmwareOptions firmwareOptions = new ControllerFirmwareOptions(),
-                                           IotEdgeFirmwareOptions iotEdgeFirmwareOptions = new IotEdgeFirmwareOptions())
+                                           IotEdgeFirmwareOptions iotEdgeFirmwareOptions = null)
         {
             decimal? shutdownTemperature = null;
 
@@ -251,7 +260,7 @@ namespace Elnorex.Services.ObjectMapping
                 (bacNetValue, adjustedThrottle) = CalculateBacNetAndThrottle(schedule.DeviceSetpointOption, schedule.BacnetValue, schedule.Throttle);
             }
 
-            RuleDevice[] additionalDevices = schedule.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).Select(MergeWithSetpointValues).ToArray();
+            Operational.RuleDevice[] additionalDevices = schedule.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).Select(MergeWithSetpointValues).ToArray();
 
             TimeSpan startTime = schedule.StartTime;
             TimeSpan endTime = schedule.EndTime;
@@ -395,7 +404,7 @@ namespace Elnorex.Services.ObjectMapping
 
         public DeviceSensorTriggerResponse CreateDeviceSensorTrigger(DeviceSensorTrigger sensorTrigger)
         {
-            RuleDevice[] additionalDevices = sensorTrigger.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).ToArray();
+            Operational.RuleDevice[] additionalDevices = sensorTrigger.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).ToArray();
 
             ParticleSensor particleSensor = sensorTrigger.Sensor?.ParticleSensor ?? Operational.ParticleSensor.None;
             UnitOfMeasure? calibrationUnitOfMeasure = sensorTrigger.Sensor?.CalibrationUnitOfMeasure;
@@ -531,7 +540,7 @@ namespace Elnorex.Services.ObjectMapping
 
         public DeviceTimerResponse CreateDeviceTimer(DeviceTimer timer)
         {
-            RuleDevice[] additionalDevices = timer.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).ToArray();
+            Operational.RuleDevice[] additionalDevices = timer.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).ToArray();
 
             return new DeviceTimerResponse
             {
@@ -1259,7 +1268,7 @@ namespace Elnorex.Services.ObjectMapping
         }
 
         public static IList<ParticleDevice> GetAdditionalMultiDeviceModuleDevices(int moduleId, bool isMultiDeviceModule, Device primaryDevice, ParticleDevice particleDevice,
-                                                                                  ICollection<RuleDevice> additionalRuleDevices, out IList<int> additionalThrottles)
+                                                                                  ICollection<Operational.RuleDevice> additionalRuleDevices, out IList<int> additionalThrottles)
         {
             if (!isMultiDeviceModule || additionalRuleDevices.All(d => d.DeleteTimestamp.HasValue))
             {
@@ -1267,11 +1276,11 @@ namespace Elnorex.Services.ObjectMapping
                 return new List<ParticleDevice>();
             }
 
-            IEnumerable<RuleDevice> validRuleDevices = additionalRuleDevices.Where(d => !d.DeleteTimestamp.HasValue && d.Device.Module.ProductType.IsMultiDevice());
+            IEnumerable<Operational.RuleDevice> validRuleDevices = additionalRuleDevices.Where(d => !d.DeleteTimestamp.HasValue && d.Device.Module.ProductType.IsMultiDevice());
 
             if (primaryDevice.ModuleId == moduleId)
             {
-                RuleDevice[] ruleDevicesOnThisModule = validRuleDevices.Where(d => d.Device.ModuleId == primaryDevice.ModuleId).ToArray();
+                Operational.RuleDevice[] ruleDevicesOnThisModule = validRuleDevices.Where(d => d.Device.ModuleId == primaryDevice.ModuleId).ToArray();
 
                 additionalThrottles = ruleDevicesOnThisModule.Select(d => d.Throttle ?? -1).ToList();
 
@@ -1284,7 +1293,7 @@ namespace Elnorex.Services.ObjectMapping
 
             if (particleDevice == firstParticleDevice)
             {
-                RuleDevice[] ruleDevicesOnThisModule = validRuleDevices.Where(d => d.Device.ModuleId == moduleId && d.Device.ParticleDevice > firstParticleDevice).ToArray();
+                Operational.RuleDevice[] ruleDevicesOnThisModule = validRuleDevices.Where(d => d.Device.ModuleId == moduleId && d.Device.ParticleDevice > firstParticleDevice).ToArray();
 
                 additionalThrottles = ruleDevicesOnThisModule.Select(d => d.Throttle ?? -1).ToList();
 
@@ -1520,7 +1529,7 @@ namespace Elnorex.Services.ObjectMapping
             }
         }
 
-        RuleDevice MergeWithSetpointValues(RuleDevice ruleDevice)
+        Operational.RuleDevice MergeWithSetpointValues(Operational.RuleDevice ruleDevice)
         {
             ruleDevice.SetAdjustedThrottle(null);
 

@@ -1,5 +1,6 @@
 using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
+using EmailGroup = Elnorex.Models.Operational.EmailGroup;
 
 namespace Elnorex.Services.ObjectMapping
 {

@@ -15,8 +15,8 @@ namespace Elnorex.Services.ObjectMapping
 			var timers = device.DeviceTimers.Where(t => t.IsRuleActive()).Select(t => CreateTimer(flatBufferBuilder, t, isMultiDevice, device)).ToArray();
 
 			var deviceOffset = fbDevice.CreatefbDevice(flatBufferBuilder,
-				device.ParticleDevice,
-				device.DeviceType,
+				(fbParticleDevice)device.ParticleDevice,
+				(fbDeviceType)device.DeviceType,
 				device.DosingRatio ?? 0,
 				(float?)device.MaxGallonsPerHour ?? 0,
 				fbDevice.CreateSchedulesVector(flatBufferBuilder, schedules),
@@ -29,7 +29,7 @@ namespace Elnorex.Services.ObjectMapping
 		{
 			return fbMotorControlDevice.CreatefbMotorControlDevice(flatBufferBuilder,
 				flatBufferBuilder.CreateString(device.Module.SerialNumber),
-				device.ParticleDevice,
+				(fbParticleDevice)device.ParticleDevice,
 				(uint)duration.TotalSeconds);
 		}
 
@@ -43,7 +43,7 @@ namespace Elnorex.Services.ObjectMapping
 			var dosingRate = ApiModelFactory.GetDosingRecipeParts(device, dosingRecipeParts, additionalDevices, additionalThrottles, out var additionalInlineDosingRates);
 
 			var scheduleOffset = fbSchedule.CreatefbSchedule(flatBufferBuilder,
-				schedule.DaysOfWeek,
+				(fbDayOfWeek)schedule.DaysOfWeek,
 				(int)schedule.StartTime.TotalSeconds,
 				(int)schedule.EndTime.TotalSeconds,
 				primaryThrottle,
@@ -59,7 +59,7 @@ namespace Elnorex.Services.ObjectMapping
 		public static Offset<fbSensor> CreateSensor(FlatBufferBuilder flatBufferBuilder, Sensor sensor)
 		{
 			var flatBufferModel = fbSensor.CreatefbSensor(flatBufferBuilder,
-				sensor.ParticleSensor,
+				(fbParticleSensor)sensor.ParticleSensor,
 				sensor.CalibrationSlope2 ?? 0,
 				sensor.CalibrationSlope ?? 0,
 				sensor.CalibrationIntercept ?? 0,
@@ -78,10 +78,10 @@ namespace Elnorex.Services.ObjectMapping
 			var dosingRate = ApiModelFactory.GetDosingRecipeParts(device, dosingRecipeParts, additionalDevices, additionalThrottles, out var additionalInlineDosingRates);
 
 			var sensorTriggerOffset = fbSensorTrigger.CreatefbSensorTrigger(flatBufferBuilder,
-				sensorTrigger.DayNightOption,
+				(fbDayNightOption)sensorTrigger.DayNightOption,
 				flatBufferBuilder.CreateString(sensorTrigger.Sensor.Module.SerialNumber), 
-				sensorTrigger.Sensor.ParticleSensor,
-				sensorTrigger.ComparisonType,
+				(fbParticleSensor)sensorTrigger.Sensor.ParticleSensor,
+				(fbComparisonType)sensorTrigger.ComparisonType,
 				(float)sensorTrigger.Value, 
 				(float)sensorTrigger.ResetThreshold, 
 				(int)(sensorTrigger.MinimumDuration?.TotalSeconds ?? 0), 
@@ -111,7 +111,7 @@ namespace Elnorex.Services.ObjectMapping
 			var dosingRate = ApiModelFactory.GetDosingRecipeParts(device, dosingRecipeParts, additionalDevices, additionalThrottles, out var additionalInlineDosingRates);
 
 			var timerOffset = fbTimer.CreatefbTimer(flatBufferBuilder,
-				timer.DayNightOption,
+				(fbDayNightOption)timer.DayNightOption,
 				DateTimeProvider.GetUnixTimestamp(timer.StartTimestamp),
 				(int)(timer.StartTime?.TotalSeconds ?? 0), 
 				(int)(timer.EndTime?.TotalSeconds ?? 0),

@@ -6,6 +6,7 @@ using System.Linq;
 using Operational = Elnorex.Models.Operational;
 using HeatmapHistoryDevice = Elnorex.Models.Api.HeatmapHistoryDevice;
 using HeatmapHistorySensor = Elnorex.Models.Api.HeatmapHistorySensor;
+using DeviceStateChange = Elnorex.Models.Api.DeviceStateChange;
 
 namespace Elnorex.Services.ObjectMapping
 {

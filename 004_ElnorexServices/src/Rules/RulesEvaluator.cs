@@ -11,6 +11,7 @@ using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
 using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
 
 namespace Elnorex.Services.Rules
 {

@@ -119,7 +119,7 @@ namespace Elnorex.Services.CloudApi.Models
 
         public string[] GetEdgeDeviceIds()
         {
-            return ControllerMetadataResponse.GetEdgeDeviceIds(ControllerMetadata);
+            return ControllerMetadataResponse.GetEdgeDeviceIds(ControllerMetadata, null);
         }
 
         public Guid[] GetControllerIds()

@@ -102,7 +102,7 @@ namespace Elnorex.Services.ObjectMapping.v2
                 bacnetGateway = createBacnetGateway(_flatBuffersBuilder, module.BacnetGateway);
             }
 
-            var fbModule = Elnorex.Models.FlatBuffers.v2.Module.fbModule.CreatefbModule(_flatBuffersBuilder, productType,
+            var fbModule = Elnorex.Models.FlatBuffers.v2.Module.fbModule.CreatefbModule(_flatBuffersBuilder, (Models.FlatBuffers.v2.Module.fbProductType)productType,
                 _flatBuffersBuilder.CreateString(module.Container.DeviceId), _flatBuffersBuilder.CreateString(module.SerialNumber),
                 module.ExpansionIndex ?? 0, Models.FlatBuffers.v2.Module.fbModule.CreateSensorsVector(_flatBuffersBuilder, fbSensors),
                 Models.FlatBuffers.v2.Module.fbModule.CreateDevicesVector(_flatBuffersBuilder, fbDevices),
@@ -113,17 +113,17 @@ namespace Elnorex.Services.ObjectMapping.v2
                 Models.FlatBuffers.v2.Module.fbModule.CreateChildAggregateModulesVector(_flatBuffersBuilder, childAggregates),
                 Models.FlatBuffers.v2.Module.fbModule.CreateManualTasksVector(_flatBuffersBuilder, fbManualTasks.Where(s => s != null).Select(s => s.Value).ToArray()),
                 bacnetGateway, (ushort?)module.FlowRatePulsesPerGallon ?? 0,
-                Models.FlatBuffers.v2.Module.fbModule.CreateLinkedModulesVector(_flatBuffersBuilder, linkedModules), module.PumpType,
-                (Models.FlatBuffers.v2.Module.fbGrowMedium)(byte)module.GrowMedium, module.SoilECType,
+                Models.FlatBuffers.v2.Module.fbModule.CreateLinkedModulesVector(_flatBuffersBuilder, linkedModules), (Models.FlatBuffers.v2.Module.fbPumpType)module.PumpType,
+                (Models.FlatBuffers.v2.Module.fbGrowMedium)(byte)module.GrowMedium, (Models.FlatBuffers.v2.Module.fbSoilEcType)module.SoilECType,
                 (byte)module.LightMakeModel, _flatBuffersBuilder.CreateString(vendorName), (Models.FlatBuffers.v2.Module.fbParticleSensor)(byte)thermostatTempSource,
-                thermostatTempModuleProductType, _flatBuffersBuilder.CreateString(thermostatTempModuleSerial), (byte)module.DisplayUnitId);
+                (Models.FlatBuffers.v2.Module.fbProductType)thermostatTempModuleProductType, _flatBuffersBuilder.CreateString(thermostatTempModuleSerial), (byte)module.DisplayUnitId);
 
             _flatBuffersBuilder.Finish(fbModule.Value);
         }
 
         private static bool includeInControllerConfig(Sensor sensor)
         {
-            return sensor.IncludeInControllerConfig() || !String.IsNullOrWhiteSpace(sensor.BacnetSensor?.Name);
+            return sensor.IncludeInControllerConfig(true) || !String.IsNullOrWhiteSpace(sensor.BacnetSensor?.Name);
         }
 
         private static Offset<Models.FlatBuffers.v2.Module.fbBacnetGateway> createBacnetGateway(FlatBufferBuilder flatBuffersBuilder, BacnetGateway bacnetGateway)
@@ -224,7 +224,7 @@ namespace Elnorex.Services.ObjectMapping.v2
             }
 
             return Models.FlatBuffers.v2.Module.fbSchedule.CreatefbSchedule(_flatBuffersBuilder, Models.FlatBuffers.v2.Module.fbSchedule.CreateRuleDevicesVector(_flatBuffersBuilder, ruleDevices),
-                dosingRecipeId ?? 0, (DayOfWeek)schedule.DaysOfWeek, (int)schedule.StartTime.TotalSeconds,
+                dosingRecipeId ?? 0, (Models.FlatBuffers.v2.Module.fbDayOfWeek)schedule.DaysOfWeek, (int)schedule.StartTime.TotalSeconds,
                 (int)schedule.EndTime.TotalSeconds, schedule.ThrottleFadeIn ?? 0, schedule.ThrottleFadeOut ?? 0,
                 schedule.DosingRecipeId ?? 0);
         }
@@ -245,7 +245,7 @@ namespace Elnorex.Services.ObjectMapping.v2
                 sensor.BacnetSensor?.SupportsCovSubscription ?? false, flatBuffersBuilder.CreateString(sensor.SerialNumber ?? string.Empty),
                 Models.FlatBuffers.v2.Module.fbSensor.CreateAggregateFromSensorsVector(_flatBuffersBuilder, aggregateSensors),
                 (Models.FlatBuffers.v2.Module.fbUniversalInputType) sensor.UniversalInputType,
-                (Models.FlatBuffers.v2.Module.fbGrowMedium)sensor.GrowMedium, sensor.SoilECType);
+                (Models.FlatBuffers.v2.Module.fbGrowMedium)sensor.GrowMedium, (Models.FlatBuffers.v2.Module.fbSoilEcType)sensor.SoilECType);
         }
 
         private FBSensorTrigger? createSensorTrigger(Module module, DeviceSensorTrigger sensorTrigger)

@@ -13,6 +13,9 @@ using DeviceSensorTrigger = Elnorex.Models.Operational.DeviceSensorTrigger;
 using DeviceTimer = Elnorex.Models.Operational.DeviceTimer;
 using RuleGroup = Elnorex.Models.Operational.RuleGroup;
 using Sensor = Elnorex.Models.Operational.Sensor;
+using Module = Elnorex.Models.Operational.Module;
+using ManualTask = Elnorex.Models.Operational.ManualTask;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Services.ObjectMapping.v3
 {
@@ -68,7 +71,7 @@ namespace Elnorex.Services.ObjectMapping.v3
                 bacnetGatewayOffset = createBacnetGateway(flatBuffersBuilder, module.BacnetGateway);
             }
 
-            var offset3 = fbModule.CreatefbModule(_flatBuffersBuilder, productType,
+            var offset3 = fbModule.CreatefbModule(_flatBuffersBuilder, (fbProductType)productType,
                 _flatBuffersBuilder.CreateString(module.Container.DeviceId), _flatBuffersBuilder.CreateString(module.SerialNumber),
                 module.ExpansionIndex.GetValueOrDefault(),
                 fbModule.CreateSensorsVector(_flatBuffersBuilder, sensors),
@@ -82,12 +85,12 @@ namespace Elnorex.Services.ObjectMapping.v3
                 fbModule.CreateManualTasksVector(_flatBuffersBuilder, manualTasks.Where(s => s.HasValue).Select(s => s.Value).ToArray()),
                 bacnetGatewayOffset,
                 (ushort)(module.FlowRatePulsesPerGallon ?? 0),
-                fbModule.CreateLinkedModulesVector(flatBuffersBuilder, linkedModules), module.PumpType,
+                fbModule.CreateLinkedModulesVector(flatBuffersBuilder, linkedModules), (fbPumpType)module.PumpType,
                 (fbGrowMedium) module.GrowMedium,
-                module.SoilECType, (byte) module.LightMakeModel,
+                (fbSoilEcType)module.SoilECType, (byte) module.LightMakeModel,
                 _flatBuffersBuilder.CreateString(vendorProductName),
                 (fbParticleSensor) thermostateSourceSensor,
-                thermostateSourceModuleProductType,
+                (fbProductType)thermostateSourceModuleProductType,
                 _flatBuffersBuilder.CreateString(thermostateSourceModuleSerialNumber),
                 (byte)module.DisplayUnitId
             );
@@ -108,7 +111,7 @@ namespace Elnorex.Services.ObjectMapping.v3
                 return true;
             }
 
-            if (sensor.IncludeInControllerConfig() || !string.IsNullOrWhiteSpace(sensor.BacnetSensor?.Name))
+            if (sensor.IncludeInControllerConfig(true, true) || !string.IsNullOrWhiteSpace(sensor.BacnetSensor?.Name))
             {
                 return true;
             }
@@ -221,7 +224,7 @@ namespace Elnorex.Services.ObjectMapping.v3
             }
 
             return fbSchedule.CreatefbSchedule(_flatBuffersBuilder, fbSchedule.CreateRuleDevicesVector(_flatBuffersBuilder, ruleDevices.Select(x => createRuleDevice(x, schedule.RuleGroupId, setpointService)).ToArray()),
-                dosingRecipeIdForRule ?? 0, schedule.DaysOfWeek, (int)startTime.TotalSeconds, (int)endTime.TotalSeconds, throttleFadeIn ?? 0, throttleFadeOut ?? 0, schedule.DosingRecipeId ?? 0, schedule.Id,
+                dosingRecipeIdForRule ?? 0, (fbDayOfWeek)schedule.DaysOfWeek, (int)startTime.TotalSeconds, (int)endTime.TotalSeconds, throttleFadeIn ?? 0, throttleFadeOut ?? 0, schedule.DosingRecipeId ?? 0, schedule.Id,
                 fbSchedule.CreateSetpointsVector(_flatBuffersBuilder, scheduleSetpoints.Select(x => SetpointFactory.CreateSchedule(_flatBuffersBuilder, x, schedule, x.RuleDevices)).ToArray()));
         }
 
@@ -242,7 +245,7 @@ namespace Elnorex.Services.ObjectMapping.v3
             return fbSensor.CreatefbSensor(_flatBuffersBuilder, (fbParticleSensor)sensor.ParticleSensor,
                 sensor.CalibrationSlope2 ?? 0, sensor.CalibrationSlope ?? 0, sensor.CalibrationIntercept ?? 0, (byte?)sensor.CalibrationUnitOfMeasure ?? byte.MaxValue, (byte?)sensor.CalibrationDataPointMetric ?? byte.MaxValue,
                 flatBuffersBuilder.CreateString(sensor.BacnetSensor?.Name ?? string.Empty), sensor.CalibrationTemperature ?? 0, sensor.BacnetSensor?.SupportsCovSubscription ?? false, flatBuffersBuilder.CreateString(sensor.SerialNumber ?? string.Empty),
-                fbSensor.CreateAggregateFromSensorsVector(_flatBuffersBuilder, aggregateFromSensors), (fbUniversalInputType)sensor.UniversalInputType, (fbGrowMedium)sensor.GrowMedium, sensor.SoilECType, fbSensor.CreateDliResetTimesVector(flatBuffersBuilder, timeSeriesSetpoints), room?.Id ?? 0);
+                fbSensor.CreateAggregateFromSensorsVector(_flatBuffersBuilder, aggregateFromSensors), (fbUniversalInputType)sensor.UniversalInputType, (fbGrowMedium)sensor.GrowMedium, (fbSoilEcType)sensor.SoilECType, fbSensor.CreateDliResetTimesVector(flatBuffersBuilder, timeSeriesSetpoints), room?.Id ?? 0);
         }
 
         private Offset<fbSensorTrigger>? createSensorTrigger(Module module, DeviceSensorTrigger sensorTrigger, BlueprintServiceFactory setpointService)

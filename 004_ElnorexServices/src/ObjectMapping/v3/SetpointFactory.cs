@@ -23,7 +23,7 @@ namespace Elnorex.Services.ObjectMapping.v3
                 (int) setpoint.StartTime.TotalSeconds,
                 (int) setpoint.EndTime.TotalSeconds,
                 setpoint.DosingRecipeId ?? schedule.DosingRecipeId.GetValueOrDefault(),
-                setpoint.DaysOfWeek,
+                (fbDayOfWeek)setpoint.DaysOfWeek,
                 setpoint.ThrottleFadeIn ?? schedule.ThrottleFadeIn.GetValueOrDefault(),
                 setpoint.ThrottleFadeOut ?? schedule.ThrottleFadeOut.GetValueOrDefault(),
                 fbScheduleSetpoint.CreateRuleDevicesVector(builder, ruleDeviceOffsets));
