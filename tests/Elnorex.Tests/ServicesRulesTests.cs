@@ -10,6 +10,7 @@ using Xunit;
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
 using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
