@@ -192,7 +192,7 @@ namespace Elnorex.Models.Api
         {
             public Guid DeviceGuid { get; set; }
             public String DeviceName { get; set; }
-            public ParticleDevice ParticleDevice { get; set; }
+            public Operational.ParticleDevice ParticleDevice { get; set; }
             public DeviceType DeviceType { get; set; }
 
             public bool IsShared { get; set; }
@@ -226,7 +226,7 @@ namespace Elnorex.Models.Api
         {
             public Guid SensorGuid { get; set; }
             public String SensorName { get; set; }
-            public ParticleSensor ParticleSensor { get; set; }
+            public Operational.ParticleSensor ParticleSensor { get; set; }
 
             public static SensorSummary Generate(ControllerModuleSensor_View view)
             {

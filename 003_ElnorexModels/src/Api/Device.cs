@@ -10,7 +10,7 @@ namespace Elnorex.Models.Api
     public Guid ModuleId { get; set; }
 
     [Required]
-    public ParticleDevice ParticleDevice { get; set; }
+    public Operational.ParticleDevice ParticleDevice { get; set; }
 
     [Required]
     public DeviceType DeviceType { get; set; }

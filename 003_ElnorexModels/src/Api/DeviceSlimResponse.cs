@@ -14,7 +14,7 @@ namespace Elnorex.Models.Api
     public string Name { get; set; }
 
     [Required]
-    public ParticleDevice ParticleDevice { get; set; }
+    public Operational.ParticleDevice ParticleDevice { get; set; }
 
     [Required]
     public DeviceType DeviceType { get; set; }

@@ -8,7 +8,7 @@ namespace Elnorex.Models.Api
   {
     public Guid DeviceId { get; set; }
     public string Name { get; set; }
-    public ParticleDevice ParticleDevice { get; set; }
+    public Operational.ParticleDevice ParticleDevice { get; set; }
     public DeviceType DeviceType { get; set; }
     public DeviceState? State { get; set; }
     public byte? Throttle { get; set; }

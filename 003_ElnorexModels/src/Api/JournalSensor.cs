@@ -14,7 +14,7 @@ namespace Elnorex.Models.Api
 
         public string Name { get; set; }
 
-        public ParticleSensor ParticleSensor { get; set; }
+        public Operational.ParticleSensor ParticleSensor { get; set; }
 
         public DataPointMetric Metric { get; set; }
 

@@ -33,7 +33,7 @@ namespace Elnorex.Models.Api
         public string SensorName { get; set; }
         public string ShortSensorName { get; set; }
         public string AbbreviatedReadingField { get; set; }
-        public ParticleSensor ParticleSensor { get; set; }
+        public Operational.ParticleSensor ParticleSensor { get; set; }
         public DataPointMetric? CalibrationDataPointMetric { get; set; }
         public UnitOfMeasure? CalibrationUnitOfMeasure { get; set; }
         public decimal? Value { get; set; }
@@ -47,7 +47,7 @@ namespace Elnorex.Models.Api
     {
         public Guid DeviceId { get; set; }
         public string DeviceName { get; set; }
-        public ParticleDevice ParticleDevice { get; set; }
+        public Operational.ParticleDevice ParticleDevice { get; set; }
         public bool? IsManual { get; set; }
         public bool? State { get; set; }
         public int? Throttle { get; set; }

@@ -24,7 +24,7 @@ namespace Elnorex.Models.Api.v2
 
         public string DeviceTypeLabel { get; set; }
 
-        public ParticleDevice ParticleDevice { get; set; }
+        public Operational.ParticleDevice ParticleDevice { get; set; }
 
         public byte? DosingRatio { get; set; }
         public decimal? MaxGallonsPerHour { get; set; }
