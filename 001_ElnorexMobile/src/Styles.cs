@@ -76,6 +76,8 @@ namespace Elnorex.Mobile
 
         public static readonly Color DortaDexWhite = ApplicationSettings.DortaDexWhiteColour;
         public static readonly Color DortaDexBlack = ApplicationSettings.DortaDexBlackColour;
+        public static readonly Color GrowLinkWhite = DortaDexWhite;
+        public static readonly Color GrowLinkBlack = DortaDexBlack;
         public static readonly Color TabBackgroundColor = ApplicationSettings.TabBackgroundColor;
         public static readonly Color TabSelectColor = ApplicationSettings.TabSelectColor;
         public static readonly Color AccentColour = ApplicationSettings.AccentColour;

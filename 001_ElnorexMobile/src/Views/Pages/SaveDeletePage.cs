@@ -72,7 +72,7 @@ namespace Elnorex.Mobile.Views.Pages
             if (IncludeSaveToolbarItem)
             {
                 _saveToolbarItem = new ToolbarItem { Order = ToolbarItemOrder.Primary, Priority = 0 };
-                _saveToolbarItem.SetBinding(MenuItem.TextProperty, new Binding("SaveToolbarItemText", fallbackValue: "Save", targetNullValue: "Save"));
+                _saveToolbarItem.SetBinding(MenuItem.TextProperty, new Binding("SaveToolbarItemText") { FallbackValue = "Save", TargetNullValue = "Save" });
                 _saveToolbarItem.SetBinding(MenuItem.CommandProperty, "SaveCommand");
                 ToolbarItems.Add(_saveToolbarItem);
             }

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static Elnorex.Mobile.Services.IManualTasksUpdater;
+using static Elnorex.Mobile.Areas.Dashboard.Services.IManualTasksUpdater;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

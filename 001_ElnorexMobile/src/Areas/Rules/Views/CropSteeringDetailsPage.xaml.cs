@@ -15,7 +15,7 @@ using Elnorex.Services;
 using Elnorex.Services.Rules;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Styles = Elnorex.Mobile.Resources.Styles;
+using Styles = Elnorex.Mobile.Styles;
 
 namespace Elnorex.Mobile.Areas.Rules.Views
 {
