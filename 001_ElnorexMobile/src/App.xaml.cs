@@ -28,6 +28,7 @@ using Elnorex.Services;
 using Elnorex.Models.Api;
 using Elnorex.Mobile.Views.Pages;
 using Elnorex.Mobile.Resources;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile
 {

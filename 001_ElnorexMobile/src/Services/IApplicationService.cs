@@ -8,6 +8,7 @@ using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Services
 {

@@ -6,6 +6,8 @@ using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Services
 {

@@ -9,6 +9,7 @@ using Elnorex.Mobile.Annotations;
 using Elnorex.Models.Api;
 using Elnorex.Services.CloudApi.Models;
 using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
 
 namespace Elnorex.Mobile.Services
 {

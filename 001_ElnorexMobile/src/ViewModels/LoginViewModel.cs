@@ -14,6 +14,7 @@ using Elnorex.Services.CloudApi.Models;
 using OneSignalSDK.Xamarin;
 using Xamarin.Forms;
 using Elnorex.Mobile.Resources;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.ViewModels
 {

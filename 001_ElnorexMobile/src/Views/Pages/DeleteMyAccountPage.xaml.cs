@@ -7,6 +7,7 @@ using Elnorex.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using iOS = Xamarin.Forms.PlatformConfiguration.iOS;
 
 namespace Elnorex.Mobile.Views.Pages
 {

@@ -15,6 +15,7 @@ using Elnorex.Mobile.Areas.Cameras.Views;
 using Elnorex.Mobile.Areas.Dashboard.Views;
 using Elnorex.Mobile.Areas.Rules.Views;
 using Page = Xamarin.Forms.Page;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Views.Pages
 {

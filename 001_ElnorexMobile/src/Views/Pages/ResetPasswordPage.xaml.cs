@@ -3,6 +3,7 @@ using Xamarin.Forms.PlatformConfiguration;
 
 using Elnorex.Mobile.Services;
 using Elnorex.Mobile.ViewModels;
+using iOSSpecific = Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace Elnorex.Mobile.Views.Pages
 {

@@ -40,7 +40,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Services
             // Sending an argument is optional, so set it to null.
             try
             {
-                await _cloudApiClient.PostControllerFunctionCall(serialNumber, "updateConfig", args: null);
+                await _cloudApiClient.PostControllerFunctionCall(serialNumber, "updateConfig", arguments: null);
             }
             catch (Exception exception)
             {

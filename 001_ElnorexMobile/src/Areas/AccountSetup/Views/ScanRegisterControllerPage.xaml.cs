@@ -12,6 +12,7 @@ using ZXing;
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 using Page = Xamarin.Forms.Page;
 using PermissionStatus = Xamarin.Essentials.PermissionStatus;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.AccountSetup.Views
 {

@@ -14,6 +14,7 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.NestApi.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Cameras.ViewModels
 {

@@ -14,6 +14,7 @@ using Elnorex.Models.Operational;
 using Elnorex.Mobile.Models;
 using Elnorex.Mobile.Areas.ControllerList.Models;
 using Elnorex.Models.Api;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
 {

@@ -9,6 +9,7 @@ using Elnorex.Mobile.ViewModels;
 using Elnorex.Models.Api;
 using Elnorex.Services.CloudApi;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
 {

@@ -7,6 +7,7 @@ using Elnorex.Mobile.Areas.ControllerList.ViewModels;
 using Elnorex.Models.Api;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.ControllerList.Views
 {

@@ -13,6 +13,8 @@ using Elnorex.Mobile.Views.JSBridge;
 using Elnorex.Models.Api;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using ListView = Xamarin.Forms.ListView;
+using iOS = Xamarin.Forms.PlatformConfiguration.iOS;
 
 namespace Elnorex.Mobile.Areas.ControllerList.Views
 {

@@ -12,6 +12,10 @@ using Elnorex.Models.Particle;
 using Elnorex.Services;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ParticleDevice = Elnorex.Models.Operational.ParticleDevice;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {
     public class DevicesDashboardService : IDevicesDashboardService

@@ -4,6 +4,8 @@ using Elnorex.Mobile.Areas.Dashboard.Models;
 using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static Elnorex.Mobile.Areas.Dashboard.Services.IManualTasksUpdater;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

@@ -9,6 +9,9 @@ using Elnorex.Mobile.Helpers;
 using Elnorex.Models.Api;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Xamarin.Forms.Device;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

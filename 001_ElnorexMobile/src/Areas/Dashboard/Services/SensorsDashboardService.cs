@@ -8,6 +8,8 @@ using Elnorex.Mobile.Services;
 using Elnorex.Models.Api;
 using Elnorex.Services;
 using Elnorex.Services.CloudApi.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Elnorex.Mobile.Services;
 using Elnorex.Services;
 using Elnorex.Models.Api;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

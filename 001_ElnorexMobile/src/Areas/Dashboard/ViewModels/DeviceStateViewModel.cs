@@ -10,6 +10,7 @@ using Elnorex.Models.Api;
 using Elnorex.Mobile.ViewModels;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

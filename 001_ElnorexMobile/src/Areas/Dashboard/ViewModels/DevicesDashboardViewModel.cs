@@ -8,6 +8,8 @@ using Elnorex.Services.CloudApi;
 using Xamarin.Forms;
 using Elnorex.Models.Api;
 using System.Linq;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

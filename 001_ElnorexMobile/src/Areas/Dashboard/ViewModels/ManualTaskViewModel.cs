@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

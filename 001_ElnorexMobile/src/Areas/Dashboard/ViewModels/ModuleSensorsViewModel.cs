@@ -13,6 +13,9 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Xamarin.Forms.Device;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

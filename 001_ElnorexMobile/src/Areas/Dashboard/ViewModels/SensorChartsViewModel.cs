@@ -14,6 +14,7 @@ using Elnorex.Services.CloudApi;
 using Telerik.XamarinForms.Chart;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

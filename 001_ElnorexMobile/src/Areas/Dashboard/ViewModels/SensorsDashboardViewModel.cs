@@ -12,6 +12,11 @@ using Elnorex.Services;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
 
 namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 {

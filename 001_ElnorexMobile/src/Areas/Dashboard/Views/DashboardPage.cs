@@ -22,6 +22,11 @@ using Elnorex.Models.Settings;
 using Elnorex.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Device = Xamarin.Forms.Device;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using ScrollView = Xamarin.Forms.ScrollView;
+using VisualElement = Xamarin.Forms.VisualElement;
+using iOS = Xamarin.Forms.PlatformConfiguration.iOS;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Views
 {

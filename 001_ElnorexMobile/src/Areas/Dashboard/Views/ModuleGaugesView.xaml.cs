@@ -20,6 +20,7 @@ using SensorReadingView = Elnorex.Mobile.Areas.Dashboard.Models.SensorReadingVie
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using Module = Elnorex.Services.CloudApi.Models.ModuleResponse;
 using Sensor = Elnorex.Services.CloudApi.Models.SensorResponse;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Views {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

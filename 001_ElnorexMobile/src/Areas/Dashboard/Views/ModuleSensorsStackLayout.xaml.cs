@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Views
 {

@@ -15,6 +15,7 @@ using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Views
 {

@@ -19,6 +19,7 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Mobile.Areas.Journal.ViewModels
 {

@@ -14,6 +14,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ChartDataPoint = Elnorex.Mobile.Models.ChartDataPoint;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Mobile.Areas.Journal.ViewModels
 {

@@ -18,6 +18,7 @@ using Elnorex.Models.Operational;
 using Elnorex.Services;
 using Xamarin.Forms;
 using Telerik.XamarinForms.Common;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Journal.Views
 {

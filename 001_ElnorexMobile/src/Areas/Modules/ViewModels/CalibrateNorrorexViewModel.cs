@@ -20,6 +20,7 @@ using Elnorex.Services;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels
 {

@@ -14,6 +14,8 @@ using Elnorex.Services.CloudApi.Models;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 using UnitOfMeasure = Elnorex.Models.Operational.UnitOfMeasure;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels
 {
@@ -406,7 +408,7 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
 
             try
             {
-                await _controllerService.PostFunctionCall(_controllerDeviceId, "updateConfig");
+                await _controllerService.PostFunctionCall(_controllerDeviceId, "updateConfig", null);
                 _sensor.CalibrationSlope = slope;
                 _sensor.CalibrationIntercept = intercept;
             }

@@ -12,6 +12,8 @@ using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 using Elnorex.Services;
+using Device = Xamarin.Forms.Device;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels
 {

@@ -14,6 +14,7 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
 	using System.Linq;
 	using System.Threading.Tasks;
 	using Xamarin.Forms;
+	using Device = Elnorex.Services.CloudApi.Models.Device;
 
 	internal class DeviceDetailsViewModel : BaseViewModel
 	{

@@ -13,6 +13,8 @@ using Elnorex.Services;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels {
     public class ScaleAnalogSensorPageViewModel :

@@ -12,6 +12,8 @@ using Elnorex.Services;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels
 {

@@ -2,6 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Elnorex.Models.Api;
 using Elnorex.Services.CloudApi.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Elnorex.Services.CloudApi.Models.Device;
+using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
 
 namespace Elnorex.Mobile.Areas.Rules.Services
 {

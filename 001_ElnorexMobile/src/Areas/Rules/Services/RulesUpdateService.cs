@@ -7,6 +7,8 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Sensor = Elnorex.Services.CloudApi.Models.Sensor;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Elnorex.Services.CloudApi.Models.Device;
 
 namespace Elnorex.Mobile.Areas.Rules.Services
 {
@@ -107,7 +109,7 @@ namespace Elnorex.Mobile.Areas.Rules.Services
         {
             try
             {
-                await _controllerService.PostFunctionCall(deviceIds, "updateConfig");
+                await _controllerService.PostFunctionCall(deviceIds, "updateConfig", null);
             }
             catch (Exception)
             {

@@ -16,6 +16,8 @@ using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.Rules;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorAlert = Elnorex.Models.Api.SensorAlert;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {
@@ -182,7 +184,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             {
                 if (_selectedFloatLevel == value) return;
                 _selectedFloatLevel = value;
-                BinaryReadingConverter.GetThreshold(value, ref _selectedComparisonType, ref _threshold);
+                BinaryReadingConverter.GetThreshold(value, out _selectedComparisonType, out _threshold);
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(SelectedComparisonType));
                 OnPropertyChanged(nameof(Threshold));

@@ -15,6 +15,9 @@ using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.Rules;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

@@ -16,6 +16,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using ErrorMessages = Elnorex.Mobile.Areas.Rules.Resources.ErrorMessages;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

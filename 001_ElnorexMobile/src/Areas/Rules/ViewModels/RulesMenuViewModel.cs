@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

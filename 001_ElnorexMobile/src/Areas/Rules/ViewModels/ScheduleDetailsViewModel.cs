@@ -10,6 +10,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceSchedule = Elnorex.Models.Api.DeviceSchedule;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

@@ -20,6 +20,9 @@ using Elnorex.Services.Device;
 using Elnorex.Services.Rules;
 using Elnorex.Services.WebServices;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceSensorTrigger = Elnorex.Models.Api.DeviceSensorTrigger;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {
@@ -200,7 +203,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                     return;
 
                 _selectedTriggerFloatLevel = value;
-                BinaryReadingConverter.GetThreshold(value, ref _selectedComparisonType, ref _value);
+                BinaryReadingConverter.GetThreshold(value, out _selectedComparisonType, out _value);
 
                 if (_resetThreshold != _value)
                 {

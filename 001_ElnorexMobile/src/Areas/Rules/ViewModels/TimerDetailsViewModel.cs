@@ -12,6 +12,8 @@ using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.Rules;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceTimer = Elnorex.Models.Api.DeviceTimer;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

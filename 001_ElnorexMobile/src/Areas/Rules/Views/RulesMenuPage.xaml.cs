@@ -16,6 +16,7 @@ using Elnorex.Services;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Rules.Views
 {

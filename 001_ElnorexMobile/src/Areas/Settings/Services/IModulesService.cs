@@ -7,6 +7,8 @@ using Elnorex.Models.Operational;
 using Elnorex.Models.Particle;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Areas.Settings.Services
 {

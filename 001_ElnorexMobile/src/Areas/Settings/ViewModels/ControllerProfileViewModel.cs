@@ -17,6 +17,8 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using ContainerSettings = Elnorex.Models.Api.ContainerSettings;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

@@ -18,6 +18,8 @@ using Elnorex.Models.Operational;
 using Elnorex.Services;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

@@ -72,7 +72,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
 		public IList<string> DeviceTypes { get; }
 		public bool DeviceTypeListPickerIsVisible => IsSingleDeviceModule && !IsFixedDeviceModule;
 		public bool IsSingleDeviceModule => _module.ProductType.IsSingleDevice();
-		public bool IsFixedDeviceModule => _module.ProductType.IsFixedDevice(_inlineDosingEnabled);
+		public bool IsFixedDeviceModule => _module.ProductType.IsFixedDevice(_inlineDosingEnabled, _module.Devices?.FirstOrDefault()?.ParticleDevice ?? default);
 		public bool IsDosingPumpInlineModule => SelectedDeviceType == DeviceType.DosingPumpInline;
 
 		public int SelectedDeviceTypeIndex

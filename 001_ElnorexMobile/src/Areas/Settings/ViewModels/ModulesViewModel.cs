@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using DialogPrompts = Elnorex.Mobile.Resources.DialogPrompts;
+using Container = Elnorex.Services.CloudApi.Models.Container;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

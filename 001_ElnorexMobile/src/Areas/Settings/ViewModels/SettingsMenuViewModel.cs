@@ -67,7 +67,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
                     break;
                 case "Update Controller WiFi":
                     RegisterControllerViewModel.JumpToWebWhenFinished = false;
-                    await _pageFactory.PushAutoConfigureWifiPage(isFromSettings: true);
+                    await _pageFactory.PushAutoConfigureWifiPage(updateConntrollerWiFiOnly: true);
                     break;
                 case "Configure Modules":
                 case "Configure Equipment":
