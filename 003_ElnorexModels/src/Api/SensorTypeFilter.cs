@@ -1,9 +1,16 @@
 namespace Elnorex.Models.Api
 {
+    /// <summary>
+    /// ShowAll, ShowEnvironment and ShowNutrients are other names of All, Environmental and
+    /// Nutrients.
+    /// </summary>
     public enum SensorTypeFilter
     {
         All,
+        ShowAll = All,
         Environmental,
-        Nutrients
+        ShowEnvironment = Environmental,
+        Nutrients,
+        ShowNutrients = Nutrients
     }
 }
