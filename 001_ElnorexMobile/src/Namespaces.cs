@@ -16,3 +16,12 @@ namespace Elnorex.Mobile.Shared { }
 namespace Elnorex.Mobile.Utils.Styles { }
 namespace Elnorex.Mobile.Views.ContentViews { }
 namespace Elnorex.Mobile.Views.Widgets { }
+namespace Elnorex.Constants { }
+namespace Elnorex.Models.Exceptions { }
+namespace Elnorex.Models.Extensions { }
+namespace Elnorex.Models.Settings { }
+namespace Elnorex.Products { }
+namespace Elnorex.Services.API { }
+namespace Elnorex.Services.CloudApi.Models.Extensions { }
+namespace Elnorex.Services.Device { }
+namespace Elnorex.Services.Units { }

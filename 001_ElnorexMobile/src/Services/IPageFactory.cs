@@ -8,6 +8,7 @@ using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using DeviceResponse = Elnorex.Services.CloudApi.Models.DeviceResponse;
 using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Services
 {

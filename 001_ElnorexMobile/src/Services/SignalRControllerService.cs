@@ -13,7 +13,7 @@ using System;
 using System.Linq;
 using Elnorex.Models.Api;
 using Elnorex.Products;
-using Elnorex.Services.Api;
+using Elnorex.Services.CloudApi;
 using Newtonsoft.Json;
 
 namespace Elnorex.Mobile.Services

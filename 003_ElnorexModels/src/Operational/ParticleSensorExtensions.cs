@@ -124,7 +124,7 @@ namespace Elnorex.Models.Operational
             return -1;
         }
 
-        public static ParticleSensor GetAnalogInput(byte index)
+        public static ParticleSensor GetAnalogInput(this byte index)
         {
             if (index < 8)
             {

@@ -5,7 +5,7 @@ namespace Elnorex.Models.Operational
 {
     public static class UnitOfMeasureExtensions
     {
-        public static IEnumerable<string> GetDescriptions(DataPointMetric dataPointMetric)
+        public static IEnumerable<string> GetDescriptions(this DataPointMetric dataPointMetric)
         {
             var unitOfMeasures = dataPointMetric.GetUnitOfMeasures();
 

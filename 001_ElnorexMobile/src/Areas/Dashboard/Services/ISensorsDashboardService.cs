@@ -6,6 +6,7 @@ using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

@@ -102,7 +102,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views
 			Container container = null;
 			return new ObservableCollection<ChartDataPoint>(readings.Select(r => new ChartDataPoint(
 				SensorReading.GetDateTimeInControllerTimezone(r.DateTime, _viewModel.SensorReadingsUpdater, _viewModel.SerialNumber, ref container),
-				Math.Round(r.ConvertedCurrentReading,1)
+				(double)Math.Round(r.ConvertedCurrentReading,1)
 			)));
 		}
 

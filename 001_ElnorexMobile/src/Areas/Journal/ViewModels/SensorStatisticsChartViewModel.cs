@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using ChartDataPoint = Elnorex.Mobile.Models.ChartDataPoint;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorStatistics = Elnorex.Models.Api.SensorStatistics;
 
 namespace Elnorex.Mobile.Areas.Journal.ViewModels
 {

@@ -21,6 +21,7 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Modules.ViewModels
 {

@@ -5,7 +5,7 @@
 using Elnorex.Mobile.Areas.Modules.ViewModels;
 using Elnorex.Mobile.Services;
 using Elnorex.Services;
-using Elnorex.Services.CloudApi.CloudApiClient;
+using static Elnorex.Services.CloudApi.CloudApiClient;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
 using SensorAlert = Elnorex.Models.Api.SensorAlert;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

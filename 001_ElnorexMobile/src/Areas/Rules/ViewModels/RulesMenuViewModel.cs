@@ -15,6 +15,7 @@ using System.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Container = Elnorex.Services.CloudApi.Models.Container;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

@@ -23,6 +23,7 @@ using Xamarin.Forms;
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using DeviceSensorTrigger = Elnorex.Models.Api.DeviceSensorTrigger;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

@@ -9,6 +9,7 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using MotorControl = Elnorex.Models.Api.MotorControl;
 
 namespace Elnorex.Mobile.Areas.Settings.Services
 {

@@ -10,6 +10,8 @@ using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Models.Particle;
 using Elnorex.Services.CloudApi;
+using Module = Elnorex.Models.Api.Module;
+using MotorControl = Elnorex.Models.Api.MotorControl;
 
 namespace Elnorex.Mobile.Areas.Settings.Services
 {

@@ -20,6 +20,8 @@ using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Container = Elnorex.Services.CloudApi.Models.Container;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using DosingRecipe = Elnorex.Models.Api.DosingRecipe;
+using DosingRecipePart = Elnorex.Models.Api.DosingRecipePart;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

@@ -10,6 +10,7 @@ using Elnorex.Mobile.Resources;
 using Elnorex.Mobile.Areas.Settings.Models;
 using Elnorex.Mobile.Services;
 using Elnorex.Mobile.ViewModels;
+using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using Elnorex.Mobile.Areas.Settings.Services;

@@ -12,6 +12,7 @@ using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
 using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

@@ -32,7 +32,7 @@ namespace Elnorex.Mobile.Areas.Settings.Views
                 App.ApplicationService,
                 App.CloudApiClient,
                 Navigation, 
-                new Services.AlertHandler(this));
+                new Mobile.Services.AlertHandler(this));
 
             Title = "Create Aggregate Module";
             Style = Styles.ContentPageStyle;

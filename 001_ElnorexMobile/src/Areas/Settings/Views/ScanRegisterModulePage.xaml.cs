@@ -1,6 +1,7 @@
 using Elnorex.Mobile.Areas.Settings.Models;
 using Elnorex.Mobile.Areas.Settings.ViewModels;
 using Elnorex.Mobile.Services;
+using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using System;
 using System.Collections.Generic;
