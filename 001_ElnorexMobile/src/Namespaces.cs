@@ -17,6 +17,7 @@ namespace Elnorex.Mobile.Utils.Styles { }
 namespace Elnorex.Mobile.Views.ContentViews { }
 namespace Elnorex.Mobile.Views.Widgets { }
 namespace Elnorex.Constants { }
+namespace Elnorex.Extensions { }
 namespace Elnorex.Models.Exceptions { }
 namespace Elnorex.Models.Extensions { }
 namespace Elnorex.Models.Settings { }

@@ -318,7 +318,7 @@ namespace Elnorex.Models.Operational
                 || unitOfMeasure == UnitOfMeasure.PPFD_Cmh3000K;
         }
 
-        public static string ToDescription(this UnitOfMeasure unitOfMeasure, DataPointMetric dataPointMetric)
+        public static string ToDescription(this UnitOfMeasure unitOfMeasure, DataPointMetric dataPointMetric = DataPointMetric.None)
         {
             switch (unitOfMeasure)
             {

@@ -15,6 +15,7 @@ using Elnorex.Services.NestApi.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
+using JournalImage = Elnorex.Services.CloudApi.Models.JournalImage;
 
 namespace Elnorex.Mobile.Areas.Cameras.ViewModels
 {

@@ -7,6 +7,7 @@ using Elnorex.Mobile.Resources;
 using Elnorex.Mobile.Services;
 using Elnorex.Models.Api;
 using Elnorex.Services.CloudApi;
+using JournalNote = Elnorex.Services.CloudApi.Models.JournalNote;
 
 namespace Elnorex.Mobile.Areas.Journal.ViewModels
 {

@@ -20,6 +20,8 @@ using Elnorex.Services.CloudApi.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using JournalNote = Elnorex.Services.CloudApi.Models.JournalNote;
+using JournalImage = Elnorex.Services.CloudApi.Models.JournalImage;
 
 namespace Elnorex.Mobile.Areas.Journal.ViewModels
 {
