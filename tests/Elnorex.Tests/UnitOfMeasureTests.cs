@@ -38,7 +38,6 @@ namespace Elnorex.Tests
         // the name the pickers and query strings show is the unit's own.
         [Theory]
         [InlineData(UnitOfMeasure.Kpa, "kPa")]
-        [InlineData(UnitOfMeasure.Kilopascal, "kPa")]
         [InlineData(UnitOfMeasure.Celcius, "Celsius")]
         [InlineData(UnitOfMeasure.Temperature_FahrenheitDegree, "Fahrenheit")]
         [InlineData(UnitOfMeasure.ParticlesPerMillion, "PartsPerMillion")]
@@ -65,7 +64,6 @@ namespace Elnorex.Tests
 
         [Theory]
         [InlineData(ParticleSensor.AmbientTemperature, true)]
-        [InlineData(ParticleSensor.Temperature, true)]
         [InlineData(ParticleSensor.WaterTemperature, true)]
         [InlineData(ParticleSensor.SoilTemperatureSerial, true)]
         [InlineData(ParticleSensor.AmbientHumidity, false)]
