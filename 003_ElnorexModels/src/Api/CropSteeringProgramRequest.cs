@@ -2,7 +2,7 @@ using Elnorex.Models.Operational;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Elnorex.Models.Api.CropSteeringAnalytics;
+using Elnorex.Models.Api.CropSteeringAnalytics;
 
 namespace Elnorex.Models.Api
 {
@@ -58,7 +58,7 @@ namespace Elnorex.Models.Api
         public string EmailAddresses { get; set; }
         public bool SendAlerts { get; set; }
 
-        public static CropSteeringProgram ToCropSteeringProgram(CropSteeringProgramRequest cropSteeringProgramRequest, RuleGroup ruleGroup, Sensor sensor, ICollection<RuleDevice> ruleDevices, DosingRecipe dosingRecipe)
+        public static CropSteeringProgram ToCropSteeringProgram(CropSteeringProgramRequest cropSteeringProgramRequest, Operational.RuleGroup ruleGroup, Operational.Sensor sensor, ICollection<RuleDevice> ruleDevices, Operational.DosingRecipe dosingRecipe)
         {
             var cropProgram = new CropSteeringProgram
             {

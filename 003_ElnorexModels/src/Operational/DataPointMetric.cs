@@ -1,49 +1,107 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Elnorex.Models.Operational
 {
+    /// <summary>
+    /// Other names of a metric stand beside it, the same pairs as the sensor types of GetSensorType
+    /// (AmbientTemperature = Temperature, SoilEc = ElectricalConductivity), ordered so that
+    /// ToString gives the metric's own name.
+    /// </summary>
     public enum DataPointMetric : int
     {
+        none = None,
         None = 0,
+        AmbientTemperature = Temperature,
         Temperature = 1,
+        AmbientHumidity = Humidity,
         Humidity = 2,
         VaporPressureDeficit = 3,
+        VaporPressureDifficit = VaporPressureDeficit,
         CarbonDioxideLevel = 4,
+        Co2 = CarbonDioxideLevel,
         LightLevel = 5,
+        Light = LightLevel,
+        PPFD = Par,
         Par = 6,
+        Ppfd = Par,
         DailyLightIntegral = 7,
         ReactiveOxygenSpecies = 8,
         ColorTemperature = 9,
         LightFlicker = 10,
+        OutsideVaporPressure = VaporPressure,
 
         VaporPressure = 51,
         AtmosphericPressure = 52,
+        OutsideAtmosphericPressure = AtmosphericPressure,
         WindDirection = 53,
         WindSpeed = 54,
         Precipitation = 55,
+        LiquidPH = Acidity,
+        Ph = Acidity,
 
         Acidity = 101,
+        Tds = TotalDissolvedSolids,
         TotalDissolvedSolids = 102,
+        TDS = TotalDissolvedSolids,
         OxidationReductionPotential = 103,
         FloatLevel = 104,
+        Float = FloatLevel,
+        SolutionFloat = FloatLevel,
         TankLevel = 105,
         TankVolume = 106,
         WaterPressure = 107,
+        SoilMoisture = WaterContent,
 
         WaterContent = 201,  // Not to be confused with Humidity, this is soil data
+        SoilEc = ElectricalConductivity,
         ElectricalConductivity = 202, // Not to be confused with Total Dissolved Solids, this is soil data
         AirVelocity = 203, // Not to be confused with Wind data
 
+        /// <summary>
+        /// The byte.MaxValue that the FlatBuffers factories write for "no calibration metric".
+        /// </summary>
+        NotSet = 255,
+
         DissolvedOxygen = 401,
+        FluidFlow = FlowRate,
         FlowRate = 402,
         AuxiliaryFlowRate = 403,
 
         ElectricCurrent = 903,
+        Current = ElectricCurrent,
+        DigitalState = SwitchState,
         SwitchState = 904,
         BatteryLevel = 905,
         Voltage = 906,
-        ElectricalResistance = 907
+        ElectricalResistance = 907,
+
+        /// <summary>
+        /// Metrics of the Services and Mobile code with no counterpart above take the next free
+        /// numbers, 908 upwards.
+        /// </summary>
+        AnalogInput1 = 908,
+        AnalogInput2 = 909,
+        AnalogInput3 = 910,
+        AnalogInput4 = 911,
+        BinaryStatus = 912,
+        Conductivity = 913,
+        ConductivityRaw = 914,
+        DeliveredPower = 915,
+        Dewpoint = 916,
+        DifferentialPressure = 917,
+        Enthalpy = 918,
+        EstimatedWaterHeight = 919,
+        Flow = 920,
+        LightFixture = 921,
+        Lumens = 922,
+        PressureSensor = 923,
+        RawTemperature = 924,
+        RelativeHumidityLevel = 925,
+        SignalStrength = 926,
+        StaticPressure = 927,
+        WaterReservoir = 928,
     }
 
     public static class DataPointMetricExtensions
@@ -203,7 +261,7 @@ namespace Elnorex.Models.Operational
 
         public static IEnumerable<string> GetDescriptions()
         {
-            var values = Enum.GetValues(typeof(DataPointMetric));
+            var values = Enum.GetValues(typeof(DataPointMetric)).Cast<DataPointMetric>().Distinct();
             var descriptions = new List<string>();
             foreach (var value in values)
                 descriptions.Add(ToDescription((DataPointMetric)value));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Elnorex.Models.Operational.Attributes;
 
 namespace Elnorex.Models.Operational
 {
@@ -125,7 +124,7 @@ namespace Elnorex.Models.Operational
             return -1;
         }
 
-        public static ParticleSensor GetAnalogInput(byte index)
+        public static ParticleSensor GetAnalogInput(this byte index)
         {
             if (index < 8)
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlatBuffers;
+using Google.FlatBuffers;
 using Elnorex.Models.FlatBuffers.v3.Module;
 using Elnorex.Models.Operational;
 using Elnorex.Models.Operational.Setpoint;
@@ -23,7 +23,7 @@ namespace Elnorex.Services.ObjectMapping.v3
                 (int) setpoint.StartTime.TotalSeconds,
                 (int) setpoint.EndTime.TotalSeconds,
                 setpoint.DosingRecipeId ?? schedule.DosingRecipeId.GetValueOrDefault(),
-                setpoint.DaysOfWeek,
+                (fbDayOfWeek)setpoint.DaysOfWeek,
                 setpoint.ThrottleFadeIn ?? schedule.ThrottleFadeIn.GetValueOrDefault(),
                 setpoint.ThrottleFadeOut ?? schedule.ThrottleFadeOut.GetValueOrDefault(),
                 fbScheduleSetpoint.CreateRuleDevicesVector(builder, ruleDeviceOffsets));

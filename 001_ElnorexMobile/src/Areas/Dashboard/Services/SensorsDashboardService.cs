@@ -8,6 +8,9 @@ using Elnorex.Mobile.Services;
 using Elnorex.Models.Api;
 using Elnorex.Services;
 using Elnorex.Services.CloudApi.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using SensorReading = Elnorex.Mobile.Areas.Dashboard.Models.SensorReading;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Services
 {

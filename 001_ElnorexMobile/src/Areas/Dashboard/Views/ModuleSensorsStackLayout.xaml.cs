@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Models;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Dashboard.Views
 {
@@ -100,7 +102,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views
 			Container container = null;
 			return new ObservableCollection<ChartDataPoint>(readings.Select(r => new ChartDataPoint(
 				SensorReading.GetDateTimeInControllerTimezone(r.DateTime, _viewModel.SensorReadingsUpdater, _viewModel.SerialNumber, ref container),
-				Math.Round(r.ConvertedCurrentReading,1)
+				(double)Math.Round(r.ConvertedCurrentReading,1)
 			)));
 		}
 

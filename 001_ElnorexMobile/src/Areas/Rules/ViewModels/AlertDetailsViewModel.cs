@@ -16,6 +16,9 @@ using Elnorex.Services.CloudApi.Models;
 using Elnorex.Services.Rules;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ParticleSensor = Elnorex.Models.Operational.ParticleSensor;
+using SensorAlert = Elnorex.Models.Api.SensorAlert;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {
@@ -182,7 +185,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             {
                 if (_selectedFloatLevel == value) return;
                 _selectedFloatLevel = value;
-                BinaryReadingConverter.GetThreshold(value, ref _selectedComparisonType, ref _threshold);
+                BinaryReadingConverter.GetThreshold(value, out _selectedComparisonType, out _threshold);
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(SelectedComparisonType));
                 OnPropertyChanged(nameof(Threshold));

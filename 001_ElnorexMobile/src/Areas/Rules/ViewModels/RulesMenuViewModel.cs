@@ -14,6 +14,8 @@ using System.Threading.Tasks;
 using System.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {

@@ -10,6 +10,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
+using Container = Elnorex.Services.CloudApi.Models.Container;
+using DeviceSchedule = Elnorex.Models.Api.DeviceSchedule;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
 
 namespace Elnorex.Mobile.Areas.Rules.ViewModels
 {
@@ -27,6 +30,39 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
         private bool _throttleFadeIsVisible;
 
         public override bool IsReadOnly => base.IsReadOnly || _schedule?.CropSteeringProgramId != null;
+
+        public ScheduleDetailsViewModel(
+            DeviceScheduleResponse schedule = null,
+            IApplicationService applicationService = null,
+            Elnorex.Services.Rules.IRulesEvaluator rulesEvaluator = null,
+            Elnorex.Mobile.Areas.Rules.Services.IRulesUpdateService rulesUpdateService = null,
+            IAlertHandler alertHandler = null,
+            INavigation navigation = null)
+            : base(schedule?.SetpointOption, applicationService, rulesEvaluator, rulesUpdateService, alertHandler)
+        {
+            _schedule = schedule;
+            _navigation = navigation;
+
+            SaveCommand = new Commands.AsyncCommand(saveSchedule);
+            DeleteConfirmedCommand = new Commands.AsyncCommand(deleteSchedule);
+
+            InitializeSelectedDevices(schedule);
+
+            _daysOfWeek = schedule?.DaysOfWeek ?? DayOfWeek.Everyday;
+            if (schedule != null)
+            {
+                _startTime = schedule.StartTime;
+                _endTime = schedule.EndTime;
+                _throttleFadeInMinutes = schedule.ThrottleFadeIn ?? 0;
+                _throttleFadeOutMinutes = schedule.ThrottleFadeOut ?? 0;
+                _isActive = schedule.IsActive;
+                _startIsActive = schedule.IsActive;
+                _displayName = schedule.DisplayName;
+            }
+
+            setThrottleFadeIsVisible(applicationService);
+            SelectedDevices.CollectionChanged += (s, a) => setThrottleFadeIsVisible(applicationService);
+        }
 
         public DayOfWeek DaysOfWeek
         {

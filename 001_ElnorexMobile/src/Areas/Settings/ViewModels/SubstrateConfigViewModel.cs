@@ -11,6 +11,8 @@ using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi;
 using Elnorex.Services.CloudApi.Models;
 using Xamarin.Forms;
+using ModuleResponse = Elnorex.Services.CloudApi.Models.ModuleResponse;
+using SensorResponse = Elnorex.Services.CloudApi.Models.SensorResponse;
 
 namespace Elnorex.Mobile.Areas.Settings.ViewModels
 {

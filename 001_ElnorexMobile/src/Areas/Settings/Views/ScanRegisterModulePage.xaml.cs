@@ -1,6 +1,7 @@
 using Elnorex.Mobile.Areas.Settings.Models;
 using Elnorex.Mobile.Areas.Settings.ViewModels;
 using Elnorex.Mobile.Services;
+using Elnorex.Models.Operational;
 using Elnorex.Services.CloudApi.Models;
 using System;
 using System.Collections.Generic;
@@ -8,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace Elnorex.Mobile.Areas.Settings.Views
 {
