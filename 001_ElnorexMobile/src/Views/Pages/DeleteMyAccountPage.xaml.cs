@@ -11,7 +11,6 @@ using iOS = Xamarin.Forms.PlatformConfiguration.iOS;
 
 namespace Elnorex.Mobile.Views.Pages
 {
-    [XamlFilePath("Views\\Pages\\DeleteMyAccountPage.xaml")]
     public partial class DeleteMyAccountPage : GradientContentPage
     {
         readonly DeleteMyAccountViewModel _viewModel;
