@@ -34,6 +34,20 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
+        public static bool Remove(string key)
+        {
+            var file = pathOf(key);
+            lock (_lock)
+            {
+                if (!File.Exists(file))
+                {
+                    return false;
+                }
+                File.Delete(file);
+                return true;
+            }
+        }
+
         static string pathOf(string key)
         {
             if (string.IsNullOrWhiteSpace(key))
