@@ -1,9 +1,12 @@
 using Elnorex.Models.Api;
 using Elnorex.Models.Operational;
 using Elnorex.Mobile.Areas.Rules.Models;
+using Elnorex.Mobile.Areas.Rules.Services;
+using Elnorex.Mobile.Commands;
 using Elnorex.Mobile.Resources;
 using Elnorex.Mobile.Services;
 using Elnorex.Services.CloudApi.Models;
+using Elnorex.Services.Rules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,6 +153,44 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
         public override IEnumerable<string> OtherRuleDescriptions =>
             RulesEvaluator.GetScheduleOtherRulesDescription(SelectedDevice, SelectedRuleGroupId);
+
+        public ScheduleDetailsViewModel(
+            DeviceScheduleResponse schedule = null,
+            IApplicationService applicationService = null,
+            IRulesEvaluator rulesEvaluator = null,
+            IRulesUpdateService rulesUpdateService = null,
+            IAlertHandler alertHandler = null,
+            INavigation navigation = null)
+            : base(schedule?.SetpointOption, applicationService, rulesEvaluator, rulesUpdateService, alertHandler)
+        {
+            _schedule = schedule;
+            _navigation = navigation;
+
+            SaveCommand = new AsyncCommand(saveSchedule);
+
+            DeleteConfirmedCommand = new AsyncCommand(deleteSchedule);
+
+            InitializeSelectedDevices(schedule);
+
+            _daysOfWeek = schedule?.DaysOfWeek ?? DayOfWeek.Everyday;
+            if (schedule != null)
+            {
+                _startTime = schedule.StartTime;
+                _endTime = schedule.EndTime;
+                _throttleFadeInMinutes = (schedule.ThrottleFadeIn ?? 0) / 60;
+                _throttleFadeOutMinutes = (schedule.ThrottleFadeOut ?? 0) / 60;
+                _isActive = schedule.IsActive;
+                _startIsActive = schedule.IsActive;
+                _displayName = schedule.DisplayName;
+            }
+
+            setThrottleFadeIsVisible(applicationService);
+
+            SelectedDevices.CollectionChanged += (s, a) =>
+            {
+                setThrottleFadeIsVisible(applicationService);
+            };
+        }
 
         private void addScheduleToCurrentContainer(Guid id)
         {

@@ -10,6 +10,8 @@ using Elnorex.Mobile.Areas.Rules.Dependencies;
 using Elnorex.Mobile.Areas.Rules.Models;
 using Elnorex.Mobile.Areas.Rules.Resources;
 using Elnorex.Mobile.Areas.Rules.Services;
+using Elnorex.Mobile.Commands;
+using Elnorex.Mobile.Services;
 using Elnorex.Models.Api;
 using Elnorex.Models.Api.v2;
 using Elnorex.Models.Operational;
@@ -466,6 +468,62 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
         public ICommand ShowAdvancedOptionsCommand { get; }
         public ICommand HideAdvancedOptionsCommand { get; }
+
+        public SensorTriggerDetailsViewModel(
+            DeviceSensorTriggerResponse sensorTrigger = null,
+            IAppServices appServices = null,
+            IRulesEvaluator rulesEvaluator = null,
+            IAlertHandler alertHandler = null,
+            INavigation navigation = null)
+            : base(sensorTrigger?.SetpointOption, appServices?.ApplicationService, rulesEvaluator, appServices?.RulesUpdateService, alertHandler)
+        {
+            _sensorTrigger = sensorTrigger;
+            _controller = appServices?.ApplicationService?.SelectedController;
+            _cloudApiClient = appServices?.CloudApiClient;
+            _sensorReadingConverter = appServices?.SensorReadingConverter;
+            _navigation = navigation;
+
+            SaveCommand = new AsyncCommand(saveSensorTrigger);
+
+            DeleteConfirmedCommand = new AsyncCommand(deleteSensorTrigger);
+
+            ShowAdvancedOptionsCommand = new Command(() => AdvancedOptionsAreVisible = true);
+            HideAdvancedOptionsCommand = new Command(() => AdvancedOptionsAreVisible = false);
+
+            InitializeSelectedDevices(sensorTrigger);
+
+            _selectedSensorIndex = Sensors.Any() ? 0 : -1;
+            _selectedComparisonType = "Below";
+            if (sensorTrigger != null)
+            {
+                _selectedSensorIndex = Sensors.ToList().FindIndex(s => s.Guid == sensorTrigger.SensorId);
+                _selectedTimeOfDayIndex = (int)sensorTrigger.DayNightOption;
+                _selectedComparisonType = sensorTrigger.ComparisonType == ComparisonType.Above ? "Above" : "Below";
+                (_value, _resetThreshold) = SetpointCalculator.CalculateValueFromSetpoint(sensorTrigger);
+                _setpointOffset = sensorTrigger.SetpointOffset;
+                _minimumDuration = sensorTrigger.MinimumDuration;
+                _minRunDuration = sensorTrigger.MinRunDuration;
+                _maxRunDuration = sensorTrigger.MaxRunDuration;
+                _maxRunForceOff = sensorTrigger.MaxRunForceOff ?? false;
+                _startTime = sensorTrigger.StartTime;
+                _endTime = sensorTrigger.EndTime;
+                _isOverride = sensorTrigger.IsOverride;
+                _isProportionalControl = sensorTrigger.IsProportionalControl;
+                _propControlStartingThrottle = sensorTrigger.PropControlStartingThrottle ?? 0;
+                _propControlRefreshRate = sensorTrigger.PropControlRefreshRate;
+                _isAdaptiveLightDimming = sensorTrigger.IsAdaptiveLightDimming;
+                _advancedOptionsAreVisible = _minRunDuration != null || _maxRunDuration != null;
+                _isActive = sensorTrigger.IsActive;
+                _startIsActive = sensorTrigger.IsActive;
+                _displayName = sensorTrigger.DisplayName;
+            }
+
+            refreshBinaryFields();
+            refreshSensorTriggerOptions();
+            updateTimeOfDay();
+
+            SelectedDevices.CollectionChanged += selectedDevicesOn_CollectionChanged;
+        }
 
         private void addSensorTriggerToCurrentContainer(Guid id, decimal setpoint, decimal deadband,
             bool? maxRunForceOff)
