@@ -7,6 +7,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Elnorex.Mobile.Areas.Settings.ViewModels;
 using Elnorex.Mobile.Services;
 using Elnorex.Mobile.Views.Pages;
