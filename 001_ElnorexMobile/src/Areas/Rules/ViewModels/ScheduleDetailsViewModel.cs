@@ -34,39 +34,6 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
         public override bool IsReadOnly => base.IsReadOnly || _schedule?.CropSteeringProgramId != null;
 
-        public ScheduleDetailsViewModel(
-            DeviceScheduleResponse schedule = null,
-            IApplicationService applicationService = null,
-            Elnorex.Services.Rules.IRulesEvaluator rulesEvaluator = null,
-            Elnorex.Mobile.Areas.Rules.Services.IRulesUpdateService rulesUpdateService = null,
-            IAlertHandler alertHandler = null,
-            INavigation navigation = null)
-            : base(schedule?.SetpointOption, applicationService, rulesEvaluator, rulesUpdateService, alertHandler)
-        {
-            _schedule = schedule;
-            _navigation = navigation;
-
-            SaveCommand = new Commands.AsyncCommand(saveSchedule);
-            DeleteConfirmedCommand = new Commands.AsyncCommand(deleteSchedule);
-
-            InitializeSelectedDevices(schedule);
-
-            _daysOfWeek = schedule?.DaysOfWeek ?? DayOfWeek.Everyday;
-            if (schedule != null)
-            {
-                _startTime = schedule.StartTime;
-                _endTime = schedule.EndTime;
-                _throttleFadeInMinutes = schedule.ThrottleFadeIn ?? 0;
-                _throttleFadeOutMinutes = schedule.ThrottleFadeOut ?? 0;
-                _isActive = schedule.IsActive;
-                _startIsActive = schedule.IsActive;
-                _displayName = schedule.DisplayName;
-            }
-
-            setThrottleFadeIsVisible(applicationService);
-            SelectedDevices.CollectionChanged += (s, a) => setThrottleFadeIsVisible(applicationService);
-        }
-
         public DayOfWeek DaysOfWeek
         {
             get
