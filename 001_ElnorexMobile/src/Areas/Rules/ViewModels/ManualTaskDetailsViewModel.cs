@@ -42,6 +42,16 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 			}
 		}
 
+		public override IEnumerable<string> Descriptions => _duration == null
+			? new string[0]
+			: new[] { $"{Elnorex.Services.Rules.RuleDescriptionFormatter.GetDescriptionDeviceName(Elnorex.Models.Operational.DayNightOption.Anytime, false, SelectedDevices.Where(d => d.Device != null).Select(d => d.Device.Name).ToArray())} runs for {_duration.Value.ToFriendlyString()} each time the task is started." };
+
+		/// <summary>
+		/// A manual task runs only when the user starts it; its page gives no rules evaluator, so
+		/// no other rules are weighed against it.
+		/// </summary>
+		public override IEnumerable<string> OtherRuleDescriptions => new string[0];
+
 		public bool DeviceOverridesVisible => _supportsDeviceOverrides || SelectedDeviceOverrides.Any();
 
 		public ObservableCollection<DeviceWithThrottle> SelectedDeviceOverrides { get; } = new ObservableCollection<DeviceWithThrottle>();
