@@ -288,7 +288,7 @@ namespace Elnorex.Mobile.Services
             if (_selectedController == null)
                 return;
 
-            SelectedController = await App.CloudApiClient.GetContainer(_selectedController.Guid, true);
+            SelectedController = await App.CloudApiClient.GetContainer(true, _selectedController.Guid);
             SendMessage(this, "CurrentControllerUpdated");
         }
 
