@@ -90,6 +90,21 @@ namespace Elnorex.Tests
             Assert.Equal(noted, descriptions.Contains(Documentation.ReservoirFillDrainExceptionDescription));
         }
 
+        [Theory]
+        [InlineData(0, "Pump will run until the task is stopped when the task is started.")]
+        [InlineData(15, "Pump will run for 15 minutes when the task is started.")]
+        public void ManualTaskIsDescribedWithItsDurationAndTheDevicesOtherRules(int minutes, string sentence)
+        {
+            var (container, fan, pump, _) = controller();
+            var evaluator = new RulesEvaluator(null, null, null, container, formatter());
+
+            var descriptions = evaluator.GetManualTaskDescription(new[] { pump }, TimeSpan.FromMinutes(minutes)).ToList();
+
+            Assert.Equal(new[] { sentence, Documentation.ReservoirFillDrainExceptionDescription }, descriptions);
+            Assert.Equal(new[] { Documentation.DeviceScheduleDescription }, evaluator.GetManualTaskOtherRulesDescription(fan, RuleGroup));
+            Assert.Empty(evaluator.GetManualTaskOtherRulesDescription(pump, RuleGroup));
+        }
+
         [Fact]
         public void EachKindOfRuleIsDescribed()
         {

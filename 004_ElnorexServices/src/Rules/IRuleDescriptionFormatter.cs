@@ -15,6 +15,8 @@ namespace Elnorex.Services.Rules
 
         string GetCameraScheduleDescription(string cameraName, TimeSpan snapshotTime);
 
+        string GetManualTaskDescription(ICollection<string> deviceNames, TimeSpan duration);
+
         string GetScheduleDescription(ICollection<string> deviceNames, DayOfWeek daysOfWeek, TimeSpan startTime, TimeSpan endTime);
 
         string GetSensorTriggerDescription(SensorTrigger sensorTrigger);

@@ -8,6 +8,10 @@ namespace Elnorex.Services.Rules
 {
     public interface IRulesEvaluator
     {
+        IEnumerable<string> GetManualTaskDescription(ICollection<DeviceResponse> devices, TimeSpan duration);
+
+        IEnumerable<string> GetManualTaskOtherRulesDescription(DeviceResponse device, Guid ruleGroupId);
+
         IEnumerable<string> GetScheduleDescription(ICollection<DeviceResponse> devices, DayOfWeek daysOfWeek, TimeSpan startTime, TimeSpan endTime);
 
         IEnumerable<string> GetScheduleOtherRulesDescription(DeviceResponse device, Guid ruleGroupId);

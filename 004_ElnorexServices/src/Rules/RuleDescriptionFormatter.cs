@@ -152,6 +152,14 @@ namespace Elnorex.Services.Rules
             return firstDeviceName;
         }
 
+        public string GetManualTaskDescription(ICollection<string> deviceNames, TimeSpan duration)
+        {
+            var deviceDescription = GetDescriptionDeviceName(DayNightOption.Anytime, false, deviceNames);
+            var runDescription = duration == default(TimeSpan) ? "until the task is stopped" : "for " + duration.ToFriendlyString();
+
+            return $"{deviceDescription} will run {runDescription} when the task is started.";
+        }
+
         public string GetScheduleDescription(ICollection<string> deviceNames, DayOfWeek daysOfWeek,
             TimeSpan startTime, TimeSpan endTime)
         {

@@ -34,6 +34,37 @@ namespace Elnorex.Services.Rules
             _ruleDescriptionFormatter = ruleDescriptionFormatter;
         }
 
+        public IEnumerable<string> GetManualTaskDescription(ICollection<DeviceResponse> devices, TimeSpan duration)
+        {
+            var deviceNames = devices.Select(d => d.Name).ToArray();
+            var manualTaskDescription = _ruleDescriptionFormatter.GetManualTaskDescription(deviceNames, duration);
+
+            var exceptionDescriptions = getExceptionDescriptions(devices);
+            return new[] { manualTaskDescription }.Union(exceptionDescriptions);
+        }
+
+        public IEnumerable<string> GetManualTaskOtherRulesDescription(DeviceResponse device, Guid ruleGroupId)
+        {
+            if (device == null)
+                return new string[0];
+
+            var otherRulesDescriptions = new List<string>();
+
+            foreach (var timer in getActiveTimersForDevice(device, ruleGroupId))
+            {
+                otherRulesDescriptions.Add(_ruleDescriptionFormatter.GetTimerDescription(timer.DayNightOption, timer.StartTime, timer.EndTime, new[] { device.Name }, timer.Frequency, timer.Duration));
+            }
+
+            foreach (var schedule in getActiveSchedulesForDevice(device, ruleGroupId))
+            {
+                otherRulesDescriptions.Add(_ruleDescriptionFormatter.GetScheduleDescription(new[] { device.Name }, schedule.DaysOfWeek, schedule.StartTime, schedule.EndTime));
+            }
+
+            otherRulesDescriptions.AddRange(getSensorTriggerRuleDescriptions(device, ruleGroupId));
+
+            return otherRulesDescriptions;
+        }
+
         public IEnumerable<string> GetScheduleDescription(ICollection<DeviceResponse> devices, DayOfWeek daysOfWeek, TimeSpan startTime, TimeSpan endTime)
         {
             var deviceNames = devices.Select(d => d.Name).ToArray();

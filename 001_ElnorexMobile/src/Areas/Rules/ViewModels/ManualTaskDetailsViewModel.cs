@@ -42,6 +42,16 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 			}
 		}
 
+		public override IEnumerable<string> Descriptions => RulesEvaluator.GetManualTaskDescription(
+			SelectedDevices.Concat(SelectedDeviceOverrides)
+				.Where(d => d.Device != null)
+				.Select(d => d.Device)
+				.ToArray(),
+			_duration ?? TimeSpan.Zero);
+
+		public override IEnumerable<string> OtherRuleDescriptions =>
+			RulesEvaluator.GetManualTaskOtherRulesDescription(SelectedDevice, SelectedRuleGroupId);
+
 		public bool DeviceOverridesVisible => _supportsDeviceOverrides || SelectedDeviceOverrides.Any();
 
 		public ObservableCollection<DeviceWithThrottle> SelectedDeviceOverrides { get; } = new ObservableCollection<DeviceWithThrottle>();
