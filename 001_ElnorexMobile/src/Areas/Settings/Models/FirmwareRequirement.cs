@@ -6,8 +6,9 @@ namespace Elnorex.Mobile.Areas.Settings.Models
     internal static class FirmwareRequirement
     {
         /// <summary>
-        /// The module configuration took linked modules after manual tasks (firmware 204) and before
-        /// grow media (substrate settings, firmware 249): 249 is the first version sure to know them.
+        /// The module configuration (fbModule's field order) took linked modules after manual tasks
+        /// (firmware 204) and before grow media (substrate settings, firmware 249): 249 is the first
+        /// version sure to know them.
         /// </summary>
         public const int LinkedModules = 249;
     }
