@@ -1,12 +1,15 @@
-/*
- * The lowest controller firmware version a settings feature needs; older firmware asks the user to
- * update first. Linking modules to a controller came with the controllers' ESP firmware, whose
- * versions start at 300 (as SubstrateConfigViewModel's minimum ESP firmware version).
- */
 namespace Elnorex.Mobile.Areas.Settings.Models
 {
+    /// <summary>
+    /// Lowest controller firmware versions that carry a feature (see SubstrateConfigViewModel.FirmwareCheckFailed).
+    /// </summary>
     internal static class FirmwareRequirement
     {
-        public const int LinkedModules = 300;
+        /// <summary>
+        /// The module configuration (fbModule's field order) took linked modules after manual tasks
+        /// (firmware 204) and before grow media (substrate settings, firmware 249): 249 is the first
+        /// version sure to know them.
+        /// </summary>
+        public const int LinkedModules = 249;
     }
 }
