@@ -14,6 +14,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Uri = Android.Net.Uri;
 using Android.Graphics;
+using FormsAppCompatActivity = Xamarin.Forms.Platform.Android.FormsAppCompatActivity;
+using TimeZoneService = Elnorex.Mobile.Droid.Services.TimeZoneService;
 
 namespace Elnorex.Mobile.Droid
 {

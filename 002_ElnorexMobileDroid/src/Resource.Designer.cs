@@ -6,7 +6,6 @@ namespace Elnorex.Mobile.Droid {
     ///  Xamarin.Android SDK tools.  Please do not modify
     ///  this file by hand.
     /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();

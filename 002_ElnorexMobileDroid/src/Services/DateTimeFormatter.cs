@@ -6,6 +6,7 @@ using System;
 using System.Globalization;
 using static Android.Icu.Text.DateTimePatternGenerator;
 using Locale = Java.Util.Locale;
+using Calendar = Java.Util.Calendar;
 
 namespace Elnorex.Mobile.Droid.Services
 {

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Elnorex.Mobile.Droid.Services.DeviceOrientationService))]
 namespace Elnorex.Mobile.Droid.Services
 {
     public class DeviceOrientationService : IDeviceOrientation

@@ -3,6 +3,7 @@ using Elnorex.Mobile.Services;
 using System.IO;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Elnorex.Mobile.Droid.Services.ImageService))]
 namespace Elnorex.Mobile.Droid.Services
 {
     public class ImageService : IImageService

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Elnorex.Mobile.Services;
 using Android.Views;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Elnorex.Mobile.Droid.Services.StatusBarService))]
 namespace Elnorex.Mobile.Droid.Services
 {
     public class StatusBarService : IStatusBarService
