@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.Host;
+using Elnorex.Mobile.Droid;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>Tests that start the app run one at a time: the main thread, Forms and the app's statics belong to the process.</summary>
+    [CollectionDefinition(AppHost.Collection, DisableParallelization = true)]
+    public sealed class AppHostCollection
+    {
+    }
+
+    /// <summary>
+    /// The app as the phone starts it: MainActivity through the Android stand-in's host runtime (create, start,
+    /// resume), its storage (SecureStorage, Preferences) in a fresh folder. The test's thread is the main thread:
+    /// the app runs only while a test waits on it.
+    /// </summary>
+    public sealed class AppHost : IDisposable
+    {
+        public const string Collection = "App";
+        static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+
+        readonly string folder = Path.Combine(Path.GetTempPath(), "elnorex-app-" + Guid.NewGuid().ToString("N"));
+        readonly string dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        readonly SynchronizationContext context = SynchronizationContext.Current;
+        readonly StringWriter screen = new StringWriter();
+
+        AppHost()
+        {
+            // the stand-ins keep the app's files under the local app-data folder, which is $XDG_DATA_HOME here
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            AndroidHostRuntime.Out = screen;
+            AndroidHostRuntime.Answers.Clear();
+        }
+
+        /// <summary>A first run of the app.</summary>
+        public static AppHost Start()
+        {
+            var host = new AppHost();
+            AndroidHostRuntime.Start(typeof(MainActivity));
+            return host;
+        }
+
+        /// <summary>The app's process ends and a new one starts it again, on the same storage.</summary>
+        public void Restart() => AndroidHostRuntime.Start(typeof(MainActivity));
+
+        /// <summary>What the host printed: activities, pages ("[page] Type \"Title\""), dialogs and their answers.</summary>
+        public IReadOnlyList<string> Screen => screen.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+
+        public IEnumerable<string> Alerts => Screen.Where(line => line.StartsWith("[alert]"));
+
+        /// <summary>The user's answer to the next dialog (an alert's button, an action sheet's choice, a prompt's text).</summary>
+        public void Answer(string answer) => AndroidHostRuntime.Answers.Enqueue(answer);
+
+        /// <summary>Runs the app until the condition holds; fails the test with what the screen showed if it does not.</summary>
+        public void RunUntil(Func<bool> condition, string what, TimeSpan? timeout = null)
+        {
+            Assert.True(AndroidHostRuntime.RunUntil(condition, timeout ?? Wait), $"{what} did not happen. The screen:\n{screen}");
+        }
+
+        /// <summary>Runs the app until a page of the type is on screen.</summary>
+        public T WaitFor<T>(TimeSpan? timeout = null) where T : Page
+        {
+            RunUntil(() => AndroidHostRuntime.CurrentPage is T, typeof(T).Name + " on screen", timeout);
+            return (T)AndroidHostRuntime.CurrentPage;
+        }
+
+        /// <summary>Taps the visible button of the page on screen that shows the text, as a user would.</summary>
+        public void Tap(string text)
+        {
+            var button = Visible(AndroidHostRuntime.CurrentPage).OfType<Button>().FirstOrDefault(b => b.Text == text);
+            Assert.True(button != null && button.IsEnabled, $"No button \"{text}\" to tap. The screen:\n{screen}");
+            ((IButtonController)button).SendClicked();
+        }
+
+        static IEnumerable<Element> Visible(Element element)
+        {
+            if (element == null || element is VisualElement view && !view.IsVisible)
+                yield break;
+            yield return element;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                foreach (var inner in Visible(child))
+                    yield return inner;
+        }
+
+        public void Dispose()
+        {
+            AndroidHostRuntime.Quit();
+            AndroidHostRuntime.Out = Console.Out;
+            AndroidHostRuntime.Answers.Clear();
+            SynchronizationContext.SetSynchronizationContext(context);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataHome);
+            try
+            {
+                Directory.Delete(folder, true);
+            }
+            catch (IOException)
+            {
+                // a file the app's work in the background still writes: the temp folder keeps it
+            }
+        }
+    }
+}
