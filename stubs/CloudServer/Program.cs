@@ -1,5 +1,5 @@
 /*
- * Stand-in for the cloud service the app talks to: the REST routes CloudApiClient calls, the
+ * Stand-in for the cloud service the app talks to: the REST routes CloudApiClient calls, the terms page (/terms), the
  * password-grant login (POST /token) and, through SignalR.cs, the classic SignalR hubs. It listens on
  * 127.0.0.1 (port 5080 unless --urls says otherwise) and keeps its state in memory, seeded from
  * seed.json beside it (--seed names another file). Every /api route but the password and sign-in
@@ -107,6 +107,9 @@ namespace Elnorex.CloudServer
                 }
             });
 
+            // the page the terms of service are read on, before the first login
+            app.MapGet("/terms", () => Results.Content("<html><body><h1>Terms of Service</h1><p>Use of the controllers and of this service is subject to these terms. "
+                + "Readings and settings are kept for the account they belong to.</p></body></html>", "text/html"));
             app.MapGet("/api/IsAuthorized", () => Json(JsonValue.Create("true")));
             app.MapGet("/api/Customers/Me", (HttpContext c) => Json(user(c)["Customer"]?.DeepClone()));
             app.MapGet("/api/organizations", (HttpContext c) =>

@@ -5,7 +5,7 @@
  * /signalr and /signalr/signalr. A hub call arrives in the body of a send request; its answer is the
  * body of the send response, as the classic server gives it. What the controllers report on their own
  * (device states, configuration and firmware progress, streamed readings) is pushed down every open
- * stream.
+ * stream. The streams end when the server stops.
  */
 using System;
 using System.Collections.Concurrent;
@@ -41,6 +41,7 @@ namespace Elnorex.CloudServer
         private readonly Store _store;
         private readonly ConcurrentDictionary<string, Connection> _connections = new ConcurrentDictionary<string, Connection>();
         private long _cursor;
+        private CancellationToken _stopping;
 
         public SignalR(Store store)
         {
@@ -68,7 +69,8 @@ namespace Elnorex.CloudServer
                 });
             }
 
-            _ = pushReadings(app.Lifetime.ApplicationStopping);
+            _stopping = app.Lifetime.ApplicationStopping;
+            _ = pushReadings(_stopping);
         }
 
         /// <summary>
@@ -113,7 +115,7 @@ namespace Elnorex.CloudServer
             c.Response.Headers.CacheControl = "no-cache";
             c.Features.Get<IHttpResponseBodyFeature>()?.DisableBuffering();
             connection.Close();
-            using (var open = CancellationTokenSource.CreateLinkedTokenSource(c.RequestAborted))
+            using (var open = CancellationTokenSource.CreateLinkedTokenSource(c.RequestAborted, _stopping))
             {
                 connection.Stream = open;
                 connection.LastSeen = DateTime.MaxValue;

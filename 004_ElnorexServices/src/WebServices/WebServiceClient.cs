@@ -121,13 +121,20 @@ namespace Elnorex.Services.WebServices
         }
 
         /// <summary>
-        /// Posts a form (application/x-www-form-urlencoded) and reads the JSON answer.
+        /// Posts a form (application/x-www-form-urlencoded) and reads the JSON answer. A refused token
+        /// request raises HttpRequestException with the service's description of the refusal.
         /// </summary>
         public async Task<TResponse> Post<TResponse>(IEnumerable<KeyValuePair<string, string>> form, string url, bool appendAccessToken = true)
         {
             using (var content = new FormUrlEncodedContent(form))
             using (var response = await send(HttpMethod.Post, url, content, 0, default(CancellationToken), appendAccessToken))
             {
+                var refusal = response.IsSuccessStatusCode ? null : tokenError(await response.Content.ReadAsStringAsync());
+                if (!string.IsNullOrEmpty(refusal?.error_description))
+                {
+                    throw new HttpRequestException(refusal.error_description);
+                }
+
                 await ensureSuccessStatusCode(response);
                 return deserialize<TResponse>(await response.Content.ReadAsStringAsync());
             }
@@ -243,6 +250,18 @@ namespace Elnorex.Services.WebServices
                 }
 
                 return await _webServiceClient.SendAsync(request, timeoutSource.Token);
+            }
+        }
+
+        private static Elnorex.Services.CloudApi.Models.TokenError tokenError(string json)
+        {
+            try
+            {
+                return deserialize<Elnorex.Services.CloudApi.Models.TokenError>(json);
+            }
+            catch (JsonException)
+            {
+                return null;
             }
         }
 

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Elnorex.Mobile.Areas.AccountSetup.Views;
+using Elnorex.Mobile.Areas.Dashboard.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.Views;
+using Elnorex.Mobile.ViewModels;
+using Elnorex.Mobile.Views.Pages;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    [Collection(AppHost.Collection)]
+    public class LoginJobTests : IClassFixture<CloudFixture>
+    {
+        [Fact]
+        public void TheSeededUserLogsInAndSeesTheDashboardOfTheFirstController()
+        {
+            using (var app = LogIn(CloudFixture.Password))
+            {
+                var home = app.WaitFor<HomeTabbedPage>();
+                Assert.IsType<RootPage>(Application.Current.MainPage);
+                var dashboard = (SensorsDashboardPage)((RadTabView)home.Content).Items[0].Content;
+
+                ModuleSensorsViewModel module = null;
+                app.RunUntil(() => (module = Views(dashboard).OfType<ModuleSensorsStackLayout>().FirstOrDefault()?.BindingContext as ModuleSensorsViewModel)
+                    ?.SensorReadings?.Any(r => r.IsValid) == true, "a reading on the dashboard");
+                Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                Assert.Equal("Flower Room Controller", module.ModuleName);
+                Assert.Contains(module.SensorReadings, r => r.SensorName == "Air Temperature" && Math.Abs(r.CurrentReading - 78.5m) < 3.2m);
+                Console.Error.WriteLine(string.Join("\n", app.Screen));
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordIsToldAndTheUserStaysOnTheLoginPage()
+        {
+            using (var app = LogIn("not-the-password"))
+            {
+                app.RunUntil(() => app.Alerts.Any(), "an alert");
+                Assert.Contains("The user name or password is incorrect.", app.Alerts.Single());
+                app.RunUntil(() => !((LoginViewModel)app.WaitFor<LoginPage>().BindingContext).IsAuthenticating, "the login to end");
+                Console.Error.WriteLine(string.Join("\n", app.Screen));
+                Assert.IsType<LoginPage>(Application.Current.MainPage);
+            }
+        }
+
+        static IEnumerable<Element> Views(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
+
+        static AppHost LogIn(string password)
+        {
+            var app = AppHost.Start();
+            app.WaitFor<TermsOfServicePage>();
+            app.Tap("Accept");
+            var login = (LoginViewModel)app.WaitFor<LoginPage>().BindingContext;
+            login.EmailAddress = CloudFixture.Email;
+            login.Password = password;
+            app.Tap("Log In");
+            return app;
+        }
+    }
+}
