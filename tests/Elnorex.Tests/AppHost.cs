@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.Host;
 using Elnorex.Mobile.Droid;
@@ -39,6 +40,13 @@ namespace Elnorex.Tests
             AndroidHostRuntime.Out = screen;
             AndroidHostRuntime.Answers.Clear();
         }
+
+        /// <summary>
+        /// As on a phone, the app's Android assembly is in the process before anything initialises Forms: DependencyService
+        /// looks for the app's services ([assembly: Dependency]) once, in the assemblies loaded at its first use.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void LoadTheApp() => _ = typeof(MainActivity).Assembly;
 
         /// <summary>A first run of the app.</summary>
         public static AppHost Start()

@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Elnorex.Tests
 {
+    /// <summary>The user logs in with the seeded account; the dashboard's readings come over SignalR (GetRawReadings).</summary>
     [Collection(AppHost.Collection)]
     public class LoginJobTests : IClassFixture<CloudFixture>
     {
@@ -29,8 +30,8 @@ namespace Elnorex.Tests
                     ?.SensorReadings?.Any(r => r.IsValid) == true, "a reading on the dashboard");
                 Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
                 Assert.Equal("Flower Room Controller", module.ModuleName);
+                // the stand-in's readings drift by up to 4% around the seed's value
                 Assert.Contains(module.SensorReadings, r => r.SensorName == "Air Temperature" && Math.Abs(r.CurrentReading - 78.5m) < 3.2m);
-                Console.Error.WriteLine(string.Join("\n", app.Screen));
                 Assert.Empty(app.Alerts);
             }
         }
@@ -43,7 +44,6 @@ namespace Elnorex.Tests
                 app.RunUntil(() => app.Alerts.Any(), "an alert");
                 Assert.Contains("The user name or password is incorrect.", app.Alerts.Single());
                 app.RunUntil(() => !((LoginViewModel)app.WaitFor<LoginPage>().BindingContext).IsAuthenticating, "the login to end");
-                Console.Error.WriteLine(string.Join("\n", app.Screen));
                 Assert.IsType<LoginPage>(Application.Current.MainPage);
             }
         }
