@@ -5,7 +5,10 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.Host;
+using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Droid;
+using Elnorex.Mobile.ViewModels;
+using Elnorex.Mobile.Views.Pages;
 using Xamarin.Forms;
 using Xunit;
 
@@ -56,6 +59,19 @@ namespace Elnorex.Tests
             return host;
         }
 
+        /// <summary>A first run: the user accepts the terms and logs in with the seeded account's e-mail and the password given.</summary>
+        public static AppHost LogIn(string password = CloudFixture.Password)
+        {
+            var app = Start();
+            app.WaitFor<TermsOfServicePage>();
+            app.Tap("Accept");
+            var login = (LoginViewModel)app.WaitFor<LoginPage>().BindingContext;
+            login.EmailAddress = CloudFixture.Email;
+            login.Password = password;
+            app.Tap("Log In");
+            return app;
+        }
+
         /// <summary>The app's process ends and a new one starts it again, on the same storage.</summary>
         public void Restart() => AndroidHostRuntime.Start(typeof(MainActivity));
 
@@ -87,6 +103,10 @@ namespace Elnorex.Tests
             Assert.True(button != null && button.IsEnabled, $"No button \"{text}\" to tap. The screen:\n{screen}");
             ((IButtonController)button).SendClicked();
         }
+
+        /// <summary>The element and every element inside it.</summary>
+        public static IEnumerable<Element> Views(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
 
         static IEnumerable<Element> Visible(Element element)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Views;
 using Elnorex.Mobile.ViewModels;
@@ -19,14 +18,14 @@ namespace Elnorex.Tests
         [Fact]
         public void TheSeededUserLogsInAndSeesTheDashboardOfTheFirstController()
         {
-            using (var app = LogIn(CloudFixture.Password))
+            using (var app = AppHost.LogIn(CloudFixture.Password))
             {
                 var home = app.WaitFor<HomeTabbedPage>();
                 Assert.IsType<RootPage>(Application.Current.MainPage);
                 var dashboard = (SensorsDashboardPage)((RadTabView)home.Content).Items[0].Content;
 
                 ModuleSensorsViewModel module = null;
-                app.RunUntil(() => (module = Views(dashboard).OfType<ModuleSensorsStackLayout>().FirstOrDefault()?.BindingContext as ModuleSensorsViewModel)
+                app.RunUntil(() => (module = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().FirstOrDefault()?.BindingContext as ModuleSensorsViewModel)
                     ?.SensorReadings?.Any(r => r.IsValid) == true, "a reading on the dashboard");
                 Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
                 Assert.Equal("Flower Room Controller", module.ModuleName);
@@ -39,28 +38,13 @@ namespace Elnorex.Tests
         [Fact]
         public void AWrongPasswordIsToldAndTheUserStaysOnTheLoginPage()
         {
-            using (var app = LogIn("not-the-password"))
+            using (var app = AppHost.LogIn("not-the-password"))
             {
                 app.RunUntil(() => app.Alerts.Any(), "an alert");
                 Assert.Contains("The user name or password is incorrect.", app.Alerts.Single());
                 app.RunUntil(() => !((LoginViewModel)app.WaitFor<LoginPage>().BindingContext).IsAuthenticating, "the login to end");
                 Assert.IsType<LoginPage>(Application.Current.MainPage);
             }
-        }
-
-        static IEnumerable<Element> Views(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Views));
-
-        static AppHost LogIn(string password)
-        {
-            var app = AppHost.Start();
-            app.WaitFor<TermsOfServicePage>();
-            app.Tap("Accept");
-            var login = (LoginViewModel)app.WaitFor<LoginPage>().BindingContext;
-            login.EmailAddress = CloudFixture.Email;
-            login.Password = password;
-            app.Tap("Log In");
-            return app;
         }
     }
 }
