@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace Elnorex.CloudServer
@@ -45,8 +46,9 @@ namespace Elnorex.CloudServer
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             }
 
+            var store = new Store(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(store);
             var app = builder.Build();
-            var store = new Store(app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
             var hubs = new SignalR(store);
             app.Use(async (c, next) =>
             {

@@ -79,6 +79,11 @@ namespace Elnorex.CloudServer
         public readonly JsonArray Inventories;
         public readonly JsonArray NestCameras;
         public readonly JsonArray AccountDeleteRequests = new JsonArray();
+
+        /// <summary>
+        /// The codes sent to the users (NewCode), as their mailboxes would receive them.
+        /// </summary>
+        public readonly JsonArray Mail = new JsonArray();
         public bool NestLinked;
 
         private readonly Dictionary<string, string> _tokens = new Dictionary<string, string>();
@@ -139,6 +144,7 @@ namespace Elnorex.CloudServer
             var code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(CultureInfo.InvariantCulture);
             _codes[purpose + "/" + userName] = code;
             Console.WriteLine($"cloud stand-in: {purpose} code for {userName}: {code}");
+            Mail.Add(new JsonObject { ["To"] = userName, ["Subject"] = purpose, ["Code"] = code });
             return code;
         }
 

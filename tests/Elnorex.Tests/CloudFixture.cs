@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Elnorex.Tests
@@ -18,6 +19,9 @@ namespace Elnorex.Tests
         public const string Password = "Grow-2024!";
 
         WebApplication server;
+
+        /// <summary>What the stand-in keeps (lock its Gate to read or change it).</summary>
+        public Elnorex.CloudServer.Store Store => server.Services.GetRequiredService<Elnorex.CloudServer.Store>();
 
         [ModuleInitializer]
         internal static void ChooseAddress()
