@@ -27,6 +27,11 @@ namespace Elnorex.CloudServer
     {
         private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
+        // ParticleSensor numbers: the temperatures; the environment's and the nutrient solution's sensors (the org dashboard's filters)
+        private static readonly int[] _temperatureSensors = { 1, 4, 66 };
+        private static readonly int[] _environmentalSensors = { 1, 2, 3, 8, 16, 66 };
+        private static readonly int[] _nutrientSensors = { 4, 5, 6, 7, 41, 67 };
+
         private static readonly string[] _anonymous = { "/api/PasswordResetRequests", "/api/PasswordResets", "/api/security/twofactor/" };
 
         public static void Main(string[] args)
@@ -429,17 +434,25 @@ namespace Elnorex.CloudServer
 
             app.MapGet("/api/OrgDashboardReadings", (HttpContext c) =>
             {
+                // the readings in the units asked for (temperatures are kept in Fahrenheit), of the sensor types asked for
+                var celsius = c.Request.Query["tempUnitOfMeasure"].ToString().StartsWith("Cel", StringComparison.OrdinalIgnoreCase);
+                var filter = c.Request.Query["sensorTypeFilter"].ToString();
+                var shown = filter.StartsWith("Environ", StringComparison.OrdinalIgnoreCase) || filter.EndsWith("Environment", StringComparison.OrdinalIgnoreCase) ? _environmentalSensors
+                    : filter.EndsWith("Nutrients", StringComparison.OrdinalIgnoreCase) ? _nutrientSensors : null;
+                decimal value(JsonNode s, DateTime at) => celsius && _temperatureSensors.Contains((int?)s["ParticleSensor"] ?? 0)
+                    ? Math.Round((Store.Reading(s.AsObject(), at) - 32) * 5 / 9, 1) : Store.Reading(s.AsObject(), at);
                 lock (store.Gate)
                 {
                     var now = DateTime.UtcNow;
                     return Json(new JsonArray(store.ContainersOf(user(c)).Select(container =>
                     {
-                        var readings = Store.Modules(container).SelectMany(m => m["Sensors"].AsArray().Select(s => (JsonNode)new JsonObject
+                        var readings = Store.Modules(container).SelectMany(m => m["Sensors"].AsArray()
+                            .Where(s => shown == null || shown.Contains((int?)s["ParticleSensor"] ?? 0)).Select(s => (JsonNode)new JsonObject
                         {
                             ["ModuleId"] = Store.Str(m, "Guid"), ["ModuleName"] = Store.Str(m, "Name"), ["ModuleSerialNumber"] = Store.Str(m, "SerialNumber"),
                             ["ProductType"] = (int?)m["ProductType"], ["SensorId"] = Store.Str(s, "Guid"), ["SensorName"] = Store.Str(s, "Name"),
                             ["ShortSensorName"] = Store.Str(s, "ShortName") ?? Store.Str(s, "Name"), ["ParticleSensor"] = (int?)s["ParticleSensor"],
-                            ["Value"] = Store.Reading(s.AsObject(), now), ["FormattedValue"] = Store.Reading(s.AsObject(), now).ToString("0.#", CultureInfo.InvariantCulture),
+                            ["Value"] = value(s, now), ["FormattedValue"] = value(s, now).ToString("0.#", CultureInfo.InvariantCulture),
                             ["Suffix"] = Store.Str(s, "ReadingSuffix"), ["SortId"] = (int?)s["SortId"] ?? 0, ["Timestamp"] = now
                         }));
                         var states = Store.Modules(container).Select(m => (Module: m, States: store.ModuleStates(container, m, now)))

@@ -55,6 +55,9 @@ namespace Elnorex.Tests
         public static AppHost Start()
         {
             var host = new AppHost();
+            // a new install in a new process has chosen no controller; this process's app service (a static) still holds one
+            if (Elnorex.Mobile.App.ApplicationService != null)
+                Elnorex.Mobile.App.ApplicationService.SelectedController = null;
             AndroidHostRuntime.Start(typeof(MainActivity));
             return host;
         }
@@ -120,6 +123,12 @@ namespace Elnorex.Tests
 
         public void Dispose()
         {
+            // What the app still has in flight (a request awaiting its answer) ends on its main thread before the process
+            // ends: the next start's app shares this process's statics (the cloud client and the lock of its container cache).
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed < TimeSpan.FromSeconds(2) && AndroidHostRuntime.RunOne(TimeSpan.FromMilliseconds(250)))
+            {
+            }
             AndroidHostRuntime.Quit();
             AndroidHostRuntime.Out = Console.Out;
             AndroidHostRuntime.Answers.Clear();

@@ -1,0 +1,107 @@
+using System.Linq;
+using Elnorex.Mobile.Areas.ControllerList.ViewModels;
+using Elnorex.Mobile.Areas.ControllerList.Views;
+using Elnorex.Mobile.Areas.Dashboard.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.Views;
+using Elnorex.Mobile.Views.Pages;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xunit;
+using App = Elnorex.Mobile.App;
+
+namespace Elnorex.Tests
+{
+    /// <summary>The flyout's jobs: choosing the controller, refreshing the list, the organisation dashboard and its settings.</summary>
+    [Collection(AppHost.Collection)]
+    public class ControllerListJobTests : IClassFixture<CloudFixture>
+    {
+        readonly CloudFixture cloud;
+
+        public ControllerListJobTests(CloudFixture cloud) => this.cloud = cloud;
+
+        [Fact]
+        public void ChoosingAControllerInTheFlyoutShowsItsDashboard()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var home = app.WaitFor<HomeTabbedPage>();
+                var list = OpenFlyout(app);
+
+                list.SelectedItem = AccountSteps.Row(list, "Veg Room");
+                app.RunUntil(() => App.ApplicationService.SelectedController?.Name == "Veg Room", "Veg Room selected");
+                var dashboard = (SensorsDashboardPage)((RadTabView)home.Content).Items[0].Content;
+                app.RunUntil(() => AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>()
+                    .Any(m => (m.BindingContext as ModuleSensorsViewModel)?.ModuleName == "Reservoir Controller"), "the Veg Room's module on the dashboard");
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void TheOrganizationDashboardShowsEveryControllerAndItsSettingsChangeTheUnits()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                app.WaitFor<HomeTabbedPage>();
+                OpenFlyout(app);
+                var button = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<OrgDashboardButton>().Single();
+                button.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(button);
+
+                var dashboard = app.WaitFor<OrgDashboardPage>();
+                var items = ((OrgDashboardViewModel)dashboard.BindingContext).Items;
+                app.RunUntil(() => items.Count == 2, "both controllers' readings");
+                Assert.Equal(new[] { "Flower Room", "Veg Room" }, items.Select(i => i.Title));
+                Assert.Contains(items[0].Groups.SelectMany(g => g.Sensors), s => s.Name == "Air Temperature");
+
+                ((IMenuItemController)dashboard.ToolbarItems.Single()).Activate();
+                var settings = app.WaitFor<OrgDashboardSettingsPage>();
+                var model = (OrgDashboardSettingsViewModel)settings.BindingContext;
+                model.SelectedTemperatureUnitIndex = model.TemperatureUnits.IndexOf("Celsius");
+                model.SelectedOrgDashboardFilterIndex = model.OrgDashboardFilters.IndexOf("Environment Sensors");
+                model.SaveCommand.Execute();
+
+                app.WaitFor<OrgDashboardPage>();
+                // the Veg Room has nutrient sensors only; the seed's 78.5 °F drifts by up to 4%
+                app.RunUntil(() => items.Count == 1, "the environment sensors only");
+                var temperature = items.Single().Groups.SelectMany(g => g.Sensors).Single(s => s.Name == "Air Temperature");
+                Assert.InRange(decimal.Parse(temperature.SensorValue, System.Globalization.CultureInfo.InvariantCulture), 24m, 27.6m);
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        /// <summary>Taps the menu button: the flyout with the controller list slides in.</summary>
+        internal static ListView OpenFlyout(AppHost app)
+        {
+            var root = (FlyoutPage)Application.Current.MainPage;
+            root.IsPresented = true;
+            var list = AppHost.Views(root.Flyout).OfType<ListView>().Single();
+            app.RunUntil(() => list.ItemsSource.Cast<object>().Any(), "the controller list");
+            return list;
+        }
+    }
+
+    /// <summary>Another device renames a controller: a cloud of its own.</summary>
+    [Collection(AppHost.Collection)]
+    public class ControllerListRefreshJobTests : IClassFixture<CloudFixture>
+    {
+        readonly CloudFixture cloud;
+
+        public ControllerListRefreshJobTests(CloudFixture cloud) => this.cloud = cloud;
+
+        [Fact]
+        public void PullingTheListShowsTheControllersAsTheCloudHasThemNow()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                app.WaitFor<HomeTabbedPage>();
+                var list = ControllerListJobTests.OpenFlyout(app);
+                lock (cloud.Store.Gate)
+                    cloud.Store.Containers.Single(c => (string)c["Name"] == "Veg Room")["Name"] = "Mother Room";
+
+                list.RefreshCommand.Execute(null);
+                app.RunUntil(() => !list.IsRefreshing && App.ApplicationService.Controllers.Any(c => c.Name == "Mother Room"), "the list refreshed");
+                Assert.NotNull(AccountSteps.Row(list, "Mother Room"));
+                Assert.Empty(app.Alerts);
+            }
+        }
+    }
+}
