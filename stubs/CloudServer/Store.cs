@@ -167,7 +167,8 @@ namespace Elnorex.CloudServer
         public IEnumerable<JsonObject> ContainersOf(JsonObject user)
         {
             var organizationId = IdOf(user?["Customer"], "OrganizationId");
-            return Containers.Select(c => c.AsObject()).Where(c => IdOf(c, "OrganizationId") == organizationId);
+            var all = (bool?)user?["Customer"]?["IsDomainAdmin"] == true;
+            return Containers.Select(c => c.AsObject()).Where(c => all || IdOf(c, "OrganizationId") == organizationId);
         }
 
         public JsonObject Container(Guid id)

@@ -1,8 +1,10 @@
 using System.Linq;
+using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Areas.ControllerList.ViewModels;
 using Elnorex.Mobile.Areas.ControllerList.Views;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Views;
+using Elnorex.Mobile.ViewModels;
 using Elnorex.Mobile.Views.Pages;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
@@ -11,14 +13,10 @@ using App = Elnorex.Mobile.App;
 
 namespace Elnorex.Tests
 {
-    /// <summary>The flyout's jobs: choosing the controller, refreshing the list, the organisation dashboard and its settings.</summary>
+    /// <summary>The flyout's jobs: choosing the controller, switching organisation, the organisation dashboard and its settings.</summary>
     [Collection(AppHost.Collection)]
     public class ControllerListJobTests : IClassFixture<CloudFixture>
     {
-        readonly CloudFixture cloud;
-
-        public ControllerListJobTests(CloudFixture cloud) => this.cloud = cloud;
-
         [Fact]
         public void ChoosingAControllerInTheFlyoutShowsItsDashboard()
         {
@@ -64,6 +62,32 @@ namespace Elnorex.Tests
                 app.RunUntil(() => items.Count == 1, "the environment sensors only");
                 var temperature = items.Single().Groups.SelectMany(g => g.Sensors).Single(s => s.Name == "Air Temperature");
                 Assert.InRange(decimal.Parse(temperature.SensorValue, System.Globalization.CultureInfo.InvariantCulture), 24m, 27.6m);
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void ADomainAdminSwitchesOrganizationAndWorksOnItsControllers()
+        {
+            using (var app = AppHost.Start())
+            {
+                app.WaitFor<TermsOfServicePage>();
+                app.Tap("Accept");
+                var login = (LoginViewModel)app.WaitFor<LoginPage>().BindingContext;
+                login.EmailAddress = "admin@example.com";
+                login.Password = "Admin-2024!";
+                app.Tap("Log In");
+                app.WaitFor<HomeTabbedPage>();
+                var list = OpenFlyout(app);
+                Assert.Equal(new[] { "Flower Room", "Veg Room" }, App.ApplicationService.Controllers.Select(c => c.Name));
+
+                var organizations = (OrganizationSelectorViewModel)AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<OrganizationSelector>().Single().BindingContext;
+                Assert.Equal(new[] { "Green Valley Growers", "Hillside Farms" }, organizations.Organizations);
+                organizations.SelectedOrganization = "Hillside Farms";
+
+                app.RunUntil(() => App.ApplicationService.SelectedController?.Name == "Greenhouse 1", "the other organisation's controller chosen");
+                Assert.Equal(new[] { "Greenhouse 1" }, App.ApplicationService.Controllers.Select(c => c.Name));
+                Assert.NotNull(AccountSteps.Row(list, "Greenhouse 1"));
                 Assert.Empty(app.Alerts);
             }
         }
