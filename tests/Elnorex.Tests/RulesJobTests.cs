@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Elnorex.Mobile.Areas.Rules.ViewModels;
+using Elnorex.Mobile.Areas.Rules.Views;
+using Elnorex.Mobile.Resources;
+using Elnorex.Mobile.Views.Controls;
+using Elnorex.Mobile.Views.Pages;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>
+    /// The Rules tab: the seeded controllers have no paid subscription, so the tab shows the rules of the first rule
+    /// group ("Flower"). Each save ends with updateConfig to the controller, which answers with the events whose toast
+    /// tells the user the update completed.
+    /// </summary>
+    [Collection(AppHost.Collection)]
+    public class RulesJobTests : IClassFixture<CloudFixture>, IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        readonly StringWriter toasts = new StringWriter();
+
+        public RulesJobTests()
+        {
+            // the toast stand-in writes each toast to the console
+            Console.SetOut(toasts);
+        }
+
+        public void Dispose() => Console.SetOut(console);
+
+        [Fact]
+        public void TheRulesTabListsTheFirstGroupsRulesAndANewScheduleIsSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                Assert.Equal(new[] { "Sensor Triggers", "Timers", "Crop Steering", "Schedules", "Manual Tasks", "Alerts" }, rules.AllRules.Select(c => c.Name));
+                Assert.Contains(rules.Schedules, r => r.Name == "Lights on");
+
+                var page = Open<ScheduleDetailsPage>(app, rules, "Add Schedule");
+                var schedule = page.BindingContext;
+                Set(schedule, "DisplayName", "Night fan");
+                Select(schedule, "Circulation Fan");
+                Set(schedule, "StartTime", new TimeSpan(20, 0, 0));
+                Set(schedule, "EndTime", new TimeSpan(23, 30, 0));
+                Save(app, page);
+
+                rules = Refresh(app);
+                Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
+            }
+        }
+
+        /// <summary>The user taps the Rules tab and waits for the rules of the selected controller.</summary>
+        static RulesMenuViewModel OpenRulesTab(AppHost app)
+        {
+            var home = app.WaitFor<HomeTabbedPage>();
+            app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController != null, "the controller to load");
+            var tabs = (RadTabView)home.Content;
+            tabs.SelectedItem = tabs.Items.Single(i => ((TabViewHeaderItemEx)i.Header).Text == "Rules");
+            return RulesOnScreen(app);
+        }
+
+        static RulesMenuView RulesView() =>
+            AppHost.Views(Application.Current.MainPage).OfType<RulesMenuView>().Single();
+
+        static RulesMenuViewModel RulesOnScreen(AppHost app)
+        {
+            RulesMenuViewModel rules = null;
+            app.RunUntil(() => (rules = AppHost.Views(((HomeTabbedPage)Android.Host.AndroidHostRuntime.CurrentPage)).OfType<RulesMenuView>().Single().ViewModel)?.AllRules?.Any() == true, "the rules list");
+            return rules;
+        }
+
+        /// <summary>The user pulls the list down: the controller is read again from the cloud.</summary>
+        static RulesMenuViewModel Refresh(AppHost app)
+        {
+            app.WaitFor<HomeTabbedPage>();
+            var view = AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuView>().Single();
+            var old = view.ViewModel.AllRules;
+            var refreshView = (RefreshView)view.Content;
+            refreshView.IsRefreshing = true;
+            app.RunUntil(() => !refreshView.IsRefreshing, "the refresh");
+            return view.ViewModel;
+        }
+
+        static T Open<T>(AppHost app, RulesMenuViewModel rules, string name) where T : Page
+        {
+            rules.SelectedRuleView = rules.AllRules.SelectMany(c => c).First(r => r.Name == name);
+            return app.WaitFor<T>();
+        }
+
+        /// <summary>The user ticks a device in the devices picker.</summary>
+        static void Select(object rule, string device)
+        {
+            var devices = ((IEnumerable)Get(rule, "Devices")).Cast<object>();
+            ((IList)Get(rule, "SelectedDevices")).Add(devices.Single(d => (string)Get(Get(d, "Device"), "Name") == device));
+        }
+
+        /// <summary>The user taps Save; the rule is saved, the controller told, and the page closes.</summary>
+        void Save(AppHost app, Page page)
+        {
+            var before = toasts.ToString().Length;
+            ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+            app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage != page, "the page to close");
+            app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");
+        }
+
+        static object Get(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);
+
+        static void Set(object viewModel, string property, object value) => viewModel.GetType().GetProperty(property).SetValue(viewModel, value);
+    }
+}
