@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Windows.Input;
 using Elnorex.Mobile.Areas.Rules.ViewModels;
 using Elnorex.Mobile.Areas.Rules.Views;
 using Elnorex.Mobile.Resources;
@@ -51,6 +52,67 @@ namespace Elnorex.Tests
 
                 rules = Refresh(app);
                 Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
+
+                page = Open<ScheduleDetailsPage>(app, rules, "Lights on");
+                Set(page.BindingContext, "EndTime", new TimeSpan(19, 0, 0));
+                Save(app, page);
+                Assert.Equal(new TimeSpan(19, 0, 0), Refresh(app).Schedules.Single(r => r.Name == "Lights on").DeviceSchedule.EndTime);
+            }
+        }
+
+        [Fact]
+        public void ARuleDeletedFromTheListIsGoneFromTheCloud()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                var trigger = rules.SensorTriggers.Single(r => r.Name == "Exhaust when hot");
+                trigger.DeleteConfirmedCommand.Execute(null);
+                app.RunUntil(() => !rules.SensorTriggers.Any(r => r.Name == "Exhaust when hot"), "the rule to leave the list");
+                Assert.DoesNotContain(Refresh(app).SensorTriggers, r => r.Name == "Exhaust when hot");
+            }
+        }
+
+        [Fact]
+        public void ATimerAndAManualTaskAreSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                Page page = Open<TimerDetailsPage>(app, rules, "Add Timer");
+                Set(page.BindingContext, "DisplayName", "Fan pulse");
+                Select(page.BindingContext, "Exhaust Fan");
+                Set(page.BindingContext, "Frequency", TimeSpan.FromMinutes(30));
+                Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(5));
+                Save(app, page);
+                Assert.Equal(TimeSpan.FromMinutes(30), Refresh(app).Timers.Single(r => r.Name == "Fan pulse").DeviceTimer.Frequency);
+
+                page = Open<ManualTaskDetailsPage>(app, Refresh(app), "Add Manual Task");
+                Set(page.BindingContext, "DisplayName", "Dry out");
+                Select(page.BindingContext, "Dehumidifier");
+                Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(10));
+                Save(app, page);
+                Assert.Equal(TimeSpan.FromMinutes(10), Refresh(app).ManualTasks.Single(r => r.Name == "Dry out").ManualTask.Duration);
+            }
+        }
+
+        [Fact]
+        public void ASensorAlertIsSavedWithASecondEmailAddress()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<AlertDetailsPage>(app, OpenRulesTab(app), "Add Alert");
+                var alert = page.BindingContext;
+                Set(alert, "SelectedSensorIndex", 0);
+                Set(alert, "SelectedComparisonType", "Above");
+                Set(alert, "Threshold", 85m);
+                Set(alert, "NewEmailAddress", "night.shift@example.com");
+                ((ICommand)Get(alert, "NewEmailAddressCompletedCommand")).Execute(null);
+                Save(app, page, updatesController: false);
+
+                var saved = Refresh(app).Alerts.Single(r => r.Name == "Air Temperature Alert").SensorAlert;
+                Assert.Equal(85m, saved.Threshold);
+                Assert.Equal(CloudFixture.Email + ",night.shift@example.com", saved.EmailAddresses);
             }
         }
 
@@ -100,12 +162,13 @@ namespace Elnorex.Tests
         }
 
         /// <summary>The user taps Save; the rule is saved, the controller told, and the page closes.</summary>
-        void Save(AppHost app, Page page)
+        void Save(AppHost app, Page page, bool updatesController = true)
         {
             var before = toasts.ToString().Length;
             ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
             app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage != page, "the page to close");
-            app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");
+            if (updatesController)
+                app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");
         }
 
         static object Get(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);
