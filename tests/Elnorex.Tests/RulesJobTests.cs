@@ -97,6 +97,55 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void ASensorTriggerIsSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<SensorTriggerDetailsPage>(app, OpenRulesTab(app), "Add Sensor Trigger");
+                var trigger = page.BindingContext;
+                Set(trigger, "DisplayName", "Dry the air");
+                Select(trigger, "Dehumidifier");
+                var sensors = ((IEnumerable)Get(trigger, "Sensors")).Cast<object>().ToList();
+                Set(trigger, "SelectedSensorIndex", sensors.FindIndex(x => (string)Get(x, "Name") == "Humidity"));
+                Set(trigger, "SelectedComparisonType", "Above");
+                Set(trigger, "Value", 60m);
+                Set(trigger, "ResetThreshold", 55m);
+                Save(app, page);
+
+                var saved = Refresh(app).SensorTriggers.Single(r => r.Name == "Dry the air").DeviceSensorTrigger;
+                Assert.Equal(Guid.Parse("5e000000-0000-4000-8000-000000000112"), saved.SensorId);
+                Assert.Equal(Elnorex.Models.Operational.ComparisonType.Above, saved.ComparisonType);
+            }
+        }
+
+        [Fact]
+        public void ACropSteeringProgramIsCheckedBySavingAndThenSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<CropSteeringDetailsPage>(app, OpenRulesTab(app), "Add Crop Steering Program");
+                var program = page.BindingContext;
+                Set(program, "DisplayName", "Week 3 steering");
+                Select(program, "Drip Pump");
+                Set(program, "LightsOnTime", new TimeSpan(6, 0, 0));
+                Set(program, "IrrigationEndTime", new TimeSpan(15, 0, 0));
+                ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+                app.RunUntil(() => !string.IsNullOrEmpty((string)Get(program, "RampUpTargetError")), "the missing target to be told");
+
+                Set(program, "RampUpTarget", 45m);
+                Set(program, "DryBackTarget", 30m);
+                Set(program, "AdditionalDryBack", 2m);
+                Set(program, "MaintenanceDryBack", 3m);
+                Set(program, "OnePercentShotSize", 20);
+                Set(program, "RampUpShotSize", 2m);
+                Set(program, "RampUpShotInterval", 15m);
+                Save(app, page);
+
+                Assert.Contains(Refresh(app).CropSteeringPrograms, r => r.Name == "Week 3 steering" && r.CropSteeringProgram.RampUpTarget == 45m);
+            }
+        }
+
+        [Fact]
         public void ASensorAlertIsSavedWithASecondEmailAddress()
         {
             using (var app = AppHost.LogIn())
@@ -126,9 +175,6 @@ namespace Elnorex.Tests
             return RulesOnScreen(app);
         }
 
-        static RulesMenuView RulesView() =>
-            AppHost.Views(Application.Current.MainPage).OfType<RulesMenuView>().Single();
-
         static RulesMenuViewModel RulesOnScreen(AppHost app)
         {
             RulesMenuViewModel rules = null;
@@ -141,7 +187,6 @@ namespace Elnorex.Tests
         {
             app.WaitFor<HomeTabbedPage>();
             var view = AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuView>().Single();
-            var old = view.ViewModel.AllRules;
             var refreshView = (RefreshView)view.Content;
             refreshView.IsRefreshing = true;
             app.RunUntil(() => !refreshView.IsRefreshing, "the refresh");
