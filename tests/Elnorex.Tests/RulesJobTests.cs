@@ -39,6 +39,10 @@ namespace Elnorex.Tests
             using (var app = AppHost.LogIn())
             {
                 var rules = OpenRulesTab(app);
+                // without a paid subscription: no list of rule groups and no "+" to add one; the settings gear instead
+                var home = (HomeTabbedPage)Android.Host.AndroidHostRuntime.CurrentPage;
+                Assert.Equal(new[] { "settings.png" }, home.ToolbarItems.Select(i => ((FileImageSource)i.IconImageSource).File));
+                Assert.False(((VisualElement)AppHost.Views(AppHost.Views(home).OfType<RulesMenuPage>().Single()).OfType<ListView>().Single().Parent).IsVisible);
                 Assert.Equal(new[] { "Sensor Triggers", "Timers", "Crop Steering", "Schedules", "Manual Tasks", "Alerts" }, rules.AllRules.Select(c => c.Name));
                 Assert.Contains(rules.Schedules, r => r.Name == "Lights on");
 
