@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.Host;
@@ -130,6 +131,8 @@ namespace Elnorex.Tests
             {
             }
             AndroidHostRuntime.Quit();
+            // nor may its pages, still subscribed to the app's messages, answer the next app's (a new process has none)
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             AndroidHostRuntime.Out = Console.Out;
             AndroidHostRuntime.Answers.Clear();
             SynchronizationContext.SetSynchronizationContext(context);
