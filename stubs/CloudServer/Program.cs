@@ -437,8 +437,8 @@ namespace Elnorex.CloudServer
                 // the readings in the units asked for (temperatures are kept in Fahrenheit), of the sensor types asked for
                 var celsius = c.Request.Query["tempUnitOfMeasure"].ToString().StartsWith("Cel", StringComparison.OrdinalIgnoreCase);
                 var filter = c.Request.Query["sensorTypeFilter"].ToString();
-                var shown = filter.StartsWith("Environ", StringComparison.OrdinalIgnoreCase) || filter.EndsWith("Environment", StringComparison.OrdinalIgnoreCase) ? _environmentalSensors
-                    : filter.EndsWith("Nutrients", StringComparison.OrdinalIgnoreCase) ? _nutrientSensors : null;
+                var shown = filter.Contains("Environment", StringComparison.OrdinalIgnoreCase) ? _environmentalSensors
+                    : filter.Contains("Nutrients", StringComparison.OrdinalIgnoreCase) ? _nutrientSensors : null;
                 decimal value(JsonNode s, DateTime at) => celsius && _temperatureSensors.Contains((int?)s["ParticleSensor"] ?? 0)
                     ? Math.Round((Store.Reading(s.AsObject(), at) - 32) * 5 / 9, 1) : Store.Reading(s.AsObject(), at);
                 lock (store.Gate)

@@ -53,6 +53,7 @@ namespace Elnorex.Tests
                 ((IMenuItemController)dashboard.ToolbarItems.Single()).Activate();
                 var settings = app.WaitFor<OrgDashboardSettingsPage>();
                 var model = (OrgDashboardSettingsViewModel)settings.BindingContext;
+                Assert.Equal(new[] { "Show All", "Environment Sensors", "Nutrient Sensors" }, model.OrgDashboardFilters);
                 model.SelectedTemperatureUnitIndex = model.TemperatureUnits.IndexOf("Celsius");
                 model.SelectedOrgDashboardFilterIndex = model.OrgDashboardFilters.IndexOf("Environment Sensors");
                 model.SaveCommand.Execute();

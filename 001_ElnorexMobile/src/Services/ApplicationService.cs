@@ -177,7 +177,7 @@ namespace Elnorex.Mobile.Services
 
         public SensorTypeFilter OrgDashboardFilter
         {
-            get => (SensorTypeFilter)Preferences.Get(nameof(OrgDashboardFilter), (int)SensorTypeFilter.All);
+            get => (SensorTypeFilter)Preferences.Get(nameof(OrgDashboardFilter), (int)SensorTypeFilter.ShowAll);
             set => Preferences.Set(nameof(OrgDashboardFilter), (int)value);
         }
 

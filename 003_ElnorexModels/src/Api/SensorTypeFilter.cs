@@ -1,16 +1,12 @@
 namespace Elnorex.Models.Api
 {
     /// <summary>
-    /// ShowAll, ShowEnvironment and ShowNutrients are other names of All, Environmental and
-    /// Nutrients.
+    /// One name a filter: the organisation dashboard's settings list every name (Enum.GetValues).
     /// </summary>
     public enum SensorTypeFilter
     {
-        All,
-        ShowAll = All,
-        Environmental,
-        ShowEnvironment = Environmental,
-        Nutrients,
-        ShowNutrients = Nutrients
+        ShowAll,
+        ShowEnvironment,
+        ShowNutrients
     }
 }
