@@ -35,20 +35,30 @@ namespace Elnorex.Tests
         }
 
         [Fact]
-        public void TheOrganizationDashboardShowsEveryControllerAndItsSettingsChangeTheUnits()
+        public void TheOrganizationDashboardShowsEveryControllerAndTakesTheUserToTheOneTapped()
         {
             using (var app = AppHost.LogIn())
             {
-                app.WaitFor<HomeTabbedPage>();
-                OpenFlyout(app);
-                var button = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<OrgDashboardButton>().Single();
-                button.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(button);
-
-                var dashboard = app.WaitFor<OrgDashboardPage>();
-                var items = ((OrgDashboardViewModel)dashboard.BindingContext).Items;
+                var items = OpenOrgDashboard(app);
                 app.RunUntil(() => items.Count == 2, "both controllers' readings");
                 Assert.Equal(new[] { "Flower Room", "Veg Room" }, items.Select(i => i.Title));
                 Assert.Contains(items[0].Groups.SelectMany(g => g.Sensors), s => s.Name == "Air Temperature");
+
+                AccountSteps.Touch(app.WaitFor<OrgDashboardPage>(), "Veg Room");
+                app.WaitFor<HomeTabbedPage>();
+                app.RunUntil(() => App.ApplicationService.SelectedController?.Name == "Veg Room", "Veg Room selected");
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void TheOrganizationDashboardsSettingsChooseTheUnitsAndTheSensors()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var items = OpenOrgDashboard(app);
+                var dashboard = app.WaitFor<OrgDashboardPage>();
+                app.RunUntil(() => items.Count == 2, "both controllers' readings");
 
                 ((IMenuItemController)dashboard.ToolbarItems.Single()).Activate();
                 var settings = app.WaitFor<OrgDashboardSettingsPage>();
@@ -91,6 +101,16 @@ namespace Elnorex.Tests
                 Assert.NotNull(AccountSteps.Row(list, "Greenhouse 1"));
                 Assert.Empty(app.Alerts);
             }
+        }
+
+        /// <summary>Taps the flyout's Organization Dashboard: its readings.</summary>
+        static System.Collections.ObjectModel.ObservableCollection<OrgDashboardItemViewModel> OpenOrgDashboard(AppHost app)
+        {
+            app.WaitFor<HomeTabbedPage>();
+            OpenFlyout(app);
+            var button = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<OrgDashboardButton>().Single();
+            button.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(button);
+            return ((OrgDashboardViewModel)app.WaitFor<OrgDashboardPage>().BindingContext).Items;
         }
 
         /// <summary>Taps the menu button: the flyout with the controller list slides in.</summary>
