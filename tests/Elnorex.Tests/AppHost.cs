@@ -126,8 +126,9 @@ namespace Elnorex.Tests
         {
             // What the app still has in flight (a request awaiting its answer) ends on its main thread before the process
             // ends: the next start's app shares this process's statics (the cloud client and the lock of its container cache).
+            var cacheLock = (SemaphoreSlim)typeof(Elnorex.Services.CloudApi.CloudApiClient).GetField("_semaphoreSlim", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (clock.Elapsed < TimeSpan.FromSeconds(2) && AndroidHostRuntime.RunOne(TimeSpan.FromMilliseconds(250)))
+            while (clock.Elapsed < TimeSpan.FromSeconds(5) && (AndroidHostRuntime.RunOne(TimeSpan.FromMilliseconds(250)) || cacheLock.CurrentCount == 0))
             {
             }
             AndroidHostRuntime.Quit();

@@ -78,7 +78,7 @@ namespace Elnorex.Tests
         }
 
         [Fact]
-        public void ADomainAdminSwitchesOrganizationAndWorksOnItsControllers()
+        public void ADomainAdminSwitchesOrganizationAndIsAskedToUpdateItsControllersFirmware()
         {
             using (var app = AppHost.Start())
             {
@@ -99,7 +99,10 @@ namespace Elnorex.Tests
                 app.RunUntil(() => App.ApplicationService.SelectedController?.Name == "Greenhouse 1", "the other organisation's controller chosen");
                 Assert.Equal(new[] { "Greenhouse 1" }, App.ApplicationService.Controllers.Select(c => c.Name));
                 Assert.NotNull(AccountSteps.Row(list, "Greenhouse 1"));
-                Assert.Empty(app.Alerts);
+
+                // its firmware must be updated: the user agrees and is taken to its profile
+                app.WaitFor<Elnorex.Mobile.Areas.Settings.Views.ControllerProfilePage>();
+                Assert.Contains("Greenhouse 1 needs a firmware update", app.Alerts.Single());
             }
         }
 
