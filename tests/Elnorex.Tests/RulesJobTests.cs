@@ -134,7 +134,7 @@ namespace Elnorex.Tests
                 Set(program, "LightsOnTime", new TimeSpan(6, 0, 0));
                 Set(program, "IrrigationEndTime", new TimeSpan(15, 0, 0));
                 ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
-                app.RunUntil(() => !string.IsNullOrEmpty((string)Get(program, "RampUpTargetError")), "the missing target to be told");
+                app.RunUntil(() => !(bool)Get(program, "IsSaving") && !string.IsNullOrEmpty((string)Get(program, "RampUpTargetError")), "the missing target to be told");
 
                 Set(program, "RampUpTarget", 45m);
                 Set(program, "DryBackTarget", 30m);
@@ -214,7 +214,9 @@ namespace Elnorex.Tests
         void Save(AppHost app, Page page, bool updatesController = true)
         {
             var before = toasts.ToString().Length;
-            ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+            var save = page.ToolbarItems.Single(i => i.Text == "Save");
+            app.RunUntil(() => save.IsEnabled && !(bool)Get(page.BindingContext, "IsSaving"), "Save to be ready");
+            ((IMenuItemController)save).Activate();
             app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage != page, "the page to close");
             if (updatesController)
                 app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");

@@ -31,9 +31,11 @@ namespace Elnorex.Mobile.Commands
             if (_running != null)
                 return _running;
 
-            _running = run();
+            var running = run();
+            // a run that ended at once (an early return) has already cleared _running in its finally
+            _running = running.IsCompleted ? null : running;
 
-            return _running;
+            return running;
         }
 
         private async Task run()
