@@ -481,6 +481,12 @@ namespace Elnorex.CloudServer
                 app.MapPut("/api/" + family.Route + "/{id:guid}", async (Guid id, HttpContext c) =>
                 {
                     var body = await Body(c);
+                    if (family.List == "JournalNotes")
+                    {
+                        // an edit of a note changes its text; the app sends an empty container and date beside it
+                        body = new JsonObject(Store.Options) { ["Body"] = body["Body"]?.DeepClone() };
+                    }
+
                     lock (store.Gate)
                     {
                         var error = store.Validate(family, body, false);
