@@ -111,7 +111,16 @@ namespace Elnorex.CloudServer
             app.MapGet("/terms", () => Results.Content("<html><body><h1>Terms of Service</h1><p>Use of the controllers and of this service is subject to these terms. "
                 + "Readings and settings are kept for the account they belong to.</p></body></html>", "text/html"));
             app.MapGet("/api/IsAuthorized", () => Json(JsonValue.Create("true")));
-            app.MapGet("/api/Customers/Me", (HttpContext c) => Json(user(c)["Customer"]?.DeepClone()));
+            app.MapGet("/api/Customers/Me", (HttpContext c) =>
+            {
+                lock (store.Gate)
+                {
+                    // the account has cameras while its Nest account is linked
+                    var customer = user(c)["Customer"]?.DeepClone().AsObject();
+                    customer?.Add("HasCameras", store.NestLinked);
+                    return Json(customer);
+                }
+            });
             app.MapGet("/api/organizations", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -714,15 +723,27 @@ namespace Elnorex.CloudServer
                 new JsonArray(container["JournalImages"].AsArray().Where(i => (Store.Str(i, "Date") ?? "").StartsWith(dateOf(dateId).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)))
                     .Select(i => i.DeepClone()).ToArray())));
 
-            app.MapGet("/api/NestCameras", () =>
+            app.MapGet("/api/NestCameras", (HttpContext c) =>
             {
                 lock (store.Gate)
                 {
+                    // each camera's latest still is at its snapshot address
+                    var cameras = store.NestCameras.DeepClone().AsArray();
+                    foreach (var camera in cameras.Select(n => n.AsObject()))
+                    {
+                        camera["snapshot_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/snapshot/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
+                    }
+
                     return store.NestLinked
-                        ? Json(new JsonObject { ["IsSuccess"] = true, ["Cameras"] = store.NestCameras.DeepClone() })
+                        ? Json(new JsonObject { ["IsSuccess"] = true, ["Cameras"] = cameras })
                         : Message(404, "No Nest account is linked.");
                 }
             });
+
+            // a camera's still: a 1x1 PNG stands for the picture a camera would take
+            app.MapGet("/nest/snapshot/{deviceId}", (string deviceId) => store.NestCameras.Any(n => Store.Str(n, "device_id") == deviceId)
+                ? Results.Bytes(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkaPhfDwAE/wH+fK1mUQAAAABJRU5ErkJggg=="), "image/png")
+                : Results.NotFound());
 
             app.MapGet("/api/NestAuthorizationUrl", (HttpContext c) =>
             {

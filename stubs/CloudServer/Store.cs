@@ -96,6 +96,7 @@ namespace Elnorex.CloudServer
             Containers = seed["Containers"].AsArray();
             Inventories = seed["ProductInventories"].AsArray();
             NestCameras = seed["NestCameras"].AsArray();
+            NestLinked = (bool?)seed["NestLinked"] == true;
             foreach (var container in Containers.Select(c => c.AsObject()))
             {
                 normalizeContainer(container);
