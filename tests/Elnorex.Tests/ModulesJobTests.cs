@@ -1,0 +1,96 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Windows.Input;
+using Android.Host;
+using Elnorex.Mobile.Areas.Modules.Views;
+using Elnorex.Mobile.Areas.Settings.Views;
+using Elnorex.Mobile.Views.Pages;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>Settings → Configure Modules → a module → a sensor or device of the first controller (Flower Room).</summary>
+    [Collection(AppHost.Collection)]
+    public class ModulesJobTests : IClassFixture<CloudFixture>
+    {
+        // the Modules area's view models and rows are the app's internal types: read as the bindings read them
+        static object get(object item, string name) => item.GetType().GetProperty(name).GetValue(item);
+
+        static void set(object item, string name, object value) => item.GetType().GetProperty(name).SetValue(item, value);
+
+        /// <summary>Gear on the dashboard → "Configure Modules" → the module → the row (sensor or device) of that name.</summary>
+        static Page openRow(AppHost app, string module, string row, string list)
+        {
+            var home = app.WaitFor<HomeTabbedPage>();
+            app.RunUntil(() => home.ToolbarItems.Any(t => t.IconImageSource is FileImageSource f && f.File == "settings.png"), "the settings gear");
+            ((IMenuItemController)home.ToolbarItems.First(t => t.IconImageSource is FileImageSource f && f.File == "settings.png")).Activate();
+            var menu = app.WaitFor<SettingsMenuPage>();
+            var menuList = AppHost.Views(menu).OfType<ListView>().Single();
+            menuList.SelectedItem = menuList.ItemsSource.Cast<object>().Single(i => (string)get(i, "Name") == "Configure Modules");
+
+            var modules = app.WaitFor<ModulesPage>();
+            var modulesView = AppHost.Views(modules).OfType<ModulesView>().Single().BindingContext;
+            object moduleRow = null;
+            app.RunUntil(() => (moduleRow = ((IEnumerable)get(modulesView, "Modules"))?.Cast<object>().FirstOrDefault(m => (string)get(m, "Name") == module)) != null, "the module " + module);
+            set(modulesView, "SelectedModule", moduleRow);
+
+            var details = app.WaitFor<ModuleDetailsPage>();
+            object target = null;
+            app.RunUntil(() => (target = ((IEnumerable)get(details.BindingContext, list))?.Cast<object>().FirstOrDefault(r => (string)get(r, "Name") == row)) != null, "the row " + row);
+            ((ICommand)get(target, "SelectCommand")).Execute(null);
+            app.RunUntil(() => AndroidHostRuntime.CurrentPage != details && !(AndroidHostRuntime.CurrentPage is ModuleDetailsPage), "the row's page");
+            return AndroidHostRuntime.CurrentPage;
+        }
+
+        /// <summary>The app starts again (the user stays logged in): the first controller as the service now tells it.</summary>
+        static Elnorex.Services.CloudApi.Models.Container reload(AppHost app)
+        {
+            var before = Application.Current;
+            app.Restart();
+            app.RunUntil(() => Application.Current != before && AndroidHostRuntime.CurrentPage is HomeTabbedPage
+                && Elnorex.Mobile.App.ApplicationService.SelectedController != null, "the home page after a restart");
+            return Elnorex.Mobile.App.ApplicationService.SelectedController;
+        }
+
+        [Fact]
+        public void TheUserRenamesASensorAndOffsetsItsReading()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = (SensorDetailsPage)openRow(app, "Flower Room Controller", "Air Temperature", "Sensors");
+                var sensor = page.BindingContext;
+                Assert.True((bool)get(sensor, "AdjustmentIsEnabled"));
+                set(sensor, "Name", "Canopy Air");
+                // the stepper moves the offset in steps: three steps up
+                var offset = 3 * (float)get(sensor, "StepValue");
+                set(sensor, "Adjustment", offset);
+                JournalJobTests.TapToolbar(app, "Save");
+                app.WaitFor<ModuleDetailsPage>();
+                Assert.Empty(app.Alerts);
+
+                var stored = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000111"));
+                Assert.Equal("Canopy Air", stored.Name);
+                Assert.Equal(offset, stored.CalibrationIntercept);
+            }
+        }
+
+        [Fact]
+        public void TheUserEditsADevice()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = (DeviceDetailsPage)openRow(app, "Power Bank", "Exhaust Fan", "Devices");
+                var device = page.BindingContext;
+                set(device, "Name", "Exhaust Fan North");
+                JournalJobTests.TapToolbar(app, "Save");
+                app.WaitFor<ModuleDetailsPage>();
+                Assert.Empty(app.Alerts);
+
+                var stored = reload(app).Modules.SelectMany(m => m.Devices).Single(d => d.Guid == new Guid("de000000-0000-4000-8000-000000000122"));
+                Assert.Equal("Exhaust Fan North", stored.Name);
+            }
+        }
+    }
+}
