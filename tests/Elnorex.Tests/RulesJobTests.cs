@@ -1,0 +1,227 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using Elnorex.Mobile.Areas.Rules.ViewModels;
+using Elnorex.Mobile.Areas.Rules.Views;
+using Elnorex.Mobile.Resources;
+using Elnorex.Mobile.Views.Controls;
+using Elnorex.Mobile.Views.Pages;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>
+    /// The Rules tab: the seeded controllers have no paid subscription, so the tab shows the rules of the first rule
+    /// group ("Flower"). Each save ends with updateConfig to the controller, which answers with the events whose toast
+    /// tells the user the update completed.
+    /// </summary>
+    [Collection(AppHost.Collection)]
+    public class RulesJobTests : IClassFixture<CloudFixture>, IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        readonly StringWriter toasts = new StringWriter();
+
+        public RulesJobTests()
+        {
+            // the toast stand-in writes each toast to the console
+            Console.SetOut(toasts);
+        }
+
+        public void Dispose() => Console.SetOut(console);
+
+        [Fact]
+        public void TheRulesTabListsTheFirstGroupsRulesAndANewScheduleIsSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                // without a paid subscription: no list of rule groups and no "+" to add one; the settings gear instead
+                var home = (HomeTabbedPage)Android.Host.AndroidHostRuntime.CurrentPage;
+                Assert.Equal(new[] { "settings.png" }, home.ToolbarItems.Select(i => ((FileImageSource)i.IconImageSource).File));
+                Assert.False(((VisualElement)AppHost.Views(AppHost.Views(home).OfType<RulesMenuPage>().Single()).OfType<ListView>().Single().Parent).IsVisible);
+                Assert.Equal(new[] { "Sensor Triggers", "Timers", "Crop Steering", "Schedules", "Manual Tasks", "Alerts" }, rules.AllRules.Select(c => c.Name));
+                Assert.Contains(rules.Schedules, r => r.Name == "Lights on");
+
+                var page = Open<ScheduleDetailsPage>(app, rules, "Add Schedule");
+                var schedule = page.BindingContext;
+                Set(schedule, "DisplayName", "Night fan");
+                Select(schedule, "Circulation Fan");
+                Set(schedule, "StartTime", new TimeSpan(20, 0, 0));
+                Set(schedule, "EndTime", new TimeSpan(23, 30, 0));
+                Save(app, page);
+
+                rules = Refresh(app);
+                Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
+
+                page = Open<ScheduleDetailsPage>(app, rules, "Lights on");
+                Set(page.BindingContext, "EndTime", new TimeSpan(19, 0, 0));
+                Save(app, page);
+                Assert.Equal(new TimeSpan(19, 0, 0), Refresh(app).Schedules.Single(r => r.Name == "Lights on").DeviceSchedule.EndTime);
+            }
+        }
+
+        [Fact]
+        public void ARuleDeletedFromTheListIsGoneFromTheCloud()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                var trigger = rules.SensorTriggers.Single(r => r.Name == "Exhaust when hot");
+                trigger.DeleteConfirmedCommand.Execute(null);
+                app.RunUntil(() => !rules.SensorTriggers.Any(r => r.Name == "Exhaust when hot"), "the rule to leave the list");
+                Assert.DoesNotContain(Refresh(app).SensorTriggers, r => r.Name == "Exhaust when hot");
+            }
+        }
+
+        [Fact]
+        public void ATimerAndAManualTaskAreSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var rules = OpenRulesTab(app);
+                Page page = Open<TimerDetailsPage>(app, rules, "Add Timer");
+                Set(page.BindingContext, "DisplayName", "Fan pulse");
+                Select(page.BindingContext, "Exhaust Fan");
+                Set(page.BindingContext, "Frequency", TimeSpan.FromMinutes(30));
+                Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(5));
+                Save(app, page);
+                Assert.Equal(TimeSpan.FromMinutes(30), Refresh(app).Timers.Single(r => r.Name == "Fan pulse").DeviceTimer.Frequency);
+
+                page = Open<ManualTaskDetailsPage>(app, Refresh(app), "Add Manual Task");
+                Set(page.BindingContext, "DisplayName", "Dry out");
+                Select(page.BindingContext, "Dehumidifier");
+                Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(10));
+                Save(app, page);
+                Assert.Equal(TimeSpan.FromMinutes(10), Refresh(app).ManualTasks.Single(r => r.Name == "Dry out").ManualTask.Duration);
+            }
+        }
+
+        [Fact]
+        public void ASensorTriggerIsSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<SensorTriggerDetailsPage>(app, OpenRulesTab(app), "Add Sensor Trigger");
+                var trigger = page.BindingContext;
+                Set(trigger, "DisplayName", "Dry the air");
+                Select(trigger, "Dehumidifier");
+                var sensors = ((IEnumerable)Get(trigger, "Sensors")).Cast<object>().ToList();
+                Set(trigger, "SelectedSensorIndex", sensors.FindIndex(x => (string)Get(x, "Name") == "Humidity"));
+                Set(trigger, "SelectedComparisonType", "Above");
+                Set(trigger, "Value", 60m);
+                Set(trigger, "ResetThreshold", 55m);
+                Save(app, page);
+
+                var saved = Refresh(app).SensorTriggers.Single(r => r.Name == "Dry the air").DeviceSensorTrigger;
+                Assert.Equal(Guid.Parse("5e000000-0000-4000-8000-000000000112"), saved.SensorId);
+                Assert.Equal(Elnorex.Models.Operational.ComparisonType.Above, saved.ComparisonType);
+            }
+        }
+
+        [Fact]
+        public void ACropSteeringProgramIsCheckedBySavingAndThenSavedToTheController()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<CropSteeringDetailsPage>(app, OpenRulesTab(app), "Add Crop Steering Program");
+                var program = page.BindingContext;
+                Set(program, "DisplayName", "Week 3 steering");
+                Select(program, "Drip Pump");
+                Set(program, "LightsOnTime", new TimeSpan(6, 0, 0));
+                Set(program, "IrrigationEndTime", new TimeSpan(15, 0, 0));
+                ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+                app.RunUntil(() => !string.IsNullOrEmpty((string)Get(program, "RampUpTargetError")), "the missing target to be told");
+
+                Set(program, "RampUpTarget", 45m);
+                Set(program, "DryBackTarget", 30m);
+                Set(program, "AdditionalDryBack", 2m);
+                Set(program, "MaintenanceDryBack", 3m);
+                Set(program, "OnePercentShotSize", 20);
+                Set(program, "RampUpShotSize", 2m);
+                Set(program, "RampUpShotInterval", 15m);
+                Save(app, page);
+
+                Assert.Contains(Refresh(app).CropSteeringPrograms, r => r.Name == "Week 3 steering" && r.CropSteeringProgram.RampUpTarget == 45m);
+            }
+        }
+
+        [Fact]
+        public void ASensorAlertIsSavedWithASecondEmailAddress()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<AlertDetailsPage>(app, OpenRulesTab(app), "Add Alert");
+                var alert = page.BindingContext;
+                Set(alert, "SelectedSensorIndex", 0);
+                Set(alert, "SelectedComparisonType", "Above");
+                Set(alert, "Threshold", 85m);
+                Set(alert, "NewEmailAddress", "night.shift@example.com");
+                ((ICommand)Get(alert, "NewEmailAddressCompletedCommand")).Execute(null);
+                Save(app, page, updatesController: false);
+
+                var saved = Refresh(app).Alerts.Single(r => r.Name == "Air Temperature Alert").SensorAlert;
+                Assert.Equal(85m, saved.Threshold);
+                Assert.Equal(CloudFixture.Email + ",night.shift@example.com", saved.EmailAddresses);
+            }
+        }
+
+        /// <summary>The user taps the Rules tab and waits for the rules of the selected controller.</summary>
+        static RulesMenuViewModel OpenRulesTab(AppHost app)
+        {
+            var home = app.WaitFor<HomeTabbedPage>();
+            app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController != null, "the controller to load");
+            var tabs = (RadTabView)home.Content;
+            tabs.SelectedItem = tabs.Items.Single(i => ((TabViewHeaderItemEx)i.Header).Text == "Rules");
+            return RulesOnScreen(app);
+        }
+
+        static RulesMenuViewModel RulesOnScreen(AppHost app)
+        {
+            RulesMenuViewModel rules = null;
+            app.RunUntil(() => (rules = AppHost.Views(((HomeTabbedPage)Android.Host.AndroidHostRuntime.CurrentPage)).OfType<RulesMenuView>().Single().ViewModel)?.AllRules?.Any() == true, "the rules list");
+            return rules;
+        }
+
+        /// <summary>The user pulls the list down: the controller is read again from the cloud.</summary>
+        static RulesMenuViewModel Refresh(AppHost app)
+        {
+            app.WaitFor<HomeTabbedPage>();
+            var view = AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuView>().Single();
+            var refreshView = (RefreshView)view.Content;
+            refreshView.IsRefreshing = true;
+            app.RunUntil(() => !refreshView.IsRefreshing, "the refresh");
+            return view.ViewModel;
+        }
+
+        static T Open<T>(AppHost app, RulesMenuViewModel rules, string name) where T : Page
+        {
+            rules.SelectedRuleView = rules.AllRules.SelectMany(c => c).First(r => r.Name == name);
+            return app.WaitFor<T>();
+        }
+
+        /// <summary>The user ticks a device in the devices picker.</summary>
+        static void Select(object rule, string device)
+        {
+            var devices = ((IEnumerable)Get(rule, "Devices")).Cast<object>();
+            ((IList)Get(rule, "SelectedDevices")).Add(devices.Single(d => (string)Get(Get(d, "Device"), "Name") == device));
+        }
+
+        /// <summary>The user taps Save; the rule is saved, the controller told, and the page closes.</summary>
+        void Save(AppHost app, Page page, bool updatesController = true)
+        {
+            var before = toasts.ToString().Length;
+            ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+            app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage != page, "the page to close");
+            if (updatesController)
+                app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");
+        }
+
+        static object Get(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);
+
+        static void Set(object viewModel, string property, object value) => viewModel.GetType().GetProperty(property).SetValue(viewModel, value);
+    }
+}
