@@ -674,6 +674,14 @@ namespace Elnorex.CloudServer
                     {
                         var value = Reading(sensor, now);
                         readings[key] = key == "pr" ? (JsonNode)(int)Math.Round(value) : value;
+                        if (key is "p" or "t")
+                        {
+                            // the pH and TDS probes also report their raw 16-bit count ("pa", "ta"): the count the
+                            // sensor's calibration (slope, intercept) maps to the reading, else spread over its range
+                            var slope = Dec(sensor, "CalibrationSlope");
+                            var raw = slope != 0 ? (value - Dec(sensor, "CalibrationIntercept")) / slope : value / (Dec(sensor, "MaxRange") / 65535m);
+                            readings[key + "a"] = (int)Math.Round(raw);
+                        }
                     }
                 }
 

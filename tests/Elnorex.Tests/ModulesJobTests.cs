@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using System.Windows.Input;
 using Android.Host;
+using Elnorex.Mobile.Areas.ControllerList.Views;
 using Elnorex.Mobile.Areas.Modules.Views;
 using Elnorex.Mobile.Areas.Settings.Views;
 using Elnorex.Mobile.Views.Pages;
@@ -54,6 +55,16 @@ namespace Elnorex.Tests
             return Elnorex.Mobile.App.ApplicationService.SelectedController;
         }
 
+        /// <summary>The flyout: the user picks the controller of that name.</summary>
+        static void choose(AppHost app, string controller)
+        {
+            app.WaitFor<HomeTabbedPage>();
+            var rooms = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ControllersListView>().Single();
+            rooms.SelectedItem = rooms.ItemsSource.Cast<object>().Single(r => (string)get(get(r, "Controller"), "Name") == controller);
+            app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController?.Name == controller
+                && !Elnorex.Mobile.App.ApplicationService.IsSelectedControllerChanging, "the controller " + controller);
+        }
+
         [Fact]
         public void TheUserRenamesASensorAndOffsetsItsReading()
         {
@@ -90,6 +101,41 @@ namespace Elnorex.Tests
 
                 var stored = reload(app).Modules.SelectMany(m => m.Devices).Single(d => d.Guid == new Guid("de000000-0000-4000-8000-000000000122"));
                 Assert.Equal("Exhaust Fan North", stored.Name);
+            }
+        }
+
+        [Fact]
+        public void TheUserCalibratesThePhProbeInTwoSolutions()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                choose(app, "Veg Room");
+
+                var details = openRow(app, "Reservoir Controller", "pH", "Sensors");
+                var calibrate = AppHost.Views(details).Single(e => e.GetType().Name == "LabeledLabel" && (string)get(e, "Text") == "Two-point calibration");
+                ((ICommand)get(calibrate, "TapCommand")).Execute(null);
+                var calibration = app.WaitFor<CalibrateSensorPage>().BindingContext;
+
+                // the probe in the first solution, then in the second: each reading as the controller reports it
+                app.RunUntil(() => get(calibration, "MeasuredAdc1") != null, "the first solution's reading");
+                app.Tap("Continue");
+                // (the stand-in's probe drifts: the second count differs from the first within seconds)
+                app.RunUntil(() => get(calibration, "MeasuredAdc2") != null && !Equals(get(calibration, "MeasuredAdc2"), get(calibration, "MeasuredAdc1")),
+                    "the second solution's reading", TimeSpan.FromSeconds(60));
+                app.Tap("Continue");
+                app.RunUntil(() => (bool)get(calibration, "IsComplete"), "the calibration to finish");
+                Assert.Empty(app.Alerts);
+                app.Tap("Finished");
+
+                app.WaitFor<SensorDetailsPage>();
+
+                // the service keeps the new slope and intercept (the seed's probe had none)
+                var ph = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000212"));
+                Assert.NotNull(ph.CalibrationSlope);
+                Assert.NotNull(ph.CalibrationIntercept);
+
+                // the app's services outlive its activity in this process: the next test starts on the first controller again
+                choose(app, "Flower Room");
             }
         }
     }

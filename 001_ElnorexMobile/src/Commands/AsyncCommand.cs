@@ -31,9 +31,11 @@ namespace Elnorex.Mobile.Commands
             if (_running != null)
                 return _running;
 
-            _running = run();
+            var running = run();
+            // an action that finished without waiting has already let go of the command
+            _running = running.IsCompleted ? null : running;
 
-            return _running;
+            return running;
         }
 
         private async Task run()
