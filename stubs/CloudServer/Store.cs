@@ -105,6 +105,11 @@ namespace Elnorex.CloudServer
             foreach (var container in Containers.Select(c => c.AsObject()))
             {
                 normalizeContainer(container);
+                // a module the controller calibrated before reports that calibration's stamp with its readings
+                foreach (var module in Modules(container).Where(m => m["CalibrationTimestamp"] != null))
+                {
+                    _calibrationStamps[Str(module, "SerialNumber")] = (int)module["CalibrationTimestamp"];
+                }
             }
 
             _nextDatabaseId = Containers.SelectMany(c => c["ManualTasks"].AsArray().Concat(c["DosingRecipes"].AsArray()))

@@ -138,5 +138,29 @@ namespace Elnorex.Tests
                 choose(app, "Flower Room");
             }
         }
+
+        [Fact]
+        public void TheUserSetsTheCo2SensorToAKnownValue()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                // the seed's controller calibrated its CO2 before: the app offers calibration to a value
+                var details = openRow(app, "Flower Room Controller", "CO2", "Sensors");
+                var label = AppHost.Views(details).Single(e => e.GetType().Name == "LabeledLabel" && (string)get(e, "Text") == "Set to a value");
+                app.RunUntil(() => ((VisualElement)label).IsVisible, "the calibrate-to-value choice");
+                ((ICommand)get(label, "TapCommand")).Execute(null);
+                var calibration = app.WaitFor<CalibrateToValuePage>().BindingContext;
+                app.RunUntil(() => !string.IsNullOrEmpty((string)get(calibration, "CurrentReading")), "the current reading");
+                set(calibration, "CalibrationValue", 800);
+                app.Tap("Update Sensor");
+                app.RunUntil(() => (bool)get(calibration, "IsComplete"), "the controller to take the calibration", TimeSpan.FromSeconds(60));
+                Assert.Empty(app.Alerts);
+                app.Tap("Finished");
+                app.WaitFor<SensorDetailsPage>();
+
+                var co2 = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000114"));
+                Assert.Equal(800, co2.CalibrationValue);
+            }
+        }
     }
 }
