@@ -162,5 +162,36 @@ namespace Elnorex.Tests
                 Assert.Equal(800, co2.CalibrationValue);
             }
         }
+
+        [Fact]
+        public void TheUserScalesAnAnalogInput()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                choose(app, "Veg Room");
+                var details = openRow(app, "Reservoir Controller", "Analog Input", "Sensors");
+                var label = (View)AppHost.Views(details).Single(e => e.GetType().Name == "LabeledLabel" && (string)get(e, "Text") == "Configure analog input");
+                app.RunUntil(() => label.IsVisible, "the analog input's choice");
+                ((TapGestureRecognizer)label.GestureRecognizers.Single()).Command.Execute(null);
+                var scale = app.WaitFor<ScaleAnalogSensorPage>().BindingContext;
+
+                // the input's 0-1000 mV read as a level of 0-100
+                var metrics = (System.Collections.Generic.IList<string>)get(scale, "DataPointMetrics");
+                set(scale, "SelectedDataPointMetricIndex", metrics.IndexOf(metrics.First(m => m.Contains("Level"))));
+                set(scale, "SelectedUnitOfMeasureIndex", 0);
+                app.RunUntil(() => (bool)get(scale, "CalibrationIsVisible"), "the scale's range");
+                set(scale, "MinimumValue", 0m);
+                set(scale, "MaximumValue", 100m);
+                JournalJobTests.TapToolbar(app, "Save");
+                app.RunUntil(() => !(AndroidHostRuntime.CurrentPage is ScaleAnalogSensorPage), "the save");
+                Assert.Empty(app.Alerts);
+
+                var input = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000215"));
+                Assert.NotNull(input.CalibrationDataPointMetric);
+                Assert.Equal(0.1f, input.CalibrationSlope.Value, 4);
+                Assert.Equal(0f, input.CalibrationIntercept.Value, 4);
+                choose(app, "Flower Room");
+            }
+        }
     }
 }
