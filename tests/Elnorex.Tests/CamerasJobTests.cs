@@ -69,7 +69,7 @@ namespace Elnorex.Tests
                 viewModel.GetType().GetProperty("AuthorizationPin").SetValue(viewModel, pin);
                 app.Tap("Submit");
                 app.RunUntil(() => prop<bool>(viewModel, "SelectCameraVisible") && !prop<bool>(viewModel, "SubmitAuthorizationPinVisible"), "the cameras again");
-                Assert.Empty(app.Alerts.Where(a => !a.Contains("Confirm")));
+                Assert.DoesNotContain(app.Alerts, a => !a.Contains("Confirm"));
             }
         }
 
@@ -88,6 +88,10 @@ namespace Elnorex.Tests
 
                 // K3 as far as it runs here: the snapshot refreshes from the camera's address
                 app.RunUntil(() => watch.LastImageBytes != null && watch.ImageSource != null && !watch.IsLoading, "the camera's picture");
+                watch.ImageTappedCommand.Execute();
+                app.WaitFor<FullScreenNestCameraPage>();
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<NestCameraPage>();
 
                 // K4: the switch puts the camera on the dashboard
                 var labels = AppHost.Views(cameraPage).ToList();

@@ -19,7 +19,7 @@ namespace Elnorex.Tests
     public class JournalJobTests : IClassFixture<CloudFixture>
     {
         /// <summary>The user logs in and taps the tab whose header reads the text.</summary>
-        public static T OpenTab<T>(AppHost app, string header) where T : View
+        internal static T OpenTab<T>(AppHost app, string header) where T : View
         {
             var tabs = (RadTabView)app.WaitFor<HomeTabbedPage>().Content;
             var tab = tabs.Items.Single(i => i.Header.Text == header);
@@ -28,7 +28,7 @@ namespace Elnorex.Tests
         }
 
         /// <summary>Taps the toolbar item of the page on screen that shows the text.</summary>
-        public static void TapToolbar(AppHost app, string text)
+        internal static void TapToolbar(AppHost app, string text)
         {
             app.RunUntil(() => AndroidHostRuntime.CurrentPage.ToolbarItems.Any(t => t.Text == text && t.IsEnabled), $"the toolbar item \"{text}\"");
             ((IMenuItemController)AndroidHostRuntime.CurrentPage.ToolbarItems.First(t => t.Text == text)).Activate();
