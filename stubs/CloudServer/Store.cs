@@ -101,9 +101,15 @@ namespace Elnorex.CloudServer
             Containers = seed["Containers"].AsArray();
             Inventories = seed["ProductInventories"].AsArray();
             NestCameras = seed["NestCameras"].AsArray();
+            NestLinked = (bool?)seed["NestLinked"] == true;
             foreach (var container in Containers.Select(c => c.AsObject()))
             {
                 normalizeContainer(container);
+                // a module the controller calibrated before reports that calibration's stamp with its readings
+                foreach (var module in Modules(container).Where(m => m["CalibrationTimestamp"] != null))
+                {
+                    _calibrationStamps[Str(module, "SerialNumber")] = (int)module["CalibrationTimestamp"];
+                }
             }
 
             _nextDatabaseId = Containers.SelectMany(c => c["ManualTasks"].AsArray().Concat(c["DosingRecipes"].AsArray()))
@@ -680,6 +686,14 @@ namespace Elnorex.CloudServer
                     {
                         var value = Reading(sensor, now);
                         readings[key] = key == "pr" ? (JsonNode)(int)Math.Round(value) : value;
+                        if (key is "p" or "t")
+                        {
+                            // the pH and TDS probes also report their raw 16-bit count ("pa", "ta"): the count the
+                            // sensor's calibration (slope, intercept) maps to the reading, else spread over its range
+                            var slope = Dec(sensor, "CalibrationSlope");
+                            var raw = slope != 0 ? (value - Dec(sensor, "CalibrationIntercept")) / slope : value / (Dec(sensor, "MaxRange") / 65535m);
+                            readings[key + "a"] = (int)Math.Round(raw);
+                        }
                     }
                 }
 
