@@ -151,7 +151,7 @@ namespace Elnorex.Mobile.Services
 
         public UnitOfMeasure VpdUnitOfMeasure
         {
-            get => (UnitOfMeasure)Preferences.Get(nameof(VpdUnitOfMeasure), (int)UnitOfMeasure.Kpa);
+            get => (UnitOfMeasure)Preferences.Get(nameof(VpdUnitOfMeasure), (int)UnitOfMeasure.Imperial);
             set
             {
                 Preferences.Set(nameof(VpdUnitOfMeasure), (int)value);

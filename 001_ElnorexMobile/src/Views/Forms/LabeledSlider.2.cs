@@ -2,7 +2,8 @@
  * The other part of LabeledSlider: builds the row (a slider and the label showing its value) and
  * connects them. The slider moves in steps of StepValue: its own value counts steps, and Value is
  * the slider's value times StepValue. A value with a unit of measure is formatted with the given
- * converter's units (the app's converter when none is given).
+ * converter's units (the app's converter when none is given). The slider starts with an open range, so
+ * that Minimum and Maximum may be given in either order.
  */
 using System.ComponentModel;
 using Elnorex.Services;
@@ -19,6 +20,7 @@ namespace Elnorex.Mobile.Views.Forms
 
 			_slider = new Slider
 			{
+				Maximum = double.MaxValue,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.Center
 			};

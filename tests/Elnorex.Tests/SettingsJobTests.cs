@@ -1,0 +1,257 @@
+using System;
+using System.Linq;
+using Android.Host;
+using Elnorex.Mobile.Areas.ControllerList.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.Views;
+using Elnorex.Mobile.Areas.Settings.Models;
+using Elnorex.Mobile.Areas.Settings.ViewModels;
+using Elnorex.Mobile.Areas.Settings.Views;
+using Elnorex.Mobile.Models;
+using Elnorex.Mobile.Views.Controls;
+using Elnorex.Mobile.Views.Forms;
+using Elnorex.Mobile.Views.Pages;
+using Elnorex.Models.Operational;
+using Xamarin.Forms;
+using Xunit;
+using App = Elnorex.Mobile.App;
+
+namespace Elnorex.Tests
+{
+    /// <summary>The settings menu, reached from the dashboard's gear: profile, modules, recipes, motor controls, preferences, help.</summary>
+    [Collection(AppHost.Collection)]
+    public class SettingsJobTests : IClassFixture<CloudFixture>
+    {
+        [Fact]
+        public void TheProfileIsSavedAndTheFirmwareIsUpToDate()
+        {
+            using (var app = Settings.Open())
+            {
+                var profile = (ControllerProfileViewModel)app.Choose<ControllerProfilePage>("Controller Profile").BindingContext;
+                Assert.Equal("Firmware is up to date", profile.FirmwareUpdateMessage);
+                Assert.Null(profile.UpdateFirmwareCommand);
+                profile.DeviceName = "Bloom Room";
+                profile.ShutdownTemperature = 90;
+                app.TapToolbar("Save");
+                app.WaitFor<SettingsMenuPage>();
+
+                var stored = Settings.Stored(app);
+                Assert.Equal("Bloom Room", stored.Name);
+                Assert.Equal(90m, stored.ShutdownTemperature);
+                Assert.Contains(App.ApplicationService.Controllers, c => c.Name == "Bloom Room");
+            }
+        }
+
+        [Fact]
+        public void ANewModuleFoundByTheControllerIsRegistered()
+        {
+            using (var app = Settings.Open())
+            {
+                var modulesPage = app.Choose<ModulesPage>("Configure Modules");
+                var modules = AppHost.Views(modulesPage).OfType<ModulesView>().Single().ViewModel;
+                app.TapToolbar(modulesPage.ToolbarItems.Single());
+                var register = app.WaitFor<RegisterModulesPage>();
+                var list = AppHost.Views(register).OfType<NoSeparatorsListView>().Single();
+                var found = (RegisterModulesViewModel)register.BindingContext;
+                // until the app has connected to the controllers it finds nothing: the user pulls the list to refresh it
+                app.RunUntil(() => list.ItemsSource?.Cast<RegisterModuleView>().Any(v => v.NewModule != null) == true
+                    || !found.IsRefreshing && !found.IsLoading && found.RefreshNewModulesCommand.Execute().IsFaulted, "the new module in the list");
+                Settings.TapRow(list, list.ItemsSource.Cast<RegisterModuleView>().Single(v => v.NewModule?.sn == "EM300412"));
+                AppHost.Views(register).OfType<LabeledLabel>().Single(l => l.Title == "Register Selected").TapCommand.Execute(null);
+
+                app.WaitFor<ModuleDetailsPage>();
+                Assert.Contains(modules.Modules, m => m.Module.SerialNumber == "EM300412");
+                var stored = Settings.Stored(app);
+                Assert.Contains(stored.Modules, m => m.SerialNumber == "EM300412" && m.ProductType == ProductType.EnvironmentModule);
+            }
+        }
+
+        [Fact]
+        public void ASubModuleIsLinkedByItsSerialNumberAndUnlinked()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var modules = AppHost.Views(app.Choose<ModulesPage>("Configure Modules")).OfType<ModulesView>().Single().ViewModel;
+                modules.Modules.Single(m => m.Module.Name == "Dehumidifier Link").SelectCommand.Execute(null);
+                var page = app.WaitFor<ModuleDetailsPage>();
+                var details = (ModuleDetailsViewModel)page.BindingContext;
+                details.LinkModuleCommand.Execute();
+
+                Settings.EnterManually(app, "th400918");
+                app.RunUntil(() => AndroidHostRuntime.CurrentPage == page, "the way back to the module");
+                app.RunUntil(() => details.LinkedModules?.Any(l => l.SerialNumber == "TH400918") == true, "the linked module on the page");
+
+                details.LinkedModules.Single().DeleteCommand.Execute();
+                app.RunUntil(() => details.LinkedModules?.Any() == false, "the link to go");
+                var stored = Settings.Stored(app);
+                Assert.Empty(stored.Modules.Single(m => m.Name == "Dehumidifier Link").LinkedModules);
+            }
+        }
+
+        [Fact]
+        public void AnAggregateModuleIsCreated()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var modules = AppHost.Views(app.Choose<ModulesPage>("Configure Modules")).OfType<ModulesView>().Single().ViewModel;
+                modules.Modules.Single(m => m.Name == "Canopy Sensor").SelectCommand.Execute(null);
+                var details = (ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext;
+                details.CreateAggregateModuleCommand.Execute();
+                var create = (CreateAggregateModuleViewModel)app.WaitFor<CreateAggregateModulePage>().BindingContext;
+                create.Name = "Canopy Average";
+                app.TapToolbar("Save");
+
+                app.RunUntil(() => modules.Modules.Any(m => m.Name == "Canopy Average"), "the aggregate module in the list");
+                var stored = Settings.Stored(app);
+                Assert.Contains(stored.Modules, m => m.Name == "Canopy Average" && m.IsAggregate && m.ProductType == ProductType.CanopyModule);
+            }
+        }
+
+        [Fact]
+        public void PreferencesChangeTheUnitsTheAppShows()
+        {
+            using (var app = Settings.Open())
+            {
+                var preferences = (PreferencesViewModel)app.Choose<PreferencesPage>("Preferences").BindingContext;
+                preferences.SelectedTemperatureUnitIndex = preferences.TemperatureUnits.IndexOf(UnitOfMeasure.Celsius.ToString());
+                app.TapToolbar("Save");
+                app.WaitFor<SettingsMenuPage>();
+                Assert.Equal(UnitOfMeasure.Temperature_CelsiusDegree, App.ApplicationService.TemperatureUnitOfMeasure);
+                Assert.Equal(" °C", App.SensorReadingConverter.GetSuffix(ParticleSensor.Temperature));
+            }
+        }
+
+        [Fact]
+        public void HelpOpensTheKnowledgeBaseAndWiFiUpdateStartsItsFlow()
+        {
+            using (var app = Settings.Open())
+            {
+                var help = app.Choose<WebViewPage>("Help");
+                Assert.Equal("Help", help.Title);
+                Assert.StartsWith("https://knowledgebase.", help.Url);
+                help.Navigation.PopAsync();
+                app.WaitFor<SettingsMenuPage>();
+
+                app.Choose<Elnorex.Mobile.Areas.AccountSetup.Views.AutoConfigureWifiPage>("Update Controller WiFi");
+            }
+        }
+    }
+
+    /// <summary>The module list's own changes, and registration by a serial number typed on the scan page (the camera itself is not here).</summary>
+    [Collection(AppHost.Collection)]
+    public class SettingsModuleJobTests : IClassFixture<CloudFixture>
+    {
+        [Fact]
+        public void TheModulesAreListedAndOneIsEditedAndDeleted()
+        {
+            using (var app = Settings.Open())
+            {
+                var modulesPage = app.Choose<ModulesPage>("Configure Modules");
+                var modules = AppHost.Views(modulesPage).OfType<ModulesView>().Single().ViewModel;
+                Assert.Contains(modules.Modules, m => m.Name == "Flower Room Controller");
+
+                modules.Modules.Single(m => m.Name == "Power Bank").SelectCommand.Execute(null);
+                var details = (ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext;
+                details.Name = "Power Strip";
+                app.TapToolbar("Save");
+                app.RunUntil(() => modules.Modules.Any(m => m.Name == "Power Strip"), "the renamed module in the list");
+
+                var doomed = modules.Modules.Single(m => m.Name == "Power Strip");
+                doomed.DeleteConfirmedCommand.Execute(null);
+                app.RunUntil(() => !doomed.IsProcessing, "the deletion");
+                // the user pulls the list to refresh it
+                AppHost.Views(modulesPage).OfType<RefreshView>().Single().Command.Execute(null);
+                app.RunUntil(() => modules.Modules.All(m => m.Name != "Power Strip"), "the module to leave the list");
+                var stored = Settings.Stored(app);
+                Assert.DoesNotContain(stored.Modules, m => m.SerialNumber == "PB100234");
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void AModuleIsRegisteredByItsSerialNumberEnteredByHand()
+        {
+            using (var app = Settings.Open())
+            {
+                var modulesPage = app.Choose<ModulesPage>("Configure Modules");
+                var modules = AppHost.Views(modulesPage).OfType<ModulesView>().Single().ViewModel;
+                app.TapToolbar(modulesPage.ToolbarItems.Single());
+                var register = app.WaitFor<RegisterModulesPage>();
+                AppHost.Views(register).OfType<LabeledLabel>().Single(l => l.Title == "Scan Barcode").TapCommand.Execute(null);
+
+                Settings.EnterManually(app, "em300412");
+                app.WaitFor<ModuleDetailsPage>();
+                Assert.Contains(modules.Modules, m => m.Module.SerialNumber == "EM300412");
+            }
+        }
+    }
+
+    /// <summary>The user's way to the settings menu and through it.</summary>
+    static class Settings
+    {
+        /// <summary>Logs in, selects the controller from the flyout if another is named, and taps the dashboard's gear.</summary>
+        public static readonly Guid FlowerRoom = new Guid("c0000000-0000-4000-8000-000000000001");
+        public static readonly Guid VegRoom = new Guid("c0000000-0000-4000-8000-000000000002");
+
+        public static AppHost Open(Guid? controller = null)
+        {
+            var app = AppHost.LogIn();
+            var home = app.WaitFor<HomeTabbedPage>();
+            // the user sees the dashboard's readings: the app is connected to the controllers
+            app.RunUntil(() => AppHost.Views(home).OfType<ModuleSensorsStackLayout>().Any(m => (m.BindingContext as ModuleSensorsViewModel)?.SensorReadings?.Any(r => r.IsValid) == true), "the readings");
+            var id = controller ?? FlowerRoom;
+            if (App.ApplicationService.SelectedController?.Guid != id)
+            {
+                var controllers = (ControllersViewModel)((FlyoutPage)Application.Current.MainPage).Flyout.BindingContext;
+                controllers.SelectedControllerViewModel = new ControllerViewModel { Controller = App.ApplicationService.Controllers.Single(c => c.Id == id) };
+                app.RunUntil(() => App.ApplicationService.SelectedController?.Guid == id && !App.ApplicationService.IsSelectedControllerChanging, "the controller selected");
+            }
+
+            app.RunUntil(() => home.ToolbarItems.Any(i => i.IconImageSource is FileImageSource f && f.File == "settings.png"), "the gear");
+            app.TapToolbar(home.ToolbarItems.Single(i => i.IconImageSource is FileImageSource f && f.File == "settings.png"));
+            app.WaitFor<SettingsMenuPage>();
+            return app;
+        }
+
+        /// <summary>The selected controller as the cloud keeps it, read through the app's client while the app runs.</summary>
+        public static Elnorex.Services.CloudApi.Models.Container Stored(AppHost app)
+        {
+            var load = App.CloudApiClient.GetContainer(App.ApplicationService.SelectedController.Guid);
+            app.RunUntil(() => load.IsCompleted, "the controller's reading back");
+            return load.Result;
+        }
+
+        /// <summary>Taps the menu row and waits for its page.</summary>
+        public static T Choose<T>(this AppHost app, string item) where T : Page
+        {
+            var list = AppHost.Views(app.WaitFor<SettingsMenuPage>()).OfType<NoSeparatorsListView>().Single();
+            TapRow(list, list.ItemsSource.Cast<SimpleMenuItem>().Single(i => i.Name == item));
+            return app.WaitFor<T>();
+        }
+
+        public static void TapRow(ListView list, object item)
+        {
+            var index = list.ItemsSource.Cast<object>().ToList().IndexOf(item);
+            list.NotifyRowTapped(index, null);
+        }
+
+        public static void TapToolbar(this AppHost app, string text)
+        {
+            var item = AndroidHostRuntime.CurrentPage.ToolbarItems.FirstOrDefault(i => i.Text == text);
+            Assert.True(item != null && item.IsEnabled, $"No toolbar item \"{text}\" to tap. The screen:\n{string.Join("\n", app.Screen)}");
+            app.TapToolbar(item);
+        }
+
+        public static void TapToolbar(this AppHost app, ToolbarItem item) => ((IMenuItemController)item).Activate();
+
+        /// <summary>On the scan page: "Enter code manually", the serial number, done.</summary>
+        public static void EnterManually(AppHost app, string serialNumber)
+        {
+            var scan = app.WaitFor<ScanRegisterModulePage>();
+            app.Tap("Enter code manually");
+            var entry = AppHost.Views(scan).OfType<Entry>().Single(e => e.Parent is VisualElement parent && parent.IsVisible);
+            entry.Text = serialNumber;
+            entry.SendCompleted();
+        }
+    }
+}
