@@ -607,7 +607,7 @@ namespace Elnorex.CloudServer
                 }
             });
 
-            // a motor control is a module of its own, made of the devices that open and close it
+            // a motor control is a module of its own (an array controller: the app lists those as motor controls), made of the devices that open and close it
             app.MapPost("/api/MotorControls", async (HttpContext c) =>
             {
                 var body = await Body(c);
@@ -623,7 +623,7 @@ namespace Elnorex.CloudServer
                     var motorControl = motorControlOf(body, id);
                     container["Modules"].AsArray().Add(new JsonObject(Store.Options)
                     {
-                        ["Guid"] = id, ["Name"] = Store.Str(body, "Name"), ["ProductType"] = 58, ["ContainerGuid"] = Store.Str(container, "Guid"),
+                        ["Guid"] = id, ["Name"] = Store.Str(body, "Name"), ["ProductType"] = 100, ["ContainerGuid"] = Store.Str(container, "Guid"),
                         ["MotorControl"] = motorControl, ["Sensors"] = new JsonArray(), ["Devices"] = new JsonArray(), ["LinkedModules"] = new JsonArray()
                     });
                     return Json(motorControl.DeepClone());

@@ -108,6 +108,84 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void ADosingRecipeIsAddedEditedAndDeleted()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var recipes = app.Choose<DosingRecipesPage>("Dosing Recipes");
+                var list = AppHost.Views(recipes).OfType<NoSeparatorsListView>().Single();
+                Assert.Equal(new[] { "Veg Week 1" }, list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Select(r => r.Name));
+
+                app.TapToolbar(recipes.ToolbarItems.Single());
+                var recipe = (DosingRecipeDetailsViewModel)app.WaitFor<DosingRecipeDetailsPage>().BindingContext;
+                recipe.Name = "Veg Week 2";
+                foreach (var part in recipe.Devices.Where(d => d.Device.Name == "Part A" || d.Device.Name == "Part B"))
+                {
+                    part.IsSelected = true;
+                    recipe.SelectedDevices.Add(part);
+                    part.MillilitersPerGallon = 2m;
+                }
+                recipe.EnableTargetTDS = true;
+                recipe.TargetTdsText = "900";
+                recipe.ScaleFactor = 100;
+                app.TapToolbar("Save");
+                app.RunUntil(() => list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Any(r => r.Name == "Veg Week 2"), "the new recipe in the list");
+                app.WaitFor<DosingRecipesPage>();
+
+                Settings.TapRow(list, list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Single(r => r.Name == "Veg Week 2"));
+                recipe = (DosingRecipeDetailsViewModel)app.WaitFor<DosingRecipeDetailsPage>().BindingContext;
+                Assert.Equal(2, recipe.SelectedDevices.Count);
+                recipe.SelectedDevices.Single(d => d.Device.Name == "Part A").MillilitersPerGallon = 3.5m;
+                app.TapToolbar("Save");
+                app.WaitFor<DosingRecipesPage>();
+                var stored = Settings.Stored(app).DosingRecipes.Single(r => r.Name == "Veg Week 2");
+                Assert.Equal(900m, stored.TargetTds);
+                Assert.Contains(stored.Parts, p => p.MillilitersPerGallon == 3.5m);
+
+                Settings.TapRow(list, list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Single(r => r.Name == "Veg Week 2"));
+                app.WaitFor<DosingRecipeDetailsPage>();
+                app.Answer("Yes");
+                app.TapToolbar("Delete");
+                app.WaitFor<DosingRecipesPage>();
+                // the user pulls the list to refresh it
+                list.BeginRefresh();
+                app.RunUntil(() => list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().All(r => r.Name != "Veg Week 2"), "the recipe to leave the list");
+                var container = Settings.Stored(app);
+                Assert.Equal(new[] { "Veg Week 1" }, container.DosingRecipes.Select(r => r.Name));
+            }
+        }
+
+        [Fact]
+        public void AMotorControlIsCreatedAndDeleted()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var page = app.Choose<MotorControlsPage>("Motor Controls");
+                var list = AppHost.Views(page).OfType<NoSeparatorsListView>().Single();
+                app.TapToolbar(page.ToolbarItems.Single());
+                var motor = (MotorControlDetailsViewModel)app.WaitFor<MotorControlDetailsPage>().BindingContext;
+                motor.Name = "Roof Vent";
+                motor.OpenDevice = motor.Devices.Single(d => d.Name == "Vent Open");
+                motor.OpenDuration = TimeSpan.FromSeconds(40);
+                motor.CloseDevice = motor.Devices.Single(d => d.Name == "Vent Close");
+                motor.CloseDuration = TimeSpan.FromSeconds(45);
+                app.TapToolbar("Save");
+                app.RunUntil(() => list.ItemsSource?.Cast<object>().Any() == true && AndroidHostRuntime.CurrentPage == page, "the motor control in the list");
+                var stored = Settings.Stored(app);
+                var module = stored.Modules.Single(m => m.Name == "Roof Vent");
+                Assert.Equal(TimeSpan.FromSeconds(45), module.MotorControl.CloseDuration);
+
+                Settings.TapRow(list, list.ItemsSource.Cast<object>().Single());
+                app.WaitFor<MotorControlDetailsPage>();
+                app.Answer("Yes");
+                app.TapToolbar("Delete");
+                app.RunUntil(() => list.ItemsSource?.Cast<object>().Any() == false, "the motor control to leave the list");
+                stored = Settings.Stored(app);
+                Assert.DoesNotContain(stored.Modules, m => m.Name == "Roof Vent");
+            }
+        }
+
+        [Fact]
         public void PreferencesChangeTheUnitsTheAppShows()
         {
             using (var app = Settings.Open())
