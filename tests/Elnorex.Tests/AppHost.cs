@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.Host;
@@ -55,6 +56,9 @@ namespace Elnorex.Tests
         public static AppHost Start()
         {
             var host = new AppHost();
+            // a new install in a new process has chosen no controller; this process's app service (a static) still holds one
+            if (Elnorex.Mobile.App.ApplicationService != null)
+                Elnorex.Mobile.App.ApplicationService.SelectedController = null;
             AndroidHostRuntime.Start(typeof(MainActivity));
             return host;
         }
@@ -120,7 +124,15 @@ namespace Elnorex.Tests
 
         public void Dispose()
         {
+            // What the app still has in flight (a request awaiting its answer) ends on its main thread before the process
+            // ends: the next start's app shares this process's statics (the cloud client and the lock of its container cache).
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed < TimeSpan.FromSeconds(2) && AndroidHostRuntime.RunOne(TimeSpan.FromMilliseconds(250)))
+            {
+            }
             AndroidHostRuntime.Quit();
+            // nor may its pages, still subscribed to the app's messages, answer the next app's (a new process has none)
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             AndroidHostRuntime.Out = Console.Out;
             AndroidHostRuntime.Answers.Clear();
             SynchronizationContext.SetSynchronizationContext(context);
