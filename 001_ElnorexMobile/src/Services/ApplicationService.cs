@@ -151,7 +151,7 @@ namespace Elnorex.Mobile.Services
 
         public UnitOfMeasure VpdUnitOfMeasure
         {
-            get => (UnitOfMeasure)Preferences.Get(nameof(VpdUnitOfMeasure), (int)UnitOfMeasure.Imperial);
+            get => (UnitOfMeasure)Preferences.Get(nameof(VpdUnitOfMeasure), (int)UnitOfMeasure.Kpa);
             set
             {
                 Preferences.Set(nameof(VpdUnitOfMeasure), (int)value);

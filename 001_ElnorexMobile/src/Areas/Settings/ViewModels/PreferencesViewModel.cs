@@ -315,8 +315,12 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             {
                 _applicationService.TemperatureUnitOfMeasure = (UnitOfMeasure)Enum
                     .Parse(typeof(UnitOfMeasure), TemperatureUnits[_selectedTemperatureUnitIndex]);
-                _applicationService.VpdUnitOfMeasure = (UnitOfMeasure)Enum
-                    .Parse(typeof(UnitOfMeasure), VpdUnits[_selectedVpdUnitIndex]);
+                // the stored VPD unit may be one this page does not offer (kPa, as the organisation dashboard sets it)
+                if (_selectedVpdUnitIndex != -1)
+                {
+                    _applicationService.VpdUnitOfMeasure = (UnitOfMeasure)Enum
+                        .Parse(typeof(UnitOfMeasure), VpdUnits[_selectedVpdUnitIndex]);
+                }
                 _applicationService.TdsUnitOfMeasure = _selectedTdsUnitIndex == 0 ? UnitOfMeasure.Ppm : UnitOfMeasure.Us;
                 if (_selectedLightLevelUnitIndex != -1)
                 {
