@@ -264,6 +264,27 @@ namespace Elnorex.Tests
         }
     }
 
+    /// <summary>The controller deleted from its profile (a class of its own: the cloud stand-in loses the controller).</summary>
+    [Collection(AppHost.Collection)]
+    public class SettingsDeleteControllerJobTests : IClassFixture<CloudFixture>
+    {
+        [Fact]
+        public void TheControllerIsDeletedAndTheOtherIsSelected()
+        {
+            using (var app = Settings.Open())
+            {
+                app.Choose<ControllerProfilePage>("Controller Profile");
+                app.Answer("Yes");
+                app.TapToolbar("Delete");
+                app.RunUntil(() => App.ApplicationService.SelectedController?.Guid == Settings.VegRoom, "the other controller selected");
+                Assert.DoesNotContain(App.ApplicationService.Controllers, c => c.Id == Settings.FlowerRoom);
+                var left = App.CloudApiClient.GetControllers();
+                app.RunUntil(() => left.IsCompleted, "the controllers read back");
+                Assert.Equal(new[] { Settings.VegRoom }, left.Result.Select(c => c.Id));
+            }
+        }
+    }
+
     /// <summary>The user's way to the settings menu and through it.</summary>
     static class Settings
     {
