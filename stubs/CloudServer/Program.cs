@@ -288,7 +288,14 @@ namespace Elnorex.CloudServer
                 lock (store.Gate)
                 {
                     var container = store.ContainerOfDevice(deviceId);
-                    if (container == null || !int.TryParse(Store.Str(body, "FirmwareVersion"), out var version))
+                    // "latest" asks for the newest version the controller's firmware options name
+                    var requested = Store.Str(body, "FirmwareVersion");
+                    if (container != null && requested == "latest")
+                    {
+                        requested = Store.Str(container["FirmwareOptions"], "LatestFirmwareVersion") ?? Store.Str(container, "FirmwareVersion");
+                    }
+
+                    if (container == null || !int.TryParse(requested, out var version))
                     {
                         return container == null ? Message(404, "The controller was not found.") : Invalid("FirmwareVersion", "The firmware version is not a number.");
                     }
@@ -297,6 +304,7 @@ namespace Elnorex.CloudServer
                     foreach (var metadata in container["ControllerMetadata"].AsArray().Where(m => Store.Str(m, "ControllerDeviceId") == deviceId))
                     {
                         metadata["FirmwareVersion"] = version;
+                        metadata["HasLatestFirmwareVersion"] = true;
                     }
 
                     container["FirmwareOptions"]["HasLatestFirmwareVersion"] = true;

@@ -186,6 +186,19 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void TheControllerFirmwareIsUpdated()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var profile = (ControllerProfileViewModel)app.Choose<ControllerProfilePage>("Controller Profile").BindingContext;
+                Assert.Equal("Firmware update available", profile.FirmwareUpdateMessage);
+                profile.UpdateFirmwareCommand.Execute();
+                app.RunUntil(() => profile.FirmwareIsUpToDate, "the firmware to be up to date");
+                Assert.Equal(306, Settings.Stored(app).FirmwareVersion);
+            }
+        }
+
+        [Fact]
         public void PreferencesChangeTheUnitsTheAppShows()
         {
             using (var app = Settings.Open())
