@@ -297,7 +297,14 @@ namespace Elnorex.CloudServer
                 lock (store.Gate)
                 {
                     var container = store.ContainerOfDevice(deviceId);
-                    if (container == null || !int.TryParse(Store.Str(body, "FirmwareVersion"), out var version))
+                    // "latest" asks for the newest version the controller's firmware options name
+                    var requested = Store.Str(body, "FirmwareVersion");
+                    if (container != null && requested == "latest")
+                    {
+                        requested = Store.Str(container["FirmwareOptions"], "LatestFirmwareVersion") ?? Store.Str(container, "FirmwareVersion");
+                    }
+
+                    if (container == null || !int.TryParse(requested, out var version))
                     {
                         return container == null ? Message(404, "The controller was not found.") : Invalid("FirmwareVersion", "The firmware version is not a number.");
                     }
@@ -306,6 +313,7 @@ namespace Elnorex.CloudServer
                     foreach (var metadata in container["ControllerMetadata"].AsArray().Where(m => Store.Str(m, "ControllerDeviceId") == deviceId))
                     {
                         metadata["FirmwareVersion"] = version;
+                        metadata["HasLatestFirmwareVersion"] = true;
                     }
 
                     container["FirmwareOptions"]["HasLatestFirmwareVersion"] = true;
@@ -637,7 +645,7 @@ namespace Elnorex.CloudServer
                 }
             });
 
-            // a motor control is a module of its own, made of the devices that open and close it
+            // a motor control is a module of its own (an array controller: the app lists those as motor controls), made of the devices that open and close it
             app.MapPost("/api/MotorControls", async (HttpContext c) =>
             {
                 var body = await Body(c);
@@ -653,7 +661,7 @@ namespace Elnorex.CloudServer
                     var motorControl = motorControlOf(body, id);
                     container["Modules"].AsArray().Add(new JsonObject(Store.Options)
                     {
-                        ["Guid"] = id, ["Name"] = Store.Str(body, "Name"), ["ProductType"] = 58, ["ContainerGuid"] = Store.Str(container, "Guid"),
+                        ["Guid"] = id, ["Name"] = Store.Str(body, "Name"), ["ProductType"] = 100, ["ContainerGuid"] = Store.Str(container, "Guid"),
                         ["MotorControl"] = motorControl, ["Sensors"] = new JsonArray(), ["Devices"] = new JsonArray(), ["LinkedModules"] = new JsonArray()
                     });
                     return Json(motorControl.DeepClone());
