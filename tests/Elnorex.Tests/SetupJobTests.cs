@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Bluetooth;
+using Elnorex.Mobile.Areas.AccountSetup.Models;
+using Elnorex.Mobile.Areas.AccountSetup.Views;
+using Elnorex.Mobile.Areas.Settings.Views;
+using Elnorex.Mobile.Droid.Blufi;
+using Elnorex.Mobile.Models;
+using Elnorex.Mobile.Views;
+using Elnorex.Mobile.Views.JSBridge;
+using Elnorex.Mobile.Views.Pages;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>
+    /// The user sets up a controller from Settings → Add New Hardware, whose portal wizard hands over to the app
+    /// (JavascriptApi): over Bluetooth (BluFi) the controller is found, given the home Wi-Fi and registered; an Ethernet
+    /// controller is registered by its serial number typed in on the QR scanner.
+    /// </summary>
+    [Collection(AppHost.Collection)]
+    public class SetupJobTests : IClassFixture<CloudFixture>
+    {
+        // the controllers of the cloud stand-in's inventory: not registered to anyone yet
+        const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
+        const string EthernetSerial = "e00fce68ee55ff6677889900";
+
+        [Fact]
+        public void ABluetoothControllerNearbyIsGivenTheHomeWifiAndRegisteredToTheAccount()
+        {
+            var controller = new BlufiController("24:0A:C4:12:34:56", BlufiSerial,
+                new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Neighbour"] = "x" }).PlaceInRange();
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    StartWizard(app, api => api.setup_device());
+
+                    // E1: the welcome screen, then (permissions granted, radios on) straight to the scan
+                    app.WaitFor<AutoConfigureWifiPage>();
+                    app.Tap("Get Started");
+
+                    // E2: the controller answers over BluFi with its serial number and is listed under it
+                    var found = Pick<AccessPoint>(app, ap => ap.Ssid == "Dortadex-" + BlufiSerial);
+                    Assert.True(found.IsBlufi);
+
+                    // E4: the phone is linked to the controller
+                    app.WaitFor<ControllerConnectedPage>();
+                    app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == "Next"), "the connection to the controller");
+                    app.Tap("Next");
+
+                    // E5: the networks the controller sees; the user picks the home one and types its password
+                    app.WaitFor<ConfigureControllerWifiPage>();
+                    Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
+                    Visible<Entry>(app).Single().Text = "leafy-2024";
+                    app.Tap("Next");
+                    app.WaitFor<RegisterControllerPage>();
+                    Assert.Equal("Greenhouse", controller.StaSsid);
+                    Assert.True(controller.IsWifiConnected);
+
+                    // E6: once the controller is online, the user names it and registers it
+                    Register(app, "Veg Room");
+                }
+            }
+            finally
+            {
+                lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
+                    BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void AnEthernetControllerIsRegisteredByItsSerialNumberTypedInOnTheScanner()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                StartWizard(app, api => api.launch_ethernet_setup());
+
+                // E7: no QR code at hand: the user types the serial number in
+                app.WaitFor<ScanRegisterControllerPage>();
+                app.Tap("Enter code manually");
+                var serial = Visible<Entry>(app).Single();
+                serial.Text = EthernetSerial;
+                ((IEntryController)serial).SendCompleted();
+
+                app.WaitFor<RegisterControllerPage>();
+                Register(app, "Clone Room");
+            }
+        }
+
+        /// <summary>Settings (the dashboard's gear) → Add New Hardware; the portal's wizard there calls the app's bridge.</summary>
+        static void StartWizard(AppHost app, System.Func<JavascriptApi, Task<bool>> call)
+        {
+            var home = app.WaitFor<HomeTabbedPage>();
+            app.RunUntil(() => home.ToolbarItems.Any(), "the settings gear");
+            ((IMenuItemController)home.ToolbarItems.First()).Activate();
+            app.WaitFor<SettingsMenuPage>();
+            Pick<SimpleMenuItem>(app, item => item.Name == "Add New Hardware");
+            app.WaitFor<AddHardwareView>();
+            var done = call(new JavascriptApi());
+            app.RunUntil(() => done.IsCompleted, "the wizard's call");
+            Assert.True(done.Result);
+        }
+
+        /// <summary>
+        /// Names the device and registers it; the account's controller list (the flyout, refreshed from the cloud) shows it,
+        /// and the user goes on to its profile.
+        /// </summary>
+        static void Register(AppHost app, string name)
+        {
+            app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == "Register Device"), "the registration form", System.TimeSpan.FromSeconds(40));
+            Visible<Entry>(app).Single().Text = name;
+            app.Tap("Register Device");
+            app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "The device is registered to your account."), "the registration");
+            var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
+            app.RunUntil(() => Rows(controllers).Contains(name), "the new controller in the list");
+            app.Tap("Continue Setup");
+            app.WaitFor<ControllerProfilePage>();
+            Assert.Empty(app.Alerts);
+        }
+
+        /// <summary>Taps the row of the page's visible list once it shows the item.</summary>
+        static T Pick<T>(AppHost app, System.Func<T, bool> which) where T : class
+        {
+            T item = default;
+            ListView list = null;
+            app.RunUntil(() =>
+            {
+                list = Visible<ListView>(app).FirstOrDefault();
+                item = (list?.ItemsSource as IEnumerable<object>)?.OfType<T>().FirstOrDefault(which);
+                return item != null;
+            }, $"a {typeof(T).Name} to pick");
+            list.SelectedItem = item;
+            return item;
+        }
+
+        /// <summary>The texts of the list's rows, as its template shows them.</summary>
+        static IEnumerable<string> Rows(ListView list) => (list.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).SelectMany(item =>
+        {
+            var cell = (Cell)list.ItemTemplate.CreateContent();
+            cell.BindingContext = item;
+            return AppHost.Views(cell).OfType<Label>().Select(l => l.Text);
+        }).ToList();
+
+        static IEnumerable<T> Visible<T>(AppHost app) where T : Element =>
+            AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<T>().Where(v => Shown(v));
+
+        static bool Shown(Element element)
+        {
+            for (var e = element; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+    }
+}
