@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Bluetooth;
+using Android.Content;
+using Android.Net.Wifi;
 using Elnorex.Mobile.Areas.AccountSetup.Models;
 using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Areas.Settings.Views;
@@ -26,6 +28,7 @@ namespace Elnorex.Tests
         // the controllers of the cloud stand-in's inventory: not registered to anyone yet
         const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
         const string EthernetSerial = "e00fce68ee55ff6677889900";
+        const string VegRoomSerial = "e00fce68f0e1d2c3b4a59687";
 
         [Fact]
         public void ABluetoothControllerNearbyIsGivenTheHomeWifiAndRegisteredToTheAccount()
@@ -48,8 +51,7 @@ namespace Elnorex.Tests
 
                     // E4: the phone is linked to the controller
                     app.WaitFor<ControllerConnectedPage>();
-                    app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == "Next"), "the connection to the controller");
-                    app.Tap("Next");
+                    TapWhenShown(app, "Next");
 
                     // E5: the networks the controller sees; the user picks the home one and types its password
                     app.WaitFor<ConfigureControllerWifiPage>();
@@ -66,6 +68,51 @@ namespace Elnorex.Tests
             }
             finally
             {
+                lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
+                    BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void TheUserMovesARegisteredControllerToAnotherWifiFromSettings()
+        {
+            // S17 through E2–E6: the phone sees a controller's setup network and an ordinary one, and the Veg Room's controller over Bluetooth
+            var phoneWifi = ((WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService)).NetworksInRange;
+            var controller = new BlufiController("24:0A:C4:65:43:21", VegRoomSerial, new Dictionary<string, string> { ["Shop"] = null }).PlaceInRange();
+            phoneWifi.Add("Photon-1A2B");
+            phoneWifi.Add("Home");
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    OpenSettings(app, "Update Controller WiFi");
+                    app.WaitFor<AutoConfigureWifiPage>();
+                    Assert.DoesNotContain(Visible<Button>(app), b => b.Text == "Set Up an Ethernet Device");
+                    app.Tap("Get Started");
+
+                    Pick<AccessPoint>(app, ap => ap.Ssid == "Dortadex-" + VegRoomSerial);
+                    var list = Visible<ListView>(app).Single();
+                    Assert.Equal(new[] { "Dortadex-" + VegRoomSerial, "Photon-1A2B" }, ((IEnumerable<AccessPoint>)list.ItemsSource).Select(ap => ap.Ssid));
+
+                    app.WaitFor<ControllerConnectedPage>();
+                    TapWhenShown(app, "Next");
+                    app.WaitFor<ConfigureControllerWifiPage>();
+                    Pick<AccessPoint>(app, ap => ap.Ssid == "Shop");
+                    app.Tap("Next");
+
+                    app.WaitFor<RegisterControllerPage>();
+                    Assert.Equal("Shop", controller.StaSsid);
+                    app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "This device is already registered to your account."), "the registration check", System.TimeSpan.FromSeconds(40));
+                    TapWhenShown(app, "Go to Dashboard");
+                    app.WaitFor<HomeTabbedPage>();
+                    Assert.Equal("Veg Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                    Assert.Empty(app.Alerts);
+                }
+            }
+            finally
+            {
+                phoneWifi.Remove("Photon-1A2B");
+                phoneWifi.Remove("Home");
                 lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
                     BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
             }
@@ -90,14 +137,20 @@ namespace Elnorex.Tests
             }
         }
 
-        /// <summary>Settings (the dashboard's gear) → Add New Hardware; the portal's wizard there calls the app's bridge.</summary>
-        static void StartWizard(AppHost app, System.Func<JavascriptApi, Task<bool>> call)
+        /// <summary>The dashboard's gear, then the item of the settings menu.</summary>
+        static void OpenSettings(AppHost app, string item)
         {
             var home = app.WaitFor<HomeTabbedPage>();
             app.RunUntil(() => home.ToolbarItems.Any(), "the settings gear");
             ((IMenuItemController)home.ToolbarItems.First()).Activate();
             app.WaitFor<SettingsMenuPage>();
-            Pick<SimpleMenuItem>(app, item => item.Name == "Add New Hardware");
+            Pick<SimpleMenuItem>(app, menuItem => menuItem.Name == item);
+        }
+
+        /// <summary>Settings → Add New Hardware; the portal's wizard there calls the app's bridge.</summary>
+        static void StartWizard(AppHost app, System.Func<JavascriptApi, Task<bool>> call)
+        {
+            OpenSettings(app, "Add New Hardware");
             app.WaitFor<AddHardwareView>();
             var done = call(new JavascriptApi());
             app.RunUntil(() => done.IsCompleted, "the wizard's call");
@@ -116,7 +169,7 @@ namespace Elnorex.Tests
             app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "The device is registered to your account."), "the registration");
             var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
             app.RunUntil(() => Rows(controllers).Contains(name), "the new controller in the list");
-            app.Tap("Continue Setup");
+            TapWhenShown(app, "Continue Setup");
             app.WaitFor<ControllerProfilePage>();
             Assert.Empty(app.Alerts);
         }
@@ -134,6 +187,12 @@ namespace Elnorex.Tests
             }, $"a {typeof(T).Name} to pick");
             list.SelectedItem = item;
             return item;
+        }
+
+        static void TapWhenShown(AppHost app, string button, int seconds = 20)
+        {
+            app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == button), $"the button \"{button}\"", System.TimeSpan.FromSeconds(seconds));
+            app.Tap(button);
         }
 
         /// <summary>The texts of the list's rows, as its template shows them.</summary>
