@@ -12,6 +12,8 @@ using Elnorex.Mobile.Models;
 using Elnorex.Mobile.Views;
 using Elnorex.Mobile.Views.JSBridge;
 using Elnorex.Mobile.Views.Pages;
+using Elnorex.SoftAp;
+using Particle.Setup;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,6 +31,7 @@ namespace Elnorex.Tests
         const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
         const string EthernetSerial = "e00fce68ee55ff6677889900";
         const string VegRoomSerial = "e00fce68f0e1d2c3b4a59687";
+        const string FlowerRoomSerial = "e00fce6812a4b5c6d7e8f901";
 
         [Fact]
         public void ABluetoothControllerNearbyIsGivenTheHomeWifiAndRegisteredToTheAccount()
@@ -46,7 +49,7 @@ namespace Elnorex.Tests
                     app.Tap("Get Started");
 
                     // E2: the controller answers over BluFi with its serial number and is listed under it
-                    var found = Pick<AccessPoint>(app, ap => ap.Ssid == "Dortadex-" + BlufiSerial);
+                    var found = PickFound(app, "Dortadex-" + BlufiSerial);
                     Assert.True(found.IsBlufi);
 
                     // E4: the phone is linked to the controller
@@ -90,7 +93,7 @@ namespace Elnorex.Tests
                     Assert.DoesNotContain(Visible<Button>(app), b => b.Text == "Set Up an Ethernet Device");
                     app.Tap("Get Started");
 
-                    Pick<AccessPoint>(app, ap => ap.Ssid == "Dortadex-" + VegRoomSerial);
+                    PickFound(app, "Dortadex-" + VegRoomSerial);
                     var list = Visible<ListView>(app).Single();
                     Assert.Equal(new[] { "Dortadex-" + VegRoomSerial, "Photon-1A2B" }, ((IEnumerable<AccessPoint>)list.ItemsSource).Select(ap => ap.Ssid));
 
@@ -115,6 +118,54 @@ namespace Elnorex.Tests
                 phoneWifi.Remove("Home");
                 lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
                     BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void AControllerInSetupModeIsGivenANewWifiOverItsSetupNetwork()
+        {
+            // E2, E4, E5 over the soft-AP (TCP): the Flower Room's controller serves its setup network, which the phone sees
+            var phoneWifi = ((WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService)).NetworksInRange;
+            var port = SoftAPConfig.Port;
+            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }))
+            {
+                SoftAPConfig.Port = controller.Port;
+                phoneWifi.Add("Photon-F901");
+                try
+                {
+                    using (var app = AppHost.LogIn())
+                    {
+                        OpenSettings(app, "Update Controller WiFi");
+                        app.WaitFor<AutoConfigureWifiPage>();
+                        app.Tap("Get Started");
+                        PickFound(app, "Photon-F901");
+
+                        // the phone joins the setup network; the controller answers with its device id (firmware 305: TCP)
+                        app.WaitFor<ControllerConnectedPage>();
+                        TapWhenShown(app, "Next");
+                        app.WaitFor<ConfigureControllerWifiPage>();
+                        Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
+                        app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "Security: WPA2_AES_PSK"), "the network's security");
+                        // the user takes a moment to type the password (meanwhile the app fetches the controller's key)
+                        var typing = System.Diagnostics.Stopwatch.StartNew();
+                        app.RunUntil(() => typing.Elapsed.TotalSeconds > 1, "the typing");
+                        Visible<Entry>(app).Single().Text = "leafy-2024";
+                        app.Tap("Next");
+
+                        app.WaitFor<RegisterControllerPage>();
+                        Assert.Equal("Greenhouse", controller.StaSsid);
+                        Assert.True(controller.IsWifiConnected);
+                        TapWhenShown(app, "Go to Dashboard", 40);
+                        app.WaitFor<HomeTabbedPage>();
+                        Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                        Assert.Empty(app.Alerts);
+                    }
+                }
+                finally
+                {
+                    phoneWifi.Remove("Photon-F901");
+                    SoftAPConfig.Port = port;
+                }
             }
         }
 
@@ -187,6 +238,15 @@ namespace Elnorex.Tests
             }, $"a {typeof(T).Name} to pick");
             list.SelectedItem = item;
             return item;
+        }
+
+        /// <summary>Picks the device from the scan's list; until the scan has found it, the user taps Refresh.</summary>
+        static AccessPoint PickFound(AppHost app, string name)
+        {
+            bool Found() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Any(ap => ap.Ssid == name) == true);
+            for (var i = 0; i < 3 && !Android.Host.AndroidHostRuntime.RunUntil(Found, System.TimeSpan.FromSeconds(5)); i++)
+                TapWhenShown(app, "Refresh");
+            return Pick<AccessPoint>(app, ap => ap.Ssid == name);
         }
 
         static void TapWhenShown(AppHost app, string button, int seconds = 20)
