@@ -170,6 +170,37 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void TheUserJoinsTheControllersSetupNetworkByHandAndTheAppFindsTheController()
+        {
+            // E3: the phone is already on the controller's setup network; the app notices the controller answer
+            var port = SoftAPConfig.Port;
+            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Barn"] = "hay" }))
+            {
+                SoftAPConfig.Port = controller.Port;
+                try
+                {
+                    using (var app = AppHost.LogIn())
+                    {
+                        OpenSettings(app, "Update Controller WiFi");
+                        app.WaitFor<AutoConfigureWifiPage>();
+                        app.Tap("Get Started");
+                        TapWhenShown(app, "Set Up Manually");
+                        app.WaitFor<ManualConfigureWifiPage>();
+                        app.WaitFor<ControllerConnectedPage>();
+                        TapWhenShown(app, "Next");
+                        app.WaitFor<ConfigureControllerWifiPage>();
+                        app.RunUntil(() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Select(ap => ap.Ssid).SequenceEqual(new[] { "Barn", "Greenhouse" }) == true), "the controller's networks");
+                        Assert.Empty(app.Alerts);
+                    }
+                }
+                finally
+                {
+                    SoftAPConfig.Port = port;
+                }
+            }
+        }
+
+        [Fact]
         public void AnEthernetControllerIsRegisteredByItsSerialNumberTypedInOnTheScanner()
         {
             using (var app = AppHost.LogIn())
