@@ -33,22 +33,22 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
             InitializeComponent();
 
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel>(this, "AccessPointRefreshStarted",
-                sender => startRefresh());
+                sender => startRefresh(), _viewModel);
 
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel>(this, "AccessPointRefreshCompleted",
-                sender => endRefresh());
+                sender => endRefresh(), _viewModel);
 
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel>(this, "AccessPointSelected",
-                sender => accessPointSelected());
+                sender => accessPointSelected(), _viewModel);
 
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel>(this, "SelectAccessPointStarted",
-                sender => startSelectAccessPoint());
+                sender => startSelectAccessPoint(), _viewModel);
             
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel>(this, "SelectAccessPointSucceeded",
-                model => Navigation.PushAsync(new RegisterControllerPage(this._viewModel.DeviceId)));
+                model => Navigation.PushAsync(new RegisterControllerPage(this._viewModel.DeviceId)), _viewModel);
 
             MessagingCenter.Subscribe<ConfigureControllerWifiViewModel, string>(this, "SelectAccessPointError",
-                (sender, message) => selectAccessPointError(message));
+                (sender, message) => selectAccessPointError(message), _viewModel);
         }
 
         private void accessPointSelected()
