@@ -8,6 +8,7 @@ using Elnorex.Mobile.Areas.AccountSetup.Models;
 using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Areas.Settings.Views;
 using Elnorex.Mobile.Droid.Blufi;
+using Elnorex.Mobile.Helpers;
 using Elnorex.Mobile.Models;
 using Elnorex.Mobile.Views;
 using Elnorex.Mobile.Views.JSBridge;
@@ -22,12 +23,13 @@ namespace Elnorex.Tests
     /// <summary>
     /// The user sets up a controller from Settings → Add New Hardware, whose portal wizard hands over to the app
     /// (JavascriptApi): over Bluetooth (BluFi) the controller is found, given the home Wi-Fi and registered; an Ethernet
-    /// controller is registered by its serial number typed in on the QR scanner.
+    /// controller is registered by its serial number typed in on the QR scanner. From Settings → Update Controller WiFi a
+    /// registered controller is moved to another network, over BluFi or over its soft-AP setup network (TCP).
     /// </summary>
     [Collection(AppHost.Collection)]
     public class SetupJobTests : IClassFixture<CloudFixture>
     {
-        // the controllers of the cloud stand-in's inventory: not registered to anyone yet
+        // the controllers of the cloud stand-in's inventory, not registered to anyone yet, and two of the user's own
         const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
         const string EthernetSerial = "e00fce68ee55ff6677889900";
         const string VegRoomSerial = "e00fce68f0e1d2c3b4a59687";
@@ -49,7 +51,7 @@ namespace Elnorex.Tests
                     app.Tap("Get Started");
 
                     // E2: the controller answers over BluFi with its serial number and is listed under it
-                    var found = PickFound(app, "Dortadex-" + BlufiSerial);
+                    var found = PickFound(app, BlufiSerial.GetDisplayName());
                     Assert.True(found.IsBlufi);
 
                     // E4: the phone is linked to the controller
@@ -93,9 +95,9 @@ namespace Elnorex.Tests
                     Assert.DoesNotContain(Visible<Button>(app), b => b.Text == "Set Up an Ethernet Device");
                     app.Tap("Get Started");
 
-                    PickFound(app, "Dortadex-" + VegRoomSerial);
+                    PickFound(app, VegRoomSerial.GetDisplayName());
                     var list = Visible<ListView>(app).Single();
-                    Assert.Equal(new[] { "Dortadex-" + VegRoomSerial, "Photon-1A2B" }, ((IEnumerable<AccessPoint>)list.ItemsSource).Select(ap => ap.Ssid));
+                    Assert.Equal(new[] { VegRoomSerial.GetDisplayName(), "Photon-1A2B" }, ((IEnumerable<AccessPoint>)list.ItemsSource).Select(ap => ap.Ssid));
 
                     app.WaitFor<ControllerConnectedPage>();
                     TapWhenShown(app, "Next");
