@@ -1,0 +1,310 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Bluetooth;
+using Android.Content;
+using Android.Net.Wifi;
+using Elnorex.Mobile.Areas.AccountSetup.Models;
+using Elnorex.Mobile.Areas.AccountSetup.Views;
+using Elnorex.Mobile.Areas.Settings.Views;
+using Elnorex.Mobile.Droid.Blufi;
+using Elnorex.Mobile.Helpers;
+using Elnorex.Mobile.Models;
+using Elnorex.Mobile.Views;
+using Elnorex.Mobile.Views.JSBridge;
+using Elnorex.Mobile.Views.Pages;
+using Elnorex.SoftAp;
+using Particle.Setup;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>
+    /// The user sets up a controller from Settings → Add New Hardware, whose portal wizard hands over to the app
+    /// (JavascriptApi): over Bluetooth (BluFi) the controller is found, given the home Wi-Fi and registered; an Ethernet
+    /// controller is registered by its serial number typed in on the QR scanner. From Settings → Update Controller WiFi a
+    /// registered controller is moved to another network, over BluFi or over its soft-AP setup network (TCP).
+    /// </summary>
+    [Collection(AppHost.Collection)]
+    public class SetupJobTests : IClassFixture<CloudFixture>
+    {
+        // the controllers of the cloud stand-in's inventory, not registered to anyone yet, and two of the user's own
+        const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
+        const string EthernetSerial = "e00fce68ee55ff6677889900";
+        const string VegRoomSerial = "e00fce68f0e1d2c3b4a59687";
+        const string FlowerRoomSerial = "e00fce6812a4b5c6d7e8f901";
+
+        [Fact]
+        public void ABluetoothControllerNearbyIsGivenTheHomeWifiAndRegisteredToTheAccount()
+        {
+            var controller = new BlufiController("24:0A:C4:12:34:56", BlufiSerial,
+                new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Neighbour"] = "x" }).PlaceInRange();
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    StartWizard(app, api => api.setup_device());
+
+                    // E1: the welcome screen, then (permissions granted, radios on) straight to the scan
+                    app.WaitFor<AutoConfigureWifiPage>();
+                    app.Tap("Get Started");
+
+                    // E2: the controller answers over BluFi with its serial number and is listed under it
+                    var found = PickFound(app, BlufiSerial.GetDisplayName());
+                    Assert.True(found.IsBlufi);
+
+                    // E4: the phone is linked to the controller
+                    app.WaitFor<ControllerConnectedPage>();
+                    TapWhenShown(app, "Next");
+
+                    // E5: the networks the controller sees; the user picks the home one and types its password
+                    app.WaitFor<ConfigureControllerWifiPage>();
+                    Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
+                    Visible<Entry>(app).Single().Text = "leafy-2024";
+                    app.Tap("Next");
+                    app.WaitFor<RegisterControllerPage>();
+                    Assert.Equal("Greenhouse", controller.StaSsid);
+                    Assert.True(controller.IsWifiConnected);
+
+                    // E6: once the controller is online, the user names it and registers it
+                    Register(app, "Veg Room");
+                }
+            }
+            finally
+            {
+                lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
+                    BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void TheUserMovesARegisteredControllerToAnotherWifiFromSettings()
+        {
+            // S17 through E2–E6: the phone sees a controller's setup network and an ordinary one, and the Veg Room's controller over Bluetooth
+            var phoneWifi = ((WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService)).NetworksInRange;
+            var controller = new BlufiController("24:0A:C4:65:43:21", VegRoomSerial, new Dictionary<string, string> { ["Shop"] = null }).PlaceInRange();
+            phoneWifi.Add("Photon-1A2B");
+            phoneWifi.Add("Home");
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    OpenSettings(app, "Update Controller WiFi");
+                    app.WaitFor<AutoConfigureWifiPage>();
+                    Assert.DoesNotContain(Visible<Button>(app), b => b.Text == "Set Up an Ethernet Device");
+                    app.Tap("Get Started");
+
+                    PickFound(app, VegRoomSerial.GetDisplayName());
+                    var list = Visible<ListView>(app).Single();
+                    Assert.Equal(new[] { VegRoomSerial.GetDisplayName(), "Photon-1A2B" }, ((IEnumerable<AccessPoint>)list.ItemsSource).Select(ap => ap.Ssid));
+
+                    app.WaitFor<ControllerConnectedPage>();
+                    TapWhenShown(app, "Next");
+                    app.WaitFor<ConfigureControllerWifiPage>();
+                    Pick<AccessPoint>(app, ap => ap.Ssid == "Shop");
+                    app.Tap("Next");
+
+                    app.WaitFor<RegisterControllerPage>();
+                    Assert.Equal("Shop", controller.StaSsid);
+                    app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "This device is already registered to your account."), "the registration check", System.TimeSpan.FromSeconds(40));
+                    TapWhenShown(app, "Go to Dashboard");
+                    app.WaitFor<HomeTabbedPage>();
+                    Assert.Equal("Veg Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                    Assert.Empty(app.Alerts);
+                }
+            }
+            finally
+            {
+                phoneWifi.Remove("Photon-1A2B");
+                phoneWifi.Remove("Home");
+                lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
+                    BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void AControllerInSetupModeIsGivenANewWifiOverItsSetupNetwork()
+        {
+            // E2, E4, E5 over the soft-AP (TCP): the Flower Room's controller serves its setup network, which the phone sees
+            var phoneWifi = ((WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService)).NetworksInRange;
+            var port = SoftAPConfig.Port;
+            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }))
+            {
+                SoftAPConfig.Port = controller.Port;
+                phoneWifi.Add("Photon-F901");
+                try
+                {
+                    using (var app = AppHost.LogIn())
+                    {
+                        OpenSettings(app, "Update Controller WiFi");
+                        app.WaitFor<AutoConfigureWifiPage>();
+                        app.Tap("Get Started");
+                        PickFound(app, "Photon-F901");
+
+                        // the phone joins the setup network; the controller answers with its device id (firmware 305: TCP)
+                        app.WaitFor<ControllerConnectedPage>();
+                        TapWhenShown(app, "Next");
+                        app.WaitFor<ConfigureControllerWifiPage>();
+                        Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
+                        app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "Security: WPA2_AES_PSK"), "the network's security");
+                        // the user takes a moment to type the password (meanwhile the app fetches the controller's key)
+                        var typing = System.Diagnostics.Stopwatch.StartNew();
+                        app.RunUntil(() => typing.Elapsed.TotalSeconds > 1, "the typing");
+                        Visible<Entry>(app).Single().Text = "leafy-2024";
+                        app.Tap("Next");
+
+                        app.WaitFor<RegisterControllerPage>();
+                        Assert.Equal("Greenhouse", controller.StaSsid);
+                        Assert.True(controller.IsWifiConnected);
+                        TapWhenShown(app, "Go to Dashboard", 40);
+                        app.WaitFor<HomeTabbedPage>();
+                        Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                        Assert.Empty(app.Alerts);
+                    }
+                }
+                finally
+                {
+                    phoneWifi.Remove("Photon-F901");
+                    SoftAPConfig.Port = port;
+                }
+            }
+        }
+
+        [Fact]
+        public void TheUserJoinsTheControllersSetupNetworkByHandAndTheAppFindsTheController()
+        {
+            // E3: the phone is already on the controller's setup network; the app notices the controller answer
+            var port = SoftAPConfig.Port;
+            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Barn"] = "hay" }))
+            {
+                SoftAPConfig.Port = controller.Port;
+                try
+                {
+                    using (var app = AppHost.LogIn())
+                    {
+                        OpenSettings(app, "Update Controller WiFi");
+                        app.WaitFor<AutoConfigureWifiPage>();
+                        app.Tap("Get Started");
+                        TapWhenShown(app, "Set Up Manually");
+                        app.WaitFor<ManualConfigureWifiPage>();
+                        app.WaitFor<ControllerConnectedPage>();
+                        TapWhenShown(app, "Next");
+                        app.WaitFor<ConfigureControllerWifiPage>();
+                        app.RunUntil(() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Select(ap => ap.Ssid).SequenceEqual(new[] { "Barn", "Greenhouse" }) == true), "the controller's networks");
+                        Assert.Empty(app.Alerts);
+                    }
+                }
+                finally
+                {
+                    SoftAPConfig.Port = port;
+                }
+            }
+        }
+
+        [Fact]
+        public void AnEthernetControllerIsRegisteredByItsSerialNumberTypedInOnTheScanner()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                StartWizard(app, api => api.launch_ethernet_setup());
+
+                // E7: no QR code at hand: the user types the serial number in
+                app.WaitFor<ScanRegisterControllerPage>();
+                app.Tap("Enter code manually");
+                var serial = Visible<Entry>(app).Single();
+                serial.Text = EthernetSerial;
+                ((IEntryController)serial).SendCompleted();
+
+                app.WaitFor<RegisterControllerPage>();
+                Register(app, "Clone Room");
+            }
+        }
+
+        /// <summary>The dashboard's gear, then the item of the settings menu.</summary>
+        static void OpenSettings(AppHost app, string item)
+        {
+            var home = app.WaitFor<HomeTabbedPage>();
+            app.RunUntil(() => home.ToolbarItems.Any(), "the settings gear");
+            ((IMenuItemController)home.ToolbarItems.First()).Activate();
+            app.WaitFor<SettingsMenuPage>();
+            Pick<SimpleMenuItem>(app, menuItem => menuItem.Name == item);
+        }
+
+        /// <summary>Settings → Add New Hardware; the portal's wizard there calls the app's bridge.</summary>
+        static void StartWizard(AppHost app, System.Func<JavascriptApi, Task<bool>> call)
+        {
+            OpenSettings(app, "Add New Hardware");
+            app.WaitFor<AddHardwareView>();
+            var done = call(new JavascriptApi());
+            app.RunUntil(() => done.IsCompleted, "the wizard's call");
+            Assert.True(done.Result);
+        }
+
+        /// <summary>
+        /// Names the device and registers it; the account's controller list (the flyout, refreshed from the cloud) shows it,
+        /// and the user goes on to its profile.
+        /// </summary>
+        static void Register(AppHost app, string name)
+        {
+            app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == "Register Device"), "the registration form", System.TimeSpan.FromSeconds(40));
+            Visible<Entry>(app).Single().Text = name;
+            app.Tap("Register Device");
+            app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "The device is registered to your account."), "the registration");
+            var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
+            app.RunUntil(() => Rows(controllers).Contains(name), "the new controller in the list");
+            TapWhenShown(app, "Continue Setup");
+            app.WaitFor<ControllerProfilePage>();
+            Assert.Empty(app.Alerts);
+        }
+
+        /// <summary>Taps the row of the page's visible list once it shows the item.</summary>
+        static T Pick<T>(AppHost app, System.Func<T, bool> which) where T : class
+        {
+            T item = default;
+            ListView list = null;
+            app.RunUntil(() =>
+            {
+                list = Visible<ListView>(app).FirstOrDefault();
+                item = (list?.ItemsSource as IEnumerable<object>)?.OfType<T>().FirstOrDefault(which);
+                return item != null;
+            }, $"a {typeof(T).Name} to pick");
+            list.SelectedItem = item;
+            return item;
+        }
+
+        /// <summary>Picks the device from the scan's list; until the scan has found it, the user taps Refresh.</summary>
+        static AccessPoint PickFound(AppHost app, string name)
+        {
+            bool Found() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Any(ap => ap.Ssid == name) == true);
+            for (var i = 0; i < 3 && !Android.Host.AndroidHostRuntime.RunUntil(Found, System.TimeSpan.FromSeconds(5)); i++)
+                TapWhenShown(app, "Refresh");
+            return Pick<AccessPoint>(app, ap => ap.Ssid == name);
+        }
+
+        static void TapWhenShown(AppHost app, string button, int seconds = 20)
+        {
+            app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == button), $"the button \"{button}\"", System.TimeSpan.FromSeconds(seconds));
+            app.Tap(button);
+        }
+
+        /// <summary>The texts of the list's rows, as its template shows them.</summary>
+        static IEnumerable<string> Rows(ListView list) => (list.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).SelectMany(item =>
+        {
+            var cell = (Cell)list.ItemTemplate.CreateContent();
+            cell.BindingContext = item;
+            return AppHost.Views(cell).OfType<Label>().Select(l => l.Text);
+        }).ToList();
+
+        static IEnumerable<T> Visible<T>(AppHost app) where T : Element =>
+            AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<T>().Where(v => Shown(v));
+
+        static bool Shown(Element element)
+        {
+            for (var e = element; e != null; e = e.Parent)
+                if (e is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+    }
+}
