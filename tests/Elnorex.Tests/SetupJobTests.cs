@@ -222,14 +222,7 @@ namespace Elnorex.Tests
         }
 
         /// <summary>The dashboard's gear, then the item of the settings menu.</summary>
-        static void OpenSettings(AppHost app, string item)
-        {
-            var home = app.WaitFor<HomeTabbedPage>();
-            app.RunUntil(() => home.ToolbarItems.Any(), "the settings gear");
-            ((IMenuItemController)home.ToolbarItems.First()).Activate();
-            app.WaitFor<SettingsMenuPage>();
-            Pick<SimpleMenuItem>(app, menuItem => menuItem.Name == item);
-        }
+        static void OpenSettings(AppHost app, string item) => AccountSteps.Choose(AccountSteps.OpenSettings(app), item);
 
         /// <summary>Settings → Add New Hardware; the portal's wizard there calls the app's bridge.</summary>
         static void StartWizard(AppHost app, System.Func<JavascriptApi, Task<bool>> call)

@@ -134,7 +134,7 @@ namespace Elnorex.Mobile.Views.Controls
         /// </summary>
         public string Url { get; private set; }
 
-        public new bool IsBusy
+        public bool IsBusy
         {
             get => _activityIndicator.IsVisible;
             set => _activityIndicator.IsVisible = value;
