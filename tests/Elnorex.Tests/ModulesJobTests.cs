@@ -16,6 +16,10 @@ namespace Elnorex.Tests
     [Collection(AppHost.Collection)]
     public class ModulesJobTests : IClassFixture<CloudFixture>
     {
+        readonly CloudFixture cloud;
+
+        public ModulesJobTests(CloudFixture cloud) => this.cloud = cloud;
+
         // the Modules area's view models and rows are the app's internal types: read as the bindings read them
         static object get(object item, string name) => item.GetType().GetProperty(name).GetValue(item);
 
@@ -119,9 +123,11 @@ namespace Elnorex.Tests
                 // the probe in the first solution, then in the second: each reading as the controller reports it
                 app.RunUntil(() => get(calibration, "MeasuredAdc1") != null, "the first solution's reading");
                 app.Tap("Continue");
-                // (the stand-in's probe drifts: the second count differs from the first within seconds)
+                // the user moves the probe into the second solution: the controller's probe reads pH 4 from now on
+                lock (cloud.Store.Gate)
+                    cloud.Store.Part("Sensors", new Guid("5e000000-0000-4000-8000-000000000212"))["Value"] = 4.0m;
                 app.RunUntil(() => get(calibration, "MeasuredAdc2") != null && !Equals(get(calibration, "MeasuredAdc2"), get(calibration, "MeasuredAdc1")),
-                    "the second solution's reading", TimeSpan.FromSeconds(60));
+                    "the second solution's reading");
                 app.Tap("Continue");
                 app.RunUntil(() => (bool)get(calibration, "IsComplete"), "the calibration to finish");
                 Assert.Empty(app.Alerts);
