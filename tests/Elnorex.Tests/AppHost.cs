@@ -59,6 +59,8 @@ namespace Elnorex.Tests
             // a new install in a new process has chosen no controller; this process's app service (a static) still holds one
             if (Elnorex.Mobile.App.ApplicationService != null)
                 Elnorex.Mobile.App.ApplicationService.SelectedController = null;
+            // nor has it the controllers the cloud client cached (a static) for the last test's cloud
+            ((System.Collections.IDictionary)typeof(Elnorex.Services.CloudApi.CloudApiClient).GetField("_containerCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             AndroidHostRuntime.Start(typeof(MainActivity));
             return host;
         }

@@ -139,9 +139,6 @@ namespace Elnorex.Tests
                 var ph = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000212"));
                 Assert.NotNull(ph.CalibrationSlope);
                 Assert.NotNull(ph.CalibrationIntercept);
-
-                // the app's services outlive its activity in this process: the next test starts on the first controller again
-                choose(app, "Flower Room");
             }
         }
 
@@ -196,7 +193,6 @@ namespace Elnorex.Tests
                 Assert.NotNull(input.CalibrationDataPointMetric);
                 Assert.Equal(0.1f, input.CalibrationSlope.Value, 4);
                 Assert.Equal(0f, input.CalibrationIntercept.Value, 4);
-                choose(app, "Flower Room");
             }
         }
     }
