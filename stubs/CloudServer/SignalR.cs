@@ -181,7 +181,14 @@ namespace Elnorex.CloudServer
                 reply["E"] = e.Message;
             }
 
-            pushes.ForEach(p => Broadcast(p.Event, p.Args));
+            // the cloud's own events come at once; a controller reports its switched devices after the call is answered
+            pushes.Where(p => p.Event != "newDeviceStates").ToList().ForEach(p => Broadcast(p.Event, p.Args));
+            var states = pushes.Where(p => p.Event == "newDeviceStates").ToList();
+            if (states.Count > 0)
+            {
+                _ = Task.Delay(500).ContinueWith(_ => states.ForEach(p => Broadcast(p.Event, p.Args)));
+            }
+
             return Program.Json(reply);
         }
 

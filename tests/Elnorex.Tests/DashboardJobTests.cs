@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Elnorex.Mobile.Areas.ControllerList.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.Models;
+using Elnorex.Mobile.Areas.Dashboard.ViewModels;
+using Elnorex.Mobile.Areas.Dashboard.Views;
+using Elnorex.Mobile.Areas.Settings.ViewModels;
+using Elnorex.Mobile.Areas.Settings.Views;
+using Elnorex.Mobile.Models;
+using Elnorex.Mobile.Views.Controls;
+using Elnorex.Mobile.Views.Pages;
+using Elnorex.Models.Api;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Elnorex.Tests
+{
+    /// <summary>The dashboard tabs (Dashboard, Devices, Tasks) of the seeded user's controllers, against the cloud stand-in.</summary>
+    [Collection(AppHost.Collection)]
+    public class DashboardJobTests : IClassFixture<CloudFixture>
+    {
+        static HomeTabbedPage home;
+
+        /// <summary>
+        /// Logs in and taps the controller's row in the flyout's list. The app keeps the controller chosen last in a
+        /// static (ApplicationSettings.CurrentContainer), which outlives an AppHost in the test process: each test chooses its own.
+        /// </summary>
+        static AppHost Choose(AppHost app, string controller)
+        {
+            app.WaitFor<HomeTabbedPage>();
+            var list = AppHost.Views(((RootPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
+            list.NotifyRowTapped(list.ItemsSource.Cast<ControllerViewModel>().ToList().FindIndex(c => c.Controller.Name == controller), null);
+            app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController?.Name == controller, controller + " chosen");
+            // the user looks at the screen a moment: the app's one-second SignalR tick reconnects with the login's new token,
+            // and a call still in flight on the old connection would be cut off ("Connection was disconnected before...")
+            Android.Host.AndroidHostRuntime.RunUntil(() => false, TimeSpan.FromSeconds(2));
+            return app;
+        }
+
+        /// <summary>Taps the home page's tab at the index (0 Dashboard, 1 Devices, 2 Tasks).</summary>
+        static T Tab<T>(AppHost app, int index) where T : View
+        {
+            home = app.WaitFor<HomeTabbedPage>();
+            var tabs = (RadTabView)home.Content;
+            tabs.SelectedItem = tabs.Items[index];
+            return (T)tabs.Items[index].Content;
+        }
+
+        static IEnumerable<TContext> Contexts<TContext>(Element root) =>
+            AppHost.Views(root).Select(v => v.BindingContext).OfType<TContext>().Distinct();
+
+        [Fact]
+        public void TheGearOpensSettingsAndThePreferenceShowsTheReadingsAsGauges()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var dashboard = Tab<SensorsDashboardPage>(app, 0);
+                app.RunUntil(() => AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().Any(), "the sensor rows");
+
+                ((IMenuItemController)home.ToolbarItems.Single(i => ((FileImageSource)i.IconImageSource).File == "settings.png")).Activate();
+                var settings = app.WaitFor<SettingsMenuPage>();
+                var menu = AppHost.Views(settings).OfType<ListView>().Single();
+                menu.SelectedItem = ((IEnumerable<SimpleMenuItem>)menu.ItemsSource).Single(i => i.Name == "Preferences");
+                var preferences = (PreferencesViewModel)app.WaitFor<PreferencesPage>().BindingContext;
+                preferences.UseGaugesDashboard = true;
+                preferences.SaveCommand.Execute();
+
+                app.WaitFor<SettingsMenuPage>();
+                ((RootPage)Application.Current.MainPage).Detail.SendBackButtonPressed();
+                app.WaitFor<HomeTabbedPage>();
+                CollectionView gauges = null;
+                app.RunUntil(() => (gauges = AppHost.Views(dashboard).OfType<ModuleGaugesView>().SelectMany(AppHost.Views).OfType<CollectionView>().FirstOrDefault())
+                    ?.ItemsSource?.Cast<SensorReadingView>().Any(r => r.Name == "Air Temperature" && r.FormattedReading != null) == true, "the gauges");
+                Assert.Contains(gauges.ItemsSource.Cast<SensorReadingView>(), r => r.Name == "CO2" && Math.Abs(r.Reading - 950) < 40);
+                Assert.Empty(AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>());
+            }
+        }
+
+        [Fact]
+        public void TappingASensorRowShowsItsHistoryCharts()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var dashboard = Tab<SensorsDashboardPage>(app, 0);
+                ListView rows = null;
+                app.RunUntil(() => (rows = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().SelectMany(AppHost.Views).OfType<ListView>().FirstOrDefault())
+                    ?.ItemsSource?.Cast<SensorReadingView>().Any() == true, "the sensor rows");
+                var humidity = rows.ItemsSource.Cast<SensorReadingView>().ToList().FindIndex(r => r.Name == "Humidity");
+                rows.NotifyRowTapped(humidity, null);
+
+                var overview = app.WaitFor<SensorOverviewPage>();
+                Assert.Equal("Humidity", overview.Title);
+                var charts = Contexts<SensorChartsViewModel>(overview).Single().SensorReadingChartViewModels;
+                app.RunUntil(() => charts.Skip(1).All(c => c.DataPoints?.Any() == true), "the 10 minute, hour and day charts");
+                // the stand-in's humidity drifts around 55 %
+                Assert.All(charts.Skip(1).SelectMany(c => c.DataPoints), p => Assert.InRange((double)p.YValue, 50, 60));
+                Assert.True(charts[2].DataPoints.Count > charts[1].DataPoints.Count);
+            }
+        }
+
+        /// <summary>
+        /// Taps the device's control and runs the app until the controller has reported the device's state since the tap
+        /// and the app shows it. A report that comes before the app has the call's answer leaves the device busy until
+        /// the app lets go of it (20 seconds).
+        /// </summary>
+        static void Switch(AppHost app, DeviceStateViewModel device, Elnorex.Mobile.Commands.AsyncCommand control, Func<bool> shown, string what)
+        {
+            var tapped = DateTimeOffset.UtcNow;
+            control.Execute();
+            app.RunUntil(() => !device.IsBusy && device.DateTime >= tapped && shown(), what, TimeSpan.FromSeconds(30));
+            // the user reads the screen before the next tap: the report reaches each of the app's listeners (off the main thread)
+            Android.Host.AndroidHostRuntime.RunUntil(() => false, TimeSpan.FromSeconds(1));
+            Assert.True(shown(), what + " did not last");
+        }
+
+        static DeviceStateViewModel Device(AppHost app, string name)
+        {
+            var devices = Tab<DevicesDashboardPage>(app, 1);
+            DeviceStateViewModel device = null;
+            app.RunUntil(() => (device = Contexts<DeviceStateViewModel>(devices).FirstOrDefault(d => d.DisplayName == name)) != null, name + " on the Devices tab");
+            return device;
+        }
+
+        [Fact]
+        public void ADeviceIsSwitchedOnThrottledAndBackToAuto()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var fan = Device(app, "Circulation Fan");
+                Assert.True(fan.IsAuto);
+                Assert.False(fan.DeviceControlsAreLocked);
+
+                Switch(app, fan, fan.OnCommand, () => fan.CurrentState && !fan.IsAuto, "the fan on");
+
+                fan.Throttle = 40;
+                Switch(app, fan, fan.ThrottleCommand, () => fan.Throttle == 40 && fan.CurrentState, "the fan at 40 %");
+
+                Switch(app, fan, fan.AutoCommand, () => fan.IsAuto, "the fan back on auto");
+                Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void LockedDeviceControlsRefuseASwitchUntilUnlocked()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var lights = Device(app, "Lights");
+                var module = Contexts<ModuleDevicesViewModel>(home).Single(m => m.DeviceStateViewModels.Contains(lights));
+                module.LockDeviceControlsCommand.Execute(null);
+                Assert.True(lights.DeviceControlsAreLocked);
+
+                app.Answer("OK");
+                lights.OffCommand.Execute();
+                app.RunUntil(() => app.Alerts.Any(), "an alert");
+                Assert.Contains(Elnorex.Mobile.Resources.ErrorMessages.DeviceControlsLocked, app.Alerts.Single());
+                Assert.True(lights.IsAuto);
+
+                module.UnlockDeviceControlsCommand.Execute(null);
+                Assert.False(lights.DeviceControlsAreLocked);
+                Switch(app, lights, lights.OffCommand, () => !lights.CurrentState && !lights.IsAuto, "the lights off");
+            }
+        }
+
+        [Fact]
+        public void AManualTaskIsStartedForTenMinutesAndStopped()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Veg Room"))
+            {
+                var tasks = Tab<TasksDashboardPage>(app, 2);
+                ManualTaskViewModel chill = null;
+                app.RunUntil(() => (chill = Contexts<ManualTaskViewModel>(tasks).FirstOrDefault(t => t.DisplayName == "Chill reservoir")) != null, "the manual tasks");
+                Assert.False(chill.IsStarted);
+
+                chill.Duration = TimeSpan.FromMinutes(10);
+                chill.StartCommand.Execute();
+                app.RunUntil(() => chill.IsStarted, "the task running");
+
+                chill.StopCommand.Execute();
+                app.RunUntil(() => !chill.IsStarted, "the task stopped");
+                Assert.Empty(app.Alerts);
+            }
+        }
+    }
+}
