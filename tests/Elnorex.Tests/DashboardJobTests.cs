@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elnorex.Mobile.Areas.ControllerList.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Models;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Views;
 using Elnorex.Mobile.Areas.Settings.ViewModels;
 using Elnorex.Mobile.Areas.Settings.Views;
-using Elnorex.Mobile.Models;
 using Elnorex.Mobile.Views.Controls;
 using Elnorex.Mobile.Views.Pages;
 using Elnorex.Models.Api;
-using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xunit;
 
@@ -21,31 +18,17 @@ namespace Elnorex.Tests
     [Collection(AppHost.Collection)]
     public class DashboardJobTests : IClassFixture<CloudFixture>
     {
-        static HomeTabbedPage home;
-
-        /// <summary>
-        /// Logs in and taps the controller's row in the flyout's list. The app keeps the controller chosen last in a
-        /// static (ApplicationSettings.CurrentContainer), which outlives an AppHost in the test process: each test chooses its own.
-        /// </summary>
+        /// <summary>Taps the controller's row in the flyout's list.</summary>
         static AppHost Choose(AppHost app, string controller)
         {
             app.WaitFor<HomeTabbedPage>();
-            var list = AppHost.Views(((RootPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
-            list.NotifyRowTapped(list.ItemsSource.Cast<ControllerViewModel>().ToList().FindIndex(c => c.Controller.Name == controller), null);
+            var list = ControllerListJobTests.OpenFlyout(app);
+            list.SelectedItem = AccountSteps.Row(list, controller);
             app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController?.Name == controller, controller + " chosen");
             // the user looks at the screen a moment: the app's one-second SignalR tick reconnects with the login's new token,
             // and a call still in flight on the old connection would be cut off ("Connection was disconnected before...")
             Android.Host.AndroidHostRuntime.RunUntil(() => false, TimeSpan.FromSeconds(2));
             return app;
-        }
-
-        /// <summary>Taps the home page's tab at the index (0 Dashboard, 1 Devices, 2 Tasks).</summary>
-        static T Tab<T>(AppHost app, int index) where T : View
-        {
-            home = app.WaitFor<HomeTabbedPage>();
-            var tabs = (RadTabView)home.Content;
-            tabs.SelectedItem = tabs.Items[index];
-            return (T)tabs.Items[index].Content;
         }
 
         static IEnumerable<TContext> Contexts<TContext>(Element root) =>
@@ -56,13 +39,10 @@ namespace Elnorex.Tests
         {
             using (var app = Choose(AppHost.LogIn(), "Flower Room"))
             {
-                var dashboard = Tab<SensorsDashboardPage>(app, 0);
+                var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
                 app.RunUntil(() => AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().Any(), "the sensor rows");
 
-                ((IMenuItemController)home.ToolbarItems.Single(i => ((FileImageSource)i.IconImageSource).File == "settings.png")).Activate();
-                var settings = app.WaitFor<SettingsMenuPage>();
-                var menu = AppHost.Views(settings).OfType<ListView>().Single();
-                menu.SelectedItem = ((IEnumerable<SimpleMenuItem>)menu.ItemsSource).Single(i => i.Name == "Preferences");
+                AccountSteps.Choose(AccountSteps.OpenSettings(app), "Preferences");
                 var preferences = (PreferencesViewModel)app.WaitFor<PreferencesPage>().BindingContext;
                 preferences.UseGaugesDashboard = true;
                 preferences.SaveCommand.Execute();
@@ -83,7 +63,7 @@ namespace Elnorex.Tests
         {
             using (var app = Choose(AppHost.LogIn(), "Flower Room"))
             {
-                var dashboard = Tab<SensorsDashboardPage>(app, 0);
+                var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
                 ListView rows = null;
                 app.RunUntil(() => (rows = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().SelectMany(AppHost.Views).OfType<ListView>().FirstOrDefault())
                     ?.ItemsSource?.Cast<SensorReadingView>().Any() == true, "the sensor rows");
@@ -117,7 +97,7 @@ namespace Elnorex.Tests
 
         static DeviceStateViewModel Device(AppHost app, string name)
         {
-            var devices = Tab<DevicesDashboardPage>(app, 1);
+            var devices = JournalJobTests.OpenTab<DevicesDashboardPage>(app, "Devices");
             DeviceStateViewModel device = null;
             app.RunUntil(() => (device = Contexts<DeviceStateViewModel>(devices).FirstOrDefault(d => d.DisplayName == name)) != null, name + " on the Devices tab");
             return device;
@@ -148,7 +128,7 @@ namespace Elnorex.Tests
             using (var app = Choose(AppHost.LogIn(), "Flower Room"))
             {
                 var lights = Device(app, "Lights");
-                var module = Contexts<ModuleDevicesViewModel>(home).Single(m => m.DeviceStateViewModels.Contains(lights));
+                var module = Contexts<ModuleDevicesViewModel>(app.WaitFor<HomeTabbedPage>()).Single(m => m.DeviceStateViewModels.Contains(lights));
                 module.LockDeviceControlsCommand.Execute(null);
                 Assert.True(lights.DeviceControlsAreLocked);
 
@@ -169,7 +149,7 @@ namespace Elnorex.Tests
         {
             using (var app = Choose(AppHost.LogIn(), "Veg Room"))
             {
-                var tasks = Tab<TasksDashboardPage>(app, 2);
+                var tasks = JournalJobTests.OpenTab<TasksDashboardPage>(app, "Tasks");
                 ManualTaskViewModel chill = null;
                 app.RunUntil(() => (chill = Contexts<ManualTaskViewModel>(tasks).FirstOrDefault(t => t.DisplayName == "Chill reservoir")) != null, "the manual tasks");
                 Assert.False(chill.IsStarted);

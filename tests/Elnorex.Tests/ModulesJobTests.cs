@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Windows.Input;
 using Android.Host;
-using Elnorex.Mobile.Areas.ControllerList.Views;
 using Elnorex.Mobile.Areas.Modules.Views;
 using Elnorex.Mobile.Areas.Settings.Views;
 using Elnorex.Mobile.Views.Pages;
@@ -28,12 +27,7 @@ namespace Elnorex.Tests
         /// <summary>Gear on the dashboard → "Configure Modules" → the module → the row (sensor or device) of that name.</summary>
         static Page openRow(AppHost app, string module, string row, string list)
         {
-            var home = app.WaitFor<HomeTabbedPage>();
-            app.RunUntil(() => home.ToolbarItems.Any(t => t.IconImageSource is FileImageSource f && f.File == "settings.png"), "the settings gear");
-            ((IMenuItemController)home.ToolbarItems.First(t => t.IconImageSource is FileImageSource f && f.File == "settings.png")).Activate();
-            var menu = app.WaitFor<SettingsMenuPage>();
-            var menuList = AppHost.Views(menu).OfType<ListView>().Single();
-            menuList.SelectedItem = menuList.ItemsSource.Cast<object>().Single(i => (string)get(i, "Name") == "Configure Modules");
+            AccountSteps.Choose(AccountSteps.OpenSettings(app), "Configure Modules");
 
             var modules = app.WaitFor<ModulesPage>();
             var modulesView = AppHost.Views(modules).OfType<ModulesView>().Single().BindingContext;
@@ -63,8 +57,8 @@ namespace Elnorex.Tests
         static void choose(AppHost app, string controller)
         {
             app.WaitFor<HomeTabbedPage>();
-            var rooms = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ControllersListView>().Single();
-            rooms.SelectedItem = rooms.ItemsSource.Cast<object>().Single(r => (string)get(get(r, "Controller"), "Name") == controller);
+            var rooms = ControllerListJobTests.OpenFlyout(app);
+            rooms.SelectedItem = AccountSteps.Row(rooms, controller);
             app.RunUntil(() => Elnorex.Mobile.App.ApplicationService.SelectedController?.Name == controller
                 && !Elnorex.Mobile.App.ApplicationService.IsSelectedControllerChanging, "the controller " + controller);
         }
