@@ -70,11 +70,11 @@ namespace Elnorex.Tests
         }
 
         [Fact]
-        public async Task PutLeavesAnUnauthorizedAnswerToTheCaller()
+        public async Task PutRaisesHttpRequestExceptionOnARefusal()
         {
-            var response = await againstServer(HttpStatusCode.Unauthorized, "{}", client => client.Put(new { Code = "123456" }, "/api/security/twofactor/verify"));
+            var error = await againstServer(HttpStatusCode.BadRequest, ValidationError, client => Assert.ThrowsAsync<HttpRequestException>(() => client.Put(new { Name = "" }, "/api/Modules/1")));
 
-            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("Update the controller firmware first.", error.Message);
         }
 
         [Theory]

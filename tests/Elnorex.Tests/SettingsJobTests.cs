@@ -30,6 +30,11 @@ namespace Elnorex.Tests
                 var profile = (ControllerProfileViewModel)app.Choose<ControllerProfilePage>("Controller Profile").BindingContext;
                 Assert.Equal("Firmware is up to date", profile.FirmwareUpdateMessage);
                 Assert.Null(profile.UpdateFirmwareCommand);
+                // the cloud refuses an empty name: the user is told so and the profile stays open
+                profile.DeviceName = "";
+                app.TapToolbar("Save");
+                app.RunUntil(() => app.Alerts.Any(a => a.Contains("The Name field is required.")), "the cloud's refusal");
+                Assert.IsType<ControllerProfilePage>(AndroidHostRuntime.CurrentPage);
                 profile.DeviceName = "Bloom Room";
                 profile.ShutdownTemperature = 90;
                 app.TapToolbar("Save");

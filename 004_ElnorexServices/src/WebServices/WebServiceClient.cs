@@ -165,17 +165,14 @@ namespace Elnorex.Services.WebServices
 
         /// <summary>
         /// Puts a JSON body and returns the answer. A non-success answer raises ModelStateException
-        /// only when throwOnErrorResponse is set; otherwise the caller reads the status.
+        /// when throwOnErrorResponse is set, HttpRequestException otherwise.
         /// </summary>
         public async Task<HttpResponseMessage> Put<TRequest>(TRequest body, string url, bool throwOnErrorResponse = false)
         {
             using (var content = createContent(body, JsonContentType))
             {
                 var response = await send(HttpMethod.Put, url, content, 0, default(CancellationToken), true);
-                if (throwOnErrorResponse)
-                {
-                    await throwOnErrorResponseAsync(response);
-                }
+                await checkResponse(response, throwOnErrorResponse);
 
                 return response;
             }
