@@ -71,8 +71,8 @@ namespace Elnorex.Tests
                 Assert.Equal(12, chart.Series[1].ItemsSource.Cast<object>().Count());
                 Application.Current.MainPage.SendBackButtonPressed();
 
-                // the calendar: the first tap picks a day, the second closes the range
-                run(journal.ShowCalendarCommand);
+                // the calendar (the toolbar's item): the first tap picks a day, the second closes the range
+                TapToolbar(app, "Calendar");
                 RadCalendar calendar = null;
                 app.RunUntil(() => (calendar = (AndroidHostRuntime.CurrentPage as ContentPage)?.Content as RadCalendar) != null, "the calendar");
                 calendar.SelectedDate = DateTime.Today.AddDays(-2);

@@ -1,9 +1,9 @@
 /*
  * The content of one tab of the home page. The home page calls OnAppearing / OnDisappearing when
  * the tab is selected / left and OnBackButtonPressed on back, and shows the tab's ToolbarItems in
- * its own toolbar while the tab is selected. IsAppearing tells whether the tab is on screen. The
- * tab's page settings (On<iOS>().SetUseSafeArea) are handed to the page that shows the tab when it
- * appears.
+ * its own toolbar while the tab is selected; they take the tab's binding context. IsAppearing
+ * tells whether the tab is on screen. The tab's page settings (On<iOS>().SetUseSafeArea) are
+ * handed to the page that shows the tab when it appears.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -27,6 +27,8 @@ namespace Elnorex.Mobile.Views.Controls
         public virtual void OnAppearing()
         {
             IsAppearing = true;
+            foreach (var item in ToolbarItems)
+                item.BindingContext = BindingContext;
 
             var hostPage = getHostPage();
             if (hostPage != null)
