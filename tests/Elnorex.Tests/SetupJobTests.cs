@@ -6,6 +6,7 @@ using Android.Content;
 using Android.Net.Wifi;
 using Elnorex.Mobile.Areas.AccountSetup.Models;
 using Elnorex.Mobile.Areas.AccountSetup.Views;
+using Elnorex.Mobile.Areas.Settings.ViewModels;
 using Elnorex.Mobile.Areas.Settings.Views;
 using Elnorex.Mobile.Droid.Blufi;
 using Elnorex.Mobile.Helpers;
@@ -247,7 +248,7 @@ namespace Elnorex.Tests
             var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
             app.RunUntil(() => Rows(controllers).Contains(name), "the new controller in the list");
             TapWhenShown(app, "Continue Setup");
-            app.WaitFor<ControllerProfilePage>();
+            Assert.Equal(name, ((ControllerProfileViewModel)app.WaitFor<ControllerProfilePage>().BindingContext).DeviceName);
             Assert.Empty(app.Alerts);
         }
 

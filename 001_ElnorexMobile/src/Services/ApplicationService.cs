@@ -281,14 +281,16 @@ namespace Elnorex.Mobile.Services
 
         /// <summary>
         /// Loads the selected controller again from the cloud and tells the pages
-        /// ("CurrentControllerUpdated").
+        /// ("CurrentControllerUpdated"); a controller selected while it loads stays selected.
         /// </summary>
         public async Task RefreshController()
         {
             if (_selectedController == null)
                 return;
 
-            SelectedController = await App.CloudApiClient.GetContainer(true, _selectedController.Guid);
+            var controller = await App.CloudApiClient.GetContainer(true, _selectedController.Guid);
+            if (controller.Guid == _selectedController?.Guid)
+                SelectedController = controller;
             SendMessage(this, "CurrentControllerUpdated");
         }
 
