@@ -2,8 +2,9 @@
  * The app's fixed settings. The addresses of the cloud service and of a controller's soft-AP web
  * service come from the environment (ELNOREX_CLOUD_API_URI, ELNOREX_SOFTAP_URI) and default to
  * loopback; the soft-AP TCP address is read the same way by Particle.Setup.SoftAPConfig
- * (ELNOREX_SOFTAP_TCP_HOST / ELNOREX_SOFTAP_TCP_PORT). Web tabs and push notifications are off, the
- * demo account is on. CurrentContainer is the controller the user has selected.
+ * (ELNOREX_SOFTAP_TCP_HOST / ELNOREX_SOFTAP_TCP_PORT). Web tabs are off; push notifications (on the
+ * OneSignal stand-in) and the demo account are on. CurrentContainer is the controller the user has
+ * selected.
  */
 using System;
 using Elnorex.Services.CloudApi.Models;
@@ -19,7 +20,7 @@ namespace Elnorex.Mobile
 
         public static bool SupportWebTabs => false;
 
-        public static bool IsOneSignalConfigured => false;
+        public static bool IsOneSignalConfigured => true;
 
         public static bool DemoEnabled => true;
 

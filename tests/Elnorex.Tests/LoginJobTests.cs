@@ -1,26 +1,34 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Views;
 using Elnorex.Mobile.ViewModels;
 using Elnorex.Mobile.Views.Pages;
+using OneSignalSDK.Xamarin;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xunit;
 
 namespace Elnorex.Tests
 {
-    /// <summary>The user logs in with the seeded account; the dashboard's readings come over SignalR (GetRawReadings).</summary>
+    /// <summary>The user logs in with the seeded account; the dashboard's readings come over SignalR (GetRawReadings); the push service gets the user's tags.</summary>
     [Collection(AppHost.Collection)]
     public class LoginJobTests : IClassFixture<CloudFixture>
     {
         [Fact]
         public void TheSeededUserLogsInAndSeesTheDashboardOfTheFirstController()
         {
+            // the push service's tags on the phone (the stand-in, a static, may hold another test's login)
+            var pushTags = (Dictionary<string, object>)typeof(OneSignalInstance).GetField("_tags", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OneSignal.Default);
+            pushTags.Clear();
             using (var app = AppHost.LogIn(CloudFixture.Password))
             {
                 var home = app.WaitFor<HomeTabbedPage>();
+                app.RunUntil(() => pushTags.Count == 2, "the user's push tags");
+                Assert.Equal("0a000000-0000-4000-8000-000000000001", pushTags["organization_id"]);
+                Assert.Equal("false", pushTags["has_active_subscription"]);
                 Assert.IsType<RootPage>(Application.Current.MainPage);
                 var dashboard = (SensorsDashboardPage)((RadTabView)home.Content).Items[0].Content;
 
