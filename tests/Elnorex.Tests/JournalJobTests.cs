@@ -77,7 +77,7 @@ namespace Elnorex.Tests
                 app.RunUntil(() => (calendar = (AndroidHostRuntime.CurrentPage as ContentPage)?.Content as RadCalendar) != null, "the calendar");
                 calendar.SelectedDate = DateTime.Today.AddDays(-2);
                 var first = calendar;
-                app.RunUntil(() => (calendar = (AndroidHostRuntime.CurrentPage as ContentPage)?.Content as RadCalendar) != first, "a fresh calendar");
+                app.RunUntil(() => (calendar = (AndroidHostRuntime.CurrentPage as ContentPage)?.Content as RadCalendar) != first && !journal.IsLoading, "a fresh calendar, the day loaded");
                 calendar.SelectedDate = DateTime.Today;
                 app.RunUntil(() => journal.JournalNoteViewModels.Count == 2 && !journal.IsLoading, "the range's notes");
                 Assert.Equal($"{DateTime.Today.AddDays(-2):d} - {DateTime.Today:d}", journal.Title);
