@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Elnorex.Models.Api;
 using Container = Elnorex.Services.CloudApi.Models.Container;
-using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
 using OperationalContainer = Elnorex.Models.Operational.Container;
 
 namespace Elnorex.Services
@@ -31,7 +30,8 @@ namespace Elnorex.Services
             {
                 foreach (var day in new[] { today.AddDays(-1), today })
                 {
-                    if (schedule.DaysOfWeek != DayOfWeek.Everyday && schedule.DaysOfWeek != (DayOfWeek)(int)day.DayOfWeek)
+                    // a day is in the schedule when its flag is set: Monday 1, Tuesday 2, ... Sunday 64
+                    if (((int)schedule.DaysOfWeek & 1 << ((int)day.DayOfWeek + 6) % 7) == 0)
                     {
                         continue;
                     }
