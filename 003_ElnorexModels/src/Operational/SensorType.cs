@@ -62,22 +62,23 @@ namespace Elnorex.Models.Operational
         AuxiliaryFlowRate,
 
         /// <summary>
-        /// Sensor types of the Services and Mobile code, numbered from 43. They are no other names of
-        /// the members above: GetDictionary keys its entries by number.
+        /// Sensor types of the Services and Mobile code. Those that name a kind above are other names of
+        /// it (the Takkt calibration offers SolutionPh and calibrates it as Ph); the others are numbered
+        /// from 43.
         /// </summary>
         AnalogScale = 43,
-        Co2 = 44,
+        Co2 = AmbientCo2,
         Ec = 45,
-        InsideRelativeHumidity = 46,
-        InsideTemperature = 47,
+        InsideRelativeHumidity = AmbientHumidity,
+        InsideTemperature = AmbientTemperature,
         NpkConfiguration = 48,
         NpkReading = 49,
-        Orp = 50,
-        Ph = 51,
+        Orp = OxidationReductionPotential,
+        Ph = SolutionPh,
         Scale = 52,
-        Tds = 53,
+        Tds = SolutionTds,
         TemperatureSetpoint = 54,
         WaterLevel = 55,
-        WaterTemperature = 56
+        WaterTemperature = SolutionTemperature
     }
 }

@@ -226,7 +226,7 @@ namespace Elnorex.Models.Operational
             foreach (SensorType value in Enum.GetValues(typeof(SensorType)))
             {
                 var enumDetails = new EnumDetails(value);
-                dictionary.Add(enumDetails.Id, enumDetails.Description);
+                dictionary[enumDetails.Id] = enumDetails.Description;
             }
 
             var orderedDictionary = dictionary.OrderBy(pair => pair.Value);
