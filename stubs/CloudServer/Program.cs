@@ -20,6 +20,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using SkiaSharp;
 
 namespace Elnorex.CloudServer
 {
@@ -27,8 +28,7 @@ namespace Elnorex.CloudServer
     {
         private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        // ParticleSensor numbers: the temperatures; the environment's and the nutrient solution's sensors (the org dashboard's filters)
-        private static readonly int[] _temperatureSensors = { 1, 4, 66 };
+        // ParticleSensor numbers: the environment's and the nutrient solution's sensors (the org dashboard's filters)
         private static readonly int[] _environmentalSensors = { 1, 2, 3, 8, 16, 66 };
         private static readonly int[] _nutrientSensors = { 4, 5, 6, 7, 41, 67 };
 
@@ -413,7 +413,7 @@ namespace Elnorex.CloudServer
 
         private static void mapReadings(WebApplication app, Store store)
         {
-            app.MapGet("/api/ChartDataPoints", (Guid? sensorId, Guid? controllerId, int duration) =>
+            app.MapGet("/api/ChartDataPoints", (HttpContext c, Guid? sensorId, Guid? controllerId, int duration) =>
             {
                 lock (store.Gate)
                 {
@@ -421,11 +421,12 @@ namespace Elnorex.CloudServer
                     var now = DateTime.UtcNow;
                     var step = TimeSpan.FromMinutes(Math.Max(1, duration / 60.0));
                     return Json(new JsonArray(sensors.SelectMany(s => Store.Samples(s, now.AddMinutes(-duration), now, step)
-                        .Select(p => (JsonNode)new JsonObject { ["SensorId"] = Store.Str(s, "Guid"), ["Value"] = p.Value, ["Timestamp"] = p.At })).ToArray()));
+                        .Select(p => (JsonNode)new JsonObject { ["SensorId"] = Store.Str(s, "Guid"), ["Value"] = Store.InUnits(s, p.Value, asked(c)).Value, ["Timestamp"] = p.At }))
+                        .ToArray()));
                 }
             });
 
-            app.MapGet("/api/SensorReadingSummaries", (Guid moduleId) =>
+            app.MapGet("/api/SensorReadingSummaries", (HttpContext c, Guid moduleId) =>
             {
                 lock (store.Gate)
                 {
@@ -438,12 +439,12 @@ namespace Elnorex.CloudServer
                     var now = DateTime.UtcNow;
                     return Json(new JsonArray(module["Sensors"].AsArray().Select(s =>
                     {
-                        var values = Store.Samples(s.AsObject(), now.AddDays(-1), now, TimeSpan.FromMinutes(15)).Select(p => p.Value).ToArray();
+                        var values = Store.Samples(s.AsObject(), now.AddDays(-1), now, TimeSpan.FromMinutes(15)).Select(p => Store.InUnits(s.AsObject(), p.Value, asked(c))).ToArray();
                         return (JsonNode)new JsonObject
                         {
                             ["SensorId"] = Store.Str(s, "Guid"), ["Name"] = Store.Str(s, "Name"), ["ParticleSensor"] = (int?)s["ParticleSensor"],
-                            ["UnitOfMeasure"] = s["CalibrationUnitOfMeasure"]?.DeepClone(), ["DataPointMetric"] = s["CalibrationDataPointMetric"]?.DeepClone(),
-                            ["MinValue"] = values.Min(), ["MaxValue"] = values.Max()
+                            ["UnitOfMeasure"] = values[0].Unit, ["DataPointMetric"] = s["CalibrationDataPointMetric"]?.DeepClone(),
+                            ["MinValue"] = values.Min(v => v.Value), ["MaxValue"] = values.Max(v => v.Value)
                         };
                     }).ToArray()));
                 }
@@ -451,26 +452,29 @@ namespace Elnorex.CloudServer
 
             app.MapGet("/api/OrgDashboardReadings", (HttpContext c) =>
             {
-                // the readings in the units asked for (temperatures are kept in Fahrenheit), of the sensor types asked for
-                var celsius = c.Request.Query["tempUnitOfMeasure"].ToString().StartsWith("Cel", StringComparison.OrdinalIgnoreCase);
+                // the readings in the units asked for, of the sensor types asked for, grouped by module or by sensor type
                 var filter = c.Request.Query["sensorTypeFilter"].ToString();
                 var shown = filter.Contains("Environment", StringComparison.OrdinalIgnoreCase) ? _environmentalSensors
                     : filter.Contains("Nutrients", StringComparison.OrdinalIgnoreCase) ? _nutrientSensors : null;
-                decimal value(JsonNode s, DateTime at) => celsius && _temperatureSensors.Contains((int?)s["ParticleSensor"] ?? 0)
-                    ? Math.Round((Store.Reading(s.AsObject(), at) - 32) * 5 / 9, 1) : Store.Reading(s.AsObject(), at);
+                var byType = bool.TryParse(c.Request.Query["groupByType"], out var groupByType) && groupByType;
                 lock (store.Gate)
                 {
                     var now = DateTime.UtcNow;
                     return Json(new JsonArray(store.ContainersOf(user(c)).Select(container =>
                     {
                         var readings = Store.Modules(container).SelectMany(m => m["Sensors"].AsArray()
-                            .Where(s => shown == null || shown.Contains((int?)s["ParticleSensor"] ?? 0)).Select(s => (JsonNode)new JsonObject
+                            .Where(s => shown == null || shown.Contains((int?)s["ParticleSensor"] ?? 0)).Select(s =>
                         {
-                            ["ModuleId"] = Store.Str(m, "Guid"), ["ModuleName"] = Store.Str(m, "Name"), ["ModuleSerialNumber"] = Store.Str(m, "SerialNumber"),
-                            ["ProductType"] = (int?)m["ProductType"], ["SensorId"] = Store.Str(s, "Guid"), ["SensorName"] = Store.Str(s, "Name"),
-                            ["ShortSensorName"] = Store.Str(s, "ShortName") ?? Store.Str(s, "Name"), ["ParticleSensor"] = (int?)s["ParticleSensor"],
-                            ["Value"] = value(s, now), ["FormattedValue"] = value(s, now).ToString("0.#", CultureInfo.InvariantCulture),
-                            ["Suffix"] = Store.Str(s, "ReadingSuffix"), ["SortId"] = (int?)s["SortId"] ?? 0, ["Timestamp"] = now
+                            var reading = Store.InUnits(s.AsObject(), Store.Reading(s.AsObject(), now), asked(c));
+                            return (JsonNode)new JsonObject
+                            {
+                                ["ModuleId"] = Store.Str(m, "Guid"), ["ModuleName"] = byType ? reading.Type ?? Store.Str(s, "Name") : Store.Str(m, "Name"),
+                                ["ModuleSerialNumber"] = Store.Str(m, "SerialNumber"), ["ProductType"] = (int?)m["ProductType"], ["SensorId"] = Store.Str(s, "Guid"),
+                                ["SensorName"] = Store.Str(s, "Name"), ["ShortSensorName"] = Store.Str(s, "ShortName") ?? Store.Str(s, "Name"), ["ParticleSensor"] = (int?)s["ParticleSensor"],
+                                ["Value"] = reading.Value, ["Suffix"] = reading.Suffix, ["SortId"] = (int?)s["SortId"] ?? 0, ["Timestamp"] = now,
+                                // a float reads FULL or LOW, as the app names it
+                                ["FormattedValue"] = reading.Unit?.ToString() == "HighLow" ? (reading.Value != 0 ? "FULL" : "LOW") : reading.Value.ToString("0.#", CultureInfo.InvariantCulture)
+                            };
                         }));
                         var states = Store.Modules(container).Select(m => (Module: m, States: store.ModuleStates(container, m, now)))
                             .SelectMany(m => m.Module["Devices"].AsArray().Select(d =>
@@ -725,7 +729,9 @@ namespace Elnorex.CloudServer
 
                     var option = (dayNightOption ?? "").ToLowerInvariant();
                     var hours = new JsonArray();
-                    for (var hour = 0; hour < 24; hour++)
+                    // the hours that have been, by the controller's clock
+                    var now = DateTime.UtcNow.AddHours((double)Store.Dec(part.Container, "TimeZoneOffset"));
+                    for (var hour = 0; hour < 24 && dateOf(dateId).AddHours(hour) <= now; hour++)
                     {
                         var isDay = Store.IsDay(part.Container, TimeSpan.FromHours(hour));
                         if ((option is "day" or "dayonly" or "1" && !isDay) || (option is "night" or "nightonly" or "2" && isDay))
@@ -750,11 +756,15 @@ namespace Elnorex.CloudServer
             {
                 lock (store.Gate)
                 {
-                    // each camera's latest still is at its snapshot address
+                    // each camera's latest still is at its snapshot address; a camera shared publicly shows on its share page
                     var cameras = store.NestCameras.DeepClone().AsArray();
                     foreach (var camera in cameras.Select(n => n.AsObject()))
                     {
                         camera["snapshot_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/snapshot/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
+                        if ((bool?)camera["is_public_share_enabled"] == true)
+                        {
+                            camera["public_share_embedded_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/share/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
+                        }
                     }
 
                     return store.NestLinked
@@ -763,9 +773,34 @@ namespace Elnorex.CloudServer
                 }
             });
 
-            // a camera's still: a 1x1 PNG stands for the picture a camera would take
-            app.MapGet("/nest/snapshot/{deviceId}", (string deviceId) => store.NestCameras.Any(n => Store.Str(n, "device_id") == deviceId)
-                ? Results.Bytes(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkaPhfDwAE/wH+fK1mUQAAAABJRU5ErkJggg=="), "image/png")
+            // a camera's still, taken when asked: a small picture in the camera's colour, its top row the time it was taken
+            app.MapGet("/nest/snapshot/{deviceId}", (string deviceId) =>
+            {
+                if (!store.NestCameras.Any(n => Store.Str(n, "device_id") == deviceId))
+                {
+                    return Results.NotFound();
+                }
+
+                var ticks = DateTime.UtcNow.Ticks;
+                using (var bitmap = new SKBitmap(16, 9))
+                {
+                    bitmap.Erase(new SKColor((uint)deviceId.GetHashCode() | 0xff000000));
+                    for (var x = 0; x < 16; x++)
+                    {
+                        var shade = (byte)((ticks >> (x * 4) & 0xf) * 17);
+                        bitmap.SetPixel(x, 0, new SKColor(shade, shade, shade));
+                    }
+
+                    using (var png = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                    {
+                        return Results.Bytes(png.ToArray(), "image/png");
+                    }
+                }
+            });
+
+            // a camera's public share page: the camera's name over its latest still
+            app.MapGet("/nest/share/{deviceId}", (string deviceId) => store.NestCameras.FirstOrDefault(n => Store.Str(n, "device_id") == deviceId) is JsonNode camera
+                ? Results.Content($"<html><body><h1>{Store.Str(camera, "name")}</h1><img src=\"/nest/snapshot/{Uri.EscapeDataString(deviceId)}\" /></body></html>", "text/html")
                 : Results.NotFound());
 
             app.MapGet("/api/NestAuthorizationUrl", (HttpContext c) =>
@@ -837,6 +872,14 @@ namespace Elnorex.CloudServer
             {
                 return await reader.ReadToEndAsync();
             }
+        }
+
+        /// <summary>
+        /// The units the request asks for, by query name (tempUnitOfMeasure, tdsUnitOfMeasure, ...).
+        /// </summary>
+        private static Func<string, string> asked(HttpContext c)
+        {
+            return name => c.Request.Query[name].ToString();
         }
 
         private static JsonObject user(HttpContext c)

@@ -72,6 +72,19 @@ namespace Elnorex.CloudServer
         /// </summary>
         private static readonly int[] _steadySensors = { 7, 13, 14, 15 };
 
+        /// <summary>
+        /// The unit each reading is kept in here (the app's UnitOfMeasure names: temperatures in Fahrenheit, TDS
+        /// in ppm, VPD in kPa, light in lux), the suffix the app shows with it and the sensor type it is grouped
+        /// under, by ParticleSensor number.
+        /// </summary>
+        private static readonly Dictionary<int, (string Unit, string Suffix, string Type)> _units = new Dictionary<int, (string, string, string)>
+        {
+            [1] = ("Fahrenheit", " °F", "Air Temperature"), [66] = ("Fahrenheit", " °F", "Air Temperature"), [2] = ("Percentage", "%", "Humidity"),
+            [3] = ("PartsPerMillion", " ppm", "CO2"), [4] = ("Fahrenheit", " °F", "Water Temperature"), [5] = ("pH", null, "pH"),
+            [6] = ("PartsPerMillion", " ppm", "TDS"), [7] = ("HighLow", null, "Float"), [8] = ("Lux", " lux", "Light"), [16] = ("kPa", " kPa", "VPD"),
+            [30] = ("Volts", " V", "Voltage")
+        };
+
         public readonly object Gate = new object();
         public readonly JsonArray Users;
         public readonly JsonArray Organizations;
@@ -363,6 +376,15 @@ namespace Elnorex.CloudServer
 
             Merge(item, body);
             item["UpdateTimestamp"] = DateTime.UtcNow;
+            if (family.List == "RuleGroups" && (bool?)body["IsActive"] == true)
+            {
+                // a controller runs one rule group: activating one deactivates its others
+                foreach (var other in list.Where(g => g != item))
+                {
+                    other["IsActive"] = false;
+                }
+            }
+
             var sensorAlerts = family.List == "Alerts" ? Part("Sensors", IdOf(item, "SensorId"))?["Alerts"].AsArray() : null;
             if (sensorAlerts != null && sensorAlerts != list)
             {
@@ -540,9 +562,12 @@ namespace Elnorex.CloudServer
                     return ("SerialNumber", "No module with this serial number was found by the controller.");
                 }
 
-                var module = newModule(body, found, container);
+                // an aggregate averages its source module's sensors, and is offered to that module as its aggregate
+                var source = found == null ? Module(IdOf(body, "SourceModuleId"), out _) : null;
+                var module = newModule(body, found ?? new JsonObject { ["Sensors"] = source?["Sensors"].DeepClone() }, container);
                 module["ProductType"] = (int?)found?["t"] ?? (int?)found?["ProductType"] ?? (int?)body["ProductType"] ?? 0;
                 container["Modules"].AsArray().Add(module);
+                source?["AvailableAggregateParentModules"].AsArray().Add(Str(module, "Guid"));
                 return null;
             }
 
@@ -583,6 +608,7 @@ namespace Elnorex.CloudServer
             foreach (var part in module["Sensors"].AsArray().Concat(module["Devices"].AsArray()))
             {
                 part["Guid"] = Guid.NewGuid().ToString();
+                part.AsObject().Remove("Alerts");
             }
 
             normalizeModule(module, container);
@@ -641,10 +667,31 @@ namespace Elnorex.CloudServer
         #region The controllers' side
 
         /// <summary>
-        /// A sensor's reading at a time: its stored value, drifting by up to 1% over ten minutes and 3%
-        /// over a day (states such as floats and switches hold still).
+        /// A sensor's reading at a time, as its controller reports it: what it measures through the calibration
+        /// the app stored for it. The pH and TDS probes' slope maps their raw count to the reading; another
+        /// sensor's slope scales what it measures (an analog input's millivolts); the intercept offsets either.
         /// </summary>
         public static decimal Reading(JsonObject sensor, DateTime at)
+        {
+            var slope = sensor["CalibrationSlope"] == null ? 1 : Dec(sensor, "CalibrationSlope");
+            var raw = sensor["CalibrationSlope"] != null && (int?)sensor["ParticleSensor"] is 5 or 6 ? count(sensor, at) : measure(sensor, at);
+            return Math.Round(raw * slope + Dec(sensor, "CalibrationIntercept"), 2);
+        }
+
+        /// <summary>
+        /// A pH or TDS probe's raw 12-bit count (the app reads it as count * 3.3 / 4095 volts): what it
+        /// measures, spread over the sensor's range.
+        /// </summary>
+        private static int count(JsonObject sensor, DateTime at)
+        {
+            return (int)Math.Round(measure(sensor, at) / (Dec(sensor, "MaxRange") / 4095m));
+        }
+
+        /// <summary>
+        /// What a sensor measures at a time: its stored value, drifting by up to 1% over ten minutes and 3%
+        /// over a day (states such as floats and switches hold still).
+        /// </summary>
+        private static decimal measure(JsonObject sensor, DateTime at)
         {
             var value = Dec(sensor, "Value");
             if (_steadySensors.Contains((int?)sensor["ParticleSensor"] ?? 0))
@@ -656,6 +703,37 @@ namespace Elnorex.CloudServer
             var seconds = at.Ticks / (double)TimeSpan.TicksPerSecond;
             var drift = Math.Sin(seconds / 600 * 2 * Math.PI + phase) * 0.01 + Math.Sin(seconds / 86400 * 2 * Math.PI + phase) * 0.03;
             return Math.Round(value * (decimal)(1 + drift), 2);
+        }
+
+        /// <summary>
+        /// A reading in the units the app asked for (its tempUnitOfMeasure, tdsUnitOfMeasure, vpdUnitOfMeasure and
+        /// lightLevelUnitOfMeasure, by UnitOfMeasure name), converted as the app converts: the value, its unit, the
+        /// suffix the app shows with it and the sensor's type. A sensor the app scaled reads in the unit it was scaled to.
+        /// </summary>
+        public static (decimal Value, JsonNode Unit, string Suffix, string Type) InUnits(JsonObject sensor, decimal value, Func<string, string> asked)
+        {
+            var (unit, suffix, type) = _units.GetValueOrDefault((int?)sensor["ParticleSensor"] ?? 0);
+            if (sensor["CalibrationUnitOfMeasure"] != null)
+            {
+                return (value, sensor["CalibrationUnitOfMeasure"].DeepClone(), Str(sensor, "ReadingSuffix"), type);
+            }
+
+            switch (unit)
+            {
+                case "Fahrenheit" when (asked("tempUnitOfMeasure") ?? "").StartsWith("Cel", StringComparison.OrdinalIgnoreCase):
+                    return (Math.Round((value - 32) * 5 / 9, 2), "Celsius", " °C", type);
+                case "PartsPerMillion" when type == "TDS" && asked("tdsUnitOfMeasure") is "EC" or "ElectricalConductivity" or "Siemens":
+                    return (Math.Round(value / 500, 2), "EC", " EC", type);
+                case "PartsPerMillion" when type == "TDS" && asked("tdsUnitOfMeasure") is "MicroSiemensPerCentimeter" or "Us":
+                    return (Math.Round(value / 500, 2) * 1000, "MicroSiemensPerCentimeter", " μS/cm", type);
+                case "kPa" when asked("vpdUnitOfMeasure") is "Millibars" or "Millibar":
+                    return (value * 10, "Millibars", " mbar", type);
+                case "Lux" when !string.IsNullOrEmpty(asked("lightLevelUnitOfMeasure")):
+                    // the app shows lux in the light unit chosen, the number unchanged (it converts only for its lamps)
+                    return (value, asked("lightLevelUnitOfMeasure"), asked("lightLevelUnitOfMeasure") == "Lux" ? suffix : null, type);
+            }
+
+            return (value, unit, suffix, type);
         }
 
         /// <summary>
@@ -688,11 +766,8 @@ namespace Elnorex.CloudServer
                         readings[key] = key == "pr" ? (JsonNode)(int)Math.Round(value) : value;
                         if (key is "p" or "t")
                         {
-                            // the pH and TDS probes also report their raw 16-bit count ("pa", "ta"): the count the
-                            // sensor's calibration (slope, intercept) maps to the reading, else spread over its range
-                            var slope = Dec(sensor, "CalibrationSlope");
-                            var raw = slope != 0 ? (value - Dec(sensor, "CalibrationIntercept")) / slope : value / (Dec(sensor, "MaxRange") / 65535m);
-                            readings[key + "a"] = (int)Math.Round(raw);
+                            // the pH and TDS probes also report their raw count ("pa", "ta")
+                            readings[key + "a"] = count(sensor, now);
                         }
                     }
                 }
