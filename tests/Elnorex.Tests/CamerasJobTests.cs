@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Elnorex.Tests
 {
-    /// <summary>The Cameras tab: the seeded account has its Nest account linked and one camera, "Flower Cam".</summary>
+    /// <summary>The Cameras tab: the seeded account has its Nest account linked and two cameras, "Flower Cam" and the publicly shared "Veg Cam".</summary>
     [Collection(AppHost.Collection)]
     public class CamerasJobTests : IClassFixture<CloudFixture>
     {
@@ -39,7 +39,7 @@ namespace Elnorex.Tests
             {
                 var page = openCameras(app, vm => prop<bool>(vm, "SelectCameraVisible"), "the camera list");
                 var viewModel = page.BindingContext;
-                Assert.Equal("Flower Cam", prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().Select(c => (string)c.name).Single());
+                Assert.Equal(new[] { "Flower Cam", "Veg Cam" }, prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().Select(c => (string)c.name));
 
                 app.Answer("Yes");
                 app.Tap("Disconnect Camera Account");
@@ -80,7 +80,7 @@ namespace Elnorex.Tests
             {
                 var viewModel = openCameras(app, vm => prop<bool>(vm, "SelectCameraVisible"), "the camera list").BindingContext;
                 // tapping the camera's row selects it
-                var camera = prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<object>().Single();
+                var camera = prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().First(c => c.name == "Flower Cam");
                 viewModel.GetType().GetProperty("SelectedNestCamera").SetValue(viewModel, camera);
                 var cameraPage = app.WaitFor<NestCameraPage>();
                 var watch = (NestCameraViewModel)cameraPage.BindingContext;

@@ -65,14 +65,20 @@ namespace Elnorex.Tests
                 var model = (OrgDashboardSettingsViewModel)settings.BindingContext;
                 Assert.Equal(new[] { "Show All", "Environment Sensors", "Nutrient Sensors" }, model.OrgDashboardFilters);
                 model.SelectedTemperatureUnitIndex = model.TemperatureUnits.IndexOf("Celsius");
-                model.SelectedOrgDashboardFilterIndex = model.OrgDashboardFilters.IndexOf("Environment Sensors");
+                model.SelectedTdsUnitIndex = 1; // PPM or EC: EC
+                model.SelectedOrgDashboardFilterIndex = model.OrgDashboardFilters.IndexOf("Nutrient Sensors");
                 model.SaveCommand.Execute();
 
                 app.WaitFor<OrgDashboardPage>();
-                // the Veg Room has nutrient sensors only; the seed's 78.5 °F drifts by up to 4%
-                app.RunUntil(() => items.Count == 1, "the environment sensors only");
-                var temperature = items.Single().Groups.SelectMany(g => g.Sensors).Single(s => s.Name == "Air Temperature");
-                Assert.InRange(decimal.Parse(temperature.SensorValue, System.Globalization.CultureInfo.InvariantCulture), 24m, 27.6m);
+                // the Flower Room has environment sensors only; the seed's 68 °F and 850 ppm (1.7 EC) drift by up to 4%
+                app.RunUntil(() => items.Count == 1 && items[0].Title == "Veg Room", "the nutrient sensors only");
+                var sensors = items.Single().Groups.SelectMany(g => g.Sensors).ToList();
+                var temperature = sensors.Single(s => s.Name == "Solution Temperature");
+                Assert.InRange(decimal.Parse(temperature.SensorValue, System.Globalization.CultureInfo.InvariantCulture), 18.4m, 21.6m);
+                Assert.Equal("°C", temperature.SensorUnits.Trim());
+                var tds = sensors.Single(s => s.Name == "TDS");
+                Assert.InRange(decimal.Parse(tds.SensorValue, System.Globalization.CultureInfo.InvariantCulture), 1.6m, 1.8m);
+                Assert.Equal("EC", tds.SensorUnits.Trim());
                 Assert.Empty(app.Alerts);
             }
         }

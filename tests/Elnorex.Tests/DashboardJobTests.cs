@@ -18,6 +18,10 @@ namespace Elnorex.Tests
     [Collection(AppHost.Collection)]
     public class DashboardJobTests : IClassFixture<CloudFixture>
     {
+        readonly CloudFixture cloud;
+
+        public DashboardJobTests(CloudFixture cloud) => this.cloud = cloud;
+
         /// <summary>Taps the controller's row in the flyout's list.</summary>
         static AppHost Choose(AppHost app, string controller)
         {
@@ -33,6 +37,17 @@ namespace Elnorex.Tests
 
         static IEnumerable<TContext> Contexts<TContext>(Element root) =>
             AppHost.Views(root).Select(v => v.BindingContext).OfType<TContext>().Distinct();
+
+        /// <summary>The number the Dashboard tab's row of the sensor shows, once it shows the controller's reading.</summary>
+        internal static decimal Reading(AppHost app, string sensor)
+        {
+            var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
+            SensorReadingView row = null;
+            app.RunUntil(() => (row = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().SelectMany(AppHost.Views).OfType<ListView>()
+                .SelectMany(l => l.ItemsSource?.Cast<SensorReadingView>() ?? Enumerable.Empty<SensorReadingView>()).FirstOrDefault(r => r.Name == sensor && !r.IsDisabled)) != null,
+                sensor + "'s reading");
+            return decimal.Parse(System.Text.RegularExpressions.Regex.Match(row.FormattedReading, @"-?\d+([.,]\d+)?").Value, System.Globalization.CultureInfo.CurrentCulture);
+        }
 
         [Fact]
         public void TheGearOpensSettingsAndThePreferenceShowsTheReadingsAsGauges()
@@ -52,31 +67,67 @@ namespace Elnorex.Tests
                 app.WaitFor<HomeTabbedPage>();
                 CollectionView gauges = null;
                 app.RunUntil(() => (gauges = AppHost.Views(dashboard).OfType<ModuleGaugesView>().SelectMany(AppHost.Views).OfType<CollectionView>().FirstOrDefault())
-                    ?.ItemsSource?.Cast<SensorReadingView>().Any(r => r.Name == "Air Temperature" && r.FormattedReading != null) == true, "the gauges");
-                Assert.Contains(gauges.ItemsSource.Cast<SensorReadingView>(), r => r.Name == "CO2" && Math.Abs(r.Reading - 950) < 40);
+                    ?.ItemsSource?.Cast<SensorReadingView>().Any(r => r.Name == "CO2" && r.FormattedReading != null && r.FormattedLowReading?.EndsWith("ppm") == true) == true,
+                    "the gauges with the day's low and high");
+                // the day's low and high of the seed's 950 ppm, which drifts by up to 4%
+                Assert.Contains(gauges.ItemsSource.Cast<SensorReadingView>(), r => r.Name == "CO2" && Math.Abs(r.Reading - 950) < 40
+                    && r.LowReading >= 900 && r.LowReading < r.HighReading && r.HighReading <= 1000 && r.FormattedHighReading.EndsWith("ppm"));
                 Assert.Empty(AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>());
             }
         }
 
         [Fact]
-        public void TappingASensorRowShowsItsHistoryCharts()
+        public void TappingASensorRowShowsItsHistoryChartsInTheTemperatureUnitChosen()
         {
             using (var app = Choose(AppHost.LogIn(), "Flower Room"))
             {
+                AccountSteps.Choose(AccountSteps.OpenSettings(app), "Preferences");
+                var preferences = (PreferencesViewModel)app.WaitFor<PreferencesPage>().BindingContext;
+                preferences.SelectedTemperatureUnitIndex = preferences.TemperatureUnits.IndexOf("Celsius");
+                preferences.SaveCommand.Execute();
+                app.WaitFor<SettingsMenuPage>();
+                ((RootPage)Application.Current.MainPage).Detail.SendBackButtonPressed();
+
                 var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
                 ListView rows = null;
                 app.RunUntil(() => (rows = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().SelectMany(AppHost.Views).OfType<ListView>().FirstOrDefault())
                     ?.ItemsSource?.Cast<SensorReadingView>().Any() == true, "the sensor rows");
-                var humidity = rows.ItemsSource.Cast<SensorReadingView>().ToList().FindIndex(r => r.Name == "Humidity");
-                rows.NotifyRowTapped(humidity, null);
+                var temperature = rows.ItemsSource.Cast<SensorReadingView>().ToList().FindIndex(r => r.Name == "Air Temperature");
+                rows.NotifyRowTapped(temperature, null);
 
                 var overview = app.WaitFor<SensorOverviewPage>();
-                Assert.Equal("Humidity", overview.Title);
+                Assert.Equal("Air Temperature", overview.Title);
                 var charts = Contexts<SensorChartsViewModel>(overview).Single().SensorReadingChartViewModels;
                 app.RunUntil(() => charts.Skip(1).All(c => c.DataPoints?.Any() == true), "the 10 minute, hour and day charts");
-                // the stand-in's humidity drifts around 55 %
-                Assert.All(charts.Skip(1).SelectMany(c => c.DataPoints), p => Assert.InRange((double)p.YValue, 50, 60));
+                // the seed's 78.5 °F drifts by up to 4%: 24.1 to 27.6 °C
+                Assert.All(charts.Skip(1).SelectMany(c => c.DataPoints), p => Assert.InRange((double)p.YValue, 24, 27.7));
+                Assert.EndsWith("°C", charts[1].FormattedMax);
                 Assert.True(charts[2].DataPoints.Count > charts[1].DataPoints.Count);
+            }
+        }
+
+        [Fact]
+        public void TheLightingScheduleShowsTheLightBarsDayOnItsWeekday()
+        {
+            // the seed's light bar runs Monday to Friday, 06:00 to 18:00 at 80 %, fading in over 30 minutes and out over an hour;
+            // the schedule also takes today's flag (one flag a day, Monday 1 to Sunday 64), so that it runs today on a weekend too
+            lock (cloud.Store.Gate)
+            {
+                var flowerRoom = cloud.Store.Container(new Guid("c0000000-0000-4000-8000-000000000001"));
+                var today = Elnorex.Models.Operational.Container.GetAdjustedTimestamp(DateTime.UtcNow, (decimal)flowerRoom["TimeZoneOffset"],
+                    (bool)flowerRoom["TimeZoneObservesDaylightSaving"], false).DayOfWeek;
+                flowerRoom["Schedules"].AsArray().Single(s => (string)s["DisplayName"] == "Light bar weekdays")["DaysOfWeek"] = 31 | 1 << ((int)today + 6) % 7;
+            }
+
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
+                LightingDashboardViewModel light = null;
+                app.RunUntil(() => (light = Contexts<LightingDashboardViewModel>(dashboard).FirstOrDefault(l => l.Name == "Light Bar 1"))?.ChartDataPoints?.Any() == true,
+                    "the light bar's schedule");
+                var nodes = string.Join(" ", light.ChartDataPoints.Select(p => $"{(DateTime)p.XValue:HH:mm}={p.YValue}"));
+                Assert.Contains("06:00=0 06:30=80 17:00=80 18:00=0", nodes);
+                Assert.DoesNotContain(Contexts<LightingDashboardViewModel>(dashboard), l => l.Name == "Light Bar 2");
             }
         }
 

@@ -68,6 +68,7 @@ namespace Elnorex.Tests
         {
             using (var app = AppHost.LogIn())
             {
+                var before = DashboardJobTests.Reading(app, "Air Temperature");
                 var page = (SensorDetailsPage)openRow(app, "Flower Room Controller", "Air Temperature", "Sensors");
                 var sensor = page.BindingContext;
                 Assert.True((bool)get(sensor, "AdjustmentIsEnabled"));
@@ -82,6 +83,8 @@ namespace Elnorex.Tests
                 var stored = reload(app).Modules.SelectMany(m => m.Sensors).Single(s => s.Guid == new Guid("5e000000-0000-4000-8000-000000000111"));
                 Assert.Equal("Canopy Air", stored.Name);
                 Assert.Equal(offset, stored.CalibrationIntercept);
+                // the controller reads with the offset (the reading drifts by less than a degree meanwhile)
+                Assert.InRange(DashboardJobTests.Reading(app, "Canopy Air") - before, (decimal)offset - 1, (decimal)offset + 1);
             }
         }
 
@@ -161,6 +164,36 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void TheUserCalibratesATakktProbeInTwoSteps()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                choose(app, "Veg Room");
+                var details = openRow(app, "Takkt Probe", "Takkt pH", "Sensors");
+                var label = AppHost.Views(details).Single(e => e.GetType().Name == "LabeledLabel" && (string)get(e, "Text") == "Calibrate input");
+                app.RunUntil(() => ((VisualElement)label).IsVisible, "the calibrate-input choice");
+                ((ICommand)get(label, "TapCommand")).Execute(null);
+                var calibration = app.WaitFor<CalibrateNorrorexPage>().BindingContext;
+                Assert.True((bool)get(calibration, "IsMultiStep"));
+                app.RunUntil(() => !string.IsNullOrEmpty((string)get(calibration, "CurrentReading")), "the probe's reading");
+
+                // the probe in the first solution (pH 7), then in the second (pH 4)
+                set(calibration, "CalibrationValue", "7");
+                app.Tap("Lock Step 1");
+                app.RunUntil(() => get(calibration, "Step").ToString() == "Step2" && (bool)get(calibration, "IsNotBusy"), "the second step");
+                set(calibration, "CalibrationValue", "4");
+                app.Answer("OK");
+                app.Tap("Lock Step 2");
+                app.RunUntil(() => app.Alerts.Any(), "the calibration's end");
+                Assert.Contains("Successfully calibrated the sensor", app.Alerts.Single());
+                Assert.Equal("Lock Step 1", get(calibration, "CalibrateButtonText"));
+
+                // the probe, still in the second solution, reads it (drifting by up to 4%)
+                app.RunUntil(() => decimal.TryParse((string)get(calibration, "CurrentReading"), out var ph) && ph >= 3.8m && ph <= 4.2m, "the probe reading pH 4");
+            }
+        }
+
+        [Fact]
         public void TheUserScalesAnAnalogInput()
         {
             using (var app = AppHost.LogIn())
@@ -187,6 +220,8 @@ namespace Elnorex.Tests
                 Assert.NotNull(input.CalibrationDataPointMetric);
                 Assert.Equal(0.1f, input.CalibrationSlope.Value, 4);
                 Assert.Equal(0f, input.CalibrationIntercept.Value, 4);
+                // the controller reads the input's 500 mV (drifting by up to 4%) on the new scale
+                Assert.InRange(DashboardJobTests.Reading(app, "Analog Input"), 47, 53);
             }
         }
     }
