@@ -56,9 +56,17 @@ namespace Elnorex.Tests
         public static AppHost Start()
         {
             var host = new AppHost();
-            // a new install in a new process has chosen no controller; this process's app service (a static) still holds one
-            if (Elnorex.Mobile.App.ApplicationService != null)
-                Elnorex.Mobile.App.ApplicationService.SelectedController = null;
+            // a new install in a new process has chosen no controller; this process's app service (a static) still holds one,
+            // and its unit converter and SignalR client (statics) the last test's units: the new install's are the defaults
+            var service = Elnorex.Mobile.App.ApplicationService;
+            if (service != null)
+            {
+                service.SelectedController = null;
+                service.TemperatureUnitOfMeasure = service.TemperatureUnitOfMeasure;
+                service.TdsUnitOfMeasure = service.TdsUnitOfMeasure;
+                service.VpdUnitOfMeasure = service.VpdUnitOfMeasure;
+                service.LightLevelUnitOfMeasure = service.LightLevelUnitOfMeasure;
+            }
             // nor has it the controllers the cloud client cached (a static) for the last test's cloud
             ((System.Collections.IDictionary)typeof(Elnorex.Services.CloudApi.CloudApiClient).GetField("_containerCache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             AndroidHostRuntime.Start(typeof(MainActivity));

@@ -63,12 +63,12 @@ namespace Elnorex.Tests
                 Assert.Contains(journal.SensorStatisticViewModels, s => s.SensorName == "Air Temperature" && s.FormattedAvg != "N/A");
                 Assert.Equal("Defoliated lower canopy; humidity watch.", Assert.Single(journal.JournalNoteViewModels).Body);
 
-                // a statistic's row: the day's chart, a point an hour of the day (06:00-18:00)
+                // a statistic's row: the day's chart, a point an hour of the day (06:00-18:00) that has been by the controller's clock (UTC-7)
                 var rows = AppHost.Views(OpenTab<JournalPage>(app, "Journal")).OfType<ListView>().Single();
                 rows.NotifyRowTapped(0, null);
                 var chart = AppHost.Views(app.WaitFor<SensorStatisticChartPage>()).OfType<StyledDateTimeChart>().Single();
                 app.RunUntil(() => chart.Series.Count == 3, "the chart's series");
-                Assert.Equal(12, chart.Series[1].ItemsSource.Cast<object>().Count());
+                Assert.Equal(Enumerable.Range(6, 12).Count(h => DateTime.Today.AddHours(h) <= DateTime.UtcNow.AddHours(-7)), chart.Series[1].ItemsSource.Cast<object>().Count());
                 Application.Current.MainPage.SendBackButtonPressed();
 
                 // the calendar: the first tap picks a day, the second closes the range
