@@ -2,31 +2,37 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Windows.Input;
 using Elnorex.Mobile.Areas.Rules.ViewModels;
 using Elnorex.Mobile.Areas.Rules.Views;
 using Elnorex.Mobile.Resources;
 using Elnorex.Mobile.Views.Controls;
+using Elnorex.Mobile.Views.Forms;
 using Elnorex.Mobile.Views.Pages;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xunit;
+using DayOfWeek = Elnorex.Models.Operational.DayOfWeek;
 
 namespace Elnorex.Tests
 {
     /// <summary>
     /// The Rules tab: the seeded controllers have no paid subscription, so the tab shows the rules of the first rule
     /// group ("Flower"). Each save ends with updateConfig to the controller, which answers with the events whose toast
-    /// tells the user the update completed.
+    /// tells the user the update completed. The list of rule groups (the paid branch) is reached only by test code
+    /// marking the controller paid in the cloud stand-in.
     /// </summary>
     [Collection(AppHost.Collection)]
     public class RulesJobTests : IClassFixture<CloudFixture>, IDisposable
     {
+        readonly CloudFixture cloud;
         readonly TextWriter console = Console.Out;
         readonly StringWriter toasts = new StringWriter();
 
-        public RulesJobTests()
+        public RulesJobTests(CloudFixture cloud)
         {
+            this.cloud = cloud;
             // the toast stand-in writes each toast to the console
             Console.SetOut(toasts);
         }
@@ -52,10 +58,14 @@ namespace Elnorex.Tests
                 Select(schedule, "Circulation Fan");
                 Set(schedule, "StartTime", new TimeSpan(20, 0, 0));
                 Set(schedule, "EndTime", new TimeSpan(23, 30, 0));
+                Set(schedule, "DaysOfWeek", DayOfWeek.Monday | DayOfWeek.Wednesday | DayOfWeek.Friday);
+                Assert.Contains(AppHost.Views(page).OfType<Label>(), l => l.Text == "Monday, Wednesday, Friday");
                 Save(app, page);
+                Assert.Contains(Listed(app, "Schedules"), r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
 
                 rules = Refresh(app);
-                Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
+                Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0)
+                    && r.DeviceSchedule.DaysOfWeek == (DayOfWeek.Monday | DayOfWeek.Wednesday | DayOfWeek.Friday));
 
                 page = Open<ScheduleDetailsPage>(app, rules, "Lights on");
                 Set(page.BindingContext, "EndTime", new TimeSpan(19, 0, 0));
@@ -72,7 +82,7 @@ namespace Elnorex.Tests
                 var rules = OpenRulesTab(app);
                 var trigger = rules.SensorTriggers.Single(r => r.Name == "Exhaust when hot");
                 trigger.DeleteConfirmedCommand.Execute(null);
-                app.RunUntil(() => !rules.SensorTriggers.Any(r => r.Name == "Exhaust when hot"), "the rule to leave the list");
+                app.RunUntil(() => !Listed(app, "Sensor Triggers").Any(r => r.Name == "Exhaust when hot"), "the rule to leave the list");
                 Assert.DoesNotContain(Refresh(app).SensorTriggers, r => r.Name == "Exhaust when hot");
             }
         }
@@ -89,6 +99,7 @@ namespace Elnorex.Tests
                 Set(page.BindingContext, "Frequency", TimeSpan.FromMinutes(30));
                 Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(5));
                 Save(app, page);
+                Assert.Contains(Listed(app, "Timers"), r => r.Name == "Fan pulse");
                 Assert.Equal(TimeSpan.FromMinutes(30), Refresh(app).Timers.Single(r => r.Name == "Fan pulse").DeviceTimer.Frequency);
 
                 page = Open<ManualTaskDetailsPage>(app, Refresh(app), "Add Manual Task");
@@ -96,6 +107,7 @@ namespace Elnorex.Tests
                 Select(page.BindingContext, "Dehumidifier");
                 Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(10));
                 Save(app, page);
+                Assert.Contains(Listed(app, "Manual Tasks"), r => r.Name == "Dry out");
                 Assert.Equal(TimeSpan.FromMinutes(10), Refresh(app).ManualTasks.Single(r => r.Name == "Dry out").ManualTask.Duration);
             }
         }
@@ -115,6 +127,7 @@ namespace Elnorex.Tests
                 Set(trigger, "Value", 60m);
                 Set(trigger, "ResetThreshold", 55m);
                 Save(app, page);
+                Assert.Contains(Listed(app, "Sensor Triggers"), r => r.Name == "Dry the air");
 
                 var saved = Refresh(app).SensorTriggers.Single(r => r.Name == "Dry the air").DeviceSensorTrigger;
                 Assert.Equal(Guid.Parse("5e000000-0000-4000-8000-000000000112"), saved.SensorId);
@@ -125,6 +138,9 @@ namespace Elnorex.Tests
         [Fact]
         public void ACropSteeringProgramIsCheckedBySavingAndThenSavedToTheController()
         {
+            // a second rule group, first by name: the tab keeps to the controller's first group, its rules and its programs
+            lock (cloud.Store.Gate)
+                cloud.Store.Containers.Single(c => (string)c["Name"] == "Flower Room")["RuleGroups"].AsArray().Add(new JsonObject { ["Id"] = Guid.NewGuid().ToString(), ["Name"] = "Early Flower" });
             using (var app = AppHost.LogIn())
             {
                 var page = Open<CropSteeringDetailsPage>(app, OpenRulesTab(app), "Add Crop Steering Program");
@@ -144,6 +160,7 @@ namespace Elnorex.Tests
                 Set(program, "RampUpShotSize", 2m);
                 Set(program, "RampUpShotInterval", 15m);
                 Save(app, page);
+                app.RunUntil(() => Listed(app, "Crop Steering").Any(r => r.Name == "Week 3 steering"), "the program to be listed");
 
                 Assert.Contains(Refresh(app).CropSteeringPrograms, r => r.Name == "Week 3 steering" && r.CropSteeringProgram.RampUpTarget == 45m);
             }
@@ -162,10 +179,46 @@ namespace Elnorex.Tests
                 Set(alert, "NewEmailAddress", "night.shift@example.com");
                 ((ICommand)Get(alert, "NewEmailAddressCompletedCommand")).Execute(null);
                 Save(app, page, updatesController: false);
+                Assert.Contains(Listed(app, "Alerts"), r => r.Name == "Air Temperature Alert");
 
                 var saved = Refresh(app).Alerts.Single(r => r.Name == "Air Temperature Alert").SensorAlert;
                 Assert.Equal(85m, saved.Threshold);
                 Assert.Equal(CloudFixture.Email + ",night.shift@example.com", saved.EmailAddresses);
+
+                // after the pull, the seeded alert opens with its sensor and saves
+                page = Open<AlertDetailsPage>(app, RulesOnScreen(app), "Humidity Alert");
+                Set(page.BindingContext, "Threshold", 75m);
+                Save(app, page, updatesController: false);
+                Assert.Equal(75m, Refresh(app).Alerts.Single(r => r.Name == "Humidity Alert").SensorAlert.Threshold);
+            }
+        }
+
+        [Fact]
+        public void ARuleGroupOpensWithItsNameAndItsDuplicateOpensAsTheCopy()
+        {
+            // the paid branch: test code marks the Flower Room paid
+            JsonNode flowerRoom;
+            lock (cloud.Store.Gate)
+                (flowerRoom = cloud.Store.Containers.Single(c => (string)c["Name"] == "Flower Room"))["HasPaidSubscription"] = true;
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    OpenRulesTab(app);
+                    var groups = AppHost.Views(AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuPage>().Single()).OfType<ListView>().Single();
+                    groups.ItemsSource.Cast<RuleGroupViewModel>().Single(g => g.Name == "Flower").DetailsCommand.Execute();
+                    var page = app.WaitFor<RuleGroupDetailsPage>();
+                    Assert.Equal("Flower", AppHost.Views(page).OfType<LabeledEntry>().Single().Text);
+
+                    ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Duplicate")).Activate();
+                    app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage is RuleGroupDetailsPage copy && copy != page, "the copy to open");
+                    Assert.Equal("Copy of Flower", AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<LabeledEntry>().Single().Text);
+                }
+            }
+            finally
+            {
+                lock (cloud.Store.Gate)
+                    flowerRoom["HasPaidSubscription"] = false;
             }
         }
 
@@ -184,6 +237,13 @@ namespace Elnorex.Tests
             RulesMenuViewModel rules = null;
             app.RunUntil(() => (rules = AppHost.Views(((HomeTabbedPage)Android.Host.AndroidHostRuntime.CurrentPage)).OfType<RulesMenuView>().Single().ViewModel)?.AllRules?.Any() == true, "the rules list");
             return rules;
+        }
+
+        /// <summary>A section of the rules list on screen, as its list shows it.</summary>
+        static RuleViewCollection Listed(AppHost app, string section)
+        {
+            var view = AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuView>().Single();
+            return ((IEnumerable)((CollectionView)((RefreshView)view.Content).Content).ItemsSource).Cast<RuleViewCollection>().Single(c => c.Name == section);
         }
 
         /// <summary>The user pulls the list down: the controller is read again from the cloud.</summary>

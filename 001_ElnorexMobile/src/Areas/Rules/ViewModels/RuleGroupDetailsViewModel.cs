@@ -181,8 +181,8 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             _applicationService.SelectedController.SensorTriggers = container.SensorTriggers;
             _applicationService.SelectedController.Timers = container.Timers;
 
+            _navigation.InsertPageBefore(new RuleGroupDetailsPage(container.RuleGroups.SingleOrDefault(g => g.Id == ruleGroup.Id)), _navigation.NavigationStack.Last());
             await _navigation.PopAsync();
-            await _navigation.PushAsync(new RuleGroupDetailsPage(container.RuleGroups.SingleOrDefault(g => g.Id == ruleGroup.Id)));
         }
 
         private async Task saveRuleGroup()

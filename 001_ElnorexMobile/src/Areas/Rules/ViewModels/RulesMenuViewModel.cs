@@ -375,6 +375,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 return;
             }
 
+            ForceRefresh = true;
             Refresh();
         }
 

@@ -45,6 +45,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             NavigationPage.SetBackButtonTitle(this, "Back");
             InitializeComponent();
             RulesMenuView.AlertHandler = _alertHandler;
+            page.Appearing += (sender, args) => { if (IsAppearing) refresh(); };
             Subscribe(this);
         }
 
@@ -127,7 +128,6 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             setRulesMenuViewModel();
             _viewModel.Initialize();
             
-            RulesMenuView.RuleGroup = _viewModel.RuleGroups?.FirstOrDefault()?.RuleGroup;
             UpdateRuleGroups(_viewModel.RuleGroups);
             RulesMenuView.IsVisible = !HasPaidSubscription;
             RuleGroupsRefreshView.IsVisible = HasPaidSubscription;
@@ -209,7 +209,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             if (container is null)
                 return;
 
-            App.ApplicationService.SelectedRuleGroup = container.RuleGroups.FirstOrDefault();
+            RulesMenuView.RuleGroup = App.ApplicationService.SelectedRuleGroup = container.RuleGroups.FirstOrDefault();
 
             var sensorReadingFormatter = new SensorReadingFormatter(App.SensorReadingConverter);
             var alertHandler = new AlertHandler(_page);

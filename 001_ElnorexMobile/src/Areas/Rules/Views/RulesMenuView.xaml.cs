@@ -61,6 +61,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 					var container = await App.CloudApiClient.GetContainer(App.ApplicationService.SelectedController.Guid);
 
 					applicationService.SelectedController = container;
+					RulesMenuViewModel.ForceRefresh = true;
 				}
 
                 ViewModel?.Refresh();
