@@ -190,7 +190,7 @@ namespace Elnorex.Tests
         });
 
         /// <summary>Taps the innermost shown view that shows the text and runs a tap's command.</summary>
-        public static void Touch(Page page, string text)
+        public static void Touch(Element page, string text)
         {
             var tap = AppHost.Views(page).OfType<View>()
                 .Where(v => Shown(v) && AppHost.Views(v).OfType<Label>().Any(l => l.Text == text))

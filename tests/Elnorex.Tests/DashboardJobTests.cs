@@ -128,8 +128,9 @@ namespace Elnorex.Tests
             using (var app = Choose(AppHost.LogIn(), "Flower Room"))
             {
                 var lights = Device(app, "Lights");
-                var module = Contexts<ModuleDevicesViewModel>(app.WaitFor<HomeTabbedPage>()).Single(m => m.DeviceStateViewModels.Contains(lights));
-                module.LockDeviceControlsCommand.Execute(null);
+                var module = AppHost.Views(app.WaitFor<HomeTabbedPage>()).OfType<ModuleDevicesStackLayout>()
+                    .Single(m => ((ModuleDevicesViewModel)m.BindingContext).DeviceStateViewModels.Contains(lights));
+                AccountSteps.Touch(module, "Lock");
                 Assert.True(lights.DeviceControlsAreLocked);
 
                 app.Answer("OK");
@@ -138,7 +139,7 @@ namespace Elnorex.Tests
                 Assert.Contains(Elnorex.Mobile.Resources.ErrorMessages.DeviceControlsLocked, app.Alerts.Single());
                 Assert.True(lights.IsAuto);
 
-                module.UnlockDeviceControlsCommand.Execute(null);
+                AccountSteps.Touch(module, "Unlock");
                 Assert.False(lights.DeviceControlsAreLocked);
                 Switch(app, lights, lights.OffCommand, () => !lights.CurrentState && !lights.IsAuto, "the lights off");
             }

@@ -169,7 +169,7 @@ namespace Elnorex.Tests
                 var details = openRow(app, "Reservoir Controller", "Analog Input", "Sensors");
                 var label = (View)AppHost.Views(details).Single(e => e.GetType().Name == "LabeledLabel" && (string)get(e, "Text") == "Configure analog input");
                 app.RunUntil(() => label.IsVisible, "the analog input's choice");
-                ((TapGestureRecognizer)label.GestureRecognizers.Single()).Command.Execute(null);
+                ((ICommand)get(label, "TapCommand")).Execute(null);
                 var scale = app.WaitFor<ScaleAnalogSensorPage>().BindingContext;
 
                 // the input's 0-1000 mV read as a level of 0-100

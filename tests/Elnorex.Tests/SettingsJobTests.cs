@@ -127,7 +127,6 @@ namespace Elnorex.Tests
                 }
                 recipe.EnableTargetTDS = true;
                 recipe.TargetTdsText = "900";
-                recipe.ScaleFactor = 100;
                 app.TapToolbar("Save");
                 app.RunUntil(() => list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Any(r => r.Name == "Veg Week 2"), "the new recipe in the list");
                 app.WaitFor<DosingRecipesPage>();
@@ -140,6 +139,7 @@ namespace Elnorex.Tests
                 app.WaitFor<DosingRecipesPage>();
                 var stored = Settings.Stored(app).DosingRecipes.Single(r => r.Name == "Veg Week 2");
                 Assert.Equal(900m, stored.TargetTds);
+                Assert.Equal(1m, stored.ScaleFactor);
                 Assert.Contains(stored.Parts, p => p.MillilitersPerGallon == 3.5m);
 
                 Settings.TapRow(list, list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().Single(r => r.Name == "Veg Week 2"));
@@ -147,8 +147,6 @@ namespace Elnorex.Tests
                 app.Answer("Yes");
                 app.TapToolbar("Delete");
                 app.WaitFor<DosingRecipesPage>();
-                // the user pulls the list to refresh it
-                list.BeginRefresh();
                 app.RunUntil(() => list.ItemsSource.Cast<Elnorex.Models.Api.DosingRecipeResponse>().All(r => r.Name != "Veg Week 2"), "the recipe to leave the list");
                 var container = Settings.Stored(app);
                 Assert.Equal(new[] { "Veg Week 1" }, container.DosingRecipes.Select(r => r.Name));
@@ -176,7 +174,8 @@ namespace Elnorex.Tests
                 Assert.Equal(TimeSpan.FromSeconds(45), module.MotorControl.CloseDuration);
 
                 Settings.TapRow(list, list.ItemsSource.Cast<object>().Single());
-                app.WaitFor<MotorControlDetailsPage>();
+                var details = app.WaitFor<MotorControlDetailsPage>();
+                Assert.Equal("Roof Vent", AppHost.Views(details).OfType<Entry>().Single(e => AccountSteps.Labelled(e, "Name")).Text);
                 app.Answer("Yes");
                 app.TapToolbar("Delete");
                 app.RunUntil(() => list.ItemsSource?.Cast<object>().Any() == false, "the motor control to leave the list");

@@ -57,15 +57,11 @@ namespace Elnorex.Mobile.Areas.Modules.Views
 				await Navigation.PushAsync(new CalibrateNorrorexPage(controllerDeviceId, module.SerialNumber, sensor));
 			});
 
-			var scaleAnalogSensorTapGesture = new TapGestureRecognizer
+			ScaleAnalogSensorLabeledLabel.TapCommand = new AsyncCommand(async () =>
 			{
-				Command = new AsyncCommand(async () =>
-				{
-					_isCalibrating = true;
-					await Navigation.PushAsync(new ScaleAnalogSensorPage(module, sensor));
-				})
-			};
-			ScaleAnalogSensorLabeledLabel.GestureRecognizers.Add(scaleAnalogSensorTapGesture);
+				_isCalibrating = true;
+				await Navigation.PushAsync(new ScaleAnalogSensorPage(module, sensor));
+			});
 			
 			_viewModel.PropertyChanged += viewModel_OnPropertyChanged;
 		}

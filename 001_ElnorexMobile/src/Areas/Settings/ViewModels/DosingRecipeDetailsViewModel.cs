@@ -33,7 +33,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
         private readonly Container _controller;
         private readonly DosingRecipeResponse _dosingRecipe;
 
-        private int _scaleFactor;
+        private int _scaleFactor = 100;
         private ICollection<ScaledRecipePartViewModel> _scaledRecipeParts;
 
         private string _scaledTargetTds;
@@ -381,7 +381,8 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             {
                 await RulesUpdateService.DeleteDosingRecipe(_dosingRecipe, _controller);
 
-                _controller.DosingRecipes.Remove(_dosingRecipe);
+                var dosingRecipes = _applicationService.SelectedController.DosingRecipes;
+                dosingRecipes.Remove(dosingRecipes.FirstOrDefault(r => r.Id == _dosingRecipe.Id));
             }
             catch (Exception ex)
             {
@@ -435,7 +436,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
 
         private bool getExcludeFromScale(Guid deviceId)
         {
-            var scaledRecipePart = ScaledRecipeParts.SingleOrDefault(p => p.DeviceId == deviceId);
+            var scaledRecipePart = ScaledRecipeParts?.SingleOrDefault(p => p.DeviceId == deviceId);
 
             return scaledRecipePart?.ExcludeFromScale ?? false;
         }
