@@ -98,7 +98,10 @@ namespace Elnorex.Tests
 
                 var terms = app.WaitFor<TermsOfServicePage>();
                 Assert.DoesNotContain(AppHost.Views(terms).OfType<Button>(), b => b.Text == "Accept" && AccountSteps.Shown(b));
-                Assert.EndsWith("/terms", ((UrlWebViewSource)AppHost.Views(terms).OfType<WebView>().Single().Source).Url);
+                var webView = AppHost.Views(terms).OfType<WebView>().Single();
+                Assert.EndsWith("/terms", ((UrlWebViewSource)webView.Source).Url);
+                // the page loads and the terms show in place of the spinner
+                app.RunUntil(() => AccountSteps.Shown(webView), "the terms shown");
             }
         }
 

@@ -113,6 +113,8 @@ namespace Android.Net
     /// <summary>The phone's networks: its Wi-Fi connection and the networks apps asked for; which one the process is bound to.</summary>
     public class ConnectivityManager : Java.Lang.Object
     {
+        // how long the phone takes to join a network it was asked for
+        const int JoinMillis = 1000;
         static Network processNetwork;
         readonly WifiManager wifi;
         readonly Dictionary<NetworkCallback, Network> requests = new Dictionary<NetworkCallback, Network>();
@@ -149,12 +151,13 @@ namespace Android.Net
 
         /// <summary>
         /// Asks for a network. For a Wi-Fi network in range the user's approval is taken as given and the phone joins it;
-        /// otherwise the request is unavailable. The callback is called off the main thread, as on a device.
+        /// otherwise the request is unavailable. The callback comes later, once the join has taken its time (well after the
+        /// call has returned), off the main thread, as on a device.
         /// </summary>
         public void RequestNetwork(NetworkRequest request, NetworkCallback networkCallback)
         {
             var ssid = (request.Specifier as WifiNetworkSpecifier)?.Ssid;
-            Task.Run(() =>
+            Task.Delay(JoinMillis).ContinueWith(_ =>
             {
                 if (ssid != null && wifi.IsWifiEnabled && wifi.NetworksInRange.Contains(ssid))
                 {

@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android: the platform half of Xamarin.Forms that Forms.Init installs (platform
 // services on the main looper, device info, system styles) and what its renderers would do for the app's pages and
-// dialogs (enable and show pages, answer alerts, action sheets and prompts).
+// dialogs (enable and show pages, draw their web views, answer alerts, action sheets and prompts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -114,6 +114,7 @@ namespace Android.Host
                 {
                     Watch(page);
                     Enable(page);
+                    ShowWebViews(page);
                 }
                 var before = shown;
                 shown = chain;
@@ -129,6 +130,17 @@ namespace Android.Host
                     page.SendAppearing();
             }
 
+            // The web views of the page itself (those of pages inside it are drawn with those pages).
+            static void ShowWebViews(Element element)
+            {
+                foreach (var child in ((IElementController)element).LogicalChildren.Where(c => !(c is Page)))
+                {
+                    if (child is WebView webView)
+                        WebViewRenderer.Show(webView);
+                    ShowWebViews(child);
+                }
+            }
+
             static Page Inner(Page page) => page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage;
 
             static void Enable(Page page)
@@ -142,6 +154,8 @@ namespace Android.Host
             {
                 if (!watched.Add(page))
                     return;
+                // a web view put on a page that has been shown is drawn at once
+                page.DescendantAdded += (s, e) => { if (e.Element is WebView webView && shown.Contains(page)) WebViewRenderer.Show(webView); };
                 if (page is NavigationPage navigation)
                 {
                     navigation.Pushed += Changed;
