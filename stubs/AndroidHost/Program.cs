@@ -1,11 +1,13 @@
 // Stands in for Android's launcher and screen: starts the app's MainActivity (create, start, resume; an argument is the
 // link it is opened with), runs the main thread, prints each page the app shows and each dialog; each line typed
-// answers the next dialog. Ends on Ctrl+C or at the end of input.
+// answers the next dialog. Ends on Ctrl+C or at the end of input. The controllers of the settings are around the phone
+// meanwhile: BluFi ones within Bluetooth reach (BLUFI_CONTROLLERS) and one in soft-AP setup mode (SOFTAP_CONTROLLER).
 using System;
 using System.Threading;
 using Android.Host;
 using Android.OS;
 using Elnorex.Mobile.Droid.Blufi;
+using Elnorex.SoftAp;
 
 namespace AndroidHost
 {
@@ -30,8 +32,10 @@ namespace AndroidHost
                     stop.Cancel();
                 };
                 BlufiController.PlaceFromEnvironment();
+                SoftApController softAp = null;
                 try
                 {
+                    softAp = SoftApController.PlaceFromEnvironment();
                     AndroidHostRuntime.Start(activityType, args.Length > 0 ? args[0] : null);
                     var mainThread = new Handler(Looper.MainLooper);
                     new Thread(() =>
@@ -50,6 +54,10 @@ namespace AndroidHost
                 {
                     AndroidHostRuntime.Print("[crash] " + e);
                     return 1;
+                }
+                finally
+                {
+                    softAp?.Dispose();
                 }
             }
             return 0;

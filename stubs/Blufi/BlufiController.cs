@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using Android.Bluetooth;
@@ -11,11 +12,13 @@ namespace Elnorex.Mobile.Droid.Blufi
     /// <summary>
     /// A controller within Bluetooth reach. It serves the BluFi service, sees the Wi-Fi networks of its settings, keeps
     /// the network it is configured with, joins it when it sees it (with the right password, where one is set) and
-    /// reports that in its status.
+    /// reports that in its status, and tells the cloud service (ELNOREX_CLOUD_API_URI, http://127.0.0.1:5080/) whether it
+    /// is on Wi-Fi, as a controller connects to the cloud once on Wi-Fi.
     /// </summary>
     public sealed class BlufiController
     {
         static readonly Dictionary<string, BlufiController> inRange = new Dictionary<string, BlufiController>();
+        static readonly HttpClient cloud = new HttpClient { BaseAddress = new Uri(CloudAddress()) };
 
         /// <param name="networks">SSID → password the network wants (null: any).</param>
         public BlufiController(string address, string serialNumber, IDictionary<string, string> networks)
@@ -83,6 +86,27 @@ namespace Elnorex.Mobile.Droid.Blufi
             StaSsid = ssid;
             StaPassword = password;
             IsWifiConnected = Networks.TryGetValue(ssid, out var wanted) && (wanted == null || wanted == password);
+            TellCloud(IsWifiConnected);
+        }
+
+        static string CloudAddress()
+        {
+            var address = Environment.GetEnvironmentVariable("ELNOREX_CLOUD_API_URI");
+            return string.IsNullOrWhiteSpace(address) ? "http://127.0.0.1:5080/" : address;
+        }
+
+        // A cloud service out of reach hears nothing: the controller is not online there.
+        async void TellCloud(bool online)
+        {
+            try
+            {
+                using (await cloud.PostAsync($"devices/{SerialNumber}/connection?online={(online ? "true" : "false")}", null))
+                {
+                }
+            }
+            catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException)
+            {
+            }
         }
 
         internal BlufiStatusResponse Status() => new BlufiStatusResponse

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the cloud service the app talks to: the REST routes CloudApiClient calls, the terms page (/terms), the
- * password-grant login (POST /token) and, through SignalR.cs, the classic SignalR hubs. It listens on
+ * password-grant login (POST /token), the controllers' own word that they are on Wi-Fi or not (POST
+ * /devices/{deviceId}/connection, no token) and, through SignalR.cs, the classic SignalR hubs. It listens on
  * 127.0.0.1 (port 5080 unless --urls says otherwise) and keeps its state in memory, seeded from
  * seed.json beside it (--seed names another file). Every /api route but the password and sign-in
  * code routes takes the bearer token that /token gave.
@@ -325,6 +326,24 @@ namespace Elnorex.CloudServer
                 return Results.Ok();
             });
 
+            // a controller on Wi-Fi connects to the cloud (online=true); one that left its network is lost to it (online=false)
+            app.MapPost("/devices/{deviceId}/connection", (string deviceId, bool online) =>
+            {
+                lock (store.Gate)
+                {
+                    if (online)
+                    {
+                        store.Online.Add(deviceId);
+                    }
+                    else
+                    {
+                        store.Online.Remove(deviceId);
+                    }
+
+                    return Results.Ok();
+                }
+            });
+
             app.MapGet("/api/ControllerStatuses", (string deviceId) =>
             {
                 lock (store.Gate)
@@ -336,12 +355,14 @@ namespace Elnorex.CloudServer
                         return Message(404, "The controller was not found.");
                     }
 
+                    var online = store.Online.Contains(deviceId);
                     return Json(new JsonObject
                     {
-                        ["id"] = deviceId, ["name"] = Store.Str(container, "Name") ?? Store.Str(inventory["Product"], "Name"), ["connected"] = true, ["online"] = true,
+                        ["id"] = deviceId, ["name"] = Store.Str(container, "Name") ?? Store.Str(inventory["Product"], "Name"), ["connected"] = online, ["online"] = online,
                         ["last_heard"] = DateTime.UtcNow, ["status"] = "normal", ["firmware_version"] = (int?)(container ?? inventory)["FirmwareVersion"],
                         ["functions"] = new JsonArray("updateConfig", "switchDevice", "startTask", "calibrate"),
-                        ["desired_product_type"] = (int?)(container?["ProductType"] ?? inventory["Module"]["ProductType"]), ["requires_room_to_register"] = false,
+                        ["desired_product_type"] = (int?)(container?["ProductType"] ?? inventory["Module"]["ProductType"]),
+                        ["requires_room_to_register"] = (bool?)inventory?["RequiresRoomToRegister"] ?? false,
                         ["default_controller_name"] = Store.Str(inventory?["Product"], "Name")
                     });
                 }

@@ -81,6 +81,12 @@ namespace Elnorex.CloudServer
         public readonly JsonArray AccountDeleteRequests = new JsonArray();
 
         /// <summary>
+        /// The controllers connected to the cloud: the seed's registered ones, then each as it reports joining or
+        /// leaving a Wi-Fi network.
+        /// </summary>
+        public readonly HashSet<string> Online;
+
+        /// <summary>
         /// The codes sent to the users (NewCode), as their mailboxes would receive them.
         /// </summary>
         public readonly JsonArray Mail = new JsonArray();
@@ -112,6 +118,7 @@ namespace Elnorex.CloudServer
                 }
             }
 
+            Online = new HashSet<string>(Containers.SelectMany(c => DeviceIds(c.AsObject())), StringComparer.OrdinalIgnoreCase);
             _nextDatabaseId = Containers.SelectMany(c => c["ManualTasks"].AsArray().Concat(c["DosingRecipes"].AsArray()))
                 .Select(r => (int?)r["DatabaseId"] ?? 0).DefaultIfEmpty(0).Max() + 1;
         }
@@ -518,7 +525,7 @@ namespace Elnorex.CloudServer
         /// <summary>
         /// Registers a product by serial number: a module the controller has found (or any named
         /// module) into the given container, or a controller of the inventory as a new container of
-        /// the user's organisation, unpaid like every controller here.
+        /// the user's organisation (the new room, when one is named), unpaid like every controller here.
         /// </summary>
         public (string Key, string Message)? Register(JsonObject body, JsonObject user)
         {
@@ -554,7 +561,8 @@ namespace Elnorex.CloudServer
             var template = inventory["Module"].AsObject();
             var newContainer = JsonNode.Parse("{}", Options).AsObject();
             newContainer["Guid"] = Guid.NewGuid().ToString();
-            newContainer["Name"] = Str(body, "Name");
+            newContainer["Name"] = Str(body, "NewRoomName") ?? Str(body, "Name");
+            newContainer["IsRoom"] = Str(body, "NewRoomName") != null;
             newContainer["DeviceId"] = serialNumber;
             newContainer["OrganizationId"] = Str(user["Customer"], "OrganizationId");
             newContainer["UserName"] = Str(user, "UserName");

@@ -24,13 +24,16 @@ namespace Elnorex.Tests
         public Elnorex.CloudServer.Store Store => server.Services.GetRequiredService<Elnorex.CloudServer.Store>();
 
         [ModuleInitializer]
-        internal static void ChooseAddress()
+        internal static void ChooseAddress() => Environment.SetEnvironmentVariable("ELNOREX_CLOUD_API_URI", $"http://127.0.0.1:{FreePort()}/");
+
+        /// <summary>A loopback port no one listens on now.</summary>
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Environment.SetEnvironmentVariable("ELNOREX_CLOUD_API_URI", $"http://127.0.0.1:{port}/");
+            return port;
         }
 
         public Task InitializeAsync()

@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.Bluetooth;
 using Android.Content;
 using Android.Net.Wifi;
 using Elnorex.Mobile.Areas.AccountSetup.Models;
+using Elnorex.Mobile.Areas.AccountSetup.Services;
+using Elnorex.Mobile.Areas.AccountSetup.ViewModels;
 using Elnorex.Mobile.Areas.AccountSetup.Views;
 using Elnorex.Mobile.Areas.Settings.Views;
 using Elnorex.Mobile.Droid.Blufi;
@@ -14,7 +17,6 @@ using Elnorex.Mobile.Views;
 using Elnorex.Mobile.Views.JSBridge;
 using Elnorex.Mobile.Views.Pages;
 using Elnorex.SoftAp;
-using Particle.Setup;
 using Xamarin.Forms;
 using Xunit;
 
@@ -22,9 +24,11 @@ namespace Elnorex.Tests
 {
     /// <summary>
     /// The user sets up a controller from Settings → Add New Hardware, whose portal wizard hands over to the app
-    /// (JavascriptApi): over Bluetooth (BluFi) the controller is found, given the home Wi-Fi and registered; an Ethernet
-    /// controller is registered by its serial number typed in on the QR scanner. From Settings → Update Controller WiFi a
-    /// registered controller is moved to another network, over BluFi or over its soft-AP setup network (TCP).
+    /// (JavascriptApi): over Bluetooth (BluFi) the controller is found, given the home Wi-Fi and registered (with a wrong
+    /// password it never comes online); an older controller is given it over its soft-AP setup network (HTTP) and
+    /// registered to a new room; an Ethernet controller is registered by its serial number typed in on the QR scanner. From
+    /// Settings → Update Controller WiFi a registered controller is moved to another network, over BluFi or over its soft-AP
+    /// setup network (TCP).
     /// </summary>
     [Collection(AppHost.Collection)]
     public class SetupJobTests : IClassFixture<CloudFixture>
@@ -32,8 +36,17 @@ namespace Elnorex.Tests
         // the controllers of the cloud stand-in's inventory, not registered to anyone yet, and two of the user's own
         const string BlufiSerial = "e00fce68aa11bb22cc33dd44";
         const string EthernetSerial = "e00fce68ee55ff6677889900";
+        const string OlderSerial = "e00fce6830c1d2e3f4a5b6c7";
         const string VegRoomSerial = "e00fce68f0e1d2c3b4a59687";
         const string FlowerRoomSerial = "e00fce6812a4b5c6d7e8f901";
+
+        /// <summary>The phone reaches a controller's soft-AP where the app's settings say: free loopback ports, chosen before any app type starts.</summary>
+        [ModuleInitializer]
+        internal static void ChooseSoftApAddresses()
+        {
+            System.Environment.SetEnvironmentVariable("ELNOREX_SOFTAP_TCP_PORT", CloudFixture.FreePort().ToString());
+            System.Environment.SetEnvironmentVariable("ELNOREX_SOFTAP_URI", $"http://127.0.0.1:{CloudFixture.FreePort()}/");
+        }
 
         [Fact]
         public void ABluetoothControllerNearbyIsGivenTheHomeWifiAndRegisteredToTheAccount()
@@ -44,31 +57,34 @@ namespace Elnorex.Tests
             {
                 using (var app = AppHost.LogIn())
                 {
-                    StartWizard(app, api => api.setup_device());
-
-                    // E1: the welcome screen, then (permissions granted, radios on) straight to the scan
-                    app.WaitFor<AutoConfigureWifiPage>();
-                    app.Tap("Get Started");
-
-                    // E2: the controller answers over BluFi with its serial number and is listed under it
-                    var found = PickFound(app, BlufiSerial.GetDisplayName());
-                    Assert.True(found.IsBlufi);
-
-                    // E4: the phone is linked to the controller
-                    app.WaitFor<ControllerConnectedPage>();
-                    TapWhenShown(app, "Next");
-
-                    // E5: the networks the controller sees; the user picks the home one and types its password
-                    app.WaitFor<ConfigureControllerWifiPage>();
-                    Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
-                    Visible<Entry>(app).Single().Text = "leafy-2024";
-                    app.Tap("Next");
-                    app.WaitFor<RegisterControllerPage>();
+                    GiveWifiOverBluetooth(app, BlufiSerial, "Greenhouse", "leafy-2024");
                     Assert.Equal("Greenhouse", controller.StaSsid);
                     Assert.True(controller.IsWifiConnected);
 
                     // E6: once the controller is online, the user names it and registers it
                     Register(app, "Veg Room");
+                }
+            }
+            finally
+            {
+                lock (BluetoothAdapter.DefaultAdapter.DevicesInRange)
+                    BluetoothAdapter.DefaultAdapter.DevicesInRange.Remove(controller.Device);
+            }
+        }
+
+        [Fact]
+        public void AControllerGivenAWrongWifiPasswordNeverComesOnline()
+        {
+            var controller = new BlufiController("24:0A:C4:12:34:57", BlufiSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }).PlaceInRange();
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    GiveWifiOverBluetooth(app, BlufiSerial, "Greenhouse", "leafy-2025");
+                    Assert.False(controller.IsWifiConnected);
+                    // the app asks the cloud a dozen times, five seconds apart
+                    app.RunUntil(() => Visible<Label>(app).Any(l => l.Text.StartsWith("The device did not come online.")), "the device offline", System.TimeSpan.FromSeconds(90));
+                    Assert.DoesNotContain(Visible<Button>(app), b => b.Text == "Register Device");
                 }
             }
             finally
@@ -127,47 +143,49 @@ namespace Elnorex.Tests
         public void AControllerInSetupModeIsGivenANewWifiOverItsSetupNetwork()
         {
             // E2, E4, E5 over the soft-AP (TCP): the Flower Room's controller serves its setup network, which the phone sees
-            var phoneWifi = ((WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService)).NetworksInRange;
-            var port = SoftAPConfig.Port;
-            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }))
+            using (var controller = new SoftApController(FlowerRoomSerial, "Photon-F901", new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }))
+            using (var app = AppHost.LogIn())
             {
-                SoftAPConfig.Port = controller.Port;
-                phoneWifi.Add("Photon-F901");
-                try
-                {
-                    using (var app = AppHost.LogIn())
-                    {
-                        OpenSettings(app, "Update Controller WiFi");
-                        app.WaitFor<AutoConfigureWifiPage>();
-                        app.Tap("Get Started");
-                        PickFound(app, "Photon-F901");
+                OpenSettings(app, "Update Controller WiFi");
+                app.WaitFor<AutoConfigureWifiPage>();
+                app.Tap("Get Started");
+                PickFound(app, "Photon-F901");
 
-                        // the phone joins the setup network; the controller answers with its device id (firmware 305: TCP)
-                        app.WaitFor<ControllerConnectedPage>();
-                        TapWhenShown(app, "Next");
-                        app.WaitFor<ConfigureControllerWifiPage>();
-                        Pick<AccessPoint>(app, ap => ap.Ssid == "Greenhouse");
-                        app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "Security: WPA2_AES_PSK"), "the network's security");
-                        // the user takes a moment to type the password (meanwhile the app fetches the controller's key)
-                        var typing = System.Diagnostics.Stopwatch.StartNew();
-                        app.RunUntil(() => typing.Elapsed.TotalSeconds > 1, "the typing");
-                        Visible<Entry>(app).Single().Text = "leafy-2024";
-                        app.Tap("Next");
+                // the phone joins the setup network; the controller answers with its device id (firmware 305: TCP)
+                app.WaitFor<ControllerConnectedPage>();
+                TapWhenShown(app, "Next");
+                GiveWifiOverSetupNetwork(app, "Greenhouse", "leafy-2024");
+                Assert.Equal("Greenhouse", controller.StaSsid);
+                Assert.True(controller.IsWifiConnected);
+                TapWhenShown(app, "Go to Dashboard", 40);
+                app.WaitFor<HomeTabbedPage>();
+                Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
+                Assert.Empty(app.Alerts);
+            }
+        }
 
-                        app.WaitFor<RegisterControllerPage>();
-                        Assert.Equal("Greenhouse", controller.StaSsid);
-                        Assert.True(controller.IsWifiConnected);
-                        TapWhenShown(app, "Go to Dashboard", 40);
-                        app.WaitFor<HomeTabbedPage>();
-                        Assert.Equal("Flower Room", Elnorex.Mobile.App.ApplicationService.SelectedController.Name);
-                        Assert.Empty(app.Alerts);
-                    }
-                }
-                finally
-                {
-                    phoneWifi.Remove("Photon-F901");
-                    SoftAPConfig.Port = port;
-                }
+        [Fact]
+        public void AnOlderControllerIsGivenTheHomeWifiOverHttpAndRegisteredToANewRoom()
+        {
+            // E2–E6 with Legacy Communications (the soft-AP's HTTP service): the app does not know this controller's firmware
+            using (var controller = new SoftApController(OlderSerial, "Photon-B6C7", new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024" }))
+            using (var app = AppHost.LogIn())
+            {
+                StartWizard(app, api => api.setup_device());
+                app.WaitFor<AutoConfigureWifiPage>();
+                app.Tap("Get Started");
+                PickFound(app, "Photon-B6C7");
+
+                var connected = app.WaitFor<ControllerConnectedPage>();
+                app.RunUntil(() => Visible<Switch>(app).Any(s => AccountSteps.Labelled(s, "Legacy Communications")), "the Legacy Communications switch");
+                Visible<Switch>(app).Single(s => AccountSteps.Labelled(s, "Legacy Communications")).IsToggled = true;
+                Assert.Equal(ConfigureControllerWifiServiceType.Http, ((ControllerConnectedViewModel)connected.BindingContext).ControllerWifiServiceType);
+                app.Tap("Next");
+                GiveWifiOverSetupNetwork(app, "Greenhouse", "leafy-2024");
+                Assert.Equal(("Greenhouse", "leafy-2024"), (controller.StaSsid, controller.StaPassword));
+
+                // the controller requires a room: the user creates one
+                Register(app, "Propagation", "Seedling Room");
             }
         }
 
@@ -175,30 +193,19 @@ namespace Elnorex.Tests
         public void TheUserJoinsTheControllersSetupNetworkByHandAndTheAppFindsTheController()
         {
             // E3: the phone is already on the controller's setup network; the app notices the controller answer
-            var port = SoftAPConfig.Port;
-            using (var controller = new SoftApController(FlowerRoomSerial, new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Barn"] = "hay" }))
+            using (new SoftApController(FlowerRoomSerial, "Photon-F901", new Dictionary<string, string> { ["Greenhouse"] = "leafy-2024", ["Barn"] = "hay" }))
+            using (var app = AppHost.LogIn())
             {
-                SoftAPConfig.Port = controller.Port;
-                try
-                {
-                    using (var app = AppHost.LogIn())
-                    {
-                        OpenSettings(app, "Update Controller WiFi");
-                        app.WaitFor<AutoConfigureWifiPage>();
-                        app.Tap("Get Started");
-                        TapWhenShown(app, "Set Up Manually");
-                        app.WaitFor<ManualConfigureWifiPage>();
-                        app.WaitFor<ControllerConnectedPage>();
-                        TapWhenShown(app, "Next");
-                        app.WaitFor<ConfigureControllerWifiPage>();
-                        app.RunUntil(() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Select(ap => ap.Ssid).SequenceEqual(new[] { "Barn", "Greenhouse" }) == true), "the controller's networks");
-                        Assert.Empty(app.Alerts);
-                    }
-                }
-                finally
-                {
-                    SoftAPConfig.Port = port;
-                }
+                OpenSettings(app, "Update Controller WiFi");
+                app.WaitFor<AutoConfigureWifiPage>();
+                app.Tap("Get Started");
+                TapWhenShown(app, "Set Up Manually");
+                app.WaitFor<ManualConfigureWifiPage>();
+                app.WaitFor<ControllerConnectedPage>();
+                TapWhenShown(app, "Next");
+                app.WaitFor<ConfigureControllerWifiPage>();
+                app.RunUntil(() => Visible<ListView>(app).Any(l => (l.ItemsSource as IEnumerable<AccessPoint>)?.Select(ap => ap.Ssid).SequenceEqual(new[] { "Barn", "Greenhouse" }) == true), "the controller's networks");
+                Assert.Empty(app.Alerts);
             }
         }
 
@@ -234,18 +241,62 @@ namespace Elnorex.Tests
             Assert.True(done.Result);
         }
 
+        /// <summary>E1–E5 from the wizard over Bluetooth: the controller listed under its serial number is given the network and password.</summary>
+        static void GiveWifiOverBluetooth(AppHost app, string serial, string ssid, string password)
+        {
+            StartWizard(app, api => api.setup_device());
+
+            // E1: the welcome screen, then (permissions granted, radios on) straight to the scan
+            app.WaitFor<AutoConfigureWifiPage>();
+            app.Tap("Get Started");
+
+            // E2: the controller answers over BluFi with its serial number and is listed under it
+            var found = PickFound(app, serial.GetDisplayName());
+            Assert.True(found.IsBlufi);
+
+            // E4: the phone is linked to the controller
+            app.WaitFor<ControllerConnectedPage>();
+            TapWhenShown(app, "Next");
+
+            // E5: the networks the controller sees; the user picks the home one and types its password
+            app.WaitFor<ConfigureControllerWifiPage>();
+            Pick<AccessPoint>(app, ap => ap.Ssid == ssid);
+            Visible<Entry>(app).Single().Text = password;
+            app.Tap("Next");
+            app.WaitFor<RegisterControllerPage>();
+        }
+
+        /// <summary>E5 over the soft-AP: the user picks the network, sees its security and types its password.</summary>
+        static void GiveWifiOverSetupNetwork(AppHost app, string ssid, string password)
+        {
+            app.WaitFor<ConfigureControllerWifiPage>();
+            Pick<AccessPoint>(app, ap => ap.Ssid == ssid);
+            app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "Security: WPA2_AES_PSK"), "the network's security");
+            // the user takes a moment to type the password (meanwhile the app fetches the controller's key)
+            var typing = System.Diagnostics.Stopwatch.StartNew();
+            app.RunUntil(() => typing.Elapsed.TotalSeconds > 1, "the typing");
+            Visible<Entry>(app).Single().Text = password;
+            app.Tap("Next");
+            app.WaitFor<RegisterControllerPage>();
+        }
+
         /// <summary>
-        /// Names the device and registers it; the account's controller list (the flyout, refreshed from the cloud) shows it,
-        /// and the user goes on to its profile.
+        /// Names the device and registers it (to a new room, when the controller requires one); the account's controller
+        /// list (the flyout, refreshed from the cloud) shows it, and the user goes on to its profile.
         /// </summary>
-        static void Register(AppHost app, string name)
+        static void Register(AppHost app, string name, string newRoom = null)
         {
             app.RunUntil(() => Visible<Button>(app).Any(b => b.Text == "Register Device"), "the registration form", System.TimeSpan.FromSeconds(40));
             Visible<Entry>(app).Single().Text = name;
             app.Tap("Register Device");
+            if (newRoom != null)
+            {
+                app.Answer(newRoom);
+                TapWhenShown(app, "Create New Room");
+            }
             app.RunUntil(() => Visible<Label>(app).Any(l => l.Text == "The device is registered to your account."), "the registration");
             var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
-            app.RunUntil(() => Rows(controllers).Contains(name), "the new controller in the list");
+            app.RunUntil(() => Rows(controllers).Contains(newRoom ?? name), "the new controller in the list");
             TapWhenShown(app, "Continue Setup");
             app.WaitFor<ControllerProfilePage>();
             Assert.Empty(app.Alerts);
