@@ -299,7 +299,7 @@ namespace Elnorex.Tests
             var controllers = AppHost.Views(((FlyoutPage)Application.Current.MainPage).Flyout).OfType<ListView>().Single();
             app.RunUntil(() => Rows(controllers).Contains(newRoom ?? name), "the new controller in the list");
             TapWhenShown(app, "Continue Setup");
-            Assert.Equal(name, ((ControllerProfileViewModel)app.WaitFor<ControllerProfilePage>().BindingContext).DeviceName);
+            Assert.Equal(newRoom ?? name, ((ControllerProfileViewModel)app.WaitFor<ControllerProfilePage>().BindingContext).DeviceName);
             Assert.Empty(app.Alerts);
         }
 

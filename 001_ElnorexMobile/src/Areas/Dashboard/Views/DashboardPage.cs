@@ -237,6 +237,11 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views
                     NoContainersStackLayout.IsVisible = true;
                 }
             }
+            else if (ViewModel.SelectedContainerGuid != ApplicationSettings.CurrentContainer.Guid)
+            {
+                // a controller selected meanwhile (a registration) is the one refreshed
+                updatedSelectedController();
+            }
             else
             {
                 ViewModel.RefreshSelectedContainer();
