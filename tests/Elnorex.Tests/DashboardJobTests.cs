@@ -73,6 +73,13 @@ namespace Elnorex.Tests
                 Assert.Contains(gauges.ItemsSource.Cast<SensorReadingView>(), r => r.Name == "CO2" && Math.Abs(r.Reading - 950) < 40
                     && r.LowReading >= 900 && r.LowReading < r.HighReading && r.HighReading <= 1000 && r.FormattedHighReading.EndsWith("ppm"));
                 Assert.Empty(AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>());
+
+                // the controller's CO2 rises to 1200 ppm: the needle follows the number under the gauge
+                lock (cloud.Store.Gate)
+                    cloud.Store.Part("Sensors", new Guid("5e000000-0000-4000-8000-000000000114"))["Value"] = 1200m;
+                var co2 = gauges.ItemsSource.Cast<SensorReadingView>().Single(r => r.Name == "CO2");
+                app.RunUntil(() => decimal.TryParse(co2.FormattedReading.Split('\n')[0], System.Globalization.NumberStyles.Number, null, out var ppm) && ppm > 1100, "the new reading");
+                Assert.InRange(co2.Reading, 1150, 1250);
             }
         }
 

@@ -98,6 +98,17 @@ namespace Elnorex.Tests
 
                 run(journal.JournalNoteViewModels.Single(n => n.Body == "Raised the lights 10 cm.").ViewDetailsCommand);
                 var note = (JournalNoteViewModel)app.WaitFor<NoteDetailsPage>().BindingContext;
+                // an emptied note: the service refuses it, and after Back its row keeps the former text
+                note.BodyDraft = "";
+                app.Answer("OK");
+                TapToolbar(app, "Save");
+                app.RunUntil(() => app.Alerts.Any() && !note.IsSaving, "the refusal");
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<HomeTabbedPage>();
+                Assert.Equal("Raised the lights 10 cm.", note.ShortBody);
+
+                run(note.ViewDetailsCommand);
+                app.WaitFor<NoteDetailsPage>();
                 note.BodyDraft = "Raised the lights 15 cm.";
                 TapToolbar(app, "Save");
                 app.WaitFor<HomeTabbedPage>();

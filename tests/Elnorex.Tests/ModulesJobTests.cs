@@ -177,6 +177,12 @@ namespace Elnorex.Tests
                 Assert.True((bool)get(calibration, "IsMultiStep"));
                 app.RunUntil(() => !string.IsNullOrEmpty((string)get(calibration, "CurrentReading")), "the probe's reading");
 
+                // the field untouched: Lock Step 1 asks for a value
+                app.Answer("OK");
+                app.Tap("Lock Step 1");
+                app.RunUntil(() => (bool)get(calibration, "IsNotBusy"), "the first lock's answer");
+                Assert.Contains("Please enter a value", Assert.Single(app.Alerts));
+
                 // the probe in the first solution (pH 7), then in the second (pH 4)
                 set(calibration, "CalibrationValue", "7");
                 app.Tap("Lock Step 1");
@@ -184,8 +190,8 @@ namespace Elnorex.Tests
                 set(calibration, "CalibrationValue", "4");
                 app.Answer("OK");
                 app.Tap("Lock Step 2");
-                app.RunUntil(() => app.Alerts.Any(), "the calibration's end");
-                Assert.Contains("Successfully calibrated the sensor", app.Alerts.Single());
+                app.RunUntil(() => app.Alerts.Count() == 2, "the calibration's end");
+                Assert.Contains("Successfully calibrated the sensor", app.Alerts.Last());
                 Assert.Equal("Lock Step 1", get(calibration, "CalibrateButtonText"));
 
                 // the probe, still in the second solution, reads it (drifting by up to 4%)

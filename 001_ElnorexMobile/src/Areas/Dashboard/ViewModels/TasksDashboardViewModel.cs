@@ -92,7 +92,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
                         {
                             manualTaskViewModel.IsStarting = false;
                         }
-                        updatedManualTask.FinishManualTask();
+                        manualTaskViewModel.FinishManualTask();
                     }
                 }
                 else

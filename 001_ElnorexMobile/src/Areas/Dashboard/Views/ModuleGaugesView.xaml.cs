@@ -170,6 +170,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views {
 					KeyValuePair<decimal, string> formattedLowReading = getFormattedLowReading(sensorReading);
 					KeyValuePair<decimal, string> formattedHighReading = getFormattedHighReading(sensorReading);
 
+					sensorReadingView.Reading = sensorReading.ConvertedCurrentReading;
 					sensorReadingView.FormattedReading = formatFormattedReading(sensorReading.FormattedReading);
 					sensorReadingView.LowReading = formattedLowReading.Key;
 					sensorReadingView.FormattedLowReading = formattedLowReading.Value;

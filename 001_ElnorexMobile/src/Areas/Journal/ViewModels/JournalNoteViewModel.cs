@@ -156,15 +156,15 @@ namespace Elnorex.Mobile.Areas.Journal.ViewModels
             }
 
             IsSaving = true;
-            Body = BodyDraft;
 
             try
             {
                 await _cloudApiClient.PutJournalNote(_journalNote.Id, new JournalNote
                 {
-                    Body = Body
+                    Body = BodyDraft
                 });
 
+                Body = BodyDraft;
                 await _pageFactory.PopNavigation();
             }
             catch (Exception e)
