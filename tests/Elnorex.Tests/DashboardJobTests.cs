@@ -218,7 +218,9 @@ namespace Elnorex.Tests
                 app.RunUntil(() => chill.IsStarted, "the task running");
 
                 chill.StopCommand.Execute();
-                app.RunUntil(() => !chill.IsStarted, "the task stopped");
+                app.RunUntil(() => !chill.IsStarted && !chill.IsStarting, "the task stopped");
+                // the stopped task shows its own duration again, not the time it had left
+                Assert.Equal(TimeSpan.FromMinutes(30), chill.Duration);
                 Assert.Empty(app.Alerts);
             }
         }

@@ -144,11 +144,11 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 
         public void FinishManualTask()
         {
+            IsStarting = false;
             Duration = _manualTask.Duration;
             _lastReceivedDuration = null;
             _stopWatch.Stop();
             _stopWatch.Reset();
-            IsStarting = false;
             IsStarted = false;
         }
 
