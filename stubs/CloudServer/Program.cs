@@ -441,7 +441,7 @@ namespace Elnorex.CloudServer
                     var sensors = store.Parts("Sensors").Where(p => Store.IdOf(p.Item, "Guid") == sensorId || Store.IdOf(p.Container, "Guid") == controllerId).Select(p => p.Item);
                     var now = DateTime.UtcNow;
                     var step = TimeSpan.FromMinutes(Math.Max(1, duration / 60.0));
-                    return Json(new JsonArray(sensors.SelectMany(s => Store.Samples(s, now.AddMinutes(-duration), now, step)
+                    return Json(new JsonArray(sensors.SelectMany(s => store.Samples(s, now.AddMinutes(-duration), now, step)
                         .Select(p => (JsonNode)new JsonObject { ["SensorId"] = Store.Str(s, "Guid"), ["Value"] = Store.InUnits(s, p.Value, asked(c)).Value, ["Timestamp"] = p.At }))
                         .ToArray()));
                 }
@@ -460,7 +460,7 @@ namespace Elnorex.CloudServer
                     var now = DateTime.UtcNow;
                     return Json(new JsonArray(module["Sensors"].AsArray().Select(s =>
                     {
-                        var values = Store.Samples(s.AsObject(), now.AddDays(-1), now, TimeSpan.FromMinutes(15)).Select(p => Store.InUnits(s.AsObject(), p.Value, asked(c))).ToArray();
+                        var values = store.Samples(s.AsObject(), now.AddDays(-1), now, TimeSpan.FromMinutes(15)).Select(p => Store.InUnits(s.AsObject(), p.Value, asked(c))).ToArray();
                         return (JsonNode)new JsonObject
                         {
                             ["SensorId"] = Store.Str(s, "Guid"), ["Name"] = Store.Str(s, "Name"), ["ParticleSensor"] = (int?)s["ParticleSensor"],
@@ -486,7 +486,7 @@ namespace Elnorex.CloudServer
                         var readings = Store.Modules(container).SelectMany(m => m["Sensors"].AsArray()
                             .Where(s => shown == null || shown.Contains((int?)s["ParticleSensor"] ?? 0)).Select(s =>
                         {
-                            var reading = Store.InUnits(s.AsObject(), Store.Reading(s.AsObject(), now), asked(c));
+                            var reading = Store.InUnits(s.AsObject(), store.Reading(s.AsObject(), now), asked(c));
                             return (JsonNode)new JsonObject
                             {
                                 ["ModuleId"] = Store.Str(m, "Guid"), ["ModuleName"] = byType ? reading.Type ?? Store.Str(s, "Name") : Store.Str(m, "Name"),
@@ -731,7 +731,7 @@ namespace Elnorex.CloudServer
                         ["Date"] = day + "T00:00:00",
                         ["Notes"] = new JsonArray(container["JournalNotes"].AsArray().Where(n => (Store.Str(n, "Date") ?? "").StartsWith(day)).Select(n => n.DeepClone()).ToArray()),
                         ["SensorStatisticses"] = new JsonArray(Store.Modules(container).SelectMany(m => m["Sensors"].AsArray())
-                            .Select(s => (JsonNode)Store.DayStatistics(container, s.AsObject(), date)).ToArray())
+                            .Select(s => (JsonNode)store.DayStatistics(container, s.AsObject(), date)).ToArray())
                     });
                 }
 
@@ -761,7 +761,7 @@ namespace Elnorex.CloudServer
                         }
 
                         var from = dateOf(dateId).AddHours(hour);
-                        var values = Store.Samples(part.Item, from, from.AddMinutes(45), TimeSpan.FromMinutes(15)).Select(p => p.Value).ToArray();
+                        var values = store.Samples(part.Item, from, from.AddMinutes(45), TimeSpan.FromMinutes(15)).Select(p => p.Value).ToArray();
                         hours.Add(new JsonObject { ["Hour"] = hour, ["Minute"] = 0, ["MinValue"] = values.Min(), ["AvgValue"] = Math.Round(values.Average(), 2), ["MaxValue"] = values.Max() });
                     }
 
@@ -784,7 +784,7 @@ namespace Elnorex.CloudServer
                         camera["snapshot_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/snapshot/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
                         if ((bool?)camera["is_public_share_enabled"] == true)
                         {
-                            camera["public_share_embedded_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/share/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
+                            camera["public_share_url"] = $"{c.Request.Scheme}://{c.Request.Host}/nest/live/{Uri.EscapeDataString(Store.Str(camera, "device_id"))}";
                         }
                     }
 
@@ -819,8 +819,8 @@ namespace Elnorex.CloudServer
                 }
             });
 
-            // a camera's public share page: the camera's name over its latest still
-            app.MapGet("/nest/share/{deviceId}", (string deviceId) => store.NestCameras.FirstOrDefault(n => Store.Str(n, "device_id") == deviceId) is JsonNode camera
+            // a camera's public share page, embedded: the camera's name over its latest still
+            app.MapGet("/nest/embedded/live/{deviceId}", (string deviceId) => store.NestCameras.FirstOrDefault(n => Store.Str(n, "device_id") == deviceId) is JsonNode camera
                 ? Results.Content($"<html><body><h1>{Store.Str(camera, "name")}</h1><img src=\"/nest/snapshot/{Uri.EscapeDataString(deviceId)}\" /></body></html>", "text/html")
                 : Results.NotFound());
 

@@ -428,7 +428,7 @@ namespace Elnorex.CloudServer
         }
 
         /// <summary>
-        /// Copies a rule group with its rules and alerts under new ids.
+        /// Copies a rule group with its rules and alerts under new ids; the copy is inactive (a controller runs one group).
         /// </summary>
         public JsonObject DuplicateRuleGroup(Guid sourceId)
         {
@@ -442,6 +442,7 @@ namespace Elnorex.CloudServer
             var copyId = Guid.NewGuid();
             copy["Id"] = copyId.ToString();
             copy["Name"] = "Copy of " + Str(source, "Name");
+            copy["IsActive"] = false;
             groups.Add(copy);
             var container = ContainerOfRuleGroup(copyId);
             foreach (var list in _ruleLists)
@@ -569,12 +570,18 @@ namespace Elnorex.CloudServer
                     return ("SerialNumber", "No module with this serial number was found by the controller.");
                 }
 
-                // an aggregate averages its source module's sensors, and is offered to that module as its aggregate
+                // an aggregate has its source module's sensors and a serial number its controller reports it by; it is
+                // offered as their aggregate to the modules of its source's kind, and averages those that join it
                 var source = found == null ? Module(IdOf(body, "SourceModuleId"), out _) : null;
                 var module = newModule(body, found ?? new JsonObject { ["Sensors"] = source?["Sensors"].DeepClone() }, container);
                 module["ProductType"] = (int?)found?["t"] ?? (int?)found?["ProductType"] ?? (int?)body["ProductType"] ?? 0;
+                module["SerialNumber"] ??= "AG" + Str(module, "Guid")[..8].ToUpperInvariant();
+                foreach (var member in Modules(container).Where(m => source != null && (bool?)m["IsAggregate"] != true && (int?)m["ProductType"] == (int?)source["ProductType"]))
+                {
+                    member["AvailableAggregateParentModules"].AsArray().Add(Str(module, "Guid"));
+                }
+
                 container["Modules"].AsArray().Add(module);
-                source?["AvailableAggregateParentModules"].AsArray().Add(Str(module, "Guid"));
                 return null;
             }
 
@@ -678,9 +685,16 @@ namespace Elnorex.CloudServer
         /// A sensor's reading at a time, as its controller reports it: what it measures through the calibration
         /// the app stored for it. The pH and TDS probes' slope maps their raw count to the reading; another
         /// sensor's slope scales what it measures (an analog input's millivolts); the intercept offsets either.
+        /// An aggregate's sensor reads the average of its members' sensors of its kind.
         /// </summary>
-        public static decimal Reading(JsonObject sensor, DateTime at)
+        public decimal Reading(JsonObject sensor, DateTime at)
         {
+            var members = Parts("Sensors").Where(p => IdOf(p.Module, "AggregateModuleId") == IdOf(sensor, "ModuleId") && (int?)p.Item["ParticleSensor"] == (int?)sensor["ParticleSensor"]).ToArray();
+            if (members.Length > 0)
+            {
+                return Math.Round(members.Average(p => Reading(p.Item, at)), 2);
+            }
+
             var slope = sensor["CalibrationSlope"] == null ? 1 : Dec(sensor, "CalibrationSlope");
             var raw = sensor["CalibrationSlope"] != null && (int?)sensor["ParticleSensor"] is 5 or 6 ? count(sensor, at) : measure(sensor, at);
             return Math.Round(raw * slope + Dec(sensor, "CalibrationIntercept"), 2);
@@ -1043,7 +1057,7 @@ namespace Elnorex.CloudServer
 
         #region History drawn from the readings
 
-        public static IEnumerable<(DateTime At, decimal Value)> Samples(JsonObject sensor, DateTime from, DateTime to, TimeSpan step)
+        public IEnumerable<(DateTime At, decimal Value)> Samples(JsonObject sensor, DateTime from, DateTime to, TimeSpan step)
         {
             for (var at = from; at <= to; at += step)
             {
@@ -1054,7 +1068,7 @@ namespace Elnorex.CloudServer
         /// <summary>
         /// A day's statistics of a sensor, split into the container's day and night.
         /// </summary>
-        public static JsonObject DayStatistics(JsonObject container, JsonObject sensor, DateTime date)
+        public JsonObject DayStatistics(JsonObject container, JsonObject sensor, DateTime date)
         {
             var samples = Samples(sensor, date, date.AddDays(1).AddMinutes(-15), TimeSpan.FromMinutes(15)).ToArray();
             var day = samples.Where(s => IsDay(container, s.At.TimeOfDay)).Select(s => s.Value).DefaultIfEmpty(Dec(sensor, "Value")).ToArray();

@@ -41,6 +41,19 @@ namespace Elnorex.Tests
                 var viewModel = page.BindingContext;
                 Assert.Equal(new[] { "Flower Cam", "Veg Cam" }, prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().Select(c => (string)c.name));
 
+                // the publicly shared camera's Public Share row opens its share page, which loads
+                viewModel.GetType().GetProperty("SelectedNestCamera").SetValue(viewModel, prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().Last());
+                var shared = app.WaitFor<NestCameraPage>();
+                app.RunUntil(() => ((NestCameraViewModel)shared.BindingContext).PublicShareUri != null, "the share address");
+                prop<System.Windows.Input.ICommand>(labelled(AppHost.Views(shared), "LabeledLabel", "Public Share"), "TapCommand").Execute(null);
+                var share = app.WaitFor<WebViewPage>();
+                Assert.Equal("Veg Cam", share.Title);
+                app.RunUntil(() => app.Screen.Contains($"[web] {share.Url} 200"), "the share page to load");
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<NestCameraPage>();
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<HomeTabbedPage>();
+
                 app.Answer("Yes");
                 app.Tap("Disconnect Camera Account");
                 app.RunUntil(() => prop<bool>(viewModel, "RequestAccessVisible") && !prop<bool>(viewModel, "IsLoading"), "the connect button");

@@ -38,12 +38,13 @@ namespace Elnorex.Tests
         static IEnumerable<TContext> Contexts<TContext>(Element root) =>
             AppHost.Views(root).Select(v => v.BindingContext).OfType<TContext>().Distinct();
 
-        /// <summary>The number the Dashboard tab's row of the sensor shows, once it shows the controller's reading.</summary>
-        internal static decimal Reading(AppHost app, string sensor)
+        /// <summary>The number the Dashboard tab's row of the sensor (of the module, if named) shows, once it shows the controller's reading.</summary>
+        internal static decimal Reading(AppHost app, string sensor, string module = null)
         {
             var dashboard = JournalJobTests.OpenTab<SensorsDashboardPage>(app, "Dashboard");
             SensorReadingView row = null;
-            app.RunUntil(() => (row = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>().SelectMany(AppHost.Views).OfType<ListView>()
+            app.RunUntil(() => (row = AppHost.Views(dashboard).OfType<ModuleSensorsStackLayout>()
+                .Where(m => module == null || (m.BindingContext as ModuleSensorsViewModel)?.ModuleName == module).SelectMany(AppHost.Views).OfType<ListView>()
                 .SelectMany(l => l.ItemsSource?.Cast<SensorReadingView>() ?? Enumerable.Empty<SensorReadingView>()).FirstOrDefault(r => r.Name == sensor && !r.IsDisabled)) != null,
                 sensor + "'s reading");
             return decimal.Parse(System.Text.RegularExpressions.Regex.Match(row.FormattedReading, @"-?\d+([.,]\d+)?").Value, System.Globalization.CultureInfo.CurrentCulture);

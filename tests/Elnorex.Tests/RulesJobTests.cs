@@ -213,6 +213,11 @@ namespace Elnorex.Tests
                     ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Duplicate")).Activate();
                     app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage is RuleGroupDetailsPage copy && copy != page, "the copy to open");
                     Assert.Equal("Copy of Flower", AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<LabeledEntry>().Single().Text);
+
+                    // back in the list, the copy is there and the controller runs the one group, the Flower group
+                    Application.Current.MainPage.SendBackButtonPressed();
+                    app.RunUntil(() => groups.ItemsSource.Cast<RuleGroupViewModel>().Count() == 2, "the copy in the list");
+                    Assert.Equal("Flower", groups.ItemsSource.Cast<RuleGroupViewModel>().Single(g => g.IsActive).Name);
                 }
             }
             finally

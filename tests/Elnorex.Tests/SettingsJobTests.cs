@@ -109,6 +109,22 @@ namespace Elnorex.Tests
                 app.RunUntil(() => modules.Modules.Any(m => m.Name == "Canopy Average"), "the aggregate module in the list");
                 var stored = Settings.Stored(app);
                 Assert.Contains(stored.Modules, m => m.Name == "Canopy Average" && m.IsAggregate && m.ProductType == ProductType.CanopyModule);
+
+                // the Canopy Sensor joins it (chosen for it already), then the Canopy Sensor 2
+                app.WaitFor<ModuleDetailsPage>();
+                Assert.Equal("Canopy Average", details.SelectedAggregateModule.Name);
+                app.TapToolbar("Save");
+                app.WaitFor<ModulesPage>();
+                modules.Modules.Single(m => m.Name == "Canopy Sensor 2").SelectCommand.Execute(null);
+                details = (ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext;
+                details.SelectedAggregateModule = details.AggregateModules.Single(m => m.Name == "Canopy Average");
+                app.TapToolbar("Save");
+                app.WaitFor<ModulesPage>();
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<SettingsMenuPage>();
+                Application.Current.MainPage.SendBackButtonPressed();
+                // the dashboard shows the aggregate reading their average: the seed's 40 % and 60 % humidity, drifting by up to 4 %
+                Assert.InRange(DashboardJobTests.Reading(app, "Canopy Humidity", "Canopy Average"), 48m, 52m);
             }
         }
 
