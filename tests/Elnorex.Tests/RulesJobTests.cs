@@ -60,17 +60,18 @@ namespace Elnorex.Tests
                 Set(schedule, "EndTime", new TimeSpan(23, 30, 0));
                 Set(schedule, "DaysOfWeek", DayOfWeek.Monday | DayOfWeek.Wednesday | DayOfWeek.Friday);
                 Assert.Contains(AppHost.Views(page).OfType<Label>(), l => l.Text == "Monday, Wednesday, Friday");
-                Save(app, page);
+                // once the save's updateConfig has reloaded the controller, a schedule edited from the list shows its new time
+                ReloadAfter(app, () => Save(app, page));
                 Assert.Contains(Listed(app, "Schedules"), r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0));
+                page = Open<ScheduleDetailsPage>(app, RulesOnScreen(app), "Lights on");
+                Set(page.BindingContext, "EndTime", new TimeSpan(19, 0, 0));
+                Save(app, page);
+                app.RunUntil(() => Listed(app, "Schedules").Single(r => r.Name == "Lights on").DeviceSchedule.EndTime == new TimeSpan(19, 0, 0), "the new end time in the list");
 
                 rules = Refresh(app);
                 Assert.Contains(rules.Schedules, r => r.Name == "Night fan" && r.DeviceSchedule.StartTime == new TimeSpan(20, 0, 0)
                     && r.DeviceSchedule.DaysOfWeek == (DayOfWeek.Monday | DayOfWeek.Wednesday | DayOfWeek.Friday));
-
-                page = Open<ScheduleDetailsPage>(app, rules, "Lights on");
-                Set(page.BindingContext, "EndTime", new TimeSpan(19, 0, 0));
-                Save(app, page);
-                Assert.Equal(new TimeSpan(19, 0, 0), Refresh(app).Schedules.Single(r => r.Name == "Lights on").DeviceSchedule.EndTime);
+                Assert.Equal(new TimeSpan(19, 0, 0), rules.Schedules.Single(r => r.Name == "Lights on").DeviceSchedule.EndTime);
             }
         }
 
@@ -99,7 +100,7 @@ namespace Elnorex.Tests
                 Set(page.BindingContext, "Frequency", TimeSpan.FromMinutes(30));
                 Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(5));
                 Save(app, page);
-                Assert.Contains(Listed(app, "Timers"), r => r.Name == "Fan pulse");
+                app.RunUntil(() => Listed(app, "Timers").Any(r => r.Name == "Fan pulse"), "the timer in the list");
                 Assert.Equal(TimeSpan.FromMinutes(30), Refresh(app).Timers.Single(r => r.Name == "Fan pulse").DeviceTimer.Frequency);
 
                 page = Open<ManualTaskDetailsPage>(app, Refresh(app), "Add Manual Task");
@@ -107,7 +108,7 @@ namespace Elnorex.Tests
                 Select(page.BindingContext, "Dehumidifier");
                 Set(page.BindingContext, "Duration", TimeSpan.FromMinutes(10));
                 Save(app, page);
-                Assert.Contains(Listed(app, "Manual Tasks"), r => r.Name == "Dry out");
+                app.RunUntil(() => Listed(app, "Manual Tasks").Any(r => r.Name == "Dry out"), "the manual task in the list");
                 Assert.Equal(TimeSpan.FromMinutes(10), Refresh(app).ManualTasks.Single(r => r.Name == "Dry out").ManualTask.Duration);
             }
         }
@@ -215,15 +216,49 @@ namespace Elnorex.Tests
                     Assert.Equal("Copy of Flower", AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<LabeledEntry>().Single().Text);
 
                     // back in the list, the copy is there and the controller runs the one group, the Flower group
+                    RuleGroupViewModel group(string name) => groups.ItemsSource.OfType<RuleGroupViewModel>().SingleOrDefault(g => g.Name == name);
                     Application.Current.MainPage.SendBackButtonPressed();
-                    app.RunUntil(() => groups.ItemsSource.Cast<RuleGroupViewModel>().Count() == 2, "the copy in the list");
-                    Assert.Equal("Flower", groups.ItemsSource.Cast<RuleGroupViewModel>().Single(g => g.IsActive).Name);
+                    app.RunUntil(() => group("Copy of Flower") != null, "the copy in the list");
+                    Assert.Equal("Flower", groups.ItemsSource.OfType<RuleGroupViewModel>().Single(g => g.IsActive).Name);
+
+                    // the copy activated from the list: its updateConfig reloads the controller
+                    app.Answer("Yes");
+                    ReloadAfter(app, () => group("Copy of Flower").IsActive = true);
+
+                    // renamed on its page: the list shows the new name
+                    group("Copy of Flower").DetailsCommand.Execute();
+                    page = app.WaitFor<RuleGroupDetailsPage>();
+                    ((RuleGroupDetailsViewModel)page.BindingContext).Name = "Late Flower";
+                    var shown = groups.ItemsSource;
+                    ((IMenuItemController)page.ToolbarItems.Single(i => i.Text == "Save")).Activate();
+                    app.RunUntil(() => groups.ItemsSource != shown, "the list's refresh");
+                    Assert.NotNull(group("Late Flower"));
+
+                    // on its page, after a rule deleted (updateConfig), another rule edited and then deleted show as such
+                    var rules = AppHost.Views(page).OfType<RulesMenuView>().Single().ViewModel;
+                    Open<ScheduleDetailsPage>(app, rules, "Lights on");
+                    app.Answer("Yes");
+                    ReloadAfter(app, () => JournalJobTests.TapToolbar(app, "Delete"));
+                    app.WaitFor<RuleGroupDetailsPage>();
+                    var bar = Open<ScheduleDetailsPage>(app, rules, "Light bar weekdays");
+                    Set(bar.BindingContext, "EndTime", new TimeSpan(21, 0, 0));
+                    ReloadAfter(app, () => Save(app, bar));
+                    app.RunUntil(() => Listed(app, "Schedules").Single(r => r.Name == "Light bar weekdays").DeviceSchedule.EndTime == new TimeSpan(21, 0, 0), "the new end time in the list");
+                    Open<ScheduleDetailsPage>(app, rules, "Light bar weekdays");
+                    app.Answer("Yes");
+                    JournalJobTests.TapToolbar(app, "Delete");
+                    app.WaitFor<RuleGroupDetailsPage>();
+                    app.RunUntil(() => Listed(app, "Schedules").All(r => r.Name != "Light bar weekdays" && r.Name != "Lights on"), "the deleted rules to leave the list");
                 }
             }
             finally
             {
                 lock (cloud.Store.Gate)
+                {
                     flowerRoom["HasPaidSubscription"] = false;
+                    foreach (var group in flowerRoom["RuleGroups"].AsArray())
+                        group["IsActive"] = (string)group["Name"] == "Flower";
+                }
             }
         }
 
@@ -285,6 +320,24 @@ namespace Elnorex.Tests
             app.RunUntil(() => Android.Host.AndroidHostRuntime.CurrentPage != page, "the page to close");
             if (updatesController)
                 app.RunUntil(() => toasts.ToString().Substring(before).Contains(DialogPrompts.ControllerConfigUpdateCompleted), "the controller's update");
+        }
+
+        /// <summary>The user's step, and the controller reloaded after the updateConfig it sent (once for each of its devices: until a second passes without a reload).</summary>
+        static void ReloadAfter(AppHost app, Action step)
+        {
+            var loaded = Elnorex.Mobile.App.ApplicationService.SelectedController;
+            step();
+            var last = loaded;
+            var quiet = System.Diagnostics.Stopwatch.StartNew();
+            app.RunUntil(() =>
+            {
+                if (Elnorex.Mobile.App.ApplicationService.SelectedController != last)
+                {
+                    last = Elnorex.Mobile.App.ApplicationService.SelectedController;
+                    quiet.Restart();
+                }
+                return last != loaded && quiet.Elapsed > TimeSpan.FromSeconds(1);
+            }, "the controller's reload");
         }
 
         static object Get(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);

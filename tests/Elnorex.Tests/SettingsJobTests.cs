@@ -197,11 +197,20 @@ namespace Elnorex.Tests
                 Settings.TapRow(list, list.ItemsSource.Cast<object>().Single());
                 var details = app.WaitFor<MotorControlDetailsPage>();
                 Assert.Equal("Roof Vent", AppHost.Views(details).OfType<Entry>().Single(e => AccountSteps.Labelled(e, "Name")).Text);
+                // renamed: the save's updateConfig reloads the controller, and the list shows the reloaded one
+                ((MotorControlDetailsViewModel)details.BindingContext).Name = "Roof Vent East";
+                var loaded = App.ApplicationService.SelectedController;
+                app.TapToolbar("Save");
+                app.RunUntil(() => App.ApplicationService.SelectedController != loaded && AndroidHostRuntime.CurrentPage == page
+                    && list.ItemsSource.Cast<MotorControlViewModel>().Single().Name == "Roof Vent East", "the renamed motor control in the list");
+
+                Settings.TapRow(list, list.ItemsSource.Cast<object>().Single());
+                app.WaitFor<MotorControlDetailsPage>();
                 app.Answer("Yes");
                 app.TapToolbar("Delete");
                 app.RunUntil(() => list.ItemsSource?.Cast<object>().Any() == false, "the motor control to leave the list");
                 stored = Settings.Stored(app);
-                Assert.DoesNotContain(stored.Modules, m => m.Name == "Roof Vent");
+                Assert.DoesNotContain(stored.Modules, m => m.Name.StartsWith("Roof Vent"));
             }
         }
 
@@ -267,11 +276,18 @@ namespace Elnorex.Tests
                 app.TapToolbar("Save");
                 app.RunUntil(() => modules.Modules.Any(m => m.Name == "Power Strip"), "the renamed module in the list");
 
+                // a device of it saved: the save's updateConfig reloads the controller; the module then deleted leaves the list
+                app.WaitFor<ModulesPage>();
+                modules.Modules.Single(m => m.Name == "Power Strip").SelectCommand.Execute(null);
+                ((ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext).Devices.First().SelectCommand.Execute(null);
+                app.WaitFor<Elnorex.Mobile.Areas.Modules.Views.DeviceDetailsPage>();
+                var loaded = App.ApplicationService.SelectedController;
+                app.TapToolbar("Save");
+                app.WaitFor<ModuleDetailsPage>().Navigation.PopAsync();
+                app.RunUntil(() => App.ApplicationService.SelectedController != loaded && AndroidHostRuntime.CurrentPage == modulesPage, "the reload after the device's save");
                 var doomed = modules.Modules.Single(m => m.Name == "Power Strip");
                 doomed.DeleteConfirmedCommand.Execute(null);
                 app.RunUntil(() => !doomed.IsProcessing, "the deletion");
-                // the user pulls the list to refresh it
-                AppHost.Views(modulesPage).OfType<RefreshView>().Single().Command.Execute(null);
                 app.RunUntil(() => modules.Modules.All(m => m.Name != "Power Strip"), "the module to leave the list");
                 var stored = Settings.Stored(app);
                 Assert.DoesNotContain(stored.Modules, m => m.SerialNumber == "PB100234");
@@ -290,9 +306,15 @@ namespace Elnorex.Tests
                 var register = app.WaitFor<RegisterModulesPage>();
                 AppHost.Views(register).OfType<LabeledLabel>().Single(l => l.Title == "Scan Barcode").TapCommand.Execute(null);
 
+                var loaded = App.ApplicationService.SelectedController;
                 Settings.EnterManually(app, "em300412");
-                app.WaitFor<ModuleDetailsPage>();
+                var details = (ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext;
                 Assert.Contains(modules.Modules, m => m.Module.SerialNumber == "EM300412");
+                // the registration's updateConfig reloads the controller; the new module renamed then shows its name in the list
+                app.RunUntil(() => App.ApplicationService.SelectedController != loaded, "the reload after the registration");
+                details.Name = "Canopy North";
+                app.TapToolbar("Save");
+                app.RunUntil(() => modules.Modules.Any(m => m.Module.SerialNumber == "EM300412" && m.Name == "Canopy North"), "the renamed module in the list");
             }
         }
     }

@@ -58,37 +58,38 @@ namespace Elnorex.Mobile.Areas.Rules.Services
         public async Task DeleteDeviceSchedule(DeviceScheduleResponse schedule, Container controller)
         {
             await _cloudApiClient.DeleteDeviceSchedule(schedule.Id);
-            controller.Schedules?.Remove(schedule);
+            controller.Schedules?.Remove(controller.Schedules.FirstOrDefault(r => r.Id == schedule.Id));
         }
 
         public async Task DeleteDeviceSensorTrigger(DeviceSensorTriggerResponse sensorTrigger, Container controller)
         {
             await _cloudApiClient.DeleteDeviceSensorTrigger(sensorTrigger.Id);
-            controller.SensorTriggers?.Remove(sensorTrigger);
+            controller.SensorTriggers?.Remove(controller.SensorTriggers.FirstOrDefault(r => r.Id == sensorTrigger.Id));
         }
 
         public async Task DeleteDeviceTimer(DeviceTimerResponse timer, Container controller)
         {
             await _cloudApiClient.DeleteDeviceTimer(timer.Id);
-            controller.Timers?.Remove(timer);
+            controller.Timers?.Remove(controller.Timers.FirstOrDefault(r => r.Id == timer.Id));
         }
 
         public async Task DeleteDosingRecipe(DosingRecipeResponse dosingRecipe, Container controller)
         {
             await _cloudApiClient.DeleteDosingRecipe(dosingRecipe.Id);
             await UpdateControllerConfig(controller.GetDeviceIds());
-            controller.DosingRecipes?.Remove(dosingRecipe);
+            controller.DosingRecipes?.Remove(controller.DosingRecipes.FirstOrDefault(r => r.Id == dosingRecipe.Id));
         }
         public async Task DeleteManualTask(ManualTaskResponse manualTask, Container controller)
         {
             await _cloudApiClient.DeleteManualTask(manualTask.Id);
-            controller.ManualTasks?.Remove(manualTask);
+            controller.ManualTasks?.Remove(controller.ManualTasks.FirstOrDefault(r => r.Id == manualTask.Id));
         }
 
         public async Task DeleteSensorAlert(SensorAlertResponse alert, Container controller)
         {
             await _cloudApiClient.DeleteSensorAlert(alert.Id);
-            controller.Modules.SelectMany(z => z.Sensors).FirstOrDefault(d => d.Alerts.Contains(alert))?.Alerts?.Remove(alert);
+            var alerts = controller.Modules.SelectMany(z => z.Sensors).FirstOrDefault(d => d.Alerts.Any(a => a.Id == alert.Id))?.Alerts;
+            alerts?.Remove(alerts.First(a => a.Id == alert.Id));
         }
         
         public async Task RunManualTask(int manualTaskId, TimeSpan duration, string particleDeviceId)

@@ -129,7 +129,8 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             {
                 await _cloudApiClient.DeleteRuleGroup(_ruleGroupResponse.Id);
 
-                _applicationService.SelectedController.RuleGroups.Remove(_ruleGroupResponse);
+                var ruleGroups = _applicationService.SelectedController.RuleGroups;
+                ruleGroups.Remove(ruleGroups.FirstOrDefault(g => g.Id == _ruleGroupResponse.Id));
 
                 if (_ruleGroupResponse.IsActive)
                 {
@@ -212,6 +213,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
                     await _cloudApiClient.PutRuleGroup(_ruleGroupResponse.Id, ruleGroup);
 
+                    _ruleGroupResponse = _applicationService.SelectedController.RuleGroups.FirstOrDefault(g => g.Id == _ruleGroupResponse.Id) ?? _ruleGroupResponse;
                     _ruleGroupResponse.Name = Name;
                 }
             }

@@ -22,7 +22,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
     internal class ScheduleDetailsViewModel : RuleDetailsViewModel
     {
         private readonly INavigation _navigation;
-        private readonly DeviceScheduleResponse _schedule;
+        private DeviceScheduleResponse _schedule;
         private readonly bool _startIsActive;
 
         private DayOfWeek _daysOfWeek;
@@ -318,6 +318,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
                     SetRuleFields(scheduleToUpdate);
                     await RulesUpdateService.UpdateDeviceSchedule(_schedule.Id, scheduleToUpdate);
+                    _schedule = SelectedController?.Schedules?.FirstOrDefault(s => s.Id == _schedule.Id) ?? _schedule;
                     SetRuleResponseFields(_schedule);
                     _schedule.DaysOfWeek = _daysOfWeek;
                     _schedule.StartTime = _startTime;

@@ -65,6 +65,11 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 				{
 					await _alertHandler.DisplayAlert(ErrorMessages.ControllerCouldNotBeReached);
 				});
+			MessagingCenter.Subscribe<ApplicationService>(this, "CurrentControllerUpdated", async v =>
+			{
+				RulesMenuViewModel.ForceRefresh = true;
+				await RulesMenuView.RefreshRules(false, false, false);
+			});
 
 			await RulesMenuView.RefreshRules(true, false, false);
 		}
@@ -76,6 +81,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 			MessagingCenter.Unsubscribe<IRulesUpdateService>(
 				this,
 				"ControllerUpdateFailed");
+			MessagingCenter.Unsubscribe<ApplicationService>(this, "CurrentControllerUpdated");
 		}
 
 		private void setRulesMenuViewModel()

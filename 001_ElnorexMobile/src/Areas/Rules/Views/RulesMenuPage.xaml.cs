@@ -260,6 +260,8 @@ namespace Elnorex.Mobile.Areas.Rules.Views
                 sender => { Device.BeginInvokeOnMainThread(page.refresh); });
             MessagingCenter.Subscribe<RuleGroupDetailsViewModel>(page, "RuleGroupsUpdated",
                 sender => { Device.BeginInvokeOnMainThread(page.refresh); });
+            MessagingCenter.Subscribe<ApplicationService>(page, "CurrentControllerUpdated",
+                sender => { Device.BeginInvokeOnMainThread(page.refresh); });
             MessagingCenter.Subscribe<ControllersViewModel>(page, "CurrentContainerChanging",
                 sender => { Device.BeginInvokeOnMainThread(page.changingController); });
             MessagingCenter.Subscribe<OrgDashboardViewModel>(page, "CurrentContainerChanging",
@@ -279,6 +281,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             MessagingCenter.Unsubscribe<IModulesService>(page, "CurrentControllerChanged");
             MessagingCenter.Unsubscribe<RegisterControllerViewModel>(page, "CurrentControllerChanged");
             MessagingCenter.Unsubscribe<RuleGroupDetailsViewModel>(page, "RuleGroupsUpdated");
+            MessagingCenter.Unsubscribe<ApplicationService>(page, "CurrentControllerUpdated");
         }
     }
 }

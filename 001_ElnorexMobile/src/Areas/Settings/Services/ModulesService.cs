@@ -108,8 +108,7 @@ namespace Elnorex.Mobile.Areas.Settings.Services
 
             await _cloudApiClient.DeleteModule(module.Guid);
 
-            controller.Modules.Remove(module);
-            removeSensorTriggersRelatedToModule(controller, module);
+            removeModuleFromRoom(module, controller);
 
             var deviceId = controller.GetControllerDeviceId(module.ContainerGuid);
             await updateController(deviceId);
@@ -118,7 +117,7 @@ namespace Elnorex.Mobile.Areas.Settings.Services
 
         private static void removeModuleFromRoom(Elnorex.Services.CloudApi.Models.ModuleResponse module, Elnorex.Services.CloudApi.Models.Container controller)
         {
-            controller.Modules.Remove(module);
+            controller.Modules.Remove(controller.Modules.FirstOrDefault(m => m.Guid == module.Guid));
             removeSensorTriggersRelatedToModule(controller, module);
         }
 

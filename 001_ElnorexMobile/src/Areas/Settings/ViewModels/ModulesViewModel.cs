@@ -67,6 +67,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             MessagingCenter.Subscribe<Views.ModuleDetailsPage>(this, "RefreshModules", m => RefreshModules());
             MessagingCenter.Subscribe<ModuleDetailsViewModel>(this, "CurrentControllerUpdated", m => RefreshModules());
             MessagingCenter.Subscribe<CreateAggregateModuleViewModel>(this, "CurrentControllerUpdated", m => RefreshModules());
+            MessagingCenter.Subscribe<ApplicationService>(this, "CurrentControllerUpdated", m => RefreshModules());
         }
 
         public async Task AddModule()

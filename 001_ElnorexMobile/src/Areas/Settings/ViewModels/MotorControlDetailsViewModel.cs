@@ -119,7 +119,8 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             {
                 var controllerDeviceId = _controller.GetControllerDeviceId(_module.ContainerGuid);
                 await _moduleService.DeleteMotorControl(controllerDeviceId, _module.Guid);
-                _controller.Modules.Remove(_module);
+                var modules = _applicationService.SelectedController.Modules;
+                modules.Remove(modules.FirstOrDefault(m => m.Guid == _module.Guid));
             }
             catch (Exception ex)
             {

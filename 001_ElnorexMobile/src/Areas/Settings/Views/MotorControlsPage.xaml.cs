@@ -48,6 +48,7 @@ namespace Elnorex.Mobile.Areas.Settings.Views
             {
                 refreshMotorControls();
             }, null);
+            MessagingCenter.Subscribe<ApplicationService>(this, "CurrentControllerUpdated", m => refreshMotorControls());
         }
 
         private void motorControlsListView_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
