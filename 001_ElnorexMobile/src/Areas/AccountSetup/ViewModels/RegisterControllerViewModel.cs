@@ -343,7 +343,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
                             var desiredFirmware = boardStatus.desired_firmware_version;
                             var targetedFirmware = boardStatus.targeted_firmware_release_version;
                             var firmwareIsAdequate = !desiredFirmware.HasValue && !targetedFirmware.HasValue;
-                            if (!boardStatus.development && !firmwareIsAdequate && desiredFirmware != currentFirmware)
+                            if (!boardStatus.development && !firmwareIsAdequate && (desiredFirmware ?? targetedFirmware) != currentFirmware)
                             {
                                 if (!firmwareIsUpdating)
                                 {
