@@ -283,6 +283,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
                 SSID = "";
                 Password = "";
                 ShowConfigureDevice = false;
+                ShowPickSSID = false;
                 ShowPickDevice = true;
                 this.SelectedDevice = null;
                 this.ErrorMessage = null;
@@ -483,17 +484,19 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
                     if (info == null)
                     {
                         error = $"Failed to connect to device '{device.Name}'";
-                        return;
                     }
-                    // Remembered only after a status read succeeds, so Save always targets a
-                    // device whose settings were loaded.
-                    this._deviceToConfigure = device;
-                    SSID = info.SSID;
-                    // A null password becomes empty so the bound field and the change check
-                    // compare strings.
-                    Password = info.Password ?? "";
-                    this.ShowPickDevice = false;
-                    this.ShowConfigureDevice = true;
+                    else
+                    {
+                        // Remembered only after a status read succeeds, so Save always targets a
+                        // device whose settings were loaded.
+                        this._deviceToConfigure = device;
+                        SSID = info.SSID;
+                        // A null password becomes empty so the bound field and the change check
+                        // compare strings.
+                        Password = info.Password ?? "";
+                        this.ShowPickDevice = false;
+                        this.ShowConfigureDevice = true;
+                    }
                 }
                 else
                 {
@@ -627,7 +630,9 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
             }
             catch (Exception ex)
             {
-
+                this.ShowConfigureDevice = true;
+                this.ShowPickSSID = false;
+                await _alertHandler.DisplayAlert("Failed to scan for WiFi networks");
             }
             finally
             {
