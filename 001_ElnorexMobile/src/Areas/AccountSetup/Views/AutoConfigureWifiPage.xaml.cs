@@ -102,11 +102,12 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
                     await _alertHandler.DisplayAlert(s);
                 });
 
-            _currentTimerId = Guid.NewGuid().ToString();
+            var timerId = Guid.NewGuid().ToString();
+            _currentTimerId = timerId;
 
-            Device.StartTimer(TimeSpan.FromSeconds(2), () => Tick(_currentTimerId));
+            Device.StartTimer(TimeSpan.FromSeconds(2), () => Tick(timerId));
 
-            Tick(_currentTimerId);
+            Tick(timerId);
 
             if (_jumpToBlufi)
             {
