@@ -11,6 +11,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
     {
         private readonly ConfigureControllerWifiServiceWrapper _configureControllerWifiService;
         private bool _isDetectingControlelrConnection;
+        private int _detectionRun;
 
         public ManualConfigureWifiPage()
         {
@@ -27,9 +28,10 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
             base.OnAppearing();
 
             _isDetectingControlelrConnection = true;
-            while (_isDetectingControlelrConnection)
+            var run = ++_detectionRun;
+            while (_isDetectingControlelrConnection && run == _detectionRun)
             {
-                if (await _configureControllerWifiService.IsConnected())
+                if (await _configureControllerWifiService.IsConnected() && _isDetectingControlelrConnection && run == _detectionRun)
                 {
                     await Navigation.PushAsync(new ControllerConnectedPage());
                     return;
