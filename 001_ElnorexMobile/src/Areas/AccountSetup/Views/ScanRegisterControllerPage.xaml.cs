@@ -94,6 +94,11 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
+                if (!ZXingScannerView.IsScanning || string.IsNullOrWhiteSpace(result.Text))
+                {
+                    return;
+                }
+                ZXingScannerView.IsScanning = false;
                 await registerController(result.Text, true);
             });
         }
