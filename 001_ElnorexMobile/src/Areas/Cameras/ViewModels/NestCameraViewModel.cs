@@ -29,6 +29,8 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
         private bool _isLoading = true;
 
         private bool _isRunning;
+
+        private volatile int _runGeneration;
         
         private readonly IApplicationService _applicationService;
         private readonly INavigation _navigation;
@@ -178,6 +180,7 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
                 return;
 
             _isRunning = true;
+            _runGeneration++;
 
             Task.Factory.StartNew(runTimer);
         }
@@ -198,9 +201,12 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
                 return null;
             }
             var req = System.Net.WebRequest.Create(new Uri(NestCamera.snapshot_url));
-            var resp = (System.Net.HttpWebResponse)await req.GetResponseAsync();
             var ms = new MemoryStream();
-            await resp.GetResponseStream().CopyToAsync(ms);
+            using (var resp = (System.Net.HttpWebResponse)await req.GetResponseAsync())
+            using (var respStream = resp.GetResponseStream())
+            {
+                await respStream.CopyToAsync(ms);
+            }
             ms.Seek(0, SeekOrigin.Begin);
             
             return ms;
@@ -239,7 +245,8 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
 
         private async Task runTimer()
         {
-            while (_isRunning)
+            var generation = _runGeneration;
+            while (_isRunning && generation == _runGeneration)
             {
                 try
                 {
@@ -248,6 +255,7 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
                 }
                 catch (InvalidOperationException)
                 {
+                    await Task.Delay(_imageStreamExceptionDelay);
                 }
                 catch (Exception e)
                 {
