@@ -211,6 +211,7 @@ namespace Elnorex.Mobile.Areas.Cameras.ViewModels
                 return;
             
             await _navigation.PushAsync(new NestCameraPage(_selectedNestCamera));
+            SelectedNestCamera = null;
         }
 
         private async Task removeNestAccess()
