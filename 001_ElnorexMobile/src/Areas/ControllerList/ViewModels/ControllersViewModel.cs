@@ -99,10 +99,16 @@ namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
                 _applicationService.SendMessage(this, MessageKeys.CurrentContainerChanged);
                 await promptForRequiredFirmwareUpdate();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var wasLoading = _applicationService.TempLoadingControllerId != null;
                 _applicationService.IsSelectedControllerChanging = false;
                 _applicationService.TempLoadingControllerId = null;
+                if (!wasLoading) return;
+
+                _applicationService.SendMessage(this, MessageKeys.CurrentContainerChanged);
+                var page = Application.Current?.MainPage;
+                if (page != null) await page.DisplayAlert("Error", ex.Message, "OK");
             }
         }
 
