@@ -21,6 +21,7 @@ namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
 		private bool firstTime = true;
 		private string failureMessage;
 		private bool hasAppeared;
+		private int timerGeneration;
 		private IApplicationService applicationService;
 		private ICloudApiClient cloudApiClient;
 
@@ -86,7 +87,8 @@ namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
 
 			Refresh();
 
-			Device.StartTimer(BackgroundRefreshInterval, Tick);
+			var generation = ++timerGeneration;
+			Device.StartTimer(BackgroundRefreshInterval, () => generation == timerGeneration && Tick());
 		}
 
 		public void OnDisappearing()
@@ -244,6 +246,7 @@ namespace Elnorex.Mobile.Areas.ControllerList.ViewModels
 			{
 				applicationService.IsSelectedControllerChanging = false;
 				applicationService.TempLoadingControllerId = null;
+				applicationService.SendMessage(this, "CurrentContainerChanged");
 			}
 		}
 
