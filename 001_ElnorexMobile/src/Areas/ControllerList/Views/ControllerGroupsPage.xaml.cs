@@ -34,7 +34,15 @@ namespace Elnorex.Mobile.Areas.ControllerList.Views
 			InitializeComponent();
 
 			var controllers = App.ApplicationService.Controllers;
-			controllers.CollectionChanged += (sender, args) => ControllerGroupsListView.ItemsSource = getControllerGroupings(controllers);
+			controllers.CollectionChanged += (sender, args) =>
+			{
+				_controllerGroupings.Clear();
+				foreach (var grouping in getControllerGroupings(controllers))
+				{
+					_controllerGroupings.Add(grouping);
+				}
+				refreshSelectedController();
+			};
 
 			var selectedController = getSelectedController(controllers);
 			var selectedGroup = string.IsNullOrEmpty(App.ApplicationService.SelectedControllerGroup)
