@@ -138,7 +138,7 @@ namespace Elnorex.Mobile.Areas.ControllerList.Views
                 (NotifyCollectionChangedEventHandler) ((sender, args) =>
                 {
                     ControllersListView.ItemsSource =
-                        getControllerViews(App.ApplicationService.Controllers);
+                        getControllerViews(App.ApplicationService.Controllers).ToArray();
                 });
         }
 
