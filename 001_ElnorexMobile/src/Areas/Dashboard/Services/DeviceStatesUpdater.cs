@@ -77,14 +77,15 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
 
                 _supportsStreaming = _controllers.All(c => c?.SupportsSignalRStreaming() ?? false);
                 _cancellationTokenSource = new CancellationTokenSource();
+                var token = _cancellationTokenSource.Token;
 
                 if (_useXamarinMainThread)
                 {
-                    Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () => await runTimer(_cancellationTokenSource.Token));
+                    Xamarin.Forms.Device.InvokeOnMainThreadAsync(async () => await runTimer(token));
                 }
                 else
                 {
-                    Task.Factory.StartNew(async () => await runTimer(_cancellationTokenSource.Token), _cancellationTokenSource.Token);
+                    Task.Factory.StartNew(async () => await runTimer(token), token);
                 }
             }
         }
@@ -152,7 +153,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
             {
                 var results = await Task.WhenAll(_controllers.Select(c => _devicesDashboardService.GetDeviceStateViewModels(c, cancellationToken)));
 
-                foreach (var state in results.SelectMany(d => d))
+                foreach (var state in results.Where(d => d != null).SelectMany(d => d))
                 {
                     if (state != null)
                     {
@@ -311,9 +312,13 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
                             }
                         }
                     }
-                    catch(Exception)
+                    catch(Exception ex)
                     {
-
+                        if (!cancellationToken.IsCancellationRequested)
+                        {
+                            System.Diagnostics.Debug.WriteLine(ex);
+                            await Task.Delay(1000);
+                        }
                     }
                 }
             }
