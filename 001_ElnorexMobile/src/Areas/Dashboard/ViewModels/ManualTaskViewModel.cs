@@ -298,6 +298,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
             }
             catch (Exception ex)
             {
+                IsStarting = false;
                 await _alertHandler.DisplayAlert(ex);
             }
 
