@@ -113,6 +113,8 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 
         public void StartMonitoring()
         {
+            _isConnectedWithTcpTimer?.Change(0, 5000);
+
             foreach (var deviceStatesViewModel in DeviceStatesViewModels)
             {
                 deviceStatesViewModel.StartMonitoring();
@@ -121,6 +123,8 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
 
         public void StopMonitoring()
         {
+            _isConnectedWithTcpTimer?.Change(Timeout.Infinite, Timeout.Infinite);
+
             foreach (var deviceStatesViewModel in DeviceStatesViewModels)
             {
                 deviceStatesViewModel.StopMonitoring();
