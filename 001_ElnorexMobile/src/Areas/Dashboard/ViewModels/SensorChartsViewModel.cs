@@ -120,6 +120,9 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
       }
       catch (Exception exc)
       {
+        _sensorReadingChartViewModel2.IsRefreshing = false;
+        _sensorReadingChartViewModel3.IsRefreshing = false;
+        _sensorReadingChartViewModel4.IsRefreshing = false;
       }
     }
 
