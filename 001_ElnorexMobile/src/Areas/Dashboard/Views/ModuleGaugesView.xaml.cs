@@ -62,7 +62,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views {
 				                              .Where(m => m.Guid == _viewModel.ModuleId)
 				                              .ToArray();
 
-				if (modules.Length == 1) {
+				if (modules?.Length == 1) {
 					Module? module = modules[0];
 
 					if (module?.Sensors is not null) {
@@ -116,7 +116,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views {
 
 		private static Sensor? getSensor(Elnorex.Mobile.Areas.Dashboard.Models.SensorReading sensorReading) {
 			return App.ApplicationService.SelectedController.Modules?
-			          .SelectMany(m => m.Sensors)?
+			          .SelectMany(m => m.Sensors ?? Enumerable.Empty<Sensor>())?
 			          .FirstOrDefault(s => s.Guid == sensorReading.SensorId);
 		}
 
@@ -155,10 +155,10 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views {
 				IsDisabled = sensorReading?.IsStale ?? true,
 				ModuleSerialNumber = sensorReading?.ModuleSerialNumber,
 				SensorSerialNumber = sensorReading?.SensorSerialNumber,
-				GaugeMinimum = sensor.MinRange < formattedLowReadingKey ? sensor.MinRange : Math.Floor(formattedLowReadingKey * Convert.ToDecimal(0.9)),
-				GaugeMaximum = sensor.MaxRange > formattedHighReadingKey ? sensor.MaxRange : Math.Ceiling(formattedHighReadingKey * Convert.ToDecimal(1.1)),
-				IsVisible = sensor.UniversalInputType != UniversalInputType.DoorSwitch,
-				SortId = sensor.SortId
+				GaugeMinimum = sensor != null && sensor.MinRange < formattedLowReadingKey ? sensor.MinRange : Math.Floor(formattedLowReadingKey * Convert.ToDecimal(0.9)),
+				GaugeMaximum = sensor != null && sensor.MaxRange > formattedHighReadingKey ? sensor.MaxRange : Math.Ceiling(formattedHighReadingKey * Convert.ToDecimal(1.1)),
+				IsVisible = sensor?.UniversalInputType != UniversalInputType.DoorSwitch,
+				SortId = sensor != null ? sensor.SortId : default
 			};
 		}
 
@@ -196,7 +196,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views {
 			var flowListViewHeight = (moduleSensorReadingsCount / flowListViewItemsPerRow) * rowHeight;
 			flowListViewHeight += moduleSensorReadingsCount % flowListViewItemsPerRow > 0 ? rowHeight : 0;
 
-			FlowListView.ItemsLayout = new GridItemsLayout(2, ItemsLayoutOrientation.Vertical);
+			FlowListView.ItemsLayout = new GridItemsLayout(flowListViewItemsPerRow, ItemsLayoutOrientation.Vertical);
 			Resources["GaugeRowHeight"] = (int)rowHeight;
 			FlowListView.HeightRequest = flowListViewHeight;
 		}
