@@ -109,7 +109,8 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views
 		private static SensorResponse getSensor(SensorReading sensorReading)
 		{
 			var sensors = App.ApplicationService.SelectedController.Modules
-				?.SelectMany(m => m.Sensors);
+				?.Where(m => m.Sensors != null)
+				.SelectMany(m => m.Sensors);
 
 			if (sensors == null)
 			{
