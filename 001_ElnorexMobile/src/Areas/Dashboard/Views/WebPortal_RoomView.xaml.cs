@@ -267,6 +267,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Views
             MessagingCenter.Unsubscribe<ModuleViewModel>(portalView, "CurrentControllerUpdated");
             MessagingCenter.Unsubscribe<ModuleDetailsViewModel>(portalView, "CurrentControllerUpdated");
             MessagingCenter.Unsubscribe<MotorControlDetailsViewModel>(portalView, "MotorControlsUpdated");
+            MessagingCenter.Unsubscribe<SensorDetailsViewModel>(portalView, "CurrentControllerUpdated");
             MessagingCenter.Unsubscribe<DeviceDetailsViewModel>(portalView, "CurrentControllerUpdated");
             MessagingCenter.Unsubscribe<ManualTaskDetailsViewModel>(portalView, "CurrentControllerUpdated");
             MessagingCenter.Unsubscribe<RegisterControllerViewModel>(portalView, "DeviceRegistrationSucceeded");
