@@ -516,7 +516,7 @@ namespace Elnorex.Mobile.Areas.Journal.ViewModels
                 byte[] mediaFileBytes = null;
                 var newFile = Path.Combine(FileSystem.CacheDirectory, file.FileName);
                 using (var stream = await file.OpenReadAsync())
-                using (File.OpenWrite(newFile))
+                using (new FileStream(newFile, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.DeleteOnClose))
                 using (var memStream = new MemoryStream())
                 {
                     stream.CopyTo(memStream);
@@ -551,7 +551,7 @@ namespace Elnorex.Mobile.Areas.Journal.ViewModels
                 byte[] mediaFileBytes = null;
                 var newFile = Path.Combine(FileSystem.CacheDirectory, file.FileName);
                 using (var stream = await file.OpenReadAsync())
-                using (File.OpenWrite(newFile))
+                using (new FileStream(newFile, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.DeleteOnClose))
                 using (var memStream = new MemoryStream())
                 {
                     stream.CopyTo(memStream);
