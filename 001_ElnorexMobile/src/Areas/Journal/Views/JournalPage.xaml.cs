@@ -90,6 +90,7 @@ namespace Elnorex.Mobile.Areas.Journal.Views
             if (App.ApplicationService.SelectedController == null)
             {
                 JournalStackLayout.IsVisible = false;
+                NoControllersConfiguredStackLayout.IsVisible = false;
                 NoControllerSelectedStackLayout.IsVisible = true;
                 return true;
             }
