@@ -70,6 +70,7 @@ namespace Elnorex.Mobile.Areas.Journal.Views
             _sensorReadingsChart.DateTimeMajorStepUnit = _viewModel.IsDayView ? TimeInterval.Hour : TimeInterval.Day;
             _sensorReadingsChart.DateTimeLabelFormat = _viewModel.IsDayView ? Styles.ShortTimePattern : "MM/dd";
 
+            _sensorReadingsChart.Series.Clear();
             _sensorReadingsChart.Series.Add(getNewAreaSeries("Max", Styles.ChartLightGrayStrokeColor, Styles.ChartRangeFillColor, _viewModel.MaxDataPoints));
             _sensorReadingsChart.Series.Add(getNewAreaSeries("Avg", Styles.ChartBlackStrokeColor, Styles.ChartRangeFillColor, _viewModel.AvgDataPoints));
             _sensorReadingsChart.Series.Add(getNewAreaSeries("Min", Styles.ChartLightGrayStrokeColor, Styles.GrowLinkWhite, _viewModel.MinDataPoints));
@@ -85,6 +86,7 @@ namespace Elnorex.Mobile.Areas.Journal.Views
 
             if (chartDays > 2)
             {
+                _sensorReadingsChart.ChartBehaviors.Clear();
                 _sensorReadingsChart.ChartBehaviors.Add(new ChartPanAndZoomBehavior
                 {
                     HandleDoubleTap = false,
