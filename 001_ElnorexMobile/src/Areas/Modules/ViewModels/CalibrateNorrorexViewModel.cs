@@ -529,13 +529,13 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
                 }
 
                 // Formats the raw reading with the sensor's ParticleSensor, calibration unit and
-                // data-point metric before it is shown.
-                CurrentReading = _sensorReadingFormatter.ConvertAndFormat(
+                // data-point metric before it is shown; without a formatter the raw reading is shown as text.
+                CurrentReading = _sensorReadingFormatter?.ConvertAndFormat(
                         sensorForUpdate.CurrentReading,
                         _sensor.ParticleSensor,
                         _sensor?.CalibrationUnitOfMeasure,
                         _sensor?.CalibrationDataPointMetric)
-                        ;
+                        ?? Convert.ToString(sensorForUpdate.CurrentReading);
             });
         }
     }
