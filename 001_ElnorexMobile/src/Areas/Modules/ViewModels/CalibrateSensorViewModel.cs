@@ -320,12 +320,12 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
             if (IsFirstReading || IsFirstReadingTds)
             {
                 MeasuredAdc1 = sensorReading.CurrentAdc;
-                MeasuredValue1 = (float) sensorReading.CurrentReading / _ppmPerMicroSiemen;
+                MeasuredValue1 = (float) sensorReading.CurrentReading / (_sensor.ParticleSensor == ParticleSensor.TDS ? _ppmPerMicroSiemen : 1f);
             }
             else
             {
                 MeasuredAdc2 = sensorReading.CurrentAdc;
-                MeasuredValue2 = (float) sensorReading.CurrentReading / _ppmPerMicroSiemen;
+                MeasuredValue2 = (float) sensorReading.CurrentReading / (_sensor.ParticleSensor == ParticleSensor.TDS ? _ppmPerMicroSiemen : 1f);
             }
 
             var temperatureReading = getSensorReading(sensorReadingsUpdatedEventArgs.SensorReadings, ParticleSensor.Temperature);
