@@ -181,7 +181,8 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
                 if (sensorReading == null)
                     return;
 
-                CurrentReading = _sensorReadingFormatter.ConvertAndFormat(sensorReading.CurrentReading, _sensor.ParticleSensor);
+                CurrentReading = _sensorReadingFormatter?.ConvertAndFormat(sensorReading.CurrentReading, _sensor.ParticleSensor)
+                    ?? sensorReading.CurrentReading.ToString();
                 _controllerCalibrationTimestamp = sensorReading.CalibrationTimestamp;
             });
         }
