@@ -480,6 +480,11 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
 
 					maxGallonsPerHour = parsedMaxGallonsPerHour;
 				}
+				else if (IsDosingPumpInlineModule && !string.IsNullOrWhiteSpace(_maxGallonsPerHour))
+				{
+					await _alertHandler.DisplayAlert(new FormatException("Max flow must be a number."));
+					return;
+				}
 
 				IsSaving = true;
 
