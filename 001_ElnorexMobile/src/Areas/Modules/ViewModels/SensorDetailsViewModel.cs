@@ -141,6 +141,7 @@ namespace Elnorex.Mobile.Areas.Modules.ViewModels
 
                 _isSaving = value;
                 OnPropertyChanged(nameof(IsSaving));
+                OnPropertyChanged(nameof(SaveToolbarItemText));
             }
         }
 
