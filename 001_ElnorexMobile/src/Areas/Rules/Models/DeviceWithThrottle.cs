@@ -142,6 +142,7 @@ namespace Elnorex.Mobile.Areas.Rules.Models
                 _bacnetValueSuffix = value;
 
                 OnPropertyChanged( nameof( BacnetValueSuffix ) );
+                OnPropertyChanged( nameof( BacnetValueIsVisible ) );
             }
         }
 
