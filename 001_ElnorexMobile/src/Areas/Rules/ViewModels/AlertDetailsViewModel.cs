@@ -61,7 +61,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
         private Guid RuleGroupId => _applicationService.SelectedRuleGroup?.Id ?? Guid.Empty;
 
-        public SensorResponse? SelectedSensor => _selectedSensorIndex == -1 ? null : Sensors[_selectedSensorIndex];
+        public SensorResponse? SelectedSensor => _selectedSensorIndex < 0 || _selectedSensorIndex >= Sensors.Count ? null : Sensors[_selectedSensorIndex];
 
         public ParticleSensor SelectedParticleSensor => SelectedSensor?.ParticleSensor ?? 0;
 
