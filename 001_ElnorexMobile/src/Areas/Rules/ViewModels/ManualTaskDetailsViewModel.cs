@@ -218,10 +218,10 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 				}
 				else
 				{
-					manualTask.AdditionalDeviceIds = manualTask.AdditionalDeviceIds.Union(new[] { selectedDeviceOverride.Device.Guid });
-					manualTask.AdditionalThrottles = manualTask.AdditionalThrottles.Union(new byte?[] { null });
-					manualTask.AdditionalBacnetValues = manualTask.AdditionalBacnetValues.Union(new string[] { null });
-					manualTask.AdditionalIsDeviceOverrides = manualTask.AdditionalIsDeviceOverrides.Union(new[] { true });
+					manualTask.AdditionalDeviceIds = manualTask.AdditionalDeviceIds.Concat(new[] { selectedDeviceOverride.Device.Guid });
+					manualTask.AdditionalThrottles = manualTask.AdditionalThrottles.Concat(new byte?[] { null });
+					manualTask.AdditionalBacnetValues = manualTask.AdditionalBacnetValues.Concat(new string[] { null });
+					manualTask.AdditionalIsDeviceOverrides = manualTask.AdditionalIsDeviceOverrides.Concat(new[] { true });
 				}
 			}
 		}
