@@ -218,7 +218,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             {
                 initializeSelectedDevices(rule);
 
-                SelectedDosingRecipe = DosingRecipes.FirstOrDefault(r => r.DosingRecipe.Id == rule.DosingRecipeId);
+                SelectedDosingRecipe = DosingRecipes.FirstOrDefault(r => r.DosingRecipe.Id == (rule.DosingRecipeId ?? Guid.Empty));
             }
 
             RemoveHiddenDevices(_devices);
@@ -392,7 +392,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
         private byte? getThrottleWithDefault(byte? primaryThrottle, Guid deviceId)
         {
             var dosingDeviceModule =
-                SelectedController.Modules?.FirstOrDefault(m => m.Devices.Any(d => d.Guid == deviceId));
+                SelectedController.Modules?.FirstOrDefault(m => m.Devices?.Any(d => d.Guid == deviceId) == true);
 
             var dosingRatio = dosingDeviceModule?.Devices?.FirstOrDefault()?.DosingRatio;
 
@@ -429,7 +429,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
                 if (deviceWithThrottle != null)
                 {
-                    deviceWithThrottle.Throttle = (short?) getThrottleWithDefault(throttles[i], devices[i]);
+                    deviceWithThrottle.Throttle = (short?) getThrottleWithDefault(i < throttles.Length ? throttles[i] : null, devices[i]);
 
                     if (i < bacnetValues.Length)
                     {
@@ -458,7 +458,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             var motorControls = _applicationService?.SelectedController?.MotorControls;
 
             var sharedDevices = _applicationService?.SelectedController?.SharedModules?
-                .SelectMany(m => m.Devices);
+                .Where(m => m.Devices != null).SelectMany(m => m.Devices);
 
             if (motorControls != null)
             {
