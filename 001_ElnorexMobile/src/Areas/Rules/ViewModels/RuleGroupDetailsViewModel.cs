@@ -220,6 +220,8 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             catch (Exception exception)
             {
                 await _alertHandler.DisplayAlert(exception);
+                IsSaving = false;
+                return;
             }
 
             MessagingCenter.Send(this, "RuleGroupsUpdated");
