@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System;
@@ -99,8 +100,32 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 return;
             }
 
+            var previouslyActive = new List<RuleGroupViewModel>();
+            if (IsActive)
+            {
+                foreach (var ruleGroupViewModel in _ruleGroupsViewModel.RuleGroups)
+                {
+                    if (ruleGroupViewModel.IsActive
+                        && ruleGroupViewModel.RuleGroup.RuleGroupFolderId == RuleGroup.RuleGroupFolderId
+                        && ruleGroupViewModel != this)
+                    {
+                        previouslyActive.Add(ruleGroupViewModel);
+                    }
+                }
+            }
+
             deactivateOtherRuleGroups();
-            await updateRuleGroup();
+            try
+            {
+                await updateRuleGroup();
+            }
+            catch (Exception exception)
+            {
+                foreach (var ruleGroupViewModel in previouslyActive)
+                    ruleGroupViewModel.IsActive = true;
+                IsActive = !IsActive;
+                await _alertHandler.DisplayAlert(exception);
+            }
             setRuleGroupsUpdating(false);
         }
 
@@ -135,7 +160,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 _applicationService.SendMessage(this, "ManualTasksUpdated");
 
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
     }
 }
