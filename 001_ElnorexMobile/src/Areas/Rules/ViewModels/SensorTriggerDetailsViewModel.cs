@@ -607,7 +607,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 DayNightOption = (DayNightOption)_selectedTimeOfDayIndex,
                 StartTime = _startTime,
                 EndTime = _endTime,
-                Sensor = _selectedSensorIndex == -1
+                Sensor = _selectedSensorIndex == -1 || _selectedSensorIndex >= Sensors.Count
                     ? null
                     : Sensors[_selectedSensorIndex],
                 Devices = SelectedDevices
@@ -733,7 +733,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
 
         private async void refreshSensorTriggerOptions()
         {
-            if (SelectedController == null || _cloudApiClient == null)
+            if (SelectedController == null || _cloudApiClient == null || SelectedSensor == null)
                 return;
 
             try
