@@ -33,7 +33,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 
         private readonly ListViewModel<DayOfWeekWrapper> _viewModel;
 
-        private static Label _itemLabel;
+        private readonly Label _itemLabel;
         private bool _removingSelectedDaysOfWeek;
 
         public DaysOfWeekPicker() : base(getStackLayout())
@@ -53,6 +53,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             _viewModel = new ListViewModel<DayOfWeekWrapper> { Items = items };
             _viewModel.SelectedItems.CollectionChanged += selectedItems_CollectionChanged;
 
+            _itemLabel = (Label)((StackLayout)Control).Children[0];
             updateItemLabelText();
             updateSelectedDaysOfWeek();
 
@@ -116,13 +117,13 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 
         private static StackLayout getStackLayout()
         {
-            _itemLabel = new Label { FontSize = Styles.FormItemFontSize, VerticalOptions = Xamarin.Forms.LayoutOptions.Center, HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand };
+            var itemLabel = new Label { FontSize = Styles.FormItemFontSize, VerticalOptions = Xamarin.Forms.LayoutOptions.Center, HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand };
 
             var arrowLabel = new ArrowLabel { HorizontalOptions = Xamarin.Forms.LayoutOptions.End };
             arrowLabel.SetBinding(Xamarin.Forms.VisualElement.IsVisibleProperty, new Xamarin.Forms.Binding { Path = nameof(IsReadOnly), Converter = new BooleanNegationConverter() });
 
             var stackLayout = new StackLayout { Orientation = Xamarin.Forms.StackOrientation.Horizontal, HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand };
-            stackLayout.Children.Add(_itemLabel);
+            stackLayout.Children.Add(itemLabel);
             stackLayout.Children.Add(arrowLabel);
 
             return stackLayout;
@@ -152,6 +153,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
         {
             var selectedDaysOfWeek = SelectedDaysOfWeek;
 
+            _removingSelectedDaysOfWeek = true;
             foreach (var item in _viewModel.Items)
             {
                 var itemDayOfWeek = item.Item.DayOfWeek;
@@ -166,7 +168,12 @@ namespace Elnorex.Mobile.Areas.Rules.Views
                 {
                     _viewModel.SelectedItems.Add(item);
                 }
+                else if (!isSelected && _viewModel.SelectedItems.Contains(item))
+                {
+                    _viewModel.SelectedItems.Remove(item);
+                }
             }
+            _removingSelectedDaysOfWeek = false;
         }
     }
 }
