@@ -220,9 +220,9 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 				return;
 
 			var bacnetValueIsVisible = (bool) newValue;
-			// The entry is shown when this flag or ThrottleIsVisible is set; turning the flag off
-			// leaves the entry's suffix, width and text as they were.
-			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = bacnetValueIsVisible || deviceWithThrottleView.ThrottleIsVisible;
+			// The entry is shown when this flag, ThrottleIsVisible or MillilitersPerGallonIsVisible is set;
+			// turning the flag off leaves the entry's suffix, width and text as they were.
+			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = bacnetValueIsVisible || deviceWithThrottleView.ThrottleIsVisible || deviceWithThrottleView.MillilitersPerGallonIsVisible;
 			if (bacnetValueIsVisible)
 				initBacnetValue(deviceWithThrottleView);
 		}
@@ -253,7 +253,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 			// Example: with the throttle shown as "50%", setting this flag true keeps the entry
 			// visible and initMillilitersPerGallon replaces the suffix with " mL/gal", the width
 			// with 100 and the text with the dose.
-			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = millilitersPerGallonIsVisible || deviceWithThrottleView.ThrottleIsVisible;
+			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = millilitersPerGallonIsVisible || deviceWithThrottleView.ThrottleIsVisible || deviceWithThrottleView.BacnetValueIsVisible;
 			if (millilitersPerGallonIsVisible)
 				initMillilitersPerGallon(deviceWithThrottleView);
 		}
@@ -274,8 +274,8 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 				return;
 
 			var throttleIsVisible = (bool) newValue;
-			// Visibility here combines with MillilitersPerGallonIsVisible only.
-			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = throttleIsVisible || deviceWithThrottleView.MillilitersPerGallonIsVisible;
+			// Visibility here combines with MillilitersPerGallonIsVisible and BacnetValueIsVisible.
+			deviceWithThrottleView.ThrottleEntryView.EntryIsVisible = throttleIsVisible || deviceWithThrottleView.MillilitersPerGallonIsVisible || deviceWithThrottleView.BacnetValueIsVisible;
 			if (throttleIsVisible)
 				initThrottle(deviceWithThrottleView);
 		}
