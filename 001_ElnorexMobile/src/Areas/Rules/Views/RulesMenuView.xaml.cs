@@ -47,7 +47,9 @@ namespace Elnorex.Mobile.Areas.Rules.Views
 
                 if (showBusySpinner)
                 {
+                    refreshView.Refreshing -= RefreshView_Refreshing;
                     refreshView.IsRefreshing = true;
+                    refreshView.Refreshing += RefreshView_Refreshing;
                 }
 
                 if (refreshCropSteering && RuleGroup != null && ViewModel != null)
