@@ -88,9 +88,13 @@ namespace Elnorex.Mobile.Areas.Settings.Services
 
                         if (module.StandaloneContainerGuid != null)
                         {
-                            removeModuleFromRoom(
-                                controller.Modules.FirstOrDefault(m => m.ContainerGuid == module.StandaloneContainerGuid),
-                                controller);
+                            var standaloneModule =
+                                controller.Modules.FirstOrDefault(m => m.ContainerGuid == module.StandaloneContainerGuid);
+
+                            if (standaloneModule != null)
+                            {
+                                removeModuleFromRoom(standaloneModule, controller);
+                            }
                         }
                         
                         _applicationService.SendMessage<IModulesService>(this, "CurrentControllerUpdated");
