@@ -404,7 +404,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             _refreshFirmwareOptionsPeriod = refreshFirmwareOptionsPeriod;
             _isNewRegistration = isNewRegistration;
             if (controller.FirmwareOptions.LatestFirmwareUpdateIsPending.GetValueOrDefault())
-                pollForCompletedFirmwareUpdate();
+                pollForCompletedFirmwareUpdateAndAlert();
             else if (beginFirmwareUpdate)
                 updateFirmware();
             SaveCommand = new AsyncCommand(saveSettings);
@@ -492,6 +492,18 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             while (await refreshFirmwareOptions())
             {
                 await Task.Delay(_refreshFirmwareOptionsPeriod);
+            }
+        }
+
+        private async Task pollForCompletedFirmwareUpdateAndAlert()
+        {
+            try
+            {
+                await pollForCompletedFirmwareUpdate();
+            }
+            catch (Exception ex)
+            {
+                await _alertHandler.DisplayAlert(ex);
             }
         }
 
@@ -672,7 +684,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
                         return;
                 }
 
-                pollForCompletedFirmwareUpdate();
+                await pollForCompletedFirmwareUpdate();
             }
             catch (Exception ex)
             {
