@@ -94,6 +94,8 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
             catch (Exception ex)
             {
                 await _alertHandler.DisplayAlert(ex);
+                IsSaving = false;
+                return;
             }
 
             _applicationService.SendMessage(this, "CurrentControllerUpdated");
