@@ -392,7 +392,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
 				if (_module.ProductType.IsSingleDevice())
 				{
 					await updateFirstDevice(deviceId); 
-					if (_module.IsHidden != IsHidden) await updateModule(deviceId, _module.Name, configResult);
+					if (_module.IsHidden != IsHidden || _module.EnableOfflineAlerts != EnableOfflineAlerts) await updateModule(deviceId, _module.Name, configResult);
 				}
 				else
 				{
