@@ -210,8 +210,8 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
         private async Task registerModules()
         {
             var selectedModules = _registerModuleViews
-                .Where(v => v.IsSelected)
-                .ToArray();
+                ?.Where(v => v.IsSelected)
+                .ToArray() ?? Array.Empty<RegisterModuleView>();
 
             if (!selectedModules.Any())
             {
