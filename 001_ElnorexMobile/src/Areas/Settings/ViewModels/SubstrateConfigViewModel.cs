@@ -333,6 +333,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
 				catch (Exception)
 				{
 					await _alertHandler.DisplayAlert(ErrorMessages.FirmwareUpdateFailed);
+					return false;
 				}
 				_applicationService.SelectedController.FirmwareOptions.TdrSubstrateCalibrations = true;
 				_applicationService.SelectedController.FirmwareOptions.PerProbeSubstrateConfig = true;
