@@ -56,6 +56,7 @@ namespace Elnorex.Mobile.Areas.Settings.Views
             }
 
             Navigation.PushAsync(new DosingRecipeDetailsPage((Elnorex.Models.Api.DosingRecipeResponse)e.SelectedItem));
+            this.DosingRecipesListView.SelectedItem = null;
         }
 
         /// <summary>
