@@ -51,10 +51,12 @@ namespace Elnorex.Mobile.Areas.Settings.Views
             if (!App.ApplicationService.Controllers.Any())
             {
                 NoControllersConfiguredStackLayout.IsVisible = true;
+                NoControllerSelectedStackLayout.IsVisible = false;
                 ModulesView.IsVisible = false;
             }
             else if (App.ApplicationService.SelectedController == null)
             {
+                NoControllersConfiguredStackLayout.IsVisible = false;
                 NoControllerSelectedStackLayout.IsVisible = true;
                 ModulesView.IsVisible = false;
             }
