@@ -56,6 +56,7 @@ namespace Elnorex.Mobile.Areas.Settings.Views
             if (e.SelectedItem == null) { return; }
 
             var module = ((MotorControlViewModel)e.SelectedItem).Module;
+            MotorControlsListView.SelectedItem = null;
 
             Navigation.PushAsync(new MotorControlDetailsPage(module));
         }
@@ -78,6 +79,11 @@ namespace Elnorex.Mobile.Areas.Settings.Views
         private void refreshMotorControls()
         {
             var selectedController = App.ApplicationService.SelectedController;
+            if (selectedController == null)
+            {
+                MotorControlsListView.ItemsSource = null;
+                return;
+            }
 
             MotorControlsListView.ItemsSource = selectedController
                 .Modules
