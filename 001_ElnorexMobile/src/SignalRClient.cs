@@ -25,8 +25,8 @@ namespace Elnorex.Mobile
 	public class SignalRClient : IDisposable
 	{
 		/// <summary>
-		/// Replaced on every Connect and set to null by Disconnect; IsConnected reads its State, so
-		/// it needs Connect to have run.
+		/// Replaced on every Connect and set to null by Disconnect; IsConnected reads its State and
+		/// reports false while it is null.
 		/// </summary>
 		HubConnection connection;
 		IHubProxy readingsHub;
@@ -41,7 +41,8 @@ namespace Elnorex.Mobile
 		{
 			get
 			{
-				return connection.State == ConnectionState.Connected;
+				var current = connection;
+				return current != null && current.State == ConnectionState.Connected;
 			}
 		}
 
