@@ -290,7 +290,8 @@ namespace Elnorex.Mobile.ViewModels
 				if (_applicationService.SelectedControllerId != null
 					&& controllersOrderedList.Any(c => c.Id == _applicationService.SelectedControllerId))
 					selectedControllerId = _applicationService.SelectedControllerId;
-				else if (string.IsNullOrEmpty(controllerGroup) || controllersOrderedList.All(c => c.GroupName == null))
+				else if (string.IsNullOrEmpty(controllerGroup) || controllersOrderedList.All(c => c.GroupName == null)
+					|| controllersOrderedList.All(c => c.GroupName != controllerGroup))
 					selectedControllerId = controllersOrderedList.FirstOrDefault()?.Id;
 
 				if (!string.IsNullOrEmpty(controllerGroup) && controllersOrderedList.All(c => c.GroupName != controllerGroup))
