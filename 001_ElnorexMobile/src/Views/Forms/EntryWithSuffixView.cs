@@ -174,9 +174,10 @@ namespace Elnorex.Mobile.Views.Forms
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
             
-            // Only the Focused event is handled, with IsFocused passed through. The suffix comes
-            // back on Completed.
+            // The Focused and Unfocused events are handled, with IsFocused passed through. The
+            // suffix comes back on Completed or when focus is lost.
             _entry.Focused += (sender, args) => updateEntryFocus(args.IsFocused);
+            _entry.Unfocused += (sender, args) => updateEntryFocus(args.IsFocused);
             _entry.TextChanged += entry_OnTextChanged;
             _entry.Completed += entry_OnCompleted;
             _entry.IsVisible = EntryIsVisible;
