@@ -12,7 +12,7 @@ namespace Elnorex.Mobile.Views.Forms
 	class LabeledEditor : LabeledControl
 	{
         public static BindableProperty TextProperty =
-            BindableProperty.Create("Text", typeof(string), typeof(LabeledEditor), default(string), BindingMode.OneWayToSource, null, onTextChanged);
+            BindableProperty.Create("Text", typeof(string), typeof(LabeledEditor), default(string), BindingMode.TwoWay, null, onTextChanged);
 
         public static BindableProperty CompletedCommandProperty =
             BindableProperty.Create("CompletedCommand", typeof(ICommand), typeof(LabeledEditor), null, BindingMode.TwoWay);
