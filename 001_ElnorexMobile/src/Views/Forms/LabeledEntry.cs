@@ -22,7 +22,7 @@ namespace Elnorex.Mobile.Views.Forms
             BindableProperty.Create("Text", typeof(string), typeof(LabeledEntry), default(string), BindingMode.OneWayToSource, null, onTextChanged);
 
         public static BindableProperty SuffixProperty =
-            BindableProperty.Create("Suffix", typeof(string), typeof(LabeledEntry), default(string), BindingMode.OneWayToSource, null, onSuffixChanged);
+            BindableProperty.Create("Suffix", typeof(string), typeof(LabeledEntry), default(string), BindingMode.TwoWay, null, onSuffixChanged);
 
         public static BindableProperty KeyboardProperty =
             BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(LabeledEntry), default(Keyboard), BindingMode.TwoWay, null, onKeyboardChanged);
@@ -144,13 +144,14 @@ namespace Elnorex.Mobile.Views.Forms
             }
 
             // Read-only clears the command so taps do nothing; becoming editable installs a
-            // command that calls only Focus on the wrapper, without FocusInternalEntry.
+            // command that focuses both the wrapper and its inner entry.
             TapGestureRecognizer.Command = IsReadOnly
                 ? null
                 : new Command(
                     c =>
                     {
                         _entryWithSuffixView.Focus();
+                        _entryWithSuffixView.FocusInternalEntry();
                     });
 
             // This handler is the only path from the base IsReadOnly property to the inner view.
