@@ -126,8 +126,8 @@ namespace Elnorex.Mobile.Views.Forms
                 return;
 
             // Indicate that Items is selected, so it checked
-            foreach (var itemView in viewModelSelectedItems)
-                itemView.IsSelected = true;
+            foreach (var itemView in listPicker._viewModel.Items)
+                itemView.IsSelected = newValue.Contains(itemView.Item);
 
             var viewModelSelectedItemsCollection = listPicker._viewModel.SelectedItems;
             if (viewModelSelectedItemsCollection != null)
@@ -144,13 +144,13 @@ namespace Elnorex.Mobile.Views.Forms
             {
                 foreach (var addedItem in e.NewItems)
                     if (addedItem is ListViewModel<T>.View<T> view)
-                        SelectedItems.Add(view.Item);
+                        SelectedItems?.Add(view.Item);
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 foreach (var removedItem in e.OldItems)
                     if (removedItem is ListViewModel<T>.View<T> view)
-                        SelectedItems.Remove(view.Item);
+                        SelectedItems?.Remove(view.Item);
             }
 
             _itemLabel.Text = SelectedItems?.Any() == true
