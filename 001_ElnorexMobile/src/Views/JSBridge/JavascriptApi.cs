@@ -406,7 +406,7 @@ namespace Elnorex.Mobile.Views.JSBridge
                 {
                     if (refreshControllerIfAlreadySelected)
                     {
-                        applicationService.RefreshController();
+                        await applicationService.RefreshController();
                         applicationService.SendMessage(this, "CurrentContainerChanged");
                     }
                     return true;
@@ -415,7 +415,7 @@ namespace Elnorex.Mobile.Views.JSBridge
                 {
                     if (refreshControllerIfAlreadySelected)
                     {
-                        applicationService.RefreshController();
+                        await applicationService.RefreshController();
                         applicationService.SendMessage(this, "CurrentContainerChanged");
                     }
 
@@ -457,8 +457,13 @@ namespace Elnorex.Mobile.Views.JSBridge
             }
             catch (Exception ex)
             {
+                var changingSent = applicationService.IsSelectedControllerChanging;
                 applicationService.IsSelectedControllerChanging = false;
                 applicationService.TempLoadingControllerId = null;
+                if (changingSent)
+                {
+                    applicationService.SendMessage(this, "CurrentContainerChanged");
+                }
             }
 
             return false;
