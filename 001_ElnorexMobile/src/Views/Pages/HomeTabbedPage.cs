@@ -511,6 +511,7 @@ namespace Elnorex.Mobile.Views.Pages
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     page.UpdateTabsToWebOrLegacy();
+                    page.UpdateSelectedItem();
 
                 });
 
