@@ -95,6 +95,7 @@ namespace Elnorex.Mobile.Droid
 
         protected override void OnDestroy()
         {
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
             base.OnDestroy();
         }
 
