@@ -110,7 +110,7 @@ namespace Elnorex.Mobile.Droid.Services
             {
                 var permission1 = await PermissionsManager.CheckAndRequestPermission<Xamarin.Essentials.Permissions.LocationWhenInUse>();
                 var permission2 = await PermissionsManager.CheckAndRequestPermission<Xamarin.Essentials.Permissions.LocationAlways>();
-                hasPermission = permission1 && permission2;
+                hasPermission = permission1;
                 if (hasPermission && (int)Android.OS.Build.VERSION.SdkInt >= 31)
                 {
                     hasPermission = await PermissionsManager.CheckAndRequestPermission<Elnorex.Mobile.Droid.Blufi.BluetoothSPermission>();
