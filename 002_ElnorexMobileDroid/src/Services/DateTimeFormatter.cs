@@ -33,7 +33,7 @@ namespace Elnorex.Mobile.Droid.Services
         {
             var now = DateTime.Today;
             var calendar = Calendar.Instance;
-            calendar.Set(now.Year, now.Month, now.Day, date.Hours, date.Minutes, date.Seconds);
+            calendar.Set(now.Year, now.Month - 1, now.Day, date.Hours, date.Minutes, date.Seconds);
             return calendar;
         }
 
