@@ -49,7 +49,8 @@ namespace Elnorex.Mobile.Droid.Services
                 newWidth = System.Math.Floor(newWidth);
                 newHeight = System.Math.Floor(newHeight);
 
-                var scaled = Bitmap.CreateScaledBitmap(bitmap, (int)newWidth, (int)newHeight, false);
+                using (bitmap)
+                using (var scaled = Bitmap.CreateScaledBitmap(bitmap, (int)newWidth, (int)newHeight, false))
                 using (var resizedImage = new MemoryStream())
                 {
                     scaled.Compress(Bitmap.CompressFormat.Jpeg, 95, resizedImage);
