@@ -9,6 +9,7 @@ namespace Elnorex.Mobile.Droid.Services
     public class StatusBarService : IStatusBarService
     {
         private WindowManagerFlags _originalFlags;
+        private bool _isHidden;
 
         public StatusBarService()
         {
@@ -19,7 +20,11 @@ namespace Elnorex.Mobile.Droid.Services
             if (Forms.Context is Activity activity)
             {
                 var attributes = activity.Window.Attributes;
-                _originalFlags = attributes.Flags;
+                if (!_isHidden)
+                {
+                    _originalFlags = attributes.Flags;
+                    _isHidden = true;
+                }
 
                 attributes.Flags |= WindowManagerFlags.Fullscreen;
                 activity.Window.Attributes = attributes;
@@ -31,7 +36,10 @@ namespace Elnorex.Mobile.Droid.Services
             if (Forms.Context is Activity activity)
             {
                 var attrib = activity.Window.Attributes;
+                if (!_isHidden)
+                    return;
                 attrib.Flags = _originalFlags;
+                _isHidden = false;
                 activity.Window.Attributes = attrib;
             }
         }
