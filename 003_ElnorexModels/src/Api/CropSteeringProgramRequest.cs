@@ -152,27 +152,27 @@ namespace Elnorex.Models.Api
 
             if (cropSteeringProgram.CropSteeringType == CropSteeringType.TimerBased)
             {
-                var rampUpTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.RampUpSuffix)).SingleOrDefault();
+                var rampUpTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.RampUpSuffix)).SingleOrDefault();
                 if (rampUpTimer != null)
                 {
                     cropSteeringProgramRequest.RampUpTimer = CropSteeringTimer.FromDeviceTimer(rampUpTimer);
                 }
-                var flushTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.FlushSuffix)).SingleOrDefault();
+                var flushTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.FlushSuffix)).SingleOrDefault();
                 if (flushTimer != null)
                 {
                     cropSteeringProgramRequest.FlushTimer = CropSteeringTimer.FromDeviceTimer(flushTimer);
                 }
-                var maintenanceTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.MaintenanceSuffix)).SingleOrDefault();
+                var maintenanceTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.MaintenanceSuffix)).SingleOrDefault();
                 if (maintenanceTimer != null)
                 {
                     cropSteeringProgramRequest.MaintenanceTimer = CropSteeringTimer.FromDeviceTimer(maintenanceTimer);
                 }
-                var overnightFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DisplayName.Contains(CropSteeringProgram.OvernightFailSafeSuffix)).SingleOrDefault();
+                var overnightFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.OvernightFailSafeSuffix)).SingleOrDefault();
                 if (overnightFailSafeTrigger != null)
                 {
                     cropSteeringProgramRequest.OvernightFailSafeTrigger = CropSteeringSensorTrigger.FromDeviceSensorTrigger(overnightFailSafeTrigger);
                 }
-                var fieldCapacityLockFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DisplayName.Contains(CropSteeringProgram.FieldCapacityLockFailSafeSuffix)).SingleOrDefault();
+                var fieldCapacityLockFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.FieldCapacityLockFailSafeSuffix)).SingleOrDefault();
                 if (fieldCapacityLockFailSafeTrigger != null)
                 {
                     cropSteeringProgramRequest.FieldCapacityLockFailSafe = CropSteeringSensorTrigger.FromDeviceSensorTrigger(fieldCapacityLockFailSafeTrigger);
