@@ -46,7 +46,7 @@ namespace Elnorex.Models.Api
                 _userPreferences.Add(keyToUse, value);
             else
                 _userPreferences[keyToUse] = value;
-            _userPreferences[DateTimeKey] = DateTime.Now.ToString();
+            _userPreferences[DateTimeKey] = DateTime.UtcNow.ToString();
         }
         /// <summary>
         /// These are the source of the keys that are checked for
