@@ -152,7 +152,7 @@ namespace Elnorex.Models.Api.v2
             {
                 //Lets take the standard stub blueprint and throw it in
 
-                var dayOne = DateTime.Now;
+                var dayOne = DateTime.UtcNow;
 
                 //Veg:
                 var vegetativeStage = new BlueprintStagesResponse
