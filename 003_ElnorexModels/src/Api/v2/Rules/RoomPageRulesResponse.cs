@@ -92,7 +92,7 @@ namespace Elnorex.Models.Api.v2.Rules
             }
             else
             {
-                response.UIFeatures = UIFeature.CreateFromControllerProductType(controller.Product.ProductType, controller.EnableInlineDosing);
+                response.UIFeatures = UIFeature.CreateFromControllerProductType(controller.Product?.ProductType, controller.EnableInlineDosing);
                 response.UIFeatures.ShowDosingRecipes = controller.EnableInlineDosing;
             }
             return response;
