@@ -102,7 +102,7 @@ namespace Elnorex.Models.Operational
                 return true;
             }
 
-            return bacnetObjectType.ToString().Contains("Input");
+            return bacnetObjectType.ToString().Contains("INPUT");
         }
     }
 }
