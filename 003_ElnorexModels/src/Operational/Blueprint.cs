@@ -41,7 +41,7 @@ namespace Elnorex.Models.Operational
 
                 var max = -1;
 
-                if (SetPoints != null)
+                if (SetPoints != null && SetPoints.Any())
                 {
                     max = SetPoints.Max(x => x.RelativeEndMinute);
                 }
