@@ -305,8 +305,8 @@ namespace Elnorex.Models.Operational
 
     private static bool isEuropeanDaylightSavingTime(DateTime dateTimeUtc, decimal timeZoneOffset)
     {
-      var dstStart = getLastSundayOfMonth(3, dateTimeUtc.Year) - TimeSpan.FromHours((double)timeZoneOffset - 2);
-      var dstEnd = getLastSundayOfMonth(10, dateTimeUtc.Year) - TimeSpan.FromHours((double)timeZoneOffset - 1);
+      var dstStart = getLastSundayOfMonth(3, dateTimeUtc.Year) + TimeSpan.FromHours(1);
+      var dstEnd = getLastSundayOfMonth(10, dateTimeUtc.Year) + TimeSpan.FromHours(1);
       return dateTimeUtc >= dstStart && dateTimeUtc < dstEnd;
     }
   }
