@@ -226,7 +226,10 @@ namespace Elnorex.Models.Operational
 
         public IEnumerable<RuleDevice> GetRuleDevices()
         {
-            yield return GetEmbeddedRuleDevice();
+            if (this.DeviceId.HasValue)
+            {
+                yield return GetEmbeddedRuleDevice();
+            }
 
             if (RuleDevices != null && RuleDevices.Any())
             {
