@@ -106,7 +106,10 @@ namespace Elnorex.Models.Operational
 
         public IEnumerable<RuleDevice> GetRuleDevices()
         {
-            yield return GetEmbeddedRuleDevice();
+            if (DeviceId.HasValue)
+            {
+                yield return GetEmbeddedRuleDevice();
+            }
 
             if (RuleDevices != null && RuleDevices.Any())
             {
