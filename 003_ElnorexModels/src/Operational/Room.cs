@@ -346,7 +346,7 @@ namespace Elnorex.Models.Operational
                 }
                 else
                 {
-                    ret = false;
+                    return false;
                 }
             }
 
