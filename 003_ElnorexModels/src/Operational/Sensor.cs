@@ -294,7 +294,7 @@ namespace Elnorex.Models.Operational
             if (this.CalibrationIntercept != null) return true;
             if (this.CalibrationTemperature != null) return true;
             if (this.CalibrationUnitOfMeasure != null) return true;
-            if (this.CalibrationDataPointMetric != null) return true;
+            if (this.CalibrationDataPointMetric != null && this.CalibrationDataPointMetric != DataPointMetric.DailyLightIntegral) return true;
 
             return false;
         }
