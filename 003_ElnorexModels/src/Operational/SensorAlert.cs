@@ -77,7 +77,7 @@ namespace Elnorex.Models.Operational
                 case ComparisonType.IsGreaterThanOrEqualTo:
                     return liveValue >= this.Threshold;
                 case ComparisonType.IsLessThan:
-                    return liveValue <= this.Threshold;
+                    return liveValue < this.Threshold;
             }
             return false;
 
@@ -87,7 +87,9 @@ namespace Elnorex.Models.Operational
         {
             if (start != null && end != null)
             {
-                return dateTime.TimeOfDay >= start && dateTime.TimeOfDay <= end;
+                return start <= end
+                    ? (dateTime.TimeOfDay >= start && dateTime.TimeOfDay <= end)
+                    : (dateTime.TimeOfDay >= start || dateTime.TimeOfDay <= end);
             } else if (start != null && end == null)
             {
                 return dateTime.TimeOfDay >= start;
