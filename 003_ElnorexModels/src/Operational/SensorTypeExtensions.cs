@@ -95,6 +95,8 @@ namespace Elnorex.Models.Operational
                     return "Tank Level";
                 case SensorType.TankVolume:
                     return "Tank Volume";
+                case SensorType.AirVelocity:
+                    return "Air Velocity";
                 case SensorType.None:
                 default:
                     return "None";
