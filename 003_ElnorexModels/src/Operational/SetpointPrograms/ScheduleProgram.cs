@@ -59,7 +59,11 @@ namespace Elnorex.Models.Operational.SetpointPrograms
       var dailyCount = 0;
       var ruleCount = Rules.Count;
 
-      foreach (var settings in IterateHourly(SetpointScheduleDaily))
+      var segments = SetpointScheduleDaily == null
+        ? Enumerable.Empty<HourlyValues>()
+        : IterateHourly(SetpointScheduleDaily);
+
+      foreach (var settings in segments)
       {
         if (ruleCount > dailyCount)
         {
