@@ -63,11 +63,14 @@ namespace Elnorex.Models.Operational
 
         private Dictionary<string, string> _data;
 
+        private string _dataSource;
+
         public string GetValue(string key)
         {
-            if (_data == null)
+            if (_data == null || !ReferenceEquals(_dataSource, this.Data))
             {
                 _data = GetData();
+                _dataSource = this.Data;
             }
 
             if (_data.ContainsKey(key))
