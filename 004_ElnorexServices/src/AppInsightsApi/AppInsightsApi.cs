@@ -80,7 +80,7 @@ namespace Elnorex.Services.AppInsightsApi
         }
         private string assemblyQueryPath(string query)
         {
-            return $"apps/{_appId}/query?query={query}";
+            return $"apps/{_appId}/query?query={Uri.EscapeDataString(query)}";
         }
         #endregion
     }
