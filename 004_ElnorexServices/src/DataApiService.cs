@@ -41,10 +41,11 @@ namespace Elnorex.Services
 
         public static string SensorSummaryUrl(string baseUrl, SensorType sensorType, DateTime startTimestamp, DateTime endTimestamp)
         {
-            return string.Format("{0}/api/RoomDashboardData/sensor/{1}/summary?startTimestamp={2:yyyy-MM-dd HH:mm:ss}",
+            return string.Format("{0}/api/RoomDashboardData/sensor/{1}/summary?startTimestamp={2:yyyy-MM-dd HH:mm:ss}&endTimestamp={3:yyyy-MM-dd HH:mm:ss}",
                  baseUrl,
                  sensorType,
-                 startTimestamp
+                 startTimestamp,
+                 endTimestamp
                  );
         }
 
