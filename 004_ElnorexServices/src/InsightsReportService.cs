@@ -4,7 +4,7 @@
  * counts per device, image version and metric. The second gives exception counts per message,
  * device, image version and method. Rows are read by column position, so each mapping depends on
  * the column order set by its query's summarize clause. Both methods return an empty list when the
- * query result is null, but only the exception summary also swallows errors.
+ * query result is null, and both let query or mapping errors reach the caller.
  */
 using System;
 using System.Collections.Generic;
@@ -85,9 +85,8 @@ namespace Elnorex.Services
             }
             catch
             {
-
+                throw;
             }
-            // If a failure occurs, this returns the rows mapped before it, which may be none.
             return summary;
         }
     }
