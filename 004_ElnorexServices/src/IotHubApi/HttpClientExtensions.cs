@@ -23,6 +23,7 @@ namespace Elnorex.Services.IotHubApi
             }
             catch (TaskCanceledException)
             {
+                throw;
             }
 
             return response;
