@@ -82,7 +82,7 @@ namespace Elnorex.Services.IotHubApi
         public async Task<Tuple<int?, int?>> GetEspFirmwareVersion(string deviceId)
         {
             var (deviceTwin, ring) = await _iotHubApiClient.GetEspDeviceDetails(deviceId, null);
-            var desired = deviceTwin?.properties.desired.firmware.version;
+            var desired = deviceTwin?.properties.desired.firmware?.version;
             var current = deviceTwin?.properties.reported.firmware?.version;
             return new Tuple<int?, int?>(desired, current);
         }
