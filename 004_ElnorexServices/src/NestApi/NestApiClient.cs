@@ -12,6 +12,7 @@ namespace Elnorex.Services.NestApi
         private const string _nestApiUrl = "https://developer-api.nest.com";
         private static NestApiClient _client;
         private static object _lock = new object();
+        private static string _accessToken;
 
         private NestApiClient(string accessToken, int timeout = 10000) : base(new Uri(_nestApiUrl), accessToken, timeout)
         {
@@ -19,18 +20,16 @@ namespace Elnorex.Services.NestApi
 
         public static NestApiClient Instance(string accessToken, int timeout = 10000)
         {
-            if (_client == null)
+            lock (_lock)
             {
-                lock (_lock)
+                if (_client == null || _accessToken != accessToken)
                 {
-                    if (_client == null)
-                    {
-                        _client = new NestApiClient(accessToken, timeout);
-                    }
+                    _client = new NestApiClient(accessToken, timeout);
+                    _accessToken = accessToken;
                 }
-            }
 
-            return _client;
+                return _client;
+            }
         }
 
         public async Task<NestDataModel> GetDataModel()
