@@ -257,7 +257,7 @@ namespace Elnorex.Services.ObjectMapping
 
             if (schedule.DeviceSetpointOption.HasSetpoint())
             {
-                (bacNetValue, adjustedThrottle) = CalculateBacNetAndThrottle(schedule.DeviceSetpointOption, schedule.BacnetValue, schedule.Throttle);
+                (bacNetValue, adjustedThrottle) = CalculateBacNetAndThrottle(schedule.DeviceSetpointOption, bacNetValue, schedule.Throttle);
             }
 
             Operational.RuleDevice[] additionalDevices = schedule.RuleDevices?.Where(d => !d.DeleteTimestamp.HasValue).Select(MergeWithSetpointValues).ToArray();
@@ -320,7 +320,7 @@ namespace Elnorex.Services.ObjectMapping
 
             if (schedule.DeviceSetpointOption.HasSetpoint())
             {
-                (bacNetValue, adjustedThrottle) = CalculateBacNetAndThrottle(schedule.DeviceSetpointOption, schedule.BacnetValue, schedule.Throttle);
+                (bacNetValue, adjustedThrottle) = CalculateBacNetAndThrottle(schedule.DeviceSetpointOption, bacNetValue, schedule.Throttle);
             }
 
             RuleDeviceSql[] additionalDevices = schedule.RuleDevices?.Select(MergeWithSetpointValues).ToArray();
@@ -1558,7 +1558,7 @@ namespace Elnorex.Services.ObjectMapping
 
                 var bacnetValueFull = getConvertedBacnetValue(ruleDevice.BacnetValue, ruleDevice.UnitOfMeasure, ruleDevice.DataPointMetric);
                 var offsetFull = getConvertedBacnetValueOffset(ruleDevice.BacnetValue, ruleDevice.UnitOfMeasure, ruleDevice.DataPointMetric, ruleDevice.SetPointOffset);
-                var (newBac, newThrottle) = CalculateBacNetAndThrottle(option, bacnetValueFull, ruleDevice.Throttle);
+                var (newBac, newThrottle) = CalculateBacNetAndThrottle(option, ruleDevice.BacnetValue, ruleDevice.Throttle);
                 ruleDevice.BacnetValue = newBac;
                 ruleDevice.SetSetpointAdjustedThrottle(newThrottle);
                 ruleDevice.SetPointOffset = offsetFull;
