@@ -83,7 +83,7 @@ namespace Elnorex.Services.ObjectMapping
 
                             if (rsGroup.Key == false)
                             {
-                                if (prevAvg != default(decimal) && currAvg != default(decimal))
+                                if (prevAvg != default(decimal) && currAvg != default(decimal) && prevAvg + currAvg != default(decimal))
                                 {
                                     reportDataSeries.PercentageDiff = ((prevAvg - currAvg) / ((prevAvg + currAvg) / percentDecimalPlaces)) * percentMax;
                                 }
@@ -178,7 +178,7 @@ namespace Elnorex.Services.ObjectMapping
                         }
                         catch { }
 
-                        if (prevAvg != default(decimal) && currAvg != default(decimal))
+                        if (prevAvg != default(decimal) && currAvg != default(decimal) && prevAvg + currAvg != default(decimal))
                         {
                             reportDataSeries.PercentageDiff = ((prevAvg - currAvg) / ((prevAvg + currAvg) / percentDecimalPlaces)) * percentMax;
                         }
@@ -268,7 +268,7 @@ namespace Elnorex.Services.ObjectMapping
 
                         if (rsGroup.Key == false)
                         {
-                            if (prevAvg != default(decimal) && currAvg != default(decimal))
+                            if (prevAvg != default(decimal) && currAvg != default(decimal) && prevAvg + currAvg != default(decimal))
                             {
                                 reportDataSeries.PercentageDiff = ((prevAvg - currAvg) / ((prevAvg + currAvg) / percentDecimalPlaces)) * percentMax;
                             }
@@ -322,10 +322,10 @@ namespace Elnorex.Services.ObjectMapping
                     {
                         #region Prev Period Calc
 
-                        var prevSums = reportTotalizationStatisticses.Where(rs => rs.IsPrevPeriod == false && rs.SumValue.HasValue).Select(rs => rs.SumValue);
+                        var prevSums = reportDataStatisticsGroup.Where(rs => rs.IsPrevPeriod == false && rs.SumValue.HasValue).Select(rs => rs.SumValue);
                         var prevSum = prevSums.DefaultIfEmpty(0).Max();
 
-                        var currSums = reportTotalizationStatisticses.Where(rs => rs.IsPrevPeriod == true && rs.SumValue.HasValue).Select(rs => rs.SumValue);
+                        var currSums = reportDataStatisticsGroup.Where(rs => rs.IsPrevPeriod == true && rs.SumValue.HasValue).Select(rs => rs.SumValue);
                         var currSum = currSums.DefaultIfEmpty(0).Max();
 
                         #endregion
@@ -611,7 +611,7 @@ namespace Elnorex.Services.ObjectMapping
             {
                 string dataPoint;
 
-                if (!reportDataStatistic.AvgValue.HasValue && !reportDataStatistic.SumValue.HasValue)
+                if (!reportDataStatistic.AvgValue.HasValue)
                 {
                     dataPoint = ",,,," + reportDataStatistic.IsDaytime.ToString() + "," + reportDataStatistic.Count.ToString();
                 }
@@ -670,7 +670,7 @@ namespace Elnorex.Services.ObjectMapping
 
                 var reportDataStatistic = reportDataStatistics.Where(rs => rs.Timestamp == timestamp).FirstOrDefault();
 
-                if (reportDataStatistic == null)
+                if (reportDataStatistic == null || !reportDataStatistic.AvgValue.HasValue)
                 {
                     dataPoint = ",,,,,";
                 }
