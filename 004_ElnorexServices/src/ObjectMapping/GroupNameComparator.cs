@@ -54,7 +54,18 @@ namespace Elnorex.Services.ObjectMapping
                 case "analog outputs":
                     return 1;
                 default:
-                    return 0;
+                    switch (y.ToLower())
+                    {
+                        case "analog inputs":
+                        case "digital inputs":
+                        case "digital outputs":
+                            return 1;
+                        case "triac outputs":
+                        case "analog outputs":
+                            return -1;
+                        default:
+                            return 0;
+                    }
             }
         }
     }
