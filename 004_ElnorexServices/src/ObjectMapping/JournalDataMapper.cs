@@ -117,7 +117,9 @@ namespace Elnorex.Services.ObjectMapping
             {
                 s.SensorId,
                 s.SensorName,
-                s.ParticleSensor
+                s.ParticleSensor,
+                s.UnitOfMeasure,
+                s.DataPointMetric
             });
 
             foreach (var sensorGroup in sensorGroups)
@@ -126,7 +128,9 @@ namespace Elnorex.Services.ObjectMapping
                 {
                     Id = sensorGroup.Key.SensorId,
                     Name = sensorGroup.Key.SensorName,
-                    Suffix = _sensorReadingConverter.GetSuffix(sensorGroup.Key.ParticleSensor),
+                    Suffix = _sensorReadingConverter.GetSuffix(sensorGroup.Key.ParticleSensor,
+                                                               sensorGroup.Key.UnitOfMeasure,
+                                                               sensorGroup.Key.DataPointMetric),
                     DataPoints = new List<string>()
                 };
 
