@@ -297,8 +297,8 @@ namespace Elnorex.Services.Rules
                    ParticleSensor.Equals(data.ParticleSensor) &&
                    EqualityComparer<SensorResponse>.Default.Equals(Sensor, data.Sensor) &&
                    SensorName == data.SensorName &&
-                   (Devices == null && data.Devices == null || Devices != null && Devices.SequenceEqual(data.Devices)) &&
-                   (DeviceNames == null && data.DeviceNames == null || DeviceNames != null && DeviceNames.SequenceEqual(data.DeviceNames)) &&
+                   (Devices == null && data.Devices == null || Devices != null && data.Devices != null && Devices.SequenceEqual(data.Devices)) &&
+                   (DeviceNames == null && data.DeviceNames == null || DeviceNames != null && data.DeviceNames != null && DeviceNames.SequenceEqual(data.DeviceNames)) &&
                    ComparisonName == data.ComparisonName &&
                    Value == data.Value &&
                    ResetThreshold == data.ResetThreshold &&
@@ -320,8 +320,8 @@ namespace Elnorex.Services.Rules
             hashCode = hashCode * -1521134295 + ParticleSensor.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<SensorResponse>.Default.GetHashCode(Sensor);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(SensorName);
-            hashCode = hashCode * -1521134295 + EqualityComparer<ICollection<DeviceResponse>>.Default.GetHashCode(Devices);
-            hashCode = hashCode * -1521134295 + EqualityComparer<ICollection<string>>.Default.GetHashCode(DeviceNames);
+            hashCode = hashCode * -1521134295 + getSequenceHashCode(Devices);
+            hashCode = hashCode * -1521134295 + getSequenceHashCode(DeviceNames);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(ComparisonName);
             hashCode = hashCode * -1521134295 + Value.GetHashCode();
             hashCode = hashCode * -1521134295 + ResetThreshold.GetHashCode();
@@ -332,6 +332,20 @@ namespace Elnorex.Services.Rules
             hashCode = hashCode * -1521134295 + IsLightLevelTrigger.GetHashCode();
             hashCode = hashCode * -1521134295 + IsOverride.GetHashCode();
             return hashCode;
+        }
+
+        private static int getSequenceHashCode<T>(IEnumerable<T> items)
+        {
+            if (items == null)
+                return 0;
+
+            unchecked
+            {
+                var hash = 17;
+                foreach (var item in items)
+                    hash = hash * 31 + EqualityComparer<T>.Default.GetHashCode(item);
+                return hash;
+            }
         }
     }
 }
