@@ -69,7 +69,7 @@ namespace Elnorex.Services
             }
 
             // Light Level: PPFD = LUX
-            if (dataPointMetric == DataPointMetric.LightLevel)
+            if (dataPointMetric == DataPointMetric.LightLevel && unitOfMeasure == UnitOfMeasure.Lux)
             {
                 return LightLevelUnitOfMeasure;
             }
@@ -214,7 +214,7 @@ namespace Elnorex.Services
             {
                 return getEcFromPpm(value);
             }
-            else if (dataPointMetric == DataPointMetric.LightLevel && LightLevelUnitOfMeasure != UnitOfMeasure.Lux)
+            else if (dataPointMetric == DataPointMetric.LightLevel && (unitOfMeasure == null || unitOfMeasure == UnitOfMeasure.Lux) && LightLevelUnitOfMeasure != UnitOfMeasure.Lux)
             {
                 return getPpfdFromLux(value, LightLevelUnitOfMeasure);
             }
@@ -429,6 +429,16 @@ namespace Elnorex.Services
                 {
                     unitOfMeasure = UnitOfMeasure.ElectricalConductivity;
                     return getEcFromPpm(value);
+                }
+                else if (calibrationUnitOfMeasure == UnitOfMeasure.ParticlesPerMillion && TdsUnitOfMeasure == UnitOfMeasure.MicrosiemensPerCentimeter)
+                {
+                    unitOfMeasure = UnitOfMeasure.ParticlesPerMillion;
+                    return getPpmFromEc(value / 1000);
+                }
+                else if (calibrationUnitOfMeasure == UnitOfMeasure.MicrosiemensPerCentimeter && TdsUnitOfMeasure == UnitOfMeasure.ParticlesPerMillion)
+                {
+                    unitOfMeasure = UnitOfMeasure.MicrosiemensPerCentimeter;
+                    return getEcFromPpm(value) * 1000;
                 }
             }
 
@@ -770,6 +780,7 @@ namespace Elnorex.Services
             {
                 case SetpointVariables.AirTemperature:
                 case SetpointVariables.WaterTemperature:
+                case SetpointVariables.Dewpoint:
                     return TemperatureUnitOfMeasure;
                 case SetpointVariables.Tds:
                     return UnitOfMeasure.ParticlesPerMillion;
@@ -777,7 +788,6 @@ namespace Elnorex.Services
                 case SetpointVariables.AirHumidity:
                     return UnitOfMeasure.Percent;
                 case SetpointVariables.Vpd:
-                case SetpointVariables.Dewpoint:
                     return VpdUnitOfMeasure;
                 case SetpointVariables.LightIntensity:
                     return LightLevelUnitOfMeasure;
@@ -835,15 +845,20 @@ namespace Elnorex.Services
 
         public void SetUnitsFromQuerystring(IDictionary<string, string> querystringValues)
         {
-            Enum.TryParse(querystringValues?["tempUnitOfMeasure"], out UnitOfMeasure tempUnitOfMeasure);
-            Enum.TryParse(querystringValues?["tdsUnitOfMeasure"], out UnitOfMeasure tdsUnitOfMeasure);
-            Enum.TryParse(querystringValues?["vpdUnitOfMeasure"], out UnitOfMeasure vpdUnitOfMeasure);
-            Enum.TryParse(querystringValues?["lightLevelUnitOfMeasure"], out UnitOfMeasure lightLevelUnitOfMeasure);
+            bool hasTemp = Enum.TryParse(getQuerystringValue(querystringValues, "tempUnitOfMeasure"), out UnitOfMeasure tempUnitOfMeasure);
+            bool hasTds = Enum.TryParse(getQuerystringValue(querystringValues, "tdsUnitOfMeasure"), out UnitOfMeasure tdsUnitOfMeasure);
+            bool hasVpd = Enum.TryParse(getQuerystringValue(querystringValues, "vpdUnitOfMeasure"), out UnitOfMeasure vpdUnitOfMeasure);
+            bool hasLightLevel = Enum.TryParse(getQuerystringValue(querystringValues, "lightLevelUnitOfMeasure"), out UnitOfMeasure lightLevelUnitOfMeasure);
 
-            TemperatureUnitOfMeasure = tempUnitOfMeasure;
-            TdsUnitOfMeasure = tdsUnitOfMeasure;
-            VpdUnitOfMeasure = vpdUnitOfMeasure;
-            LightLevelUnitOfMeasure = lightLevelUnitOfMeasure;
+            TemperatureUnitOfMeasure = hasTemp ? tempUnitOfMeasure : TemperatureUnitOfMeasure;
+            TdsUnitOfMeasure = hasTds ? tdsUnitOfMeasure : TdsUnitOfMeasure;
+            VpdUnitOfMeasure = hasVpd ? vpdUnitOfMeasure : VpdUnitOfMeasure;
+            LightLevelUnitOfMeasure = hasLightLevel ? lightLevelUnitOfMeasure : LightLevelUnitOfMeasure;
+        }
+
+        private static string getQuerystringValue(IDictionary<string, string> querystringValues, string key)
+        {
+            return querystringValues != null && querystringValues.TryGetValue(key, out string value) ? value : null;
         }
 
         /// <summary>
