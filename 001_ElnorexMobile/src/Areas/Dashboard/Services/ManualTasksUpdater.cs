@@ -50,7 +50,8 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
 
                 _supportsStreaming = _controllers.All(c => c?.SupportsSignalRStreaming() ?? false);
                 _cancellationTokenSource = new CancellationTokenSource();
-                Device.InvokeOnMainThreadAsync(async () => await runTimer(_cancellationTokenSource.Token));
+                var token = _cancellationTokenSource.Token;
+                Device.InvokeOnMainThreadAsync(async () => await runTimer(token));
             }
         }
 
@@ -134,9 +135,13 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    if (!cancellationToken.IsCancellationRequested)
+                    {
+                        System.Diagnostics.Debug.WriteLine(ex);
+                        await Task.Delay(1000);
+                    }
                 }
             }
         }

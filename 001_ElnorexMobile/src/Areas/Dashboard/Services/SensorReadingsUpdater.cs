@@ -58,11 +58,12 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
                 _supportsStreaming = _controllers.All(c => c?.SupportsSignalRStreaming() ?? false);
 
                 _cancellationTokenSource = new CancellationTokenSource();
+                var token = _cancellationTokenSource.Token;
 
                 if (_useXamarinMainThread)
-                    Device.InvokeOnMainThreadAsync(() => runTimer(_cancellationTokenSource.Token));
+                    Device.InvokeOnMainThreadAsync(() => runTimer(token));
                 else
-                    Task.Factory.StartNew(() => runTimer(_cancellationTokenSource.Token), _cancellationTokenSource.Token);
+                    Task.Factory.StartNew(() => runTimer(token), token);
             }
         }
 
@@ -240,8 +241,13 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
                                     break;
                             }
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            if (!cancellationToken.IsCancellationRequested)
+                            {
+                                System.Diagnostics.Debug.WriteLine(ex);
+                                await Task.Delay(1000);
+                            }
                         }
                     }
                     else
