@@ -43,7 +43,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
             {
                 var module = container.Modules.FirstOrDefault(m => m.SerialNumber == sensorReadings.sn);
 
-                if (module != null)
+                if (module?.Sensors != null)
                     readings.AddRange(module.Sensors.Select(s => GetSensorReading(s, sensorReadings, module.ProductType)).Where(r => r != null));
             }
 

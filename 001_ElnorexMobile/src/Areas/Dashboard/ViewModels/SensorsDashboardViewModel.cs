@@ -246,7 +246,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
                                                            .SelectMany(c => c.Modules)
                                                            .OrderBy(m => m.SortId)
                                                            .ToArray()
-                                                           .Where(m => m.Sensors.Any())
+                                                           .Where(m => m.Sensors != null && m.Sensors.Any())
                                                            .ToArray();
 
 

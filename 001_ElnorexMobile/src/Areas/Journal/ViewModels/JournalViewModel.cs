@@ -415,7 +415,7 @@ namespace Elnorex.Mobile.Areas.Journal.ViewModels
                 return;
             }
             var sensorStatisticViewModels = new List<SensorStatisticViewModel>();
-            var sensors = _applicationService.SelectedController?.Modules?.SelectMany(m => m.Sensors).ToArray();
+            var sensors = _applicationService.SelectedController?.Modules?.Where(m => m.Sensors != null).SelectMany(m => m.Sensors).ToArray();
             foreach (var sensorStatisticsGroup in sensorStatisticses.GroupBy(s => new {s.SensorId, s.SensorName, s.ParticleSensor}))
             {
                 var sensorId = sensorStatisticsGroup.Key.SensorId;
@@ -474,7 +474,7 @@ namespace Elnorex.Mobile.Areas.Journal.ViewModels
         private int getModuleSortIdForSensor(Guid sensorId)
         {
             var module = _applicationService.SelectedController
-                ?.Modules?.FirstOrDefault(m => m.Sensors.Any(s => s.Guid == sensorId));
+                ?.Modules?.FirstOrDefault(m => m.Sensors?.Any(s => s.Guid == sensorId) == true);
             return module?.SortId ?? 0;
         }
         

@@ -316,6 +316,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             RemoveHiddenDevices(Devices);
 
             Sensors = SelectedController.Modules
+                .Where(m => m.Sensors != null)
                 .SelectMany(m => m.Sensors.Where(s => s.IsEligibleForRules))
                 .Where(s => s.ParticleSensor == ParticleSensor.RootZoneTemp1
                             || s.ParticleSensor == ParticleSensor.WaterElectricalConductivity
