@@ -84,6 +84,7 @@ namespace Elnorex.Mobile.Areas.Journal.Views
             {
                 JournalStackLayout.IsVisible = false;
                 NoControllersConfiguredStackLayout.IsVisible = true;
+                NoControllerSelectedStackLayout.IsVisible = false;
                 return true;
             }
 

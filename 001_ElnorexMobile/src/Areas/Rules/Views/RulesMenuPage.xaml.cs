@@ -60,6 +60,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             if (!App.ApplicationService.Controllers.Any())
             {
                 NoControllersConfiguredStackLayout.IsVisible = true;
+                NoControllerSelectedStackLayout.IsVisible = false;
                 RulesMenuView.IsVisible = false;
                 RuleGroupsRefreshView.IsVisible = false;
                 return;
@@ -68,6 +69,7 @@ namespace Elnorex.Mobile.Areas.Rules.Views
             if (App.ApplicationService.SelectedController == null)
             {
                 NoControllerSelectedStackLayout.IsVisible = true;
+                NoControllersConfiguredStackLayout.IsVisible = false;
                 RulesMenuView.IsVisible = false;
                 RuleGroupsRefreshView.IsVisible = false;
                 return;
