@@ -139,7 +139,14 @@ namespace Elnorex.Mobile.Areas.Settings.Views
 
         void zxingScannerView_OnScanResult(ZXing.Result result)
         {
-            Device.BeginInvokeOnMainThread(async () => await registerModule(result.Text, true));
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (!ZXingScannerView.IsAnalyzing)
+                {
+                    return;
+                }
+                await registerModule(result.Text, true);
+            });
         }
     }
 }
