@@ -65,7 +65,7 @@ namespace Elnorex.Mobile.Areas.Settings.Views
         private void refreshDosingRecipes()
         {
             this.DosingRecipesListView.ItemsSource =
-                App.ApplicationService.SelectedController.DosingRecipes
+                App.ApplicationService.SelectedController?.DosingRecipes?
                     .OrderBy(r => r.Name).ToList();
         }
 
