@@ -54,31 +54,31 @@ namespace Elnorex.Models.Api
 
             if (cropSteeringProgram.CropSteeringType == Operational.CropSteeringType.TimerBased)
             {
-                Operational.DeviceTimer rampUpTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.RampUpSuffix)).SingleOrDefault();
+                Operational.DeviceTimer rampUpTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.RampUpSuffix)).SingleOrDefault();
                 if (rampUpTimer != null)
                 {
                     response.RampUpTimer = CropSteeringTimer.FromDeviceTimer(rampUpTimer);
                 }
 
-                Operational.DeviceTimer flushTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.FlushSuffix)).SingleOrDefault();
+                Operational.DeviceTimer flushTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.FlushSuffix)).SingleOrDefault();
                 if (flushTimer != null)
                 {
                     response.FlushTimer = CropSteeringTimer.FromDeviceTimer(flushTimer);
                 }
 
-                Operational.DeviceTimer maintenanceTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.MaintenanceSuffix)).SingleOrDefault();
+                Operational.DeviceTimer maintenanceTimer = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.MaintenanceSuffix)).SingleOrDefault();
                 if (maintenanceTimer != null)
                 {
                     response.MaintenanceTimer = CropSteeringTimer.FromDeviceTimer(maintenanceTimer);
                 }
 
-                Operational.DeviceSensorTrigger FailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DisplayName.Contains(CropSteeringProgram.OvernightFailSafeSuffix)).SingleOrDefault();
+                Operational.DeviceSensorTrigger FailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.OvernightFailSafeSuffix)).SingleOrDefault();
                 if (FailSafeTrigger != null)
                 {
                     response.OvernightFailSafeTrigger = CropSteeringSensorTrigger.FromDeviceSensorTrigger(FailSafeTrigger);
                 }
 
-                Operational.DeviceSensorTrigger FieldCapacityLockFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DisplayName.Contains(CropSteeringProgram.FieldCapacityLockFailSafeSuffix)).SingleOrDefault();
+                Operational.DeviceSensorTrigger FieldCapacityLockFailSafeTrigger = cropSteeringProgram.DeviceSensorTriggers.Where(t => t.DeleteTimestamp == null && t.DisplayName.Contains(CropSteeringProgram.FieldCapacityLockFailSafeSuffix)).SingleOrDefault();
                 if (FieldCapacityLockFailSafeTrigger != null)
                 {
                     response.FieldCapacityLockFailSafe = CropSteeringSensorTrigger.FromDeviceSensorTrigger(FieldCapacityLockFailSafeTrigger);
@@ -89,7 +89,7 @@ namespace Elnorex.Models.Api
             {
                 response.CustomTimers = new List<CropSteeringTimer>();
 
-                var relevantTimers = cropSteeringProgram.DeviceTimers.Where(t => t.DisplayName.Contains(CropSteeringProgram.RecycleTimerSuffix) || t.DisplayName.Contains(CropSteeringProgram.OneOffTimerSuffix));
+                var relevantTimers = cropSteeringProgram.DeviceTimers.Where(t => t.DeleteTimestamp == null && (t.DisplayName.Contains(CropSteeringProgram.RecycleTimerSuffix) || t.DisplayName.Contains(CropSteeringProgram.OneOffTimerSuffix)));
                 foreach (Operational.DeviceTimer timer in relevantTimers)
                 {
                     response.CustomTimers.Add(CropSteeringTimer.FromDeviceTimer(timer));
