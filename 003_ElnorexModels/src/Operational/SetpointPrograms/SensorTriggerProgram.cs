@@ -87,7 +87,7 @@ namespace Elnorex.Models.Operational.SetpointPrograms
 
       // SetpointScheduleDaily must be loaded, since the segments come from its own IterateHourly
       // for this program's variable.
-      foreach (var settings in SetpointScheduleDaily.IterateHourly(SetpointVariable))
+      foreach (var settings in SetpointScheduleDaily?.IterateHourly(SetpointVariable) ?? Enumerable.Empty<HourlyValues>())
       {
         if (triggerCount > dailyCount)
         {

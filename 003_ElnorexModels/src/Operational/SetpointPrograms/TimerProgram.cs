@@ -52,7 +52,7 @@ namespace Elnorex.Models.Operational.SetpointPrograms
       var dailyCount = 0;
       var ruleCount = Rules.Count;
 
-      foreach (var settings in SetpointScheduleDaily.IterateHourly(SetpointVariable))
+      foreach (var settings in SetpointScheduleDaily?.IterateHourly(SetpointVariable) ?? Enumerable.Empty<HourlyValues>())
       {
         if (ruleCount > dailyCount)
         {
