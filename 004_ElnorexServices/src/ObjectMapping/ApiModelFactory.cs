@@ -192,9 +192,9 @@ namespace Elnorex.Services.ObjectMapping
             {
                 Guid = container.Guid,
                 Name = container.Name,
-                ProductType = container.Product.ProductType,
+                ProductType = container.Product?.ProductType,
                 ProductSubtype = container.ProductInventory?.ProductSubtype,
-                IsNorrorex = container.Product.ProductType.IsNorrorexController(),
+                IsNorrorex = container.Product?.ProductType.IsNorrorexController() == true,
                 DeviceId = container.DeviceId
             };
 
