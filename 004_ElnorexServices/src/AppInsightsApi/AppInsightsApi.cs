@@ -34,18 +34,10 @@ namespace Elnorex.Services.AppInsightsApi
         {
             using (var client = getNewClient(_timeout))
             {
-                try
-                {
-                    var uri = $"{_baseUri}{assemblyQueryPath(query)}";
-                    var response = await client.GetStringAsync(uri);
-                    var result = getRowData(response);
-                    return result;
-                }
-                catch (Exception ex)
-                {
-                    var msg = ex.Message;
-                    return null;
-                }
+                var uri = $"{_baseUri}{assemblyQueryPath(query)}";
+                var response = await client.GetStringAsync(uri);
+                var result = getRowData(response);
+                return result;
             }
         }
 
