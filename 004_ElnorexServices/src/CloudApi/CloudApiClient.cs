@@ -566,7 +566,7 @@ namespace Elnorex.Services.CloudApi
 
         public async Task PostNestAuthorizationCode(string authorizationCode)
         {
-            await Post<string>((string)null, $"/api/NestAuthorizationCodes?authorizationCode={authorizationCode}");
+            await Post<string>((string)null, $"/api/NestAuthorizationCodes?authorizationCode={Uri.EscapeDataString(authorizationCode ?? "")}");
         }
 
         public async Task<NestCameraScheduleResponse> PostNestCameraSchedule(NestCameraSchedule nestCameraSchedule)
