@@ -383,6 +383,11 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
 		private async Task saveModule()
 		{
 			if (_isSaving) return;
+			if (IsDosingPumpInlineModule && !string.IsNullOrWhiteSpace(_maxGallonsPerHour) && !decimal.TryParse(_maxGallonsPerHour, out _))
+			{
+				await _alertHandler.DisplayAlert(new FormatException("Max flow must be a number."));
+				return;
+			}
 			IsSaving = true;
 			try
 			{
