@@ -216,8 +216,8 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             }
 
             return module.ProductType == ProductType.RDWC
-                ? module.Devices.Any(d => d.DeviceType.IsAnalogLighting() && SelectedDevices.Select(d1 => d1.Device).Contains(d))
-                : module.Devices.Any(d => SelectedDevices.Select(d1 => d1.Device).Contains(d));
+                ? module.Devices?.Any(d => d.DeviceType.IsAnalogLighting() && SelectedDevices.Select(d1 => d1.Device).Contains(d)) == true
+                : module.Devices?.Any(d => SelectedDevices.Select(d1 => d1.Device).Contains(d)) == true;
         }
 
         private bool anySelectedDeviceIsAnalogExpansionLight(Container controller)
