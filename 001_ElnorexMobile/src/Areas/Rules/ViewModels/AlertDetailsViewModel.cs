@@ -45,7 +45,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
         private bool _sendPushNotifications;
 
         public IList<SensorResponse> Sensors => _applicationService?.SelectedController.Modules
-            .SelectMany(m => m.Sensors.Where(s => s.IsEligibleForRules)).ToArray() ?? Array.Empty<SensorResponse>();
+            .Where(m => m.Sensors != null).SelectMany(m => m.Sensors.Where(s => s.IsEligibleForRules)).ToArray() ?? Array.Empty<SensorResponse>();
 
         public IList<string> TimesOfDay => DayNightOptionExtensions.GetDescriptions(true);
 

@@ -76,6 +76,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                     ? new List<SensorResponse>()
                     : SelectedController.Modules
                         .AsQueryable()
+                        .Where(m => m.Sensors != null)
                         .SelectMany(m => m.Sensors.Where(s => s.IsEligibleForRules))
                         .ToArray();
             }
