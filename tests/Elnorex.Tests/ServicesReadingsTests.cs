@@ -40,5 +40,28 @@ namespace Elnorex.Tests
 
             Assert.Equal(shown, new SensorReadingFormatter(new SensorReadingConverter()).Format((decimal)reading, unit));
         }
+
+        [Theory]
+        [InlineData(UnitOfMeasure.ParticlesPerMillion, UnitOfMeasure.MicrosiemensPerCentimeter, 500)]
+        [InlineData(UnitOfMeasure.MicrosiemensPerCentimeter, UnitOfMeasure.ParticlesPerMillion, 1000)]
+        public void TdsValueEditedInTheUsersUnitIsStoredInTheSensorsUnit(UnitOfMeasure sensorUnit, UnitOfMeasure userUnit, double stored)
+        {
+            var converter = new SensorReadingConverter(tdsUnitOfMeasure: userUnit);
+            var shown = converter.GetConvertedValue((decimal)stored, sensorUnit, DataPointMetric.TotalDissolvedSolids);
+
+            Assert.NotEqual((decimal)stored, shown);
+            Assert.Equal((decimal)stored, converter.GetUnconvertedValue(shown, sensorUnit, DataPointMetric.TotalDissolvedSolids));
+        }
+
+        [Fact]
+        public void LightSensorCalibratedInPpfdShowsItsReadingInPpfd()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            var converter = new SensorReadingConverter();
+
+            Assert.Equal(converter.GetSuffix(UnitOfMeasure.PPFD),
+                converter.GetSuffix(ParticleSensor.None, UnitOfMeasure.PPFD, DataPointMetric.LightLevel));
+            Assert.Equal(500m, converter.GetConvertedValue(500m, UnitOfMeasure.PPFD, DataPointMetric.LightLevel));
+        }
     }
 }
