@@ -262,6 +262,85 @@ namespace Elnorex.Tests
             }
         }
 
+        [Fact]
+        public void AScheduleMovedFromMondayToTuesdayIsSavedForTuesdayOnly()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<ScheduleDetailsPage>(app, OpenRulesTab(app), "Lights on");
+                Set(page.BindingContext, "DaysOfWeek", DayOfWeek.Monday);
+                Set(page.BindingContext, "DaysOfWeek", DayOfWeek.Tuesday);
+                Assert.Contains(AppHost.Views(page).OfType<Label>(), l => l.Text == "Tuesday");
+                Save(app, page);
+                Assert.Equal(DayOfWeek.Tuesday, Refresh(app).Schedules.Single(r => r.Name == "Lights on").DeviceSchedule.DaysOfWeek);
+            }
+        }
+
+        [Fact]
+        public void AManualTaskSavedWithTwoOverriddenDevicesKeepsBothOverrides()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var page = Open<ManualTaskDetailsPage>(app, OpenRulesTab(app), "Add Manual Task");
+                var task = (ManualTaskDetailsViewModel)page.BindingContext;
+                Set(task, "DisplayName", "Air out");
+                Select(task, "Dehumidifier");
+                foreach (var device in new[] { "Exhaust Fan", "Circulation Fan" })
+                    task.SelectedDeviceOverrides.Add(task.OverrideDevices.Single(d => d.Device.Name == device));
+                Set(task, "Duration", TimeSpan.FromMinutes(10));
+                // the controller the page saves into, as the list shows it until the controller's reload
+                var controller = Elnorex.Mobile.App.ApplicationService.SelectedController;
+                Save(app, page);
+
+                var saved = controller.ManualTasks.Single(t => t.DisplayName == "Air out");
+                Assert.Equal(2, saved.AdditionalDeviceIds.Count());
+                Assert.Equal(new[] { true, true }, saved.AdditionalIsDeviceOverrides);
+                Assert.Equal(2, saved.AdditionalThrottles.Count());
+                Assert.Equal(2, saved.AdditionalBacnetValues.Count());
+            }
+        }
+
+        [Fact]
+        public void ARuleGroupTheCloudNoLongerHasStaysInactiveWhenActivatedAndTheUserIsTold()
+        {
+            JsonNode flowerRoom;
+            var gone = new JsonObject { ["Id"] = Guid.NewGuid().ToString(), ["Name"] = "Dry Back", ["IsActive"] = false };
+            lock (cloud.Store.Gate)
+            {
+                (flowerRoom = cloud.Store.Containers.Single(c => (string)c["Name"] == "Flower Room"))["HasPaidSubscription"] = true;
+                flowerRoom["RuleGroups"].AsArray().Add(gone);
+            }
+            try
+            {
+                using (var app = AppHost.LogIn())
+                {
+                    OpenRulesTab(app);
+                    var groups = AppHost.Views(AppHost.Views(Android.Host.AndroidHostRuntime.CurrentPage).OfType<RulesMenuPage>().Single()).OfType<ListView>().Single();
+                    RuleGroupViewModel group(string name) => groups.ItemsSource.OfType<RuleGroupViewModel>().Single(g => g.Name == name);
+                    app.RunUntil(() => groups.ItemsSource?.OfType<RuleGroupViewModel>().Any(g => g.Name == "Dry Back") == true, "the groups list");
+
+                    // removed from the cloud (on another phone) while the list shows it
+                    lock (cloud.Store.Gate)
+                        flowerRoom["RuleGroups"].AsArray().Remove(gone);
+                    app.Answer("Yes");
+                    group("Dry Back").IsActive = true;
+                    app.RunUntil(() => !group("Flower").IsUpdating, "the activation");
+
+                    Assert.False(group("Dry Back").IsActive);
+                    Assert.True(group("Flower").IsActive);
+                    Assert.Single(app.Alerts, a => a.Contains("The record was not found."));
+                }
+            }
+            finally
+            {
+                lock (cloud.Store.Gate)
+                {
+                    flowerRoom["HasPaidSubscription"] = false;
+                    flowerRoom["RuleGroups"].AsArray().Remove(gone);
+                }
+            }
+        }
+
         /// <summary>The user taps the Rules tab and waits for the rules of the selected controller.</summary>
         static RulesMenuViewModel OpenRulesTab(AppHost app)
         {
