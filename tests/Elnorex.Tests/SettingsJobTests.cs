@@ -94,6 +94,24 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void TheOfflineAlertsOfALinkModuleAreSaved()
+        {
+            using (var app = Settings.Open(Settings.VegRoom))
+            {
+                var modules = AppHost.Views(app.Choose<ModulesPage>("Configure Modules")).OfType<ModulesView>().Single().ViewModel;
+                modules.Modules.Single(m => m.Module.Name == "Dehumidifier Link").SelectCommand.Execute(null);
+                var details = (ModuleDetailsViewModel)app.WaitFor<ModuleDetailsPage>().BindingContext;
+                // only the offline alerts switched: on if they were off, off if they were on
+                var wanted = !details.EnableOfflineAlerts;
+                details.EnableOfflineAlerts = wanted;
+                app.TapToolbar("Save");
+                app.WaitFor<ModulesPage>();
+                Assert.Empty(app.Alerts);
+                Assert.Equal(wanted, Settings.Stored(app).Modules.Single(m => m.Name == "Dehumidifier Link").EnableOfflineAlerts);
+            }
+        }
+
+        [Fact]
         public void AnAggregateModuleIsCreated()
         {
             using (var app = Settings.Open(Settings.VegRoom))
