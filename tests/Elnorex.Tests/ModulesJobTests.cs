@@ -150,6 +150,9 @@ namespace Elnorex.Tests
                 app.RunUntil(() => ((VisualElement)label).IsVisible, "the calibrate-to-value choice");
                 ((ICommand)get(label, "TapCommand")).Execute(null);
                 var calibration = app.WaitFor<CalibrateToValuePage>().BindingContext;
+                // the value field shows the value Update Sensor would send (CO2 has no unit to show after it)
+                var field = AppHost.Views(AndroidHostRuntime.CurrentPage).Single(e => e.GetType().Name == "LabeledEntry");
+                Assert.Equal(get(calibration, "CalibrationValue").ToString(), AppHost.Views(field).OfType<Entry>().Single().Text);
                 app.RunUntil(() => !string.IsNullOrEmpty((string)get(calibration, "CurrentReading")), "the current reading");
                 set(calibration, "CalibrationValue", 800);
                 app.Tap("Update Sensor");
@@ -185,6 +188,9 @@ namespace Elnorex.Tests
 
                 // the probe in the first solution (pH 7), then in the second (pH 4)
                 set(calibration, "CalibrationValue", "7");
+                // the field shows the value with the probe's unit
+                var field = AppHost.Views(AndroidHostRuntime.CurrentPage).Single(e => e.GetType().Name == "LabeledEntry");
+                Assert.Equal("7 pH", AppHost.Views(field).OfType<Entry>().Single().Text);
                 app.Tap("Lock Step 1");
                 app.RunUntil(() => get(calibration, "Step").ToString() == "Step2" && (bool)get(calibration, "IsNotBusy"), "the second step");
                 set(calibration, "CalibrationValue", "4");
