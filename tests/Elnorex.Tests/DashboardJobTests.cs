@@ -225,5 +225,36 @@ namespace Elnorex.Tests
                 Assert.Empty(app.Alerts);
             }
         }
+
+        [Fact]
+        public void AManualTaskTheControllerRefusesToStartShowsAnAlertAndTakesANewDuration()
+        {
+            var vegRoom = new Guid("c0000000-0000-4000-8000-000000000002");
+            // the controller no longer knows the task the app shows
+            lock (cloud.Store.Gate)
+                cloud.Store.Container(vegRoom)["ManualTasks"].AsArray().Single(t => (string)t["DisplayName"] == "Chill reservoir")["DatabaseId"] = 99;
+            try
+            {
+                using (var app = Choose(AppHost.LogIn(), "Veg Room"))
+                {
+                    var tasks = JournalJobTests.OpenTab<TasksDashboardPage>(app, "Tasks");
+                    ManualTaskViewModel chill = null;
+                    app.RunUntil(() => (chill = Contexts<ManualTaskViewModel>(tasks).FirstOrDefault(t => t.DisplayName == "Chill reservoir")) != null, "the manual tasks");
+
+                    app.Answer("OK");
+                    chill.StartCommand.Execute();
+                    app.RunUntil(() => app.Alerts.Any(), "an alert");
+                    app.RunUntil(() => !chill.IsStarting, "the task back to idle");
+                    Assert.False(chill.IsStarted);
+                    chill.Duration = TimeSpan.FromMinutes(10);
+                    Assert.Equal(TimeSpan.FromMinutes(10), chill.Duration);
+                }
+            }
+            finally
+            {
+                lock (cloud.Store.Gate)
+                    cloud.Store.Container(vegRoom)["ManualTasks"].AsArray().Single(t => (string)t["DisplayName"] == "Chill reservoir")["DatabaseId"] = 2;
+            }
+        }
     }
 }
