@@ -66,9 +66,18 @@ namespace Elnorex.Tests
                 // a statistic's row: the day's chart, a point an hour of the day (06:00-18:00) that has been by the controller's clock (UTC-7)
                 var rows = AppHost.Views(OpenTab<JournalPage>(app, "Journal")).OfType<ListView>().Single();
                 rows.NotifyRowTapped(0, null);
-                var chart = AppHost.Views(app.WaitFor<SensorStatisticChartPage>()).OfType<StyledDateTimeChart>().Single();
+                var chartPage = app.WaitFor<SensorStatisticChartPage>();
+                var chart = AppHost.Views(chartPage).OfType<StyledDateTimeChart>().Single();
                 app.RunUntil(() => chart.Series.Count == 3, "the chart's series");
                 Assert.Equal(Enumerable.Range(6, 12).Count(h => DateTime.Today.AddHours(h) <= DateTime.UtcNow.AddHours(-7)), chart.Series[1].ItemsSource.Cast<object>().Count());
+
+                // a page over the chart and back: the chart shows its three series, once
+                chartPage.Navigation.PushModalAsync(new ContentPage());
+                app.RunUntil(() => AndroidHostRuntime.CurrentPage != chartPage, "the page over the chart");
+                chartPage.Navigation.PopModalAsync();
+                app.WaitFor<SensorStatisticChartPage>();
+                AndroidHostRuntime.RunUntil(() => false, TimeSpan.FromSeconds(2));
+                Assert.Equal(3, chart.Series.Count);
                 Application.Current.MainPage.SendBackButtonPressed();
 
                 // the calendar (the toolbar's item): the first tap picks a day, the second closes the range
