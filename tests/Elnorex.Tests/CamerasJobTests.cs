@@ -87,6 +87,25 @@ namespace Elnorex.Tests
         }
 
         [Fact]
+        public void TheSameCameraTappedAgainAfterGoingBackOpensAgain()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                var viewModel = openCameras(app, vm => prop<bool>(vm, "SelectCameraVisible"), "the camera list").BindingContext;
+                var camera = prop<System.Collections.IEnumerable>(viewModel, "NestCameras").Cast<dynamic>().First(c => c.name == "Flower Cam");
+                viewModel.GetType().GetProperty("SelectedNestCamera").SetValue(viewModel, camera);
+                var first = app.WaitFor<NestCameraPage>();
+                Application.Current.MainPage.SendBackButtonPressed();
+                app.WaitFor<HomeTabbedPage>();
+
+                viewModel.GetType().GetProperty("SelectedNestCamera").SetValue(viewModel, camera);
+                var again = app.WaitFor<NestCameraPage>();
+                Assert.NotSame(first, again);
+                Assert.Equal("Flower Cam", again.Title);
+            }
+        }
+
+        [Fact]
         public void TheUserWatchesACameraShowsItOnTheDashboardSavesASnapshotAndSchedulesSnapshots()
         {
             using (var app = AppHost.LogIn())
