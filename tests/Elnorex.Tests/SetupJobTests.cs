@@ -229,6 +229,27 @@ namespace Elnorex.Tests
             }
         }
 
+        [Fact]
+        public void AControllersQrCodeHeldBeforeTheCameraOpensOneRegistrationPage()
+        {
+            using (var app = AppHost.LogIn())
+            {
+                StartWizard(app, api => api.launch_ethernet_setup());
+                var camera = AppHost.Views(app.WaitFor<ScanRegisterControllerPage>()).OfType<ZXing.Net.Mobile.Forms.ZXingScannerView>().Single();
+                app.RunUntil(() => camera.IsScanning, "the camera");
+
+                // the label's QR code stays in view for two frames
+                var code = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 300, Height = 300 } }.Write(EthernetSerial);
+                var frame = new ZXing.RGBLuminanceSource(code.Pixels, code.Width, code.Height, ZXing.RGBLuminanceSource.BitmapFormat.BGRA32);
+                camera.CaptureFrame(frame);
+                camera.CaptureFrame(frame);
+
+                var register = app.WaitFor<RegisterControllerPage>();
+                Android.Host.AndroidHostRuntime.RunUntil(() => false, System.TimeSpan.FromSeconds(2));
+                Assert.Single(register.Navigation.NavigationStack.OfType<RegisterControllerPage>());
+            }
+        }
+
         /// <summary>The dashboard's gear, then the item of the settings menu.</summary>
         static void OpenSettings(AppHost app, string item) => AccountSteps.Choose(AccountSteps.OpenSettings(app), item);
 
