@@ -47,7 +47,7 @@ namespace Elnorex.Mobile.Views.Forms
 		private void slider_OnPropertyChanged(object sender, PropertyChangedEventArgs args)
 		{
 			if (args.PropertyName == Slider.ValueProperty.PropertyName)
-				asf(sender, args);
+				updateValueFromSlider(sender, args);
 		}
 	}
 }

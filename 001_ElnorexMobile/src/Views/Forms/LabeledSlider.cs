@@ -147,7 +147,7 @@ namespace Elnorex.Mobile.Views.Forms
 				labeledSlider._label.Text = $"{value}{labeledSlider.Suffix}";
 		}
 
-		private void asf(object sender, PropertyChangedEventArgs args)
+		private void updateValueFromSlider(object sender, PropertyChangedEventArgs args)
 		{
 			Value = _slider.Value * StepValue;
 		}
