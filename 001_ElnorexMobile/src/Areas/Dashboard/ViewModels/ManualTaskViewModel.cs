@@ -106,7 +106,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
                 {
                     // sometimes there is a delay in the ticks from the electron app so drop
                     // any updates that are less than the current time left in case the last update
-                    // arrived late, like #2733
+                    // arrived late
                     return;
                 }
             }
