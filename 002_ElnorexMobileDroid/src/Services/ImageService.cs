@@ -12,7 +12,7 @@ namespace Elnorex.Mobile.Droid.Services
         {
             return await Task.Run(() =>
             {
-                var bitmap = BitmapFactory.DecodeByteArray(imageData, 0, (int)imageData.Length);
+                var bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
                 var width = bitmap.Width;
                 var height = bitmap.Height;
                 var newWidth = (double)width;

@@ -264,7 +264,7 @@ namespace Elnorex.Models.Operational
             var values = Enum.GetValues(typeof(DataPointMetric)).Cast<DataPointMetric>().Distinct();
             var descriptions = new List<string>();
             foreach (var value in values)
-                descriptions.Add(ToDescription((DataPointMetric)value));
+                descriptions.Add(ToDescription(value));
             return descriptions;
         }
 

@@ -52,7 +52,7 @@ namespace Elnorex.Models.Operational
             var values = Enum.GetValues(typeof(DayNightOption)).Cast<DayNightOption>().Distinct();
             var descriptions = new List<string>();
             foreach (var value in values)
-                if (includeCustomTime || (DayNightOption)value != DayNightOption.CustomTime) descriptions.Add(ToDescription((DayNightOption)value));
+                if (includeCustomTime || value != DayNightOption.CustomTime) descriptions.Add(ToDescription(value));
             return descriptions;
         }
 

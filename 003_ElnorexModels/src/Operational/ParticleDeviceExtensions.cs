@@ -162,10 +162,10 @@ namespace Elnorex.Models.Operational
         {
             if (particleDevice >= ParticleDevice.Device1
                 && particleDevice <= ParticleDevice.Device16)
-                return (int)(particleDevice - ParticleDevice.Device1);
+                return particleDevice - ParticleDevice.Device1;
             if (particleDevice >= ParticleDevice.Device17
                 && particleDevice <= ParticleDevice.Device24)
-                return (int)(particleDevice - ParticleDevice.Device17) + 16;
+                return particleDevice - ParticleDevice.Device17 + 16;
             return -1;
         }
 

@@ -164,7 +164,7 @@ namespace Elnorex.Models.Operational
                 case 1:
                 case 2:
                 case 3:
-                    return (ParticleSensor)(ParticleSensor.CurrentLoopInput1 + index);
+                    return ParticleSensor.CurrentLoopInput1 + index;
 
                 case 4: return ParticleSensor.CurrentLoopInput5;
             }
@@ -176,7 +176,7 @@ namespace Elnorex.Models.Operational
         {
             if (index < 8)
             {
-                return (ParticleSensor)(ParticleSensor.ExpansionInput1 + index);
+                return ParticleSensor.ExpansionInput1 + index;
             }
 
             return ParticleSensor.None;

@@ -606,7 +606,7 @@ namespace Elnorex.Services.ObjectMapping
 
             if (dosingRecipe.TargetTds.HasValue)
             {
-                targetTds = _sensorReadingConverter.GetConvertedValue((decimal)dosingRecipe.TargetTds.Value, ParticleSensor.WaterTds);
+                targetTds = _sensorReadingConverter.GetConvertedValue(dosingRecipe.TargetTds.Value, ParticleSensor.WaterTds);
             }
 
             return new DosingRecipeResponse

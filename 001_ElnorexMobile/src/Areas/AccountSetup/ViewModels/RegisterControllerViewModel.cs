@@ -458,7 +458,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
             var mainPage = _applicationService.MainPage;
             if (!(mainPage is FlyoutPage flyoutPage))
             {
-                flyoutPage = _pageFactory.GetRootPage() as FlyoutPage;
+                flyoutPage = _pageFactory.GetRootPage();
                 _applicationService.MainPage = flyoutPage;
             }
             else
