@@ -352,7 +352,7 @@ namespace Elnorex.Services.IotHubApi
         {
             try
             {
-                var maxMaster = (int?)moduleToken["MaxMaster"]?.Value<uint>() ?? 32;
+                var maxMaster = (int?)moduleToken["MaxMaster"]?.Value<uint>() ?? (int)_maxMasterDefault;
                 return (uint) maxMaster;
             }
             catch (Exception)
@@ -406,7 +406,7 @@ namespace Elnorex.Services.IotHubApi
         {
             try
             {
-                var priority = (int?)moduleToken["Priority"]?.Value<uint>() ?? 5;
+                var priority = (int?)moduleToken["Priority"]?.Value<uint>() ?? (int)_writePriorityDefault;
                 return (uint) priority;
             }
             catch (Exception)
@@ -508,7 +508,7 @@ namespace Elnorex.Services.IotHubApi
         {
             try
             {
-                var deviceId = (int?) moduleToken["DeviceId"]?.Value<uint>() ?? 314162;
+                var deviceId = (int?) moduleToken["DeviceId"]?.Value<uint>() ?? (int)_bacnetDeviceIdDefault;
                 return (uint) deviceId;
             }
             catch (Exception e)
