@@ -36,8 +36,7 @@ namespace Elnorex.Services.AppInsightsApi
             {
                 var uri = $"{_baseUri}{assemblyQueryPath(query)}";
                 var response = await client.GetStringAsync(uri);
-                var result = getRowData(response);
-                return result;
+                return getRowData(response);
             }
         }
 

@@ -82,8 +82,7 @@ namespace Elnorex.Services.IotHubApi
             var device = JObject.Parse(json);
 
             // select just the tags part of our device twin
-            var tags = device["tags"]?.ToString();
-            return tags;
+            return device["tags"]?.ToString();
         }
 
         public async Task CopyDeviceTagsJson(string oldEdgeDeviceId, string newEdgeDeviceId)
@@ -228,8 +227,7 @@ namespace Elnorex.Services.IotHubApi
         {
             try
             {
-                var image = moduleToken[moduleName]?["runtimeStatus"].Value<string>();
-                return image;
+                return moduleToken[moduleName]?["runtimeStatus"].Value<string>();
             }
             catch (Exception)
             {
@@ -241,8 +239,7 @@ namespace Elnorex.Services.IotHubApi
         {
             try
             {
-                var image = moduleToken[moduleName]?["settings"]["image"].Value<string>();
-                return image;
+                return moduleToken[moduleName]?["settings"]["image"].Value<string>();
             }
             catch (Exception)
             {
@@ -291,8 +288,7 @@ namespace Elnorex.Services.IotHubApi
                 // parse the device properties into a JSON object
                 var device = JObject.Parse(json);
 
-                var maxMaster = getModuleMaxMaster(device["properties"]["desired"]);
-                return maxMaster;
+                return getModuleMaxMaster(device["properties"]["desired"]);
             }
             catch
             {
@@ -393,8 +389,7 @@ namespace Elnorex.Services.IotHubApi
                 var json = await client.GetStringAsync(uri);
                 var device = JObject.Parse(json);
 
-                var writePriority = getBacnetPrority(device["properties"]["desired"]);
-                return writePriority;
+                return getBacnetPrority(device["properties"]["desired"]);
             }
             catch
             {
@@ -433,8 +428,7 @@ namespace Elnorex.Services.IotHubApi
                 // parse the device properties into a JSON object
                 var device = JObject.Parse(json);
 
-                var deviceIp = getEthernetIpAddress(device["properties"]["reported"]);
-                return deviceIp;
+                return getEthernetIpAddress(device["properties"]["reported"]);
             }
             catch
             {
@@ -470,8 +464,7 @@ namespace Elnorex.Services.IotHubApi
                 var json = await client.GetStringAsync(uri);
                 var device = JObject.Parse(json);
 
-                var deviceId = getBacnetDeviceId(device["properties"]["desired"]);
-                return deviceId;
+                return getBacnetDeviceId(device["properties"]["desired"]);
             }
             catch
             {
@@ -495,8 +488,7 @@ namespace Elnorex.Services.IotHubApi
                 var json = await client.GetStringAsync(uri);
                 var device = JObject.Parse(json);
 
-                var ipAddress = getRevPiPortB(device["properties"]["desired"]);
-                return ipAddress;
+                return getRevPiPortB(device["properties"]["desired"]);
             }
             catch
             {
@@ -683,8 +675,7 @@ namespace Elnorex.Services.IotHubApi
         {
             var client = getNewClient("application/json", azureEdgeDeviceId);
             var content = new StringContent(stringContent, Encoding.UTF8, "application/json");
-            var result = await client.PostAsync(requestUri, content, cancellationToken);
-            return result;
+            return await client.PostAsync(requestUri, content, cancellationToken);
         }
 
         /// <summary>
@@ -800,8 +791,7 @@ namespace Elnorex.Services.IotHubApi
             // call into Azure
             string uri = $"{_baseUri}devices/query?api-version=2020-05-31-preview";
 
-            var result = await PostUnSafe(queryString, uri, "query", CancellationToken.None);
-            return result;
+            return await PostUnSafe(queryString, uri, "query", CancellationToken.None);
         }
 
         public async Task<bool> RestartEdgeModule(string azureEdgeDeviceId, EdgeModuleType moduleType)

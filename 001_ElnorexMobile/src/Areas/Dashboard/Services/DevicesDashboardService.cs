@@ -377,8 +377,7 @@ namespace Elnorex.Mobile.Areas.Dashboard.Services
 
         private ManualTaskViewModel getManualTaskViewModel(ManualTaskResponse manualTask)
         {
-            var manualTaskViewModel = new ManualTaskViewModel(_applicationService, _controllerService, _alertHandler, manualTask);
-            return manualTaskViewModel;
+            return new ManualTaskViewModel(_applicationService, _controllerService, _alertHandler, manualTask);
         }
 
         private static bool getIsAuto(ParticleDevice particleDevice, DeviceStates deviceStates)
