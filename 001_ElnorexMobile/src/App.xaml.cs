@@ -117,7 +117,7 @@ namespace Elnorex.Mobile
         /// </summary>
         public App()
         {
-            FixCrashWhenRunInArabaicOrOtherCalendars();
+            FixCrashWhenRunInArabicOrOtherCalendars();
 
             InitializeComponent();
 
@@ -505,7 +505,7 @@ namespace Elnorex.Mobile
         /// The comparison against the current directory keeps the constructors in the build without
         /// ever running them at runtime.
         /// </summary>
-        public static void FixCrashWhenRunInArabaicOrOtherCalendars()
+        public static void FixCrashWhenRunInArabicOrOtherCalendars()
         {
             // https://stackoverflow.com/questions/31687082/including-arabic-calendar-in-xamarin-mono-packaging/36916693#36916693
             // Force call constructor for specified culture/calendar class to trigger initialization (Mono bug fix)

@@ -22,7 +22,7 @@ namespace Elnorex.Mobile.Services
         FlyoutPage GetRootPage();
         Task PopNavigation();
         Task PushAlertDetailsPage(SensorAlertResponse alert);
-        Task PushAutoConfigureWifiPage(bool updateConntrollerWiFiOnly);
+        Task PushAutoConfigureWifiPage(bool updateControllerWiFiOnly);
         Task AddHardwarePage();
         Task AddIntegrationPage();
         Task FinishHardwarePage(Guid controllerId, ProductType productType);

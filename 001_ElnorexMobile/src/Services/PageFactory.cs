@@ -45,8 +45,8 @@ namespace Elnorex.Mobile.Services
 
         public Task PushAlertDetailsPage(SensorAlertResponse alert) => push(new AlertDetailsPage(alert));
 
-        public Task PushAutoConfigureWifiPage(bool updateConntrollerWiFiOnly = false)
-            => push(new AutoConfigureWifiPage(updateConntrollerWiFiOnly, false));
+        public Task PushAutoConfigureWifiPage(bool updateControllerWiFiOnly = false)
+            => push(new AutoConfigureWifiPage(updateControllerWiFiOnly, false));
 
         public Task AddHardwarePage() => push(new AddHardwareView());
 

@@ -17,10 +17,10 @@ namespace Elnorex.Mobile.Droid.Services
                 var height = bitmap.Height;
                 var newWidth = (double)width;
                 var newHeight = (double)height;
-                var isLandScape = width >= height;
+                var isLandscape = width >= height;
                 var aspectRatio = (double)width / (double)height;
 
-                if (isLandScape)
+                if (isLandscape)
                 {
                     if (newWidth > largeSideMax)
                     {

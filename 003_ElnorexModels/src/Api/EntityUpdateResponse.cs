@@ -4,12 +4,12 @@ namespace Elnorex.Models.Api
 {
   public class EntityUpdateResponse
   {
-    public static EntityUpdateResponse Create(string feildName, string oldValue, string newValue, string userName, string ipAddress,
+    public static EntityUpdateResponse Create(string fieldName, string oldValue, string newValue, string userName, string ipAddress,
       DateTime timestamp)
     {
       return new EntityUpdateResponse
                {
-                 FieldName = feildName,
+                 FieldName = fieldName,
                  OldValue = oldValue,
                  NewValue = newValue,
                  UserName = userName,

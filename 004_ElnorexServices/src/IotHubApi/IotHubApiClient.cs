@@ -389,7 +389,7 @@ namespace Elnorex.Services.IotHubApi
                 var json = await client.GetStringAsync(uri);
                 var device = JObject.Parse(json);
 
-                return getBacnetPrority(device["properties"]["desired"]);
+                return getBacnetPriority(device["properties"]["desired"]);
             }
             catch
             {
@@ -397,7 +397,7 @@ namespace Elnorex.Services.IotHubApi
             }
         }
 
-        private static uint getBacnetPrority(JToken moduleToken)
+        private static uint getBacnetPriority(JToken moduleToken)
         {
             try
             {

@@ -84,13 +84,13 @@ namespace Elnorex.Services.ObjectMapping
             return device.ModuleId == module.Id;
         }
 
-        private static IEnumerable<RuleDevice> getRuleDevices(Module module, Device primaryDevice, byte? primaryThrottle, string primaryBacnetValue, bool primaryIsDeviceOverride, SetpointVariables? primarySetpointOption, decimal? pimarySetpointOffset, IEnumerable<Elnorex.Models.Operational.RuleDevice> ruleDevices)
+        private static IEnumerable<RuleDevice> getRuleDevices(Module module, Device primaryDevice, byte? primaryThrottle, string primaryBacnetValue, bool primaryIsDeviceOverride, SetpointVariables? primarySetpointOption, decimal? primarySetpointOffset, IEnumerable<Elnorex.Models.Operational.RuleDevice> ruleDevices)
         {
             var additionalDevices = new List<RuleDevice>();
             if (deviceShouldBeIncluded(module, primaryDevice))
             {
                 var ruleDevice = new RuleDevice(primaryDevice, primaryThrottle ?? 100, primaryBacnetValue, primaryIsDeviceOverride, primarySetpointOption, primaryDevice.BacnetDevice?.UnitOfMeasure);
-                ruleDevice.SetpointOffset = pimarySetpointOffset;
+                ruleDevice.SetpointOffset = primarySetpointOffset;
                 additionalDevices.Add(ruleDevice);
             }
 

@@ -21,10 +21,10 @@ namespace Elnorex.Models.Api.Security
             this.Options.Add(TwoFactorOption.Create("Phone Number", regex, "PhoneCode"));
         }
 
-        public void AppendEmail(string eamil)
+        public void AppendEmail(string email)
         {
             string pattern = @"(?<=[\w]{1})[\w\-._\+%]*(?=[\w]{1}@)";
-            var regex = Regex.Replace(eamil, pattern, m => new string('*', m.Length));
+            var regex = Regex.Replace(email, pattern, m => new string('*', m.Length));
             this.Options.Add(TwoFactorOption.Create("E-mail Address", regex, "EmailCode"));
         }
     }

@@ -193,7 +193,7 @@ namespace Elnorex.Services.ObjectMapping.v2
                 (Models.FlatBuffers.v2.Module.fbParticleDevice)(byte)device.ParticleDevice, (uint)duration.TotalSeconds);
         }
 
-        private Offset<Models.FlatBuffers.v2.Module.fbRuleDevice> createRuleDevice(RuleDevice ruleDevice, int ruleGoupId)
+        private Offset<Models.FlatBuffers.v2.Module.fbRuleDevice> createRuleDevice(RuleDevice ruleDevice, int ruleGroupId)
         {
             var device = ruleDevice.Device;
             var bacnetValue = ruleDevice.BacnetValue;
@@ -201,7 +201,7 @@ namespace Elnorex.Services.ObjectMapping.v2
 
             if (_setpointService != null)
             {
-                _setpointService.UpdateRuleDevice(ruleGoupId, ruleDevice, out bacnetValue, out throttle);
+                _setpointService.UpdateRuleDevice(ruleGroupId, ruleDevice, out bacnetValue, out throttle);
             }
 
             return Models.FlatBuffers.v2.Module.fbRuleDevice.CreatefbRuleDevice(_flatBuffersBuilder,

@@ -168,8 +168,8 @@ public class BlueprintServiceFactory
 
                 foreach (var setting in settings)
                 {
-                    var rampMappping = new Dictionary<int, Tuple<byte?, string, SetpointVariables>>();
-                    var record = MemoryScheduleSetpoint.Generate(schedule, rampMappping);
+                    var rampMapping = new Dictionary<int, Tuple<byte?, string, SetpointVariables>>();
+                    var record = MemoryScheduleSetpoint.Generate(schedule, rampMapping);
     
 
                     record.BlueprintStartTime = setting.BlueprintStartTime;

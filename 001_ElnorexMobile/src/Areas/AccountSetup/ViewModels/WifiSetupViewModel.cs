@@ -691,10 +691,10 @@ namespace Elnorex.Mobile.Areas.AccountSetup.ViewModels
                             var device = pair.Key;
                             try
                             {
-                                var successed = await device.Connect();
+                                var succeeded = await device.Connect();
 
 
-                                if (successed)
+                                if (succeeded)
                                 {
                                     var serialNumber = await device.GetDortadexSerialNumber();
                                     // If Devices was replaced during the awaits, this is null and

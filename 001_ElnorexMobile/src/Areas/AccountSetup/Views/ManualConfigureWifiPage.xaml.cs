@@ -10,7 +10,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
     public partial class ManualConfigureWifiPage : ContentPage
     {
         private readonly ConfigureControllerWifiServiceWrapper _configureControllerWifiService;
-        private bool _isDetectingControlelrConnection;
+        private bool _isDetectingControllerConnection;
         private int _detectionRun;
 
         public ManualConfigureWifiPage()
@@ -27,11 +27,11 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
         {
             base.OnAppearing();
 
-            _isDetectingControlelrConnection = true;
+            _isDetectingControllerConnection = true;
             var run = ++_detectionRun;
-            while (_isDetectingControlelrConnection && run == _detectionRun)
+            while (_isDetectingControllerConnection && run == _detectionRun)
             {
-                if (await _configureControllerWifiService.IsConnected() && _isDetectingControlelrConnection && run == _detectionRun)
+                if (await _configureControllerWifiService.IsConnected() && _isDetectingControllerConnection && run == _detectionRun)
                 {
                     await Navigation.PushAsync(new ControllerConnectedPage());
                     return;
@@ -44,7 +44,7 @@ namespace Elnorex.Mobile.Areas.AccountSetup.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            _isDetectingControlelrConnection = false;
+            _isDetectingControllerConnection = false;
         }
     }
 }

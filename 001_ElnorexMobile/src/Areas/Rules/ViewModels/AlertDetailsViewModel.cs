@@ -302,7 +302,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 _emailAddresses = new ObservableCollection<EmailAddressView>();
                 if (!String.IsNullOrWhiteSpace(userEmailAddress))
                 {
-                    _emailAddresses.Add(getEmailAdressView(userEmailAddress));
+                    _emailAddresses.Add(getEmailAddressView(userEmailAddress));
                 }
             }
 
@@ -341,7 +341,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             }
 
             updateLastEmailAddressView(false);
-            EmailAddresses!.Add(getEmailAdressView(NewEmailAddress!));
+            EmailAddresses!.Add(getEmailAddressView(NewEmailAddress!));
             updateLastEmailAddressView(true);
             OnPropertyChanged(nameof(EmailAddresses));
             NewEmailAddress = null;
@@ -411,11 +411,11 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 _threshold, _selectedComparisonType!, MinimumDuration);
         }
 
-        private EmailAddressView getEmailAdressView(string emailAddress)
+        private EmailAddressView getEmailAddressView(string emailAddress)
         {
-            var emailAdressView = new EmailAddressView { EmailAddress = emailAddress };
-            emailAdressView.DeleteConfirmedCommand = new AsyncCommand(() => deleteEmailAddress(emailAdressView));
-            return emailAdressView;
+            var emailAddressView = new EmailAddressView { EmailAddress = emailAddress };
+            emailAddressView.DeleteConfirmedCommand = new AsyncCommand(() => deleteEmailAddress(emailAddressView));
+            return emailAddressView;
         }
 
         private string? getJoinedEmailAddresses()
@@ -430,7 +430,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 return new ObservableCollection<EmailAddressView>();
 
             return new ObservableCollection<EmailAddressView>(
-                sensorAlert.EmailAddresses.Split(',').Select(getEmailAdressView));
+                sensorAlert.EmailAddresses.Split(',').Select(getEmailAddressView));
         }
 
         private static bool emailAddressIsValid(string emailAddress)

@@ -67,7 +67,7 @@ namespace Elnorex.Mobile.Areas.Settings.ViewModels
                     break;
                 case "Update Controller WiFi":
                     RegisterControllerViewModel.JumpToWebWhenFinished = false;
-                    await _pageFactory.PushAutoConfigureWifiPage(updateConntrollerWiFiOnly: true);
+                    await _pageFactory.PushAutoConfigureWifiPage(updateControllerWiFiOnly: true);
                     break;
                 case "Configure Modules":
                 case "Configure Equipment":
