@@ -1,11 +1,11 @@
 using Android.Content;
 using AndroidX.DrawerLayout.Widget;
 using Elnorex.Mobile;
-using MyApp.Droid;
+using Elnorex.Mobile.Droid;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.FlyoutPage), typeof(FlyoutCustomPageRenderer))]
-namespace MyApp.Droid
+namespace Elnorex.Mobile.Droid
 {
     public class FlyoutCustomPageRenderer : FlyoutPageRenderer
     {
