@@ -60,32 +60,24 @@ namespace Elnorex.Services
 
             var summary = new List<ExceptionSummary>();
 
-            try
-            {
-                var queryResults = await _appInsightsApi.GetQueryData(query);
+            var queryResults = await _appInsightsApi.GetQueryData(query);
 
-                if (queryResults == null)
-                    return new List<ExceptionSummary>();
-                foreach (var result in queryResults)
+            if (queryResults == null)
+                return new List<ExceptionSummary>();
+            foreach (var result in queryResults)
+            {
+                var exceptionSummary = new ExceptionSummary
                 {
-                    var exceptionSummary = new ExceptionSummary
-                    {
-                        ExceptionMessage = result[0].ToString(),
-                        EventCount = result[4].ToString(),
-                        ModuleImage = result[2].ToString(),
-                        DeviceId = result[1].ToString(),
-                    };
+                    ExceptionMessage = result[0].ToString(),
+                    EventCount = result[4].ToString(),
+                    ModuleImage = result[2].ToString(),
+                    DeviceId = result[1].ToString(),
+                };
 
-                    // Every row gets the same link from the API, not one specific to its own
-                    // exception.
-                    exceptionSummary.AppFailureUri = _appInsightsApi.GetFailuresSummaryUri();
-                    summary.Add(exceptionSummary);
-                }
-
-            }
-            catch
-            {
-                throw;
+                // Every row gets the same link from the API, not one specific to its own
+                // exception.
+                exceptionSummary.AppFailureUri = _appInsightsApi.GetFailuresSummaryUri();
+                summary.Add(exceptionSummary);
             }
             return summary;
         }

@@ -73,8 +73,9 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
             PropertyChanged += propertyChanged;
         }
 
-        private void deactivateOtherRuleGroups()
+        private List<RuleGroupViewModel> deactivateOtherRuleGroups()
         {
+            var deactivated = new List<RuleGroupViewModel>();
             foreach (var ruleGroupViewModel in _ruleGroupsViewModel.RuleGroups)
             {
                 if (ruleGroupViewModel.IsActive
@@ -82,8 +83,10 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                     && ruleGroupViewModel != this)
                 {
                     ruleGroupViewModel.IsActive = false;
+                    deactivated.Add(ruleGroupViewModel);
                 }
             }
+            return deactivated;
         }
 
         private async void propertyChanged(object sender, PropertyChangedEventArgs e)
@@ -100,21 +103,7 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 return;
             }
 
-            var previouslyActive = new List<RuleGroupViewModel>();
-            if (IsActive)
-            {
-                foreach (var ruleGroupViewModel in _ruleGroupsViewModel.RuleGroups)
-                {
-                    if (ruleGroupViewModel.IsActive
-                        && ruleGroupViewModel.RuleGroup.RuleGroupFolderId == RuleGroup.RuleGroupFolderId
-                        && ruleGroupViewModel != this)
-                    {
-                        previouslyActive.Add(ruleGroupViewModel);
-                    }
-                }
-            }
-
-            deactivateOtherRuleGroups();
+            var previouslyActive = deactivateOtherRuleGroups();
             try
             {
                 await updateRuleGroup();
@@ -152,15 +141,10 @@ namespace Elnorex.Mobile.Areas.Rules.ViewModels
                 RuleGroupFolderId = this.RuleGroup.RuleGroupFolderId
             };
 
-            try
-            {
-                await _cloudApiClient.PutRuleGroup(RuleGroup.Id, ruleGroup);
-                await _rulesUpdateService.UpdateControllerConfig(ids);
+            await _cloudApiClient.PutRuleGroup(RuleGroup.Id, ruleGroup);
+            await _rulesUpdateService.UpdateControllerConfig(ids);
 
-                _applicationService.SendMessage(this, "ManualTasksUpdated");
-
-            }
-            catch (Exception) { throw; }
+            _applicationService.SendMessage(this, "ManualTasksUpdated");
         }
     }
 }
