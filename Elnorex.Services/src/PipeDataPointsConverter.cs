@@ -550,7 +550,7 @@ namespace Elnorex.Services
             particleDataPoint.WindDirection = createDataPoint(timestamp, UnitOfMeasure.Degrees, DataPointMetric.WindDirection, data[6]);
             particleDataPoint.WindSpeed = createDataPoint(timestamp, UnitOfMeasure.KmPerHr, DataPointMetric.WindSpeed, data[7]);
             particleDataPoint.Precipitation = createDataPoint(timestamp, UnitOfMeasure.MilliMetreHr, DataPointMetric.Precipitation, data[8]);
-            particleDataPoint.Par = createDataPoint(timestamp, UnitOfMeasure.MilliMetreHr, DataPointMetric.Precipitation, data[9]);
+            particleDataPoint.Par = createDataPoint(timestamp, UnitOfMeasure.PPFD, DataPointMetric.Par, data[9]);
         }
 
         private void setNutrientModuleDataPoints(ParticleDataPoint particleDataPoint, string[] data)

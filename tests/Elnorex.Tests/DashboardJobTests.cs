@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Elnorex.Mobile.Areas.Dashboard.Models;
 using Elnorex.Mobile.Areas.Dashboard.ViewModels;
 using Elnorex.Mobile.Areas.Dashboard.Views;
@@ -178,6 +179,36 @@ namespace Elnorex.Tests
 
                 Switch(app, fan, fan.AutoCommand, () => fan.IsAuto, "the fan back on auto");
                 Assert.Empty(app.Alerts);
+            }
+        }
+
+        [Fact]
+        public void ASwitchTheControllerRefusesLeavesTheDeviceOnAuto()
+        {
+            using (var app = Choose(AppHost.LogIn(), "Flower Room"))
+            {
+                var fan = Device(app, "Circulation Fan");
+                Assert.True(fan.IsAuto);
+                // the controller no longer knows the fan's module
+                JsonObject module;
+                lock (cloud.Store.Gate)
+                {
+                    module = CloudServer.Store.Modules(cloud.Store.Containers.Single(c => (string)c["Name"] == "Flower Room").AsObject())
+                        .Single(m => (string)m["SerialNumber"] == fan.ModuleSerialNumber);
+                    module["SerialNumber"] = "unknown";
+                }
+                try
+                {
+                    app.Answer("OK");
+                    fan.OnCommand.Execute();
+                    app.RunUntil(() => app.Alerts.Any() && !fan.IsSwitching, "an alert");
+                    Assert.True(fan.IsAuto);
+                }
+                finally
+                {
+                    lock (cloud.Store.Gate)
+                        module["SerialNumber"] = fan.ModuleSerialNumber;
+                }
             }
         }
 

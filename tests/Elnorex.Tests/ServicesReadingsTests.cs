@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using Elnorex.Models.Operational;
 using Elnorex.Services;
 using Xunit;
@@ -62,6 +63,17 @@ namespace Elnorex.Tests
             Assert.Equal(converter.GetSuffix(UnitOfMeasure.PPFD),
                 converter.GetSuffix(ParticleSensor.None, UnitOfMeasure.PPFD, DataPointMetric.LightLevel));
             Assert.Equal(500m, converter.GetConvertedValue(500m, UnitOfMeasure.PPFD, DataPointMetric.LightLevel));
+        }
+
+        [Fact]
+        public void WeatherStationReportKeepsItsParApartFromItsPrecipitation()
+        {
+            var data = new[] { "00001234", "1700000000", "21", "60", "1", "1013", "90", "12", "3", "850" };
+
+            var point = new PipeDataPointsConverter().processPipeDataPoints("weather", ProductType.WeatherStationController, data).Single();
+
+            Assert.Equal((DataPointMetric.Precipitation, UnitOfMeasure.MillimetersPerHour, 3m), (point.Precipitation.Metric.Value, point.Precipitation.UnitOfMeasure.Value, point.Precipitation.Value.Value));
+            Assert.Equal((DataPointMetric.Par, UnitOfMeasure.PPFD, 850m), (point.Par.Metric.Value, point.Par.UnitOfMeasure.Value, point.Par.Value.Value));
         }
     }
 }

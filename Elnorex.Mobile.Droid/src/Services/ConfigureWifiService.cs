@@ -12,6 +12,7 @@ namespace Elnorex.Mobile.Droid.Services
     class ConfigureWifiService : ConfigureWifiServiceBase
     {
         private bool? _networkConnected;
+        private bool _networkCallbackRegistered;
 
         public ConfigureWifiService() : base()
         {
@@ -56,7 +57,10 @@ namespace Elnorex.Mobile.Droid.Services
 
                     if (Android.App.Application.Context.GetSystemService(Context.ConnectivityService) is ConnectivityManager connectivityManager)
                     {
+                        if (_networkCallbackRegistered)
+                            connectivityManager.UnregisterNetworkCallback(_networkCallback);
                         connectivityManager.RequestNetwork(request, _networkCallback);
+                        _networkCallbackRegistered = true;
                     }
                     else
                     {
@@ -93,7 +97,9 @@ namespace Elnorex.Mobile.Droid.Services
 
             if (Android.App.Application.Context.GetSystemService(Context.ConnectivityService) is ConnectivityManager connectivityManager)
             {
-                connectivityManager.UnregisterNetworkCallback(_networkCallback);
+                if (_networkCallbackRegistered)
+                    connectivityManager.UnregisterNetworkCallback(_networkCallback);
+                _networkCallbackRegistered = false;
             }
             else
             {

@@ -194,6 +194,14 @@ namespace Elnorex.Models.Api
                 DosingPumpAIsManual = particleDeviceState.pam?.ToString(),
                 DosingPumpAThrottle = particleDeviceState.pat,
 
+                DosingPumpB = particleDeviceState.pb,
+                DosingPumpBIsManual = particleDeviceState.pbm?.ToString(),
+                DosingPumpBThrottle = particleDeviceState.pbt,
+
+                DosingPumpC = particleDeviceState.pc,
+                DosingPumpCIsManual = particleDeviceState.pcm?.ToString(),
+                DosingPumpCThrottle = particleDeviceState.pct,
+
                 Device1 = particleDeviceState.d1,
                 Device1IsManual = particleDeviceState.d1m?.ToString(),
                 Device1Throttle = particleDeviceState.d1t,
@@ -346,6 +354,14 @@ namespace Elnorex.Models.Api
         public bool? DosingPumpA { get; set; }
         public string DosingPumpAIsManual { get; set; }
         public int? DosingPumpAThrottle { get; set; }
+
+        public bool? DosingPumpB { get; set; }
+        public string DosingPumpBIsManual { get; set; }
+        public int? DosingPumpBThrottle { get; set; }
+
+        public bool? DosingPumpC { get; set; }
+        public string DosingPumpCIsManual { get; set; }
+        public int? DosingPumpCThrottle { get; set; }
 
         public bool? Device1 { get; set; }
         public string Device1IsManual { get; set; }

@@ -229,7 +229,7 @@ namespace Elnorex.Models.Operational
               .Reverse()
               .SkipWhile(e => !particleDevice.Equals(e))
               .Skip(1)
-              .First();
+              .FirstOrDefault();
         }
     }
 }

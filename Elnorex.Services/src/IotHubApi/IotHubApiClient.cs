@@ -120,9 +120,12 @@ namespace Elnorex.Services.IotHubApi
                 throw new Exception("Error getting module twin.");
             }
 
-            await PostToBacnetModule(newEdgeDeviceId, moduleType, moduleTwin.properties.desired.MaxMaster, 
+            if (!await PostToBacnetModule(newEdgeDeviceId, moduleType, moduleTwin.properties.desired.MaxMaster, 
                                      moduleTwin.properties.desired.Priority, moduleTwin.properties.desired.DeviceId, 
-                                     moduleTwin.properties.desired.SecondIp);
+                                     moduleTwin.properties.desired.SecondIp))
+            {
+                throw new Exception("Error setting module twin.");
+            }
             await RestartEdgeModule(newEdgeDeviceId, moduleType);
             return;
         }
@@ -1129,16 +1132,16 @@ namespace Elnorex.Services.IotHubApi
             switch (product)
             {
                 case AzureIotEdgeProduct.Assistant: // standard
-                    deploymentRing = deviceTags.DeploymentRing;
+                    deploymentRing = deviceTags?.DeploymentRing;
                     break;
                 case AzureIotEdgeProduct.BacnetMstp:
-                    deploymentRing = deviceTags.MstpDeploymentRing;
+                    deploymentRing = deviceTags?.MstpDeploymentRing;
                     break;
                 case AzureIotEdgeProduct.RevPi:
-                    deploymentRing = deviceTags.RevPiDeploymentRing;
+                    deploymentRing = deviceTags?.RevPiDeploymentRing;
                     break;
                 case AzureIotEdgeProduct.Returns:
-                    deploymentRing = deviceTags.RoomDeploymentRing;
+                    deploymentRing = deviceTags?.RoomDeploymentRing;
                     break;
             }
 
@@ -1174,8 +1177,8 @@ namespace Elnorex.Services.IotHubApi
 
         private HttpClient getNewClient(string mediaType, string azureEdgeDeviceId = "")
         {
-            _webServiceClient.DefaultRequestHeaders.Accept.Clear();
-            _webServiceClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(mediaType));
+            var client = new HttpClient { BaseAddress = _baseUri, Timeout = _webServiceClient.Timeout };
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(mediaType));
 
             var sasToken = IotHubSasToken.GenerateSasToken(
                 _baseUri.ToString().Replace("https://", "") + "devices/" + azureEdgeDeviceId,
@@ -1184,9 +1187,9 @@ namespace Elnorex.Services.IotHubApi
                 3600
             );
 
-            _webServiceClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", sasToken);
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", sasToken);
 
-            return _webServiceClient;
+            return client;
         }
         
         private async Task setDeviceTags(string azureEdgeDeviceId, AzureIotEdgeProduct product, string customerSite, string deploymentRing, string timeZone)

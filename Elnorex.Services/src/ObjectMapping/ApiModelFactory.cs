@@ -366,6 +366,7 @@ namespace Elnorex.Services.ObjectMapping
                 AdditionalThrottles = additionalDevices?.Select(d => d.Throttle),
                 AdditionalBacnetValues = additionalDevices?.Select(d => getConvertedBacnetValue(d.BacnetValue, d.UnitOfMeasure, d.DataPointMetric)),
                 AdditionalSetpointValues = additionalDevices?.Select(x => x.SetPointOptions),
+                AdditionalAdjustedThrottles = additionalDevices?.Select(x => x.SetpointAdjustedThrottle),
                 AdditionalSetpointOffsets = additionalDevices?.Select(x => x.SetPointOffset),
                 UpdateTimestamp = schedule.UpdateTimestamp,
                 SetpointOption = schedule.MappedSetpointOption,

@@ -386,6 +386,11 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
                 var functionParameter = $"{ModuleSerialNumber},{(int)Device.ParticleDevice},{state}";
                 await _controllerService.PostFunctionCall(ControllerDeviceId, "switchDevice", functionParameter);
                 StartedUpdatingDeviceTime = DateTimeOffset.UtcNow;
+
+                IsAuto = currentState == null;
+
+                if (currentState != null)
+                    CurrentState = currentState.Value;
             }
             catch (HttpRequestException)
             {
@@ -397,11 +402,6 @@ namespace Elnorex.Mobile.Areas.Dashboard.ViewModels
                 StartedUpdatingDeviceTime = null;
                 await _alertHandler.DisplayAlert(e);
             }
-
-            IsAuto = currentState == null;
-
-            if (currentState != null)
-                CurrentState = currentState.Value;
 
             IsSwitching = false;
             ThrottleIsUpdating = false;
