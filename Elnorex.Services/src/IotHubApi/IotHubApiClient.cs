@@ -34,6 +34,7 @@ namespace Elnorex.Services.IotHubApi
         const uint _bacnetDeviceIdDefault = 314162;
 
         private static readonly Random _random = new Random();
+        private readonly HttpMessageHandler _messageHandler = new HttpClientHandler();
 
         private IotHubApiClient(Uri baseUri, string sasToken, string hubPolicy) : base(baseUri)
         {
@@ -1177,7 +1178,7 @@ namespace Elnorex.Services.IotHubApi
 
         private HttpClient getNewClient(string mediaType, string azureEdgeDeviceId = "")
         {
-            var client = new HttpClient { BaseAddress = _baseUri, Timeout = _webServiceClient.Timeout };
+            var client = new HttpClient(_messageHandler, false) { BaseAddress = _baseUri, Timeout = _webServiceClient.Timeout };
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(mediaType));
 
             var sasToken = IotHubSasToken.GenerateSasToken(
